@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Soomla;
 
 /// <summary>
 /// Shared startup for screen controllers: cameras are found before the UI manager is built, and

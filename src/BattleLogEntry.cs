@@ -80,7 +80,7 @@ public class BattleLogEntry : MonoBehaviour {
 		}
 		
 		// always show power lost
-		PowerLabel.text = TORVIRIA.LocWithParams( "gatehouse_power_label", Hash.Create("amount", data.LastPower.ToString("N0")));
+		PowerLabel.text = JB.LocWithParams( "gatehouse_power_label", Hash.Create("amount", data.LastPower.ToString("N0")));
 
 		// Display the trophy change
 		trophyDelta = Attacker ? logData.AttackerTrophyDelta : logData.DefenderTrophyDelta;

@@ -19,7 +19,7 @@ public class BattleLogPopup : PopupBehavior
 	// Call this method to set up the Battle Log
 	public void Setup( List<PvpBattleResult> battleLog )
 	{
-		Title.text = TORVIRIA.Loc( "battle_log_title" );
+		Title.text = JB.Loc( "battle_log_title" );
 		
 		//obtain some values
 		int defWon = GameState.Player.GetDefenseWins();
@@ -27,10 +27,10 @@ public class BattleLogPopup : PopupBehavior
 		int attWon = GameState.Player.GetAttackWins();
 		int attLoss = GameState.Player.GetAttackLosses();
 		
-		DefensesWonLabel.text = TORVIRIA.LocWithParams( "battle_log_defenses_won", Hash.Create("number", defWon.ToString("N0")));
-		DefensesLostLabel.text = TORVIRIA.LocWithParams( "battle_log_defenses_loss", Hash.Create("number", defLoss.ToString("N0")));
-		AttacksWonLabel.text = TORVIRIA.LocWithParams( "battle_log_attacks_won", Hash.Create("number", attWon.ToString("N0")));
-		AttacksLostLabel.text = TORVIRIA.LocWithParams( "battle_log_attacks_loss", Hash.Create("number", attLoss.ToString("N0")));
+		DefensesWonLabel.text = JB.LocWithParams( "battle_log_defenses_won", Hash.Create("number", defWon.ToString("N0")));
+		DefensesLostLabel.text = JB.LocWithParams( "battle_log_defenses_loss", Hash.Create("number", defLoss.ToString("N0")));
+		AttacksWonLabel.text = JB.LocWithParams( "battle_log_attacks_won", Hash.Create("number", attWon.ToString("N0")));
+		AttacksLostLabel.text = JB.LocWithParams( "battle_log_attacks_loss", Hash.Create("number", attLoss.ToString("N0")));
 		
 		
 		//Display a message to tell the player that the log is empty

@@ -18,7 +18,7 @@ public class BuildingsOwnedRequirement : Requirement
 		{
 			string fixtureEntityTemplateId = GameState.Map.Fixtures[key].EntityTemplateId;
 			GameObject entityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixtureEntityTemplateId);
-		    PririvanGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<PririvanGameObjectComponent>();
+		    JuiceboxGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<JuiceboxGameObjectComponent>();
 
 			// if existing matches existing or with the example building, skip
 			if (entityTemplateComponent.Inherits == req.CounterName || entityTemplateComponent.EntityTemplateId == req.CounterName)
@@ -30,7 +30,7 @@ public class BuildingsOwnedRequirement : Requirement
 			GameObject requiredEntityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(req.CounterName);
 			// Only fixtures in the same inherits family that can be upgraded at all can lead to
 			// the target.
-			if (requiredEntityTemplate.GetComponent<PririvanGameObjectComponent>().Inherits != entityTemplateComponent.Inherits
+			if (requiredEntityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits != entityTemplateComponent.Inherits
 				|| !entityTemplate.HasComponent<UpgradeComponent>())
 			{
 				continue;
@@ -84,7 +84,7 @@ public class BuildingsOwnedRequirement : Requirement
 		{
 			string fixtureEntityTemplateId = GameState.Map.Fixtures[key].EntityTemplateId;
 			GameObject entityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixtureEntityTemplateId);
-		    PririvanGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<PririvanGameObjectComponent>();
+		    JuiceboxGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<JuiceboxGameObjectComponent>();
 
 		    // if existing or inherits matches target, that works most of the time
 		    if (entityTemplateComponent.Inherits == req.CounterName || entityTemplateComponent.EntityTemplateId == req.CounterName)
@@ -97,7 +97,7 @@ public class BuildingsOwnedRequirement : Requirement
 			GameObject requiredEntityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(req.CounterName);
 			
 			// if the inherits are the same, and the required building is upgradeable, then check the tree
-		    if (requiredEntityTemplate.GetComponent<PririvanGameObjectComponent>().Inherits == entityTemplateComponent.Inherits)
+		    if (requiredEntityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits == entityTemplateComponent.Inherits)
 		    {
 		        if (requiredEntityTemplate.HasComponent<UpgradeComponent>())
 		        {
@@ -166,7 +166,7 @@ public class BuildingsOwnedRequirement : Requirement
 					continue;
 				}
 				GameObject entityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixtureEntityTemplateId);
-				PririvanGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<PririvanGameObjectComponent>();
+				JuiceboxGameObjectComponent entityTemplateComponent = entityTemplate.GetComponent<JuiceboxGameObjectComponent>();
 				
 				if(entityTemplate.HasComponent<UpgradeComponent>())
 				{

@@ -128,15 +128,15 @@ public class CombatAbilityButton : MonoBehaviour
 	{
 		if(Entry.IsStunned) {
 			isBlocked = true;
-			ShowStatusLabel(TORVIRIA.Loc("status_stunned"));
+			ShowStatusLabel(JB.Loc("status_stunned"));
 			SetEnabled(false);
 		} else if(Entry.IsSleeping) {
 			isBlocked = true;
-			ShowStatusLabel(TORVIRIA.Loc("status_sleeping"));
+			ShowStatusLabel(JB.Loc("status_sleeping"));
 			SetEnabled(false);
 		} else if(Entry.IsSilenced && actionComp.CombatAttribute == "Magic") {
 			isBlocked = true;
-			ShowStatusLabel(TORVIRIA.Loc("status_silenced"));
+			ShowStatusLabel(JB.Loc("status_silenced"));
 			SetEnabled(false);
 		} else {
 			isBlocked = false;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Pririvan;
 
 /// <summary>
 /// A battle's setup loaded from world data: rules, camera, loot and both lineups.

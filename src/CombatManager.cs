@@ -1,4 +1,3 @@
-using Pathfinding;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -258,13 +257,13 @@ public class CombatManager
 			// Inherits or a hero/unit config ID, offense entries first.
 			if (data == null) {
 				foreach (KeyValuePair<string, CombatEntryComponent> entry in Offense.Entries) {
-					if (entry.Value.EntityTemplate.GetComponent<PririvanGameObjectComponent>().Inherits == target || CheckCombatConfigId(entry.Value, target)) {
+					if (entry.Value.EntityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits == target || CheckCombatConfigId(entry.Value, target)) {
 						return entry.Value;
 					}
 				}
 
 				foreach (KeyValuePair<string, CombatEntryComponent> entry in Defense.Entries) {
-					if (entry.Value.EntityTemplate.GetComponent<PririvanGameObjectComponent>().Inherits == target || CheckCombatConfigId(entry.Value, target)) {
+					if (entry.Value.EntityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits == target || CheckCombatConfigId(entry.Value, target)) {
 						return entry.Value;
 					}
 				}
@@ -688,7 +687,7 @@ public class CombatManager
 
 			// Outside PvP, the end-of-combat script is expected to resume combat. That resume runs
 			// Finish through onResume, so Finish waits for the script.
-			onResume = new TimeoutHandler(Finish);
+			onResume = new TimeoutHandler(() => Finish());
 
 			GameObject combat = ServiceLocator.EntityTemplates.getEntityTemplateByName(ServiceLocator.PvpManager.CombatEntityTemplateId);
 
@@ -827,7 +826,7 @@ public class CombatManager
 		}
 	}
 
-	public GameObject PlayGlobalFx(string path, Vector3 pos, bool autoDestruct, bool invert = false)
+	public GameObject PlayGlobalFx(string path, Vector3 pos, bool autoDestruct = true, bool invert = false)
 	{
 		return PlayLocalFx(ServiceLocator.GameboardUIRoot, path, pos, autoDestruct, invert);
 	}

@@ -457,7 +457,7 @@ public class CombatTeam
     /// <summary>
     /// Adds a fixture
     /// </summary>
-    public void AddFixture(string entityId, string entityTemplateId, GameObject go, GameObject destroyed)
+    public void AddFixture(string entityId, string entityTemplateId, GameObject go, GameObject destroyed = null)
     {
         All.Add(entityId, go);
         Units.Add(entityId, go);

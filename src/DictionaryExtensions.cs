@@ -29,7 +29,7 @@ public static class DictionaryExtensions
 		return enumerator.Current;
 	}
 	//===========================================================================
-	public static double SafeGetDouble(this Dictionary<string, object> dictionary, string name, double defaultVal) {
+	public static double SafeGetDouble(this Dictionary<string, object> dictionary, string name, double defaultVal = 0) {
 		if(dictionary.ContainsKey(name))
 			return Convert.ToDouble(dictionary[name]);
 		return defaultVal;		
@@ -41,19 +41,19 @@ public static class DictionaryExtensions
 		return defaultVal;		
 	}
 	//===========================================================================
-	public static int SafeGetInt(this Dictionary<string, object> dictionary, string name, int defaultVal) {
+	public static int SafeGetInt(this Dictionary<string, object> dictionary, string name, int defaultVal = 0) {
 		if(dictionary.ContainsKey(name))
 			return Convert.ToInt32(dictionary[name]);
 		return defaultVal;		
 	}
 	//===========================================================================
-	public static bool SafeGetBool(this Dictionary<string, object> dictionary, string name, bool defaultVal) {
+	public static bool SafeGetBool(this Dictionary<string, object> dictionary, string name, bool defaultVal = false) {
 		if(dictionary.ContainsKey(name))
 			return Convert.ToBoolean(dictionary[name]);
 		return defaultVal;		
 	}	
 	//===========================================================================
-	public static string SafeGetString(this Dictionary<string, object> dictionary, string name, string defaultVal) {
+	public static string SafeGetString(this Dictionary<string, object> dictionary, string name, string defaultVal = null) {
 		if(dictionary.ContainsKey(name))
 			return dictionary[name] as string;
 		return defaultVal;		

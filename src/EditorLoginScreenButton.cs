@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla;
 
 /// <summary>
 /// Inspector-set identity shown by one debug sign-in button.

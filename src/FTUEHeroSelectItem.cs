@@ -1,5 +1,4 @@
 using UnityEngine;
-using I2;
 
 /// <summary>
 /// One selectable hero card, built from a hero template, that reports its pick back to the owning

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using I2;
 
 /// <summary>
 /// Popup for naming the chosen hero and showing its class, labels, stars and first combat trait.

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using PlayFab.Json;
 
-using Juicebox;
-using Juicebox.Analytics;
 
 public static class GameObjectExtensions
 {

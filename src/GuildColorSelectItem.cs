@@ -1,5 +1,4 @@
 using UnityEngine;
-using I2;
 
 /// <summary>
 /// Color swatch button used to choose a guild color.

@@ -36,8 +36,8 @@ public class GuildMemberItem : MonoBehaviour {
 		Member = member;
 
 		NameLabel.text = member.ScreenName;
-		PowerLabel.text = TORVIRIA.LocWithParams("power_label", Hash.Create("power", member.Power.ToString("N0")));
-        LevelLabel.text = TORVIRIA.LocWithParams("level_label", Hash.Create("level", member.PlayerLevel.ToString("N0")));
+		PowerLabel.text = JB.LocWithParams("power_label", Hash.Create("power", member.Power.ToString("N0")));
+        LevelLabel.text = JB.LocWithParams("level_label", Hash.Create("level", member.PlayerLevel.ToString("N0")));
 		HonorLabel.text = member.TrophyCount.ToString("N0");
 
         // Rows can be reused, so all three banners are hidden first and at most one is switched
@@ -61,13 +61,13 @@ public class GuildMemberItem : MonoBehaviour {
         }
 
         RankLabel.text = (rank + 1).ToString("N0");
-        RoleLabel.text = TORVIRIA.Loc("guild_role_" + member.Role);
+        RoleLabel.text = JB.Loc("guild_role_" + member.Role);
 
         // The "you" banner is only ever switched on here, never off, so a reused row keeps a
         // banner it showed earlier.
         if (member.UserId == GameState.Authentication.PlatformUserId) {
             YouBannerGO.SetActive(true);
-            YouBannerLabel.text = TORVIRIA.Loc("you_label");
+            YouBannerLabel.text = JB.Loc("you_label");
         }
 
         RankIcon.spriteName = ServiceLocator.Guilds.GetSpriteForRole(member.Role);

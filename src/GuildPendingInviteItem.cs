@@ -24,8 +24,8 @@ public class GuildPendingInviteItem : MonoBehaviour {
 		Member = member;
 
 		NameLabel.text = member.ScreenName;
-		PowerLabel.text = TORVIRIA.LocWithParams("power_label", Hash.Create("power", member.Power.ToString("N0")));
-        LevelLabel.text = TORVIRIA.LocWithParams("level_label", Hash.Create("level", member.PlayerLevel.ToString("N0")));
+		PowerLabel.text = JB.LocWithParams("power_label", Hash.Create("power", member.Power.ToString("N0")));
+        LevelLabel.text = JB.LocWithParams("level_label", Hash.Create("level", member.PlayerLevel.ToString("N0")));
 		HonorLabel.text = member.TrophyCount.ToString("N0");
 	}
 

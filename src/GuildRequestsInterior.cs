@@ -17,11 +17,11 @@ public class GuildRequestsInterior : IGuildInterior {
     public override void Setup(GuildManagementPopup parent) {
         base.Setup(parent);
         
-        Description.text = TORVIRIA.Loc("guild_invite_description");
-        MemberCount.text = TORVIRIA.LocWithParams("guild_invite_members_label", Hash.Create("count", GameState.Player.Guild.Roster.Count.ToString("N0"),
+        Description.text = JB.Loc("guild_invite_description");
+        MemberCount.text = JB.LocWithParams("guild_invite_members_label", Hash.Create("count", GameState.Player.Guild.Roster.Count.ToString("N0"),
             "capacity", GameState.Player.Guild.GetCapacity().ToString("N0")));
     
-        NoRequestsLabel.text = TORVIRIA.Loc("guild_invite_no_invites");
+        NoRequestsLabel.text = JB.Loc("guild_invite_no_invites");
 
         RefreshMembers();
     }
@@ -71,13 +71,13 @@ public class GuildRequestsInterior : IGuildInterior {
         // The capacity check runs locally before any request is sent, so a full guild never gets
         // an approval call.
         if (GameState.Player.Guild.IsFull()) {
-            ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("guild_cant_accept_invite_full"), FlyupTextBehavior.ERROR, "FlyupText");
+            ServiceLocator.UIManager.ShowFlyupText(JB.Loc("guild_cant_accept_invite_full"), FlyupTextBehavior.ERROR, "FlyupText");
             return;
         }
 
         GuildMember member = item.Member;
 
-        WaitingScreen.OpenScreen(TORVIRIA.Loc("loading"));
+        WaitingScreen.OpenScreen(JB.Loc("loading"));
         GameState.Player.Guild.acceptInvite(member, HandleInviteApprovalResponse);
     }
 
@@ -91,10 +91,10 @@ public class GuildRequestsInterior : IGuildInterior {
             // "guild_approved_invite_failed_" + result.
             if (result == "OK" || result == "AlreadyAccepted") {
                 ServiceLocator.Stats.Count("guild", "member", "invited_approved");
-                ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.LocWithParams("guild_approved_invite", Hash.Create("screenName", member.ScreenName)), FlyupTextBehavior.DEFAULT, "FlyupText");
+                ServiceLocator.UIManager.ShowFlyupText(JB.LocWithParams("guild_approved_invite", Hash.Create("screenName", member.ScreenName)), FlyupTextBehavior.DEFAULT, "FlyupText");
             }
             else {
-                ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("guild_approved_invite_failed_" + result), FlyupTextBehavior.ERROR, "FlyupText");
+                ServiceLocator.UIManager.ShowFlyupText(JB.Loc("guild_approved_invite_failed_" + result), FlyupTextBehavior.ERROR, "FlyupText");
             }
 
             RefreshMembers();

@@ -54,7 +54,7 @@ public class GuildSearchInterior : IGuildInterior {
 	}
 
     public void LoadRecommendedGuilds() {
-        SearchStatusLabel.text = TORVIRIA.Loc("Loading");
+        SearchStatusLabel.text = JB.Loc("Loading");
         ServiceLocator.Guilds.GetGuildRecommendations(OnGotGuildRecommendations);
     }
 
@@ -69,11 +69,11 @@ public class GuildSearchInterior : IGuildInterior {
     }
 
     public void DoLocalize() {
-        SearchTitleLabel.text = TORVIRIA.Loc("guild_search_alliance_label");
-        SearchButtonLabel.text = TORVIRIA.Loc("guild_search_label");
+        SearchTitleLabel.text = JB.Loc("guild_search_alliance_label");
+        SearchButtonLabel.text = JB.Loc("guild_search_label");
         SearchStatusLabel.text = string.Empty;
 
-        SearchBox.value = SearchBox.defaultText = TORVIRIA.Loc("guild_search_input_prompt");
+        SearchBox.value = SearchBox.defaultText = JB.Loc("guild_search_input_prompt");
     }
 
     public void OnPlayerClicked(GuildMemberItem item) {
@@ -96,8 +96,8 @@ public class GuildSearchInterior : IGuildInterior {
 
         // The box starts out holding the prompt text, so an untouched box has to be rejected the
         // same as an empty one.
-        if (searchValue == string.Empty || searchValue == TORVIRIA.Loc("guild_search_input_prompt")) {
-            ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("guild_validation_failed_EnterName"), FlyupTextBehavior.ERROR, "FlyupText");
+        if (searchValue == string.Empty || searchValue == JB.Loc("guild_search_input_prompt")) {
+            ServiceLocator.UIManager.ShowFlyupText(JB.Loc("guild_validation_failed_EnterName"), FlyupTextBehavior.ERROR, "FlyupText");
             return;
         }
 
@@ -116,7 +116,7 @@ public class GuildSearchInterior : IGuildInterior {
 
         ServiceLocator.Stats.Count("guild", "search", "start");
 
-		SearchStatusLabel.text = TORVIRIA.Loc("searching");
+		SearchStatusLabel.text = JB.Loc("searching");
 
         new GuildSearchTransaction(searchValue) {
             SuccessCallback = HandleSearchResults
@@ -199,7 +199,7 @@ public class GuildSearchInterior : IGuildInterior {
 
 		// The 0.5 s timeout matches the tween time, so the rows are hidden once the slide has
 		// finished.
-		this.SetTimeout(ServiceLocator.CoroutineEngine, 0.5f, TapContentsOff);
+		ServiceLocator.CoroutineEngine.SetTimeout(0.5f, TapContentsOff);
 		iTween.MoveTo(this.gameObject, tweenVars);
 	}
 
@@ -218,12 +218,12 @@ public class GuildSearchInterior : IGuildInterior {
         // The list is made fully transparent before sliding back. TapContentsOn shows the rows
         // again and fades them in after the same 0.5 s.
         this.ScrollRoot.GetComponent<UIPanel>().alpha = 0f;
-        this.SetTimeout(ServiceLocator.CoroutineEngine, 0.5f, TapContentsOn);
+        ServiceLocator.CoroutineEngine.SetTimeout(0.5f, TapContentsOn);
     }
 
     public void OnDetailsJoinClicked() {
 		if (GuildBeingViewed.IsFull) {
-            ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("guild_join_full"), FlyupTextBehavior.ERROR, "FlyupText");
+            ServiceLocator.UIManager.ShowFlyupText(JB.Loc("guild_join_full"), FlyupTextBehavior.ERROR, "FlyupText");
 			return;
 		}
 
@@ -231,11 +231,11 @@ public class GuildSearchInterior : IGuildInterior {
 		// failing stops the request before it is sent.
 		int honor = (int)GameState.Player.GetResourceValue("e_resource_pvp_trophy");
 		if (honor < GuildBeingViewed.MinTrophies) {
-			ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.LocWithParams("guild_join_min_honor", Hash.Create("honor", GuildBeingViewed.MinTrophies.ToString("N0"))), FlyupTextBehavior.ERROR, "FlyupText");
+			ServiceLocator.UIManager.ShowFlyupText(JB.LocWithParams("guild_join_min_honor", Hash.Create("honor", GuildBeingViewed.MinTrophies.ToString("N0"))), FlyupTextBehavior.ERROR, "FlyupText");
 			return;
 		}
 
-        WaitingScreen.OpenScreen(TORVIRIA.Loc("loading"));
+        WaitingScreen.OpenScreen(JB.Loc("loading"));
         new JoinGuildTransaction(GuildBeingViewed.GuildId, GuildBeingViewed.GuildName) {
             SuccessCallback = HandleJoinResult
         }.queue();
@@ -251,7 +251,7 @@ public class GuildSearchInterior : IGuildInterior {
                 ServiceLocator.Guilds.GuildSigilDirty = true;
                 ServiceLocator.Guilds.MembersUpdateTimestamp = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
 
-                ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.LocWithParams("guild_join_successful", Hash.Create("guildName", txn.GuildName)), FlyupTextBehavior.DEFAULT, "FlyupText");
+                ServiceLocator.UIManager.ShowFlyupText(JB.LocWithParams("guild_join_successful", Hash.Create("guildName", txn.GuildName)), FlyupTextBehavior.DEFAULT, "FlyupText");
 
                 Parent.Close();
 
@@ -267,7 +267,7 @@ public class GuildSearchInterior : IGuildInterior {
 
                 ServiceLocator.Stats.Count("guild", "member", "join_pending");
                 GameState.Player.GuildInviteSent.Add(txn.GuildId);
-                ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.LocWithParams("guild_join_pending", Hash.Create("guildName", txn.GuildName)), FlyupTextBehavior.DEFAULT, "FlyupText");
+                ServiceLocator.UIManager.ShowFlyupText(JB.LocWithParams("guild_join_pending", Hash.Create("guildName", txn.GuildName)), FlyupTextBehavior.DEFAULT, "FlyupText");
             }
         });
     }
@@ -291,7 +291,7 @@ public class GuildSearchInterior : IGuildInterior {
 		}
 		else {
             ServiceLocator.Stats.Count("guild", "search", "not_found");
-            SearchStatusLabel.text = TORVIRIA.Loc("guild_no_results_found");
+            SearchStatusLabel.text = JB.Loc("guild_no_results_found");
 		}
 	}
 }

@@ -41,15 +41,15 @@ public class GuildViewInterior : MonoBehaviour {
 
 		GuildLabel.text = digest.GuildName;
 		DescriptionLabel.text = digest.Description;
-		PolicyLabel.text = TORVIRIA.LocWithParams("guild_details_policy_type", Hash.Create("policy", digest.Policy));
-        MembersLabel.text = TORVIRIA.LocWithParams("guild_details_members_label", Hash.Create("count", digest.MemberCount.ToString("N0"),
+		PolicyLabel.text = JB.LocWithParams("guild_details_policy_type", Hash.Create("policy", digest.Policy));
+        MembersLabel.text = JB.LocWithParams("guild_details_members_label", Hash.Create("count", digest.MemberCount.ToString("N0"),
             "capacity", digest.Capacity.ToString("N0")));
-		TotalHonorLabel.text = TORVIRIA.LocWithParams("guild_details_total_honor", Hash.Create("honor", digest.TotalHonor.ToString("N0")));
+		TotalHonorLabel.text = JB.LocWithParams("guild_details_total_honor", Hash.Create("honor", digest.TotalHonor.ToString("N0")));
 
 		if (digest.MinTrophies > 0) {
-			RequiredHonorLabel.text = TORVIRIA.LocWithParams("guild_details_required_honor", Hash.Create("honor", digest.MinTrophies.ToString("N0")));
+			RequiredHonorLabel.text = JB.LocWithParams("guild_details_required_honor", Hash.Create("honor", digest.MinTrophies.ToString("N0")));
 		} else {
-			RequiredHonorLabel.text = TORVIRIA.Loc("guild_details_required_honor_none");
+			RequiredHonorLabel.text = JB.Loc("guild_details_required_honor_none");
         }
 
 		// If you are in a guild you always see buttons as disabled, something else will nav away.
@@ -62,14 +62,14 @@ public class GuildViewInterior : MonoBehaviour {
 			if (GameState.Player.GuildInviteSent.Contains(digest.GuildId)) {
 				JoinButtonGO.SetActive(false);
 				JoinPendingLabel.gameObject.SetActive(true);
-				JoinPendingLabel.text = TORVIRIA.Loc("guild_details_request_sent");
+				JoinPendingLabel.text = JB.Loc("guild_details_request_sent");
 			} else {
 				JoinButtonGO.SetActive(true);
 				JoinPendingLabel.gameObject.SetActive(false);
 			}
         }
 
-        LoadingLabel.text = TORVIRIA.Loc("Loading");
+        LoadingLabel.text = JB.Loc("Loading");
 
         // Clear old contents
         foreach (Transform listTransform in ScrollPanel.GetChildList()) {

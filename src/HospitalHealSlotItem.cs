@@ -1,5 +1,4 @@
 using UnityEngine;
-using JBExtensions;
 
 public class HospitalHealSlotItem : MonoBehaviour 
 {
@@ -92,7 +91,7 @@ public class HospitalHealSlotItem : MonoBehaviour
 				TimerLabel.text = Util.FormatTime(timeLeft, true);
 				
 				// and the rush timer to gem amount
-				RushLabel.text = TORVIRIA.LocWithParams( "heal_now_label", Hash.Create("quantity", ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", (int)timeLeft, false).ToString("N0")));
+				RushLabel.text = JB.LocWithParams( "heal_now_label", Hash.Create("quantity", ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", (int)timeLeft, false).ToString("N0")));
 			}
 			// no time left just reset the health AND remove the hero from the hospital
 			else

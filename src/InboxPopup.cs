@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Valteren.UI.View;
 
 /// <summary>
 /// Header panel for a viewed player: name, trophies, account level with XP progress, power, rank,

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Valteren.UI.View;
 
 /// <summary>
 /// One inbox row. It fills itself by message type and handles claim, sell and chest opening, plus

@@ -56,7 +56,7 @@ public class InventoryItem
     public bool CanApply(Slot slot)
     {
         var resourceEntity = ServiceLocator.EntityTemplates.getEntityTemplateByName(this.Resource, false);
-            var resourceTags = resourceEntity.GetComponent<PririvanGameObjectComponent>().Tags;
+            var resourceTags = resourceEntity.GetComponent<JuiceboxGameObjectComponent>().Tags;
 
         if(resourceTags.Contains("consumable"))
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 public class JB
@@ -344,7 +343,7 @@ public class JB
 	/// <summary>
 	/// Determines if a loc key exists without spitting out an error. Useful if you want to display an empty string and not null entry
 	/// </summary>
-	public static bool HasKey(string key, string sheet)
+	public static bool HasKey(string key, string sheet = "General")
 	{
 		return Language.HasKey(key, sheet);
 	}

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using JsonFx.Json;
-using JsonMapper = JsonFx.Json.JsonMapper;
-using JsonWriterSettings = JsonFx.Json.JsonWriterSettings;
 
 /// <summary>
 /// Builds the job-group lists, starts and resets crafting jobs, and caches the names of every item
@@ -123,7 +121,7 @@ public class JobManager
 				{
 					if (ic.IsUpgrading())
 					{
-						ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("error_find_gear_upgrading"), FlyupTextBehavior.ERROR, "FlyupText");
+						ServiceLocator.UIManager.ShowFlyupText(JB.Loc("error_find_gear_upgrading"), FlyupTextBehavior.ERROR, "FlyupText");
 						return false;
 					}
 
@@ -139,7 +137,7 @@ public class JobManager
 		}
 
 		// Reached both when the scene is not a map and when no forge fixture exists.
-		ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("gear_link_no_crypt"), FlyupTextBehavior.DEFAULT, "FlyupText");
+		ServiceLocator.UIManager.ShowFlyupText(JB.Loc("gear_link_no_crypt"), FlyupTextBehavior.DEFAULT, "FlyupText");
 		return false;
 	}
 

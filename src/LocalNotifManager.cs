@@ -94,7 +94,7 @@ public class LocalNotifManager
 						floorCount++;
 					}
 
-					int generatedId = EtceteraAndroid.scheduleNotification(new AndroidNotificationConfiguration((long)item.timeToNotif, TORVIRIA.Loc("GAME_TITLE", "General"), item.notifString, item.notifString));
+					int generatedId = EtceteraAndroid.scheduleNotification(new AndroidNotificationConfiguration((long)item.timeToNotif, JB.Loc("GAME_TITLE", "General"), item.notifString, item.notifString));
 					// Each issued id is kept so the next scheduling pass can cancel it.
 					notificationIds.Add(generatedId);
 				}
@@ -137,7 +137,7 @@ public class LocalNotifManager
 			if(secondsTilNotif > 0)
 			{
 				// the quantity_floor flag will prevent too many LNs from being sent should the player not restart App
-				ServiceLocator.LocalNotifManager.ScheduleLocalNotif((int)secondsTilNotif, TORVIRIA.Loc("pn_reactivation_body_"+((i%3)+1).ToString()), 1, false);
+				ServiceLocator.LocalNotifManager.ScheduleLocalNotif((int)secondsTilNotif, JB.Loc("pn_reactivation_body_"+((i%3)+1).ToString()), 1, false);
 			}
 		}
 		
@@ -145,8 +145,8 @@ public class LocalNotifManager
 
 		if(time > 0)
 		{
-			string questName = TORVIRIA.Loc(ServiceLocator.QuestManager.GetNextCompleteName(), "Quests");
-			ServiceLocator.LocalNotifManager.ScheduleLocalNotif(time, TORVIRIA.LocWithParams("pn_quest_body", Hash.Create(("quest_name"),
+			string questName = JB.Loc(ServiceLocator.QuestManager.GetNextCompleteName(), "Quests");
+			ServiceLocator.LocalNotifManager.ScheduleLocalNotif(time, JB.LocWithParams("pn_quest_body", Hash.Create(("quest_name"),
 					(questName))), 2, false);
 		}
 		
@@ -190,15 +190,15 @@ public class LocalNotifManager
 						if (buildingData.Upgrade.UpgradeLevel == 0)
 						{
 							ScheduleLocalNotif(secondsTilNotif, 
-								TORVIRIA.LocWithParams("pn_building_complete", 
-									Hash.Create(("building"),(TORVIRIA.Loc(buildingData.EntityTemplateId + "_title", "Buildings")))),
+								JB.LocWithParams("pn_building_complete", 
+									Hash.Create(("building"),(JB.Loc(buildingData.EntityTemplateId + "_title", "Buildings")))),
 								1, true);
 						}
 						else
 						{
 							ScheduleLocalNotif(secondsTilNotif, 
-								TORVIRIA.LocWithParams("pn_building_upgraded", 
-									Hash.Create(("building"),(TORVIRIA.Loc(buildingData.EntityTemplateId + "_title", "Buildings")),
+								JB.LocWithParams("pn_building_upgraded", 
+									Hash.Create(("building"),(JB.Loc(buildingData.EntityTemplateId + "_title", "Buildings")),
 									("level"), (buildingData.Upgrade.UpgradeLevel+1).ToString())),
 								1, true);
 						}
@@ -212,7 +212,7 @@ public class LocalNotifManager
 					GameObject heroET = ServiceLocator.EntityTemplates.getEntityTemplateByName(buildingData.Recruitment.HeroResult.EntityTemplateId);
 					double recruitWaitTime = heroET.GetComponent<StatisticsComponent>().RecruitmentTime + buildingData.Recruitment.RecruitmentStartTime 
 						- (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d);
-					ScheduleLocalNotif((int)recruitWaitTime,  TORVIRIA.Loc("pn_recruit_complete"), 3, true);
+					ScheduleLocalNotif((int)recruitWaitTime,  JB.Loc("pn_recruit_complete"), 3, true);
 				}
 				
 				// PROCESSING
@@ -224,8 +224,8 @@ public class LocalNotifManager
 					double processWaitTime = heroET.GetComponent<StatisticsComponent>().OathTime 
 							+ buildingData.Processing.ProcessingStartTime[0] - (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d);
 					ScheduleLocalNotif((int)processWaitTime, 
-						TORVIRIA.LocWithParams("pn_process_complete", 
-							Hash.Create(("hero"),(TORVIRIA.Loc(buildingData.EntityTemplateId, "Classes")))),
+						JB.LocWithParams("pn_process_complete", 
+							Hash.Create(("hero"),(JB.Loc(buildingData.EntityTemplateId, "Classes")))),
 						5, true);
 				}
 							
@@ -273,14 +273,14 @@ public class LocalNotifManager
 
 					// Research finishing within five minutes gets no notification.
 					if(researchWaitTime > 300) {
-						ScheduleLocalNotif(researchWaitTime, TORVIRIA.Loc("pn_lab_ready"), 10, true);
+						ScheduleLocalNotif(researchWaitTime, JB.Loc("pn_lab_ready"), 10, true);
 					}
 				}
 
 				// CRYPT ENERGY
 				if (buildingData.BuildingEnergy != null && buildingData.BuildingEnergy.CompletionTime > ServiceLocator.time.projectedServerTimeInMilliseconds/1000d)
 				{
-					ScheduleLocalNotif((int)(buildingData.BuildingEnergy.CompletionTime - (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d)), TORVIRIA.Loc("pn_crypt_ready"), 8, true);
+					ScheduleLocalNotif((int)(buildingData.BuildingEnergy.CompletionTime - (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d)), JB.Loc("pn_crypt_ready"), 8, true);
 				}
 				
 				// RESOURCES
@@ -325,11 +325,11 @@ public class LocalNotifManager
 			{
 				if(warCollegePluralString)
 				{
-					ScheduleLocalNotif((int)warCollegeWaitTime, TORVIRIA.Loc("pn_war_college_ready_plural"), 4, true);
+					ScheduleLocalNotif((int)warCollegeWaitTime, JB.Loc("pn_war_college_ready_plural"), 4, true);
 				}
 				else
 				{
-					ScheduleLocalNotif((int)warCollegeWaitTime, TORVIRIA.Loc("pn_war_college_ready"), 4, true);
+					ScheduleLocalNotif((int)warCollegeWaitTime, JB.Loc("pn_war_college_ready"), 4, true);
 				}
 			}
 
@@ -341,7 +341,7 @@ public class LocalNotifManager
 				if (GameState.Player != null && GameState.Player.ShieldTimeRemaining > (45 * Constants.SEC_PER_MIN))
 				{
 					int reducedShieldTime = GameState.Player.ShieldTimeRemaining - (15 * Constants.SEC_PER_MIN);
-					ScheduleLocalNotif(reducedShieldTime, TORVIRIA.Loc("pn_shield_running_out"), 1, true);
+					ScheduleLocalNotif(reducedShieldTime, JB.Loc("pn_shield_running_out"), 1, true);
 				}
 			}
 			
@@ -354,17 +354,17 @@ public class LocalNotifManager
 			// CONTINUE RESOURCE SCHEDULING
 			if (resourceTable.ContainsKey("e_resource_coin"))
 			{
-				ScheduleLocalNotif(resourceTable["e_resource_coin"], TORVIRIA.Loc("pn_collect_coins"), 6, true);
+				ScheduleLocalNotif(resourceTable["e_resource_coin"], JB.Loc("pn_collect_coins"), 6, true);
 			}
 			
 			if (resourceTable.ContainsKey("e_resource_upgradematerials"))
 			{
-				ScheduleLocalNotif(resourceTable["e_resource_upgradematerials"], TORVIRIA.Loc("pn_collect_mines"), 7, true);
+				ScheduleLocalNotif(resourceTable["e_resource_upgradematerials"], JB.Loc("pn_collect_mines"), 7, true);
 			}
 			
 			if (resourceTable.ContainsKey("e_resource_food"))
 			{
-				ScheduleLocalNotif(resourceTable["e_resource_food"], TORVIRIA.Loc("pn_collect_food"), 9, true);
+				ScheduleLocalNotif(resourceTable["e_resource_food"], JB.Loc("pn_collect_food"), 9, true);
 			}
 		}
 
@@ -411,7 +411,7 @@ public class LocalNotifManager
 			if (roundedSTIL > (10 * Constants.SEC_PER_MIN))
 			{
 				// schedule the ln
-				ScheduleLocalNotif(roundedSTIL, TORVIRIA.Loc("pn_collect_treasure"), 1, true);
+				ScheduleLocalNotif(roundedSTIL, JB.Loc("pn_collect_treasure"), 1, true);
 			}
 		}
 	}
@@ -443,13 +443,13 @@ public class LocalNotifManager
 			if(amount > 0)
 			{
 				double time = eventComponent.EventEndTime - (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d);
-				string timeString = string.IsNullOrEmpty(eventComponent.EventTitleOverride) ? TORVIRIA.Loc(eventName+"_title") : eventComponent.EventTitleOverride;
+				string timeString = string.IsNullOrEmpty(eventComponent.EventTitleOverride) ? JB.Loc(eventName+"_title") : eventComponent.EventTitleOverride;
 
 				if(time > 15 * Constants.SEC_PER_MIN)
 				{
 					ScheduleLocalNotif(
 							(int) time, 
-							TORVIRIA.LocWithParams("pn_event_ended", Hash.Create (("eventName"),(timeString))), 
+							JB.LocWithParams("pn_event_ended", Hash.Create (("eventName"),(timeString))), 
 							1);	
 				}
 							
@@ -459,7 +459,7 @@ public class LocalNotifManager
 				{
 					ScheduleLocalNotif(
 							(int) time - Constants.SEC_PER_HOUR, 
-							TORVIRIA.LocWithParams("pn_event_ends_soon", Hash.Create (("eventName"),(timeString))), 
+							JB.LocWithParams("pn_event_ends_soon", Hash.Create (("eventName"),(timeString))), 
 							1);
 				}
 			}

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using JsonFx.Json;
-using JsonMapper = JsonFx.Json.JsonMapper;
-using JsonWriterSettings = JsonFx.Json.JsonWriterSettings;
 
 /// <summary>
 /// Picks one limited-time offer for the player and runs its in-app purchase.

@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using JsonFx.Json;
-using JsonMapper = JsonFx.Json.JsonMapper;
-using JsonWriterSettings = JsonFx.Json.JsonWriterSettings;
-using Hash = HashtableExtension;
 
 /// <summary>
 /// Very basic Daily Messaging. No support for view tracking or popup triggers.

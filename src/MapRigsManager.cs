@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using P31RestKit;
 
 /// <summary>
 /// Handles the random display and movement of rigs, AKA town heroes 
@@ -209,7 +208,7 @@ public class MapRigsManager
 	{
 		// Roughly 1 time in 25 the hero plays an idle animation and picks again when it ends;
 		// otherwise it walks one step.
-		if (ZenvaRen.Util.Rand(1, 25) == 1 && ActiveRigs[entityId].gameObject.HasComponent<RigComponent>())
+		if (Util.Rand(1, 25) == 1 && ActiveRigs[entityId].gameObject.HasComponent<RigComponent>())
 		{
 			ActiveRigs[entityId].gameObject.GetComponent<RigComponent>().PlayRandomIdleAnimation();	
 			ActiveRigs[entityId].gameObject.GetComponent<RigComponent>().OnAnimationCompleteCallback = delegate()
@@ -484,7 +483,7 @@ public class MapRigsManager
 	protected List<Vector2> GetTravelPath(int x, int y, int floorMod, int ceilMod)
 	{
 		List<Vector2> path = new List<Vector2>();
-		int steps = ZenvaRen.Util.Rand(MIN_PATH_LENGTH - floorMod, MIN_PATH_LENGTH + ceilMod);
+		int steps = Util.Rand(MIN_PATH_LENGTH - floorMod, MIN_PATH_LENGTH + ceilMod);
 
 		//First check if the tile is occupied
 		if(Map.IsTileOccupied(x, y) == false)

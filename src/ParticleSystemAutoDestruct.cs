@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Removes its own component once the particle system on the same object has no live particles,

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Fades the alpha of every particle on this object and its children through an iTween value tween.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Keeps one trail object on each particle that was alive when Init ran.

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

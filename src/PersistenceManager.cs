@@ -3,9 +3,6 @@ using System.Security.Cryptography;
 using System.Security.Permissions;
 using System.Text;
 using JsonFx.Json;
-using JsonMapper = JsonFx.Json.JsonMapper;
-using JsonWriterSettings = JsonFx.Json.JsonWriterSettings;
-using Hash = HashtableExtension;
 
 /// <summary>
 /// PlayerPrefs-backed key/value store that mirrors writes to an external store when one is enabled.

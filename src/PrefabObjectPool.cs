@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Keeps a queue of spare instances of Prototype parked under one inactive shared container.

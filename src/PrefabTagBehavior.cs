@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Marks an instance as pooled and records whether it has already been returned.

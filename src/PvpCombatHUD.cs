@@ -113,7 +113,7 @@ public class PvpCombatHUD : MonoBehaviour
             TimerDisplay td = Timer.gameObject.AddComponent<TimerDisplay>();
             td.Init(MasterTuningComponent.Instance.PVPBattleTime);
             // When the countdown runs out, the battle ends through CombatManager.Finish.
-            td.OnCompleteCallback = ServiceLocator.CombatManager.Finish;
+            td.OnCompleteCallback = () => ServiceLocator.CombatManager.Finish();
         }
 
         if (GameConstants.isEditor || GameEnvironment.ENVIRONMENT == "dev")

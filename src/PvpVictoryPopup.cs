@@ -51,7 +51,7 @@ public class PvpVictoryPopup : PopupBehavior
 		{
 			if (! string.IsNullOrEmpty(ServiceLocator.PvpManager.CombatEntityTemplateId))
 			{
-				TORVIRIA.EndCombatMilestone(ServiceLocator.PvpManager.CombatEntityTemplateId);
+				JB.EndCombatMilestone(ServiceLocator.PvpManager.CombatEntityTemplateId);
 
 				if (ServiceLocator.PvpManager.CombatEntityTemplateId == "e_combat_pve_campaign01_01")
 				{
@@ -128,7 +128,7 @@ public class PvpVictoryPopup : PopupBehavior
 			{
 				max = 10;
 			}
-			TipLabel.text = TORVIRIA.Loc("defeat_tip_" + UnityEngine.Random.Range(1, max));
+			TipLabel.text = JB.Loc("defeat_tip_" + UnityEngine.Random.Range(1, max));
 
 			if (! string.IsNullOrEmpty(ServiceLocator.PvpManager.CombatEntityTemplateId))
 			{
@@ -181,7 +181,7 @@ public class PvpVictoryPopup : PopupBehavior
 			ServiceLocator.PvpManager.LeaderboardDirty = true;
 		}
 
-		DoneButtonLabel.text = TORVIRIA.Loc("button_label_done");
+		DoneButtonLabel.text = JB.Loc("button_label_done");
 		CoinLabel.text = result.TotalCoins.ToString ("N0");
 		MaterialLabel.text = result.TotalMaterials.ToString ("N0");
 
@@ -275,7 +275,7 @@ public class PvpVictoryPopup : PopupBehavior
 		if(ServiceLocator.RecordingManager.HasPendingRecordingAvailable)
 		{
 			OneButtonPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true, false);
-			popup.Setup2Buttons(TORVIRIA.Loc("record_complete_title"), TORVIRIA.Loc("record_complete_body"), "delete", "save", this, "OnVideoCancelled", "OnVideoShared");
+			popup.Setup2Buttons(JB.Loc("record_complete_title"), JB.Loc("record_complete_body"), "delete", "save", this, "OnVideoCancelled", "OnVideoShared");
 			
 			return true;
 		}

@@ -75,8 +75,8 @@ public class PvpViewOpponentHUD : MonoBehaviour {
 
 		ServiceLocator.Stats.Count("pvp", "suggest", Util.GetQuality(myPower, theirPower));
 		
-		PowerLabel.text = TORVIRIA.LocWithParams("pvp_power", Hash.Create("power", theirPower.ToString("N0")));
-		SelfPowerLabel.text = TORVIRIA.LocWithParams("pvp_power", Hash.Create("power", myPower.ToString("N0")));
+		PowerLabel.text = JB.LocWithParams("pvp_power", Hash.Create("power", theirPower.ToString("N0")));
+		SelfPowerLabel.text = JB.LocWithParams("pvp_power", Hash.Create("power", myPower.ToString("N0")));
 
 		MyGoldLabel.text = GameState.Player.GetResourceValue("e_resource_coin").ToString("N0");
 		int gardenLevel = (int)GameState.Player.Counters["GuildhallLevel"];
@@ -86,7 +86,7 @@ public class PvpViewOpponentHUD : MonoBehaviour {
 
 		int garrisonLevel = (int)GameState.Player.GetCounterValue("GarrisonLevel");
 		
-		FightButtonLabel.text = TORVIRIA.Loc("button_label_fight");
+		FightButtonLabel.text = JB.Loc("button_label_fight");
 		
 		int foodCost = ServiceLocator.GameTuningManager.GetFindOpponentFoodCost(garrisonLevel);
 
@@ -299,7 +299,7 @@ public class PvpViewOpponentHUD : MonoBehaviour {
 
 	protected void ReallyStart ()
 	{
-		TORVIRIA.Milestone("pvp_start", null, null, null, null);
+		JB.Milestone("pvp_start", null, null, null, null);
 		ServiceLocator.Stats.Count("pvp", "attack", Util.GetQuality(myPower, theirPower));
 		ServiceLocator.PvpManager.StartCombat(myPower, theirPower, ServiceLocator.PvpManager.OpponentPlayer.ScreenName, false);
 	}
@@ -374,7 +374,7 @@ public class PvpViewOpponentHUD : MonoBehaviour {
 		if (firstInstance)
 		{
 			OneButtonPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true, false);
-			popup.Setup2Buttons(TORVIRIA.Loc("record_intro_title"), TORVIRIA.Loc("record_intro_body"), "cancel", "record", this, null, "OnNoRecordClick");
+			popup.Setup2Buttons(JB.Loc("record_intro_title"), JB.Loc("record_intro_body"), "cancel", "record", this, null, "OnNoRecordClick");
 		}
 		else
 		{

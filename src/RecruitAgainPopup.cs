@@ -1,5 +1,4 @@
 using UnityEngine;
-using JBExtensions;
 
 /// <summary>
 /// Popup offering to recruit the same two heroes again, or to open the full recruiting portal

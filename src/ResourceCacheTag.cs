@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Hands a cached asset back to the resource cache once, whether through Return or through

@@ -798,7 +798,7 @@ public class RigComponent : MonoBehaviour
 
             // The next tick comes 20 to 45 seconds later, at a random time within that range.
             float time = Random.Range(m_townIdleTickTimeMin, m_townIdleTickTimeMax);
-            this.SetTimeout(time, TownAnimationTick);
+            this.SetTimeout(time, () => TownAnimationTick());
         }
     }
 	#endregion

@@ -14,8 +14,8 @@ public class ShieldActivePopup : PopupBehavior {
 	public void Setup(string oppId = null) 
 	{
 		opponentId = oppId;
-		Title.text = TORVIRIA.Loc("shield_active_title");
-		Body.text = TORVIRIA.Loc("shield_active_body");
+		Title.text = JB.Loc("shield_active_title");
+		Body.text = JB.Loc("shield_active_body");
 
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}

@@ -569,48 +569,48 @@ public class StatisticsComponent : BaseComponent {
 
         switch (statName) {
             case STAT_STRENGTH:
-                return TORVIRIA.Loc("stat_strength");
+                return JB.Loc("stat_strength");
             case STAT_AGILITY:
-                return TORVIRIA.Loc("stat_agility");
+                return JB.Loc("stat_agility");
             case STAT_INTELLECT:
-                return TORVIRIA.Loc("stat_intellect");
+                return JB.Loc("stat_intellect");
             case STAT_PHYSICAL_ATTACK:
-                return TORVIRIA.Loc("stat_physical_attack");
+                return JB.Loc("stat_physical_attack");
             case STAT_ARMOR:
-                return TORVIRIA.Loc("stat_armor");
+                return JB.Loc("stat_armor");
             case STAT_MAGIC_POWER:
-                return TORVIRIA.Loc("stat_magic_power");
+                return JB.Loc("stat_magic_power");
             case STAT_MAGIC_RESIST:
-                return TORVIRIA.Loc("stat_magic_resist");
+                return JB.Loc("stat_magic_resist");
             case STAT_MAXHP:
-                return TORVIRIA.Loc("stat_hp");
+                return JB.Loc("stat_hp");
             case STAT_LIFE_STEAL:
-                return TORVIRIA.Loc("stat_life_steal");
+                return JB.Loc("stat_life_steal");
             case STAT_HEALING_POWER:
-                return TORVIRIA.Loc("stat_healing_power");
+                return JB.Loc("stat_healing_power");
             case STAT_DODGE:
-                return TORVIRIA.Loc("stat_dodge");
+                return JB.Loc("stat_dodge");
             case STAT_ARMOR_PENETRATION:
-                return TORVIRIA.Loc("stat_armor_penetration");
+                return JB.Loc("stat_armor_penetration");
             case STAT_SPELL_PENETRATION:
-                return TORVIRIA.Loc("stat_spell_penetration");
+                return JB.Loc("stat_spell_penetration");
             case STAT_MOVE_SPEED:
-                return TORVIRIA.Loc("stat_move_speed");
+                return JB.Loc("stat_move_speed");
             case STAT_ATTACK_SPEED:
-                return TORVIRIA.Loc("stat_attack_speed");
+                return JB.Loc("stat_attack_speed");
             case STAT_CRITICAL_STRIKE:
-                return TORVIRIA.Loc("stat_critical_strike");
+                return JB.Loc("stat_critical_strike");
             case STAT_ENERGY_ATTACK_MOD:
-                return TORVIRIA.Loc("stat_energy_attack_mod");
+                return JB.Loc("stat_energy_attack_mod");
             case STAT_ENERGY_DEFENSE_MOD:
-                return TORVIRIA.Loc("stat_energy_defense_mod");
+                return JB.Loc("stat_energy_defense_mod");
             //extras, growth stats is removed in favor of mini desc. They exist in the hashdictionary in main display so just place it here for consistency
             case STAT_STRENGTH_GROWTH:
-                return TORVIRIA.Loc("stat_strength_growth");
+                return JB.Loc("stat_strength_growth");
             case STAT_AGILITY_GROWTH:
-                return TORVIRIA.Loc("stat_agility_growth");
+                return JB.Loc("stat_agility_growth");
             case STAT_INTELLECT_GROWTH:
-                return TORVIRIA.Loc("stat_intellect_growth");
+                return JB.Loc("stat_intellect_growth");
         }
         return string.Empty;
     }
@@ -631,11 +631,11 @@ public class StatisticsComponent : BaseComponent {
         get {
             switch (PrimaryAttribute) {
                 case STAT_INTELLECT:
-                    return TORVIRIA.Loc("e_building_house_int_train_00", "Buildings");
+                    return JB.Loc("e_building_house_int_train_00", "Buildings");
                 case STAT_STRENGTH:
-                    return TORVIRIA.Loc("e_building_house_str_train_00", "Buildings");
+                    return JB.Loc("e_building_house_str_train_00", "Buildings");
                 case STAT_AGILITY:
-                    return TORVIRIA.Loc("e_building_house_agi_train_00", "Buildings");
+                    return JB.Loc("e_building_house_agi_train_00", "Buildings");
             }
             return string.Empty;
         }
@@ -643,9 +643,9 @@ public class StatisticsComponent : BaseComponent {
 
     public string MiniDesc {
         get {
-            return TORVIRIA.LocWithParams("hero_minidesc", Hash.Create(
-                "rowName", TORVIRIA.Loc("hero_rowName_" + Row),
-                "primaryAttribute", TORVIRIA.Loc("stat_" + PrimaryAttribute.ToLower())));
+            return JB.LocWithParams("hero_minidesc", Hash.Create(
+                "rowName", JB.Loc("hero_rowName_" + Row),
+                "primaryAttribute", JB.Loc("stat_" + PrimaryAttribute.ToLower())));
         }
     }
     #endregion

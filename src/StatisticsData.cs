@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Sand;
 
 /// <summary>
 /// Saved per-hero state. Each load rebuilds every member from the component dictionary, so a field

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using CyleVex.DataSharp;
 using UnityEngine;
+using Valteren.UI.View;
 
 public class TownHUD : MonoBehaviour
 {
@@ -458,29 +458,29 @@ public class TownHUD : MonoBehaviour
 		ServiceLocator.SoundManager.ButtonClick();  
 		TweenUtil.FadeIn(CoinToolTipGO, 0.25f, 0f, null);
 		CoinTipVisible = true;
-		CoinTooltipValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_gold_storage", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_coin").ToString("N0")));
-		CoinTooltipHarvesterValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_gold_mine", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_coin").ToString("N0")));
-		CoinTooltipProtectedValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_gold_protected", Hash.Create("amount", GameState.Player.GetTotalResourcesProtected("e_resource_coin").ToString("N0")));
-		CoinTooltipRateValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_gold_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_coin").ToString("N0")));
+		CoinTooltipValue.text = JB.LocWithParams ("hud_tool_tip_gold_storage", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_coin").ToString("N0")));
+		CoinTooltipHarvesterValue.text = JB.LocWithParams ("hud_tool_tip_gold_mine", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_coin").ToString("N0")));
+		CoinTooltipProtectedValue.text = JB.LocWithParams ("hud_tool_tip_gold_protected", Hash.Create("amount", GameState.Player.GetTotalResourcesProtected("e_resource_coin").ToString("N0")));
+		CoinTooltipRateValue.text = JB.LocWithParams ("hud_tool_tip_gold_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_coin").ToString("N0")));
 	}
 
 	public void OnFoodHUDClicked() {
 		ServiceLocator.SoundManager.ButtonClick();  
 		TweenUtil.FadeIn(FoodToolTipGO, 0.25f, 0f, null);
 		FoodTipVisible = true;
-		FoodToolTipValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_food_total", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_food").ToString("N0")));
-		FoodTooltipHarvesterValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_food_farm", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_food").ToString("N0")));
-		FoodToolRipRateValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_food_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_food").ToString("N0")));
+		FoodToolTipValue.text = JB.LocWithParams ("hud_tool_tip_food_total", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_food").ToString("N0")));
+		FoodTooltipHarvesterValue.text = JB.LocWithParams ("hud_tool_tip_food_farm", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_food").ToString("N0")));
+		FoodToolRipRateValue.text = JB.LocWithParams ("hud_tool_tip_food_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_food").ToString("N0")));
 	}
 
 	public void OnArchonHUDClicked() {
 		ServiceLocator.SoundManager.ButtonClick();
 		TweenUtil.FadeIn(ArchonToolTipGO, 0.25f, 0f, null);
 		ArchonTipVisible = true;
-		ArchonTooltipValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_archon_storage", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_upgradematerials").ToString("N0")));
-		ArchonTooltipHarvesterValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_archon_well", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_upgradematerials").ToString("N0")));
-		ArchonTooltipProtectedValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_archon_protected", Hash.Create("amount", GameState.Player.GetTotalResourcesProtected("e_resource_upgradematerials").ToString("N0")));
-		ArchonTooltipRateValue.text = TORVIRIA.LocWithParams ("hud_tool_tip_archon_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_upgradematerials").ToString("N0")));
+		ArchonTooltipValue.text = JB.LocWithParams ("hud_tool_tip_archon_storage", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_upgradematerials").ToString("N0")));
+		ArchonTooltipHarvesterValue.text = JB.LocWithParams ("hud_tool_tip_archon_well", Hash.Create("amount", GameState.Player.GetResourceValueInProducers("e_resource_upgradematerials").ToString("N0")));
+		ArchonTooltipProtectedValue.text = JB.LocWithParams ("hud_tool_tip_archon_protected", Hash.Create("amount", GameState.Player.GetTotalResourcesProtected("e_resource_upgradematerials").ToString("N0")));
+		ArchonTooltipRateValue.text = JB.LocWithParams ("hud_tool_tip_archon_rate", Hash.Create("amount", GameState.Player.GetTotalResourceProductionRatePerHour("e_resource_upgradematerials").ToString("N0")));
 	}
 
 	public void OnShieldClicked() {
@@ -489,11 +489,11 @@ public class TownHUD : MonoBehaviour
 		ShieldTipVisible = true;
 
 		if (hasShield) {
-			ShieldToolTipTitleLabel.text = TORVIRIA.Loc ("hud_tool_tip_shield_title");
-			ShieldToolTipDetailsLabel.text = TORVIRIA.Loc ("hud_tool_tip_shield_desc");
+			ShieldToolTipTitleLabel.text = JB.Loc ("hud_tool_tip_shield_title");
+			ShieldToolTipDetailsLabel.text = JB.Loc ("hud_tool_tip_shield_desc");
 		} else {
-			ShieldToolTipTitleLabel.text = TORVIRIA.Loc ("hud_tool_tip_shield_inactive_title");
-			ShieldToolTipDetailsLabel.text = TORVIRIA.Loc ("hud_tool_tip_shield_inactive_desc");
+			ShieldToolTipTitleLabel.text = JB.Loc ("hud_tool_tip_shield_inactive_title");
+			ShieldToolTipDetailsLabel.text = JB.Loc ("hud_tool_tip_shield_inactive_desc");
 		}
 	}
 
@@ -506,11 +506,11 @@ public class TownHUD : MonoBehaviour
 		ServiceLocator.SoundManager.ButtonClick();  
 		TweenUtil.FadeIn(PopulationToolTipGO, 0.25f, 0f, null);
 		PopulationTipVisible = true;
-		PopulationToolTipTotal.text = TORVIRIA.LocWithParams ("hud_tool_tip_population_total", Hash.Create("amount", (GameState.Player.Heroes.Count.ToString("N0")) +  "/" + GameState.Player.GetCounterValue("PopulationMax").ToString("N0")));
-		PopulationToolTipOccupied.text = TORVIRIA.LocWithParams ("hud_tool_tip_population_occupied", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalOccupiedHeroes().ToString("N0"))));
-		PopulationToolTipStrength.text = TORVIRIA.LocWithParams ("hud_tool_tip_population_strength", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Strength").ToString("N0"))));
-		PopulationToolTipAgility.text = TORVIRIA.LocWithParams ("hud_tool_tip_population_agility", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Agility").ToString("N0"))));
-		PopulationToolTipIntellect.text = TORVIRIA.LocWithParams ("hud_tool_tip_population_intellect", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Intellect").ToString("N0"))));
+		PopulationToolTipTotal.text = JB.LocWithParams ("hud_tool_tip_population_total", Hash.Create("amount", (GameState.Player.Heroes.Count.ToString("N0")) +  "/" + GameState.Player.GetCounterValue("PopulationMax").ToString("N0")));
+		PopulationToolTipOccupied.text = JB.LocWithParams ("hud_tool_tip_population_occupied", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalOccupiedHeroes().ToString("N0"))));
+		PopulationToolTipStrength.text = JB.LocWithParams ("hud_tool_tip_population_strength", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Strength").ToString("N0"))));
+		PopulationToolTipAgility.text = JB.LocWithParams ("hud_tool_tip_population_agility", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Agility").ToString("N0"))));
+		PopulationToolTipIntellect.text = JB.LocWithParams ("hud_tool_tip_population_intellect", Hash.Create("amount", (ServiceLocator.HeroManager.GetTotalHeroesOfType("Intellect").ToString("N0"))));
 	}
 
 	public void OnBuildersClicked() {
@@ -519,9 +519,9 @@ public class TownHUD : MonoBehaviour
 		BuildersTipVisible = true;
 		int remainingBuilders = GameState.Map.CurrentlyUpgradingCount;
 		int totalBuilders = (int)GameState.Player.GetResourceValue ("e_resource_builders");
-		BuildersToolTipFree.text = TORVIRIA.LocWithParams ("hud_tool_tip_builders_free", Hash.Create("amount", (totalBuilders - remainingBuilders).ToString("N0")));
-		BuildersToolTipBusy.text = TORVIRIA.LocWithParams ("hud_tool_tip_builders_busy", Hash.Create("amount", (remainingBuilders.ToString("N0"))));
-		BuildersToolTipTotal.text = TORVIRIA.LocWithParams ("hud_tool_tip_builders_total", Hash.Create("amount", (totalBuilders.ToString("N0"))));
+		BuildersToolTipFree.text = JB.LocWithParams ("hud_tool_tip_builders_free", Hash.Create("amount", (totalBuilders - remainingBuilders).ToString("N0")));
+		BuildersToolTipBusy.text = JB.LocWithParams ("hud_tool_tip_builders_busy", Hash.Create("amount", (remainingBuilders.ToString("N0"))));
+		BuildersToolTipTotal.text = JB.LocWithParams ("hud_tool_tip_builders_total", Hash.Create("amount", (totalBuilders.ToString("N0"))));
 	}
 
 	public void OnInfluenceClicked() {
@@ -536,7 +536,7 @@ public class TownHUD : MonoBehaviour
 		int nextInfluenceXp = ServiceLocator.GrowthCurveManager.GetXpRequiredForAccountLevel(currentInfluence + 1);
 		int xpNeeded = nextInfluenceXp - currentXp;
 
-		InfluenceToolTipXPNeeded.text = TORVIRIA.LocWithParams ("hud_tool_tip_influence_xp_needed", Hash.Create("amount", xpNeeded.ToString("N0")));
+		InfluenceToolTipXPNeeded.text = JB.LocWithParams ("hud_tool_tip_influence_xp_needed", Hash.Create("amount", xpNeeded.ToString("N0")));
 	}
 
 	public void OnIntercepterClicked() {
@@ -785,7 +785,7 @@ public class TownHUD : MonoBehaviour
 
 		if (GameState.Player.IsAtMaxLevel)
 		{
-			this.AccountLevel.text = TORVIRIA.Loc("max_label_short");
+			this.AccountLevel.text = JB.Loc("max_label_short");
 			this.AccountXPBar.value = 1;
 		}
 		else
@@ -802,13 +802,13 @@ public class TownHUD : MonoBehaviour
 			this.AccountXPBar.SyncDisplayValue ();
 
 		this.ActualCoinValue = GameState.Player.GetResourceValue("e_resource_coin");
-		this.CoinCapLabel.text = TORVIRIA.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_coin_capacity").ToString("N0")));
+		this.CoinCapLabel.text = JB.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_coin_capacity").ToString("N0")));
 
 		this.ActualMatsValue = GameState.Player.GetResourceValue("e_resource_upgradematerials");
-		this.MaterialCapLabel.text = TORVIRIA.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_upgradematerials_capacity").ToString("N0")));
+		this.MaterialCapLabel.text = JB.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_upgradematerials_capacity").ToString("N0")));
 
 		this.ActualFoodValue = GameState.Player.GetResourceValue("e_resource_food");
-		this.FoodCapLabel.text = TORVIRIA.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_food_capacity").ToString("N0")));
+		this.FoodCapLabel.text = JB.LocWithParams("max_label", Hash.Create("amount", GameState.Player.GetResourceValue("e_resource_food_capacity").ToString("N0")));
 
 		this.ActualPremiumValue = GameState.Player.GetResourceValue("e_resource_premium");
 
@@ -883,7 +883,7 @@ public class TownHUD : MonoBehaviour
 			else
 			{
 				hasShield = false;
-				ShieldTimeRemainingLabel.text = TORVIRIA.Loc("none_label");
+				ShieldTimeRemainingLabel.text = JB.Loc("none_label");
 			}
 		}
 
@@ -903,7 +903,7 @@ public class TownHUD : MonoBehaviour
 				// Once over, the event stops being checked until GetCurrentEvent picks a new event
 				// and clears this flag.
 				eventOver = true;
-				EventTimeLabel.text = TORVIRIA.Loc ("event_over");
+				EventTimeLabel.text = JB.Loc ("event_over");
 			}
 		}
 
@@ -1241,7 +1241,7 @@ public class TownHUD : MonoBehaviour
 		ServiceLocator.Stats.Count ("pvp", "battle_press");
 		if (!IsPvpAvailable)
 		{
-			ServiceLocator.UIManager.ShowFlyupText(TORVIRIA.Loc("unlock_pvp_flyup"));
+			ServiceLocator.UIManager.ShowFlyupText(JB.Loc("unlock_pvp_flyup"));
 		}
 		else
 		{
@@ -1262,7 +1262,7 @@ public class TownHUD : MonoBehaviour
 	public void ShowHUDTip(string lockey)
 	{
 		this.HintTooltip.gameObject.SetActive (true);
-		this.HintTooltip.Text.text = TORVIRIA.Loc (lockey).ApplyMacros ();
+		this.HintTooltip.Text.text = JB.Loc (lockey).ApplyMacros ();
 	}
 
 	public void HideHUDTip()

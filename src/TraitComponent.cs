@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using Sand;
 using UnityEngine;
 
 public class TraitComponent : BaseComponent

@@ -1,4 +1,3 @@
-using P31RestKit;
 using System.Collections.Generic;
 using System;
 using System.Collections;
@@ -221,7 +220,7 @@ public class TriggerManager
 		TriggerAction(etId, trigData, ExtraData, forceImmediate);
 	}
 
-    public void TriggerAction(string etId, TriggerData[] triggers, Dictionary<string, object> ExtraData, bool forceImmediate = false)
+    public void TriggerAction(string etId, TriggerData[] triggers, Dictionary<string, object> ExtraData = null, bool forceImmediate = false)
 	{
 		// While a scene transition runs, the call is deferred by subscribing to the completion
 		// callback, and the same arguments are replayed once it completes. Each deferred call adds
@@ -770,7 +769,7 @@ public class TriggerManager
     }
 
     //This will run through an entity's triggers via a key and run the triggers via TriggerAction()
-	public void HandleTrigger(GameObject entity, string key, Dictionary<string, object> ExtraData)
+	public void HandleTrigger(GameObject entity, string key, Dictionary<string, object> ExtraData = null)
 	{
 		// When the entity has no triggers for the key, any running combat is resumed, so a script
 		// wait is never left hanging.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Sand;
 
 /// <summary>
 /// Tutorial hook data for a template: an array of hook elements built from the UIHooks config

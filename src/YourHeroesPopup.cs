@@ -1,5 +1,4 @@
 using UnityEngine;
-using JBExtensions;
 using System.Collections.Generic;
 using System;
 

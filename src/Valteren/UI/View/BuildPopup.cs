@@ -1,6 +1,3 @@
-using Valteren.Game;
-using Valteren.Main;
-using Valteren.Util;
 
 namespace Valteren.UI.View
 {

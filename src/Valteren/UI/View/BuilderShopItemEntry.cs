@@ -1,8 +1,3 @@
-using Valteren.Game;
-using Valteren.Game.Transaction;
-using Valteren.Main;
-using Valteren.UI;
-using Valteren.Util;
 
 namespace Valteren.UI.View
 {

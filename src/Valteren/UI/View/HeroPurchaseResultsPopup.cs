@@ -1,5 +1,3 @@
-using Valteren.Game;
-using Valteren.UI;
 using System.Collections.Generic;
 
 namespace Valteren.UI.View

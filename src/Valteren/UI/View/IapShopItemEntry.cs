@@ -1,6 +1,3 @@
-using Valteren.Game;
-using Valteren.Game.Transaction;
-using Valteren.Main;
 using UnityEngine;
 
 namespace Valteren.UI.View

@@ -1,6 +1,3 @@
-using Valteren.Game;
-using Valteren.Main;
-using Valteren.UI;
 using Valteren.UI.View;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Valteren.Game;
-using Valteren.Util;
 using System;
 using UnityEngine;
 

@@ -1,8 +1,3 @@
-using Valteren.Game;
-using Valteren.Game.Transaction;
-using Valteren.Main;
-using Valteren.UI;
-using Valteren.Util;
 using UnityEngine;
 
 namespace Valteren.UI.View

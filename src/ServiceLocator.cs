@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// One place where the game's services are found. MainGame fills it at start; screen controllers
+/// add the cameras and UI roots of their scene.
+/// </summary>
+public class ServiceLocator
+{
+	public static MainGame MainGame;
+	public static MonoBehaviour CoroutineEngine;
+	public static ExternalInterface ExternalInterface;
+	public static GameTime time;
+
+	public static BaseScreenController currentScreen;
+
+	public static UICamera HUDCamera;
+	public static UICamera DialogCamera;
+	public static tk2dCamera GameboardCamera;
+	public static tk2dCamera BlurCamera;
+	public static tk2dCamera BoardUICamera;
+	public static tk2dCamera Dialog2Camera;
+	public static tk2dCamera Dialog3Camera;
+	public static tk2dCamera ToasterCamera;
+	public static tk2dCamera SpotlightCamera;
+	public static tk2dCamera LoadingScreenCamera;
+	public static tk2dCamera SlideOutCamera;
+	public static tk2dCamera SlideOutMaskCamera;
+	public static tk2dCamera TOPCamera;
+
+	public static GameObject GameboardUIRoot;
+	public static GameObject HUDUIRoot;
+	public static GameObject OverlayUIRoot;
+	public static tk2dSprite GameboardAlpha;
+	public static tk2dSprite GameboardAdditive;
+	public static tk2dSprite GameboardSpotlight;
+}
