@@ -18,9 +18,15 @@ public class ExternalInterface : MonoBehaviour {
 	public void LoadEnvironment(Callback callback)
 	{
 		m_InitCallback = callback;
-		// The callback runs here at once and stays set, so LoadEnvironmentFromConfig runs it a
-		// second time before clearing it.
-		m_InitCallback();
+		// A host environment that arrived before the load is applied first; either way the
+		// callback runs once and is cleared.
+		if (Environment != null)
+		{
+			LoadEnvironmentFromConfig();
+			return;
+		}
+		m_InitCallback = null;
+		callback();
 	}
 	
 	/// <summary>
