@@ -1,0 +1,223 @@
+// The engine's part: builds a scene from a scene file, adds its components, runs frames, and lets
+// a person play from the terminal. Nothing in here knows the game.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+	private static string sceneDir;
+
+	public static int Main(string[] args)
+	{
+		sceneDir = Path.Combine(AppContext.BaseDirectory, "Scenes");
+		string scene = "Main";
+		List<string[]> sends = new List<string[]>();
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--scene") scene = args[++i];
+			else if (args[i] == "--send") { sends.Add(new[] { args[i + 1], args[i + 2], args[i + 3] }); i += 3; }
+		}
+		Application.LevelLoader = LoadScene;
+		LoadScene(scene);
+		// What a native host sends the engine once the scene is up, before its first frame.
+		foreach (string[] send in sends)
+		{
+			Send(send[0], send[1], send[2]);
+		}
+		RunFrames(10);
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			string[] parts = line.Split(' ', 2);
+			string rest = parts.Length > 1 ? parts[1].Trim() : "";
+			try
+			{
+				switch (parts[0])
+				{
+				case "quit":
+					return 0;
+				case "frames":
+					RunFrames(int.Parse(rest));
+					break;
+				case "show":
+					Show();
+					break;
+				case "tap":
+					Tap(rest);
+					RunFrames(5);
+					break;
+				case "type":
+					int cut = rest.LastIndexOf(" | ");
+					string path = cut < 0 ? rest.Split(' ')[0] : rest.Substring(0, cut);
+					string text = cut < 0 ? rest.Substring(path.Length).Trim() : rest.Substring(cut + 3);
+					Type(path, text);
+					RunFrames(5);
+					break;
+				case "send":
+					string[] s = rest.Split(' ', 3);
+					Send(s[0], s[1], s.Length > 2 ? s[2] : null);
+					RunFrames(5);
+					break;
+				default:
+					Console.WriteLine("? commands: tap <path> | type <path> | <text> | frames <n> | show | send <object> <method> <arg> | quit");
+					break;
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+			}
+		}
+		return 0;
+	}
+
+	private static void RunFrames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	/// <summary>
+	/// Loads a scene: what the last scene left (but the objects kept across loads) goes, and the
+	/// new scene's objects are built, then woken in file order.
+	/// </summary>
+	private static void LoadScene(string name)
+	{
+		foreach (GameObject root in Engine.Roots.ToList())
+		{
+			if (!Engine.IsKeptOnLoad(root))
+			{
+				UnityEngine.Object.DestroyImmediate(root);
+			}
+		}
+		string file = Path.Combine(sceneDir, name + ".scene");
+		if (!File.Exists(file))
+		{
+			Console.WriteLine("! no scene " + name);
+			return;
+		}
+		List<GameObject> built = new List<GameObject>();
+		foreach (string raw in File.ReadAllLines(file))
+		{
+			string entry = raw.Trim();
+			if (entry.Length == 0 || entry.StartsWith("#")) continue;
+			int colon = entry.LastIndexOf(':');
+			string path = entry.Substring(0, colon).Trim();
+			GameObject go = null;
+			Transform parent = null;
+			foreach (string part in path.Split('/'))
+			{
+				Transform found = parent == null ? Engine.Roots.Where(r => r.name == part).Select(r => r.transform).FirstOrDefault() : parent.Find(part);
+				if (found == null)
+				{
+					go = new GameObject(part);
+					go.SetActive(false);
+					if (parent != null) go.transform.parent = parent;
+					built.Add(go);
+					found = go.transform;
+				}
+				parent = found;
+			}
+			go = parent.gameObject;
+			foreach (string typeName in entry.Substring(colon + 1).Split(',').Select(t => t.Trim()).Where(t => t.Length > 0))
+			{
+				go.AddComponent(FindType(typeName));
+			}
+		}
+		foreach (GameObject go in built)
+		{
+			go.SetActive(true);
+		}
+	}
+
+	private static System.Type FindType(string name)
+	{
+		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+		{
+			System.Type t = assembly.GetTypes().FirstOrDefault(x => x.FullName == name || x.Name == name);
+			if (t != null) return t;
+		}
+		throw new ArgumentException("no component type " + name);
+	}
+
+	private static GameObject Find(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) throw new ArgumentException("no active object " + path);
+		return go;
+	}
+
+	/// <summary>A tap as the UI package hands it: every component of the object hears OnClick.</summary>
+	private static void Tap(string path)
+	{
+		Find(path).SendMessage("OnClick");
+	}
+
+	/// <summary>Text typed into an input field, then submitted.</summary>
+	private static void Type(string path, string text)
+	{
+		GameObject go = Find(path);
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			PropertyInfo value = c.GetType().GetProperty("value");
+			if (value != null && value.PropertyType == typeof(string) && value.CanWrite)
+			{
+				value.SetValue(c, text);
+				MethodInfo submit = c.GetType().GetMethod("Submit", System.Type.EmptyTypes);
+				if (submit != null) submit.Invoke(c, null);
+				return;
+			}
+		}
+		throw new ArgumentException(path + " takes no text");
+	}
+
+	private static void Send(string objectName, string method, string arg)
+	{
+		GameObject go = Find(objectName);
+		if (arg == null) go.SendMessage(method);
+		else go.SendMessage(method, arg);
+	}
+
+	/// <summary>
+	/// The renderer's part: the active object tree, with what each widget would show.
+	/// </summary>
+	private static void Show()
+	{
+		foreach (GameObject root in Engine.Roots)
+		{
+			Show(root.transform, 0);
+		}
+	}
+
+	private static readonly string[] shown = { "text", "spriteName", "value", "isEnabled" };
+
+	private static void Show(Transform t, int depth)
+	{
+		if (!t.gameObject.activeSelf) return;
+		List<string> facts = new List<string>();
+		foreach (Component c in t.gameObject.GetComponents<Component>())
+		{
+			if (c is Transform) continue;
+			foreach (string member in shown)
+			{
+				PropertyInfo p = c.GetType().GetProperty(member);
+				object v = p != null ? p.GetValue(c) : c.GetType().GetField(member)?.GetValue(c);
+				if (v != null && !(v is UnityEngine.Object)) facts.Add(member + "=" + (v is string ? "\"" + v + "\"" : v.ToString()));
+			}
+		}
+		Console.WriteLine(new string(' ', depth * 2) + t.name + (facts.Count > 0 ? "  [" + string.Join(", ", facts) + "]" : ""));
+		foreach (Transform child in t)
+		{
+			Show(child, depth + 1);
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's start: it lives on the first scene's root object, makes the services that the rest
+/// of the game finds through ServiceLocator, loads the environment and then the player.
+/// </summary>
+public class MainGame : MonoBehaviour
+{
+	public const string START_SCENE = "Main";
+
+	private void Awake()
+	{
+		DontDestroyOnLoad(this.gameObject);
+		ServiceLocator.MainGame = this;
+		ServiceLocator.CoroutineEngine = this;
+		ServiceLocator.time = new GameTime();
+		ServiceLocator.time.updateTimers();
+		// Made before Start, so a host environment sent to it is applied when the environment loads.
+		ServiceLocator.ExternalInterface = ExternalInterface.Init();
+	}
+
+	private void Start()
+	{
+		GameState.SessionStartTime = Time.realtimeSinceStartup;
+		GameEnvironment.Load(this.OnEnvironmentLoaded);
+	}
+
+	private void OnEnvironmentLoaded()
+	{
+		GameLog.info("Environment " + GameEnvironment.ENVIRONMENT + ", version " + GameConstants.APP_VERSION + ", server " + GameConstants.BASE_SERVER_URL);
+	}
+
+	private void Update()
+	{
+		ServiceLocator.time.updateTimers();
+		GameLog.checkBatch();
+	}
+
+	/// <summary>
+	/// Something went so wrong that the session can't go on: log it and start over.
+	/// </summary>
+	public void Panic(string msg)
+	{
+		Debug.LogError("PANIC: " + msg);
+		this.Restart();
+	}
+
+	public void Restart()
+	{
+		GameState.IsRestarting = true;
+		GameState.Clear();
+		// The start scene brings a new MainGame, so this one goes with its object.
+		Destroy(this.gameObject);
+		Application.LoadLevel(START_SCENE);
+	}
+}
