@@ -212,7 +212,7 @@ public static class GameObjectExtensions
 	/*
 	 * Format resource amounts
 	 */
-	public static string FormatResourceAmount(string entityTemplateId, int amount)
+	public static string FormatResourceAmount(this string entityTemplateId, int amount)
 	{
 		// For now we just want to display amounts > 1 with the plural format
 		if (amount > 1)

@@ -10,6 +10,13 @@ public class ServiceLocator
 	public static MonoBehaviour CoroutineEngine;
 	public static ExternalInterface ExternalInterface;
 	public static GameTime time;
+	public static EntityTemplateManager EntityTemplates;
+	public static SceneManager SceneManager;
+	public static StatsManager Stats;
+	public static GrowthCurveManager GrowthCurveManager;
+	public static GuildLevelCurveManager GuildLevelCurveManager;
+	public static GameTuningManager GameTuningManager;
+	public static ExperimentManager Experiments;
 
 	public static BaseScreenController currentScreen;
 

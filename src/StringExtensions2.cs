@@ -366,6 +366,22 @@ public static class StringExtensions2
         return false;
     }
 
+    /// <summary>
+    /// The first letter upper-cased: "fighter" gives "Fighter".
+    /// </summary>
+    public static string Capitalize(this string str)
+    {
+        return string.IsNullOrEmpty(str) ? str : char.ToUpperInvariant(str[0]) + str.Substring(1);
+    }
+
+    /// <summary>
+    /// string.Format with this string as the pattern: "{0}/{1}".format("3", "5") gives "3/5".
+    /// </summary>
+    public static string format(this string pattern, string arg0, string arg1, string arg2 = null)
+    {
+        return string.Format(pattern, arg0, arg1, arg2);
+    }
+
     static MatchEvaluator wc;
 
 

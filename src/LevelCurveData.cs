@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// The total XP at which a level starts.
+/// </summary>
+[Serializable]
+public class LevelCurveData
+{
+	public int Level;
+	public int XP;
+}

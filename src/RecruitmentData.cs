@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A recruitment in progress: its start (seconds) and the hero it yields.
+/// </summary>
+public class RecruitmentData : BaseComponentPersistentData
+{
+	public int RecruitmentStartTime;
+	public EntityPersistentData HeroResult;
+
+	public override void LoadPersistentData(Dictionary<string, object> componentData, EntityPersistentData bag)
+	{
+		base.LoadPersistentData(componentData, bag);
+		this.HeroResult = EntityPersistentData.FromServerData(componentData.GetSubtree("HeroResult"));
+	}
+}
