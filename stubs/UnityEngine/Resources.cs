@@ -1,0 +1,303 @@
+// Stand-in for the Unity engine API: Resources (text files, listed prefabs, art placeholders), assets, AssetBundle, Caching.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	// Resources.Load reads Engine.ResourcesPath:
+	//   TextAsset:  <path>.txt (or .json .bytes .csv .xml), matched case-insensitively;
+	//   GameObject: a prefab named in prefabs.txt, one "PrefabName: ComponentType1, ComponentType2" a line
+	//               ('#' starts a comment; the name may be a full path or a last path segment).
+	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
+	//   Texture/Texture2D/Sprite/AudioClip/Material/Shader: a blank placeholder named after the path.
+	public static class Resources
+	{
+		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml" };
+		static readonly Type[] artTypes = { typeof(Texture), typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(Shader) };
+		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+		static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
+		static Dictionary<string, string[]> prefabList;
+		static string prefabListFile;
+		static DateTime prefabListStamp;
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (string.IsNullOrEmpty(path) || systemTypeInstance == null) return null;
+			path = path.Replace('\\', '/').Trim('/');
+			var key = (path, systemTypeInstance);
+			if (cache.TryGetValue(key, out var hit) && hit) return hit;
+			var r = LoadUncached(path, systemTypeInstance);
+			if (r != null) cache[key] = r;
+			return r;
+		}
+
+		static Object LoadUncached(string path, Type type)
+		{
+			bool any = type == typeof(Object);
+			if (any || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				var prefab = LoadPrefab(path);
+				if (prefab != null) return any || type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+				if (!any) return null;
+			}
+			if (any || type == typeof(TextAsset))
+			{
+				var file = FindFile(path);
+				if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = LastSegment(path) };
+				return null;
+			}
+			if (artTypes.Any(a => a.IsAssignableFrom(type)) && !type.IsAbstract)
+			{
+				var o = (Object)Activator.CreateInstance(type, true);
+				o.name = LastSegment(path);
+				return o;
+			}
+			return null;
+		}
+
+		static string LastSegment(string path) { int i = path.LastIndexOf('/'); return i < 0 ? path : path.Substring(i + 1); }
+
+		// The text file for a resource path, matching each folder and file name case-insensitively.
+		static string FindFile(string path)
+		{
+			var dir = Engine.ResourcesPath;
+			var segs = path.Split('/');
+			for (int i = 0; i < segs.Length - 1; i++)
+			{
+				if (!Directory.Exists(dir)) return null;
+				var exact = Path.Combine(dir, segs[i]);
+				dir = Directory.Exists(exact) ? exact
+					: Directory.EnumerateDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), segs[i], StringComparison.OrdinalIgnoreCase));
+				if (dir == null) return null;
+			}
+			if (!Directory.Exists(dir)) return null;
+			var last = segs[segs.Length - 1];
+			foreach (var ext in textExtensions)
+			{
+				var f = Path.Combine(dir, last + ext);
+				if (File.Exists(f)) return f;
+			}
+			return Directory.EnumerateFiles(dir).FirstOrDefault(f =>
+				string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase)
+				&& textExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
+		}
+
+		static GameObject LoadPrefab(string path)
+		{
+			var list = PrefabList();
+			string key = list.ContainsKey(path) ? path : list.ContainsKey(LastSegment(path)) ? LastSegment(path) : null;
+			if (key == null) return null;
+			if (prefabCache.TryGetValue(key, out var cached) && cached) return cached;
+			var go = new GameObject(LastSegment(key), false);
+			foreach (var typeName in list[key])
+			{
+				var t = FindType(typeName);
+				if (t == null) Debug.LogWarning("prefabs.txt: prefab '" + key + "' names unknown component type '" + typeName + "'");
+				else go.Add(t, 0);
+			}
+			return prefabCache[key] = go;
+		}
+
+		static Dictionary<string, string[]> PrefabList()
+		{
+			var file = Path.Combine(Engine.ResourcesPath, "prefabs.txt");
+			var stamp = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : DateTime.MinValue;
+			if (prefabList != null && file == prefabListFile && stamp == prefabListStamp) return prefabList;
+			prefabList = new Dictionary<string, string[]>();
+			prefabListFile = file;
+			prefabListStamp = stamp;
+			prefabCache.Clear();
+			if (stamp == DateTime.MinValue) return prefabList;
+			foreach (var raw in File.ReadAllLines(file))
+			{
+				var line = raw;
+				int hash = line.IndexOf('#');
+				if (hash >= 0) line = line.Substring(0, hash);
+				int colon = line.IndexOf(':');
+				var name = (colon < 0 ? line : line.Substring(0, colon)).Trim().Trim('/');
+				if (name.Length == 0) continue;
+				prefabList[name] = colon < 0 ? new string[0]
+					: line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
+			}
+			return prefabList;
+		}
+
+		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+
+		// A component type by full or simple name, across the loaded assemblies (and those the program references).
+		internal static Type FindType(string name)
+		{
+			if (typeCache.TryGetValue(name, out var t)) return t;
+			t = Search(name);
+			if (t == null && Assembly.GetEntryAssembly() is Assembly entry)
+			{
+				foreach (var an in entry.GetReferencedAssemblies()) { try { Assembly.Load(an); } catch (Exception) { } }
+				t = Search(name);
+			}
+			return typeCache[name] = t;
+		}
+
+		static Type Search(string name)
+		{
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+				var t = types.FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Component).IsAssignableFrom(x));
+				if (t != null) return t;
+			}
+			return null;
+		}
+
+		// Every object the stand-in knows: scene objects (inactive too) and loaded assets.
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			var all = new List<Object>();
+			void AddTree(GameObject g) { all.Add(g); all.AddRange(g.comps); }
+			foreach (var g in Engine.sceneObjects.ToArray()) if (!g.destroyed) AddTree(g);
+			foreach (var p in prefabCache.Values) if (p) foreach (var g in Engine.Subtree(p)) AddTree(g);
+			all.AddRange(cache.Values.Where(o => o && !(o is GameObject) && !(o is Component)));
+			return all.Where(o => o && type.IsInstanceOfType(o)).Distinct().ToArray();
+		}
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
+
+		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+		public static void UnloadAsset(Object assetToUnload) { }
+
+		internal static void ClearCache() { cache.Clear(); prefabCache.Clear(); prefabList = null; }
+	}
+
+	public class TextAsset : Object
+	{
+		byte[] data;
+		public TextAsset() { data = new byte[0]; }
+		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; }
+		public byte[] bytes => data;
+		public string text
+		{
+			get
+			{
+				var s = Encoding.UTF8.GetString(data);
+				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+			}
+		}
+		public override string ToString() => text;
+	}
+
+	// A bundle is UTF-8 text: a line "@@ name" starts an entry that runs to the next such line, and
+	// LoadAsset(name) gives that entry as a TextAsset. Text with no "@@ " line is a single entry named
+	// "__listing". Empty data is not a bundle (null).
+	public class AssetBundle : Object
+	{
+		readonly Dictionary<string, string> entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+		readonly List<Object> loaded = new List<Object>();
+
+		AssetBundle() { }
+
+		public static AssetBundle CreateFromFile(string path)
+		{
+			if (!File.Exists(path)) return null;
+			return FromBytes(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path));
+		}
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) => FromBytes(binary, "bundle");
+
+		internal static AssetBundle FromBytes(byte[] data, string name)
+		{
+			if (data == null || data.Length == 0) return null;
+			var b = new AssetBundle { name = name };
+			var text = Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
+			if (!text.StartsWith("@@ ") && !text.Contains("\n@@ ")) { b.entries["__listing"] = text; return b; }
+			string current = null; var sb = new StringBuilder();
+			foreach (var line in text.Split('\n'))
+			{
+				if (line.StartsWith("@@ "))
+				{
+					if (current != null) b.entries[current] = sb.ToString().TrimEnd('\r', '\n');
+					current = line.Substring(3).Trim(); sb.Clear();
+				}
+				else if (current != null) sb.Append(line).Append('\n');
+			}
+			if (current != null) b.entries[current] = sb.ToString().TrimEnd('\r', '\n');
+			return b;
+		}
+
+		public bool Contains(string name) => entries.ContainsKey(name);
+		public string[] GetAllAssetNames() => entries.Keys.ToArray();
+		public Object LoadAsset(string name) => LoadAsset(name, typeof(TextAsset));
+		public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+		public Object LoadAsset(string name, Type type)
+		{
+			if (destroyed || name == null || !entries.TryGetValue(name, out var text) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
+			var asset = new TextAsset(text) { name = name };
+			loaded.Add(asset);
+			return asset;
+		}
+		public Object Load(string name) => LoadAsset(name);
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			if (unloadAllLoadedObjects) foreach (var o in loaded) o.destroyed = true;
+			loaded.Clear();
+			destroyed = true;
+		}
+	}
+
+	public static class Caching
+	{
+		public static bool ready => true;
+		public static bool enabled { get; set; } = true;
+		public static bool IsVersionCached(string url, int version) => false;
+		public static bool CleanCache() => true;
+	}
+
+	public class Texture : Object
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		internal Texture2D() { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; set; }
+		public Rect rect { get; set; }
+	}
+
+	public class AudioClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+
+	public class Material : Object
+	{
+		internal Material() { }
+		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+		public Material(Material source)
+		{
+			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
+			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset; renderQueue = source.renderQueue;
+		}
+		public Shader shader { get; set; }
+		public Color color { get; set; } = Color.white;
+		public Texture mainTexture { get; set; }
+		public Vector2 mainTextureScale { get; set; } = Vector2.one;
+		public Vector2 mainTextureOffset { get; set; }
+		public int renderQueue { get; set; } = 2000;
+	}
+}
