@@ -87,18 +87,11 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Loads a scene: what the last scene left (but the objects kept across loads) goes, and the
-	/// new scene's objects are built, then woken in file order.
+	/// Loads a scene (the engine has already cleared the last one): its objects are built, then
+	/// woken in file order.
 	/// </summary>
 	private static void LoadScene(string name)
 	{
-		foreach (GameObject root in Engine.Roots.ToList())
-		{
-			if (!Engine.IsKeptOnLoad(root))
-			{
-				UnityEngine.Object.DestroyImmediate(root);
-			}
-		}
 		string file = Path.Combine(sceneDir, name + ".scene");
 		if (!File.Exists(file))
 		{
