@@ -15,6 +15,9 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.CoroutineEngine = this;
 		ServiceLocator.time = new GameTime();
 		ServiceLocator.time.updateTimers();
+		ServiceLocator.ResourceCache = new ResourceCache();
+		ServiceLocator.SoundManager = new SoundManager();
+		ServiceLocator.UIManager = this.gameObject.AddComponent<UIManager>();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}

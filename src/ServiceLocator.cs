@@ -10,6 +10,10 @@ public class ServiceLocator
 	public static MonoBehaviour CoroutineEngine;
 	public static ExternalInterface ExternalInterface;
 	public static GameTime time;
+	public static UIManager UIManager;
+	public static ResourceCache ResourceCache;
+	public static SoundManager SoundManager;
+	public static LoadingScreen LoadingScreen;
 
 	public static BaseScreenController currentScreen;
 

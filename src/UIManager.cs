@@ -1,0 +1,290 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Opens popups from their prefabs under the HUD's UI root, one at a time (QueuePopup waits for
+/// the open ones to close), and shows flyup texts. Found as ServiceLocator.UIManager.
+/// </summary>
+public class UIManager : MonoBehaviour
+{
+	public const string FLYUP_PREFAB = "FlyupText";
+	public const int POPUP_DEPTH = 100;
+
+	private readonly List<PopupBehavior> openPopups = new List<PopupBehavior>();
+	private readonly List<PopupBehavior> queuedPopups = new List<PopupBehavior>();
+
+	public bool IsSceneChangeQueued { get; private set; }
+
+	public GameObject UIRoot
+	{
+		get { return ServiceLocator.HUDUIRoot; }
+	}
+
+	// The topmost open popup.
+	public PopupBehavior CurrentPopup
+	{
+		get { return openPopups.Count > 0 ? openPopups[openPopups.Count - 1] : null; }
+	}
+
+	// The UI root scales pixel for pixel, so its size is the screen's.
+	public float ActiveWidth
+	{
+		get { return Screen.width; }
+	}
+
+	public float ActiveHeight
+	{
+		get { return Screen.height; }
+	}
+
+	/// <summary>
+	/// Opens the popup now, over any open one. It shows once it reports ready (OnPopupReady).
+	/// </summary>
+	public T OpenPopupImmediate<T>(string prefabName, bool showMask = false, bool hideHud = false) where T : Component
+	{
+		GameObject go = CreatePopupObject(prefabName);
+		if (go == null)
+		{
+			return null;
+		}
+		PopupBehavior popup = go.GetComponent<PopupBehavior>();
+		if (popup != null)
+		{
+			popup.ShowMask = showMask;
+			Show(popup);
+		}
+		return go.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Opens the popup when no other is open; until then it waits, inactive, at index of the
+	/// queue (-1: at the end). It can be set up at once.
+	/// </summary>
+	public T QueuePopup<T>(string prefabName, bool showMask = false, bool hideHud = false, int index = -1) where T : Component
+	{
+		if (openPopups.Count == 0 && queuedPopups.Count == 0 && !IsSceneChangeQueued)
+		{
+			return OpenPopupImmediate<T>(prefabName, showMask, hideHud);
+		}
+		GameObject go = CreatePopupObject(prefabName);
+		if (go == null)
+		{
+			return null;
+		}
+		PopupBehavior popup = go.GetComponent<PopupBehavior>();
+		if (popup != null)
+		{
+			popup.ShowMask = showMask;
+			go.SetActive(false);
+			if (index < 0 || index > queuedPopups.Count)
+			{
+				queuedPopups.Add(popup);
+			}
+			else
+			{
+				queuedPopups.Insert(index, popup);
+			}
+		}
+		return go.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// The popup is set up: it shows (now, or when its turn in the queue comes).
+	/// </summary>
+	public void OnPopupReady(object popupObject)
+	{
+		PopupBehavior popup = popupObject as PopupBehavior;
+		if (popup == null && popupObject is Component)
+		{
+			popup = ((Component)popupObject).GetComponent<PopupBehavior>();
+		}
+		if (popup == null || popup.IsClosed)
+		{
+			return;
+		}
+		popup.IsReady = true;
+		if (openPopups.Contains(popup) && !popup.IsOpen)
+		{
+			Open(popup);
+		}
+	}
+
+	public T GetPopup<T>() where T : PopupBehavior
+	{
+		foreach (PopupBehavior popup in openPopups)
+		{
+			if (popup is T)
+			{
+				return (T)popup;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Closes every popup (locked ones too when force is set) and drops the queued ones.
+	/// </summary>
+	public void CloseAllPopups(bool force = false)
+	{
+		foreach (PopupBehavior popup in queuedPopups.ToArray())
+		{
+			if (force || !popup.IsLockedPopup())
+			{
+				Flush(popup);
+				Destroy(popup.gameObject);
+			}
+		}
+		for (int i = openPopups.Count - 1; i >= 0; i--)
+		{
+			if (i < openPopups.Count && (force || !openPopups[i].IsLockedPopup()))
+			{
+				openPopups[i].Close();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Forgets the popup on go without closing it (no Cleanup); the caller destroys it.
+	/// </summary>
+	public void FlushPopup(GameObject go)
+	{
+		PopupBehavior popup = go.GetComponent<PopupBehavior>();
+		if (popup != null)
+		{
+			Flush(popup);
+			ShowNextQueued();
+		}
+	}
+
+	/// <summary>
+	/// PopupBehavior.Close: the popup leaves, Cleanup runs, the others hear of it and the next
+	/// queued popup shows.
+	/// </summary>
+	public void ClosePopup(PopupBehavior popup)
+	{
+		if (popup.IsClosed)
+		{
+			return;
+		}
+		Flush(popup);
+		popup.Cleanup();
+		Destroy(popup.gameObject);
+		foreach (PopupBehavior other in openPopups.ToArray())
+		{
+			other.OnAnotherPopupClosed();
+		}
+		ShowNextQueued();
+	}
+
+	/// <summary>
+	/// A scene change is coming: popups close and queued ones wait for the next scene.
+	/// </summary>
+	public void QueueSceneChange(bool playTransition = false)
+	{
+		IsSceneChangeQueued = true;
+		CloseAllPopups(true);
+		if (ServiceLocator.LoadingScreen != null)
+		{
+			ServiceLocator.LoadingScreen.Show(playTransition);
+		}
+	}
+
+	public void CancelSceneChange()
+	{
+		IsSceneChangeQueued = false;
+		if (ServiceLocator.LoadingScreen != null)
+		{
+			ServiceLocator.LoadingScreen.Hide();
+		}
+		ShowNextQueued();
+	}
+
+	// The new scene is up.
+	public void OnSceneChanged()
+	{
+		IsSceneChangeQueued = false;
+		ShowNextQueued();
+	}
+
+	public void ShowFlyupText(string text, Color color = default(Color), string prefabName = null)
+	{
+		GameObject go = CreateUIObject(prefabName ?? FLYUP_PREFAB, UIRoot);
+		if (go != null)
+		{
+			go.GetComponent<FlyupTextBehavior>().Init(text, color.Equals(default(Color)) ? FlyupTextBehavior.DEFAULT : color);
+		}
+	}
+
+	private void Show(PopupBehavior popup)
+	{
+		openPopups.Add(popup);
+		popup.gameObject.SetActive(true);
+		int depth = POPUP_DEPTH + 10 * openPopups.Count;
+		UIPanel panel = popup.GetComponent<UIPanel>();
+		if (panel != null)
+		{
+			panel.depth = depth;
+		}
+		if (popup.ShowMask && popup.ShowUnderlay)
+		{
+			GameObject underlay = NGUITools.AddChild(popup.transform.parent != null ? popup.transform.parent.gameObject : null);
+			underlay.name = popup.name + " Underlay";
+			underlay.AddComponent<UIPanel>().depth = popup.AdjustUnderlay ? depth - 1 : POPUP_DEPTH;
+			UISprite mask = underlay.AddComponent<UISprite>();
+			mask.spriteName = "black";
+			mask.alpha = 0.5f;
+			EventDelegate.Add(underlay.AddComponent<UIButton>().onClick, popup.OnInterceptorClick);
+			popup.Underlay = underlay;
+		}
+		if (popup.IsReady)
+		{
+			Open(popup);
+		}
+	}
+
+	private void Open(PopupBehavior popup)
+	{
+		popup.IsOpen = true;
+		popup.PlayOpenAnim();
+		popup.OnOpen();
+		popup.Initialized = true;
+	}
+
+	private void Flush(PopupBehavior popup)
+	{
+		popup.IsClosed = true;
+		openPopups.Remove(popup);
+		queuedPopups.Remove(popup);
+		if (popup.Underlay != null)
+		{
+			Destroy(popup.Underlay);
+			popup.Underlay = null;
+		}
+	}
+
+	private void ShowNextQueued()
+	{
+		if (openPopups.Count == 0 && queuedPopups.Count > 0 && !IsSceneChangeQueued)
+		{
+			PopupBehavior next = queuedPopups[0];
+			queuedPopups.RemoveAt(0);
+			Show(next);
+		}
+	}
+
+	private GameObject CreatePopupObject(string prefabName)
+	{
+		GameObject go = CreateUIObject(prefabName, UIRoot);
+		if (go == null)
+		{
+			Debug.LogError("No popup prefab " + prefabName);
+		}
+		return go;
+	}
+
+	private GameObject CreateUIObject(string prefabName, GameObject parent)
+	{
+		GameObject prefab = ServiceLocator.ResourceCache.FetchPrefabFromDisk(prefabName);
+		return prefab != null ? NGUITools.AddChild(parent, prefab) : null;
+	}
+}
