@@ -93,11 +93,10 @@ public class OutOfResourcePopupBehavior : PopupBehavior
             AssetComponent asset = resTemplate.GetComponent<AssetComponent>();
             if (asset != null)
             {
-                ServiceLocator.ResourceCache.Create(asset.Icon, ResourceDeltaIconRoots[stepThruResources], (go) =>
+                int slot = stepThruResources;
+                ServiceLocator.ResourceCache.Create(asset.Icon, ResourceDeltaIconRoots[slot], (go) =>
                 {
-                    // stepThruResources is captured by reference; if the icon loads after the loop
-                    // advances it, the icon lands in the wrong slot or throws.
-                    ResourceDeltaIconRoots[stepThruResources].AddChild(go);
+                    ResourceDeltaIconRoots[slot].AddChild(go);
                     go.transform.localPosition = Vector3.zero;
                     go.transform.localScale = Vector3.one;
                     go.GetComponent<UIWidget>().depth = 1;

@@ -94,9 +94,7 @@ public class ScrollMessenger : MonoBehaviour
 			GameLog.error("ScrollSlider has a null MessageTarget!");
 			return;
 		}
-		// This test checks OnDoubleTap, not OnSimpleTap. Both are non-empty constants, so the test
-		// never fails.
-		if (string.IsNullOrEmpty(OnDoubleTap)) {
+		if (string.IsNullOrEmpty(OnSimpleTap)) {
 			GameLog.error("ScrollSlider OnSimpleTap was not set in the inspector!");
 			return;
 		}
