@@ -1,6 +1,8 @@
 using UnityEngine;
 using Xunit;
 
+// The engine is one static scene: tests that run frames share one collection, so they never run at once.
+[Collection("Engine")]
 public class UITests
 {
 	private static void Frames(int n)

@@ -141,7 +141,7 @@ public class iTween : MonoBehaviour
 				break;
 			case "shake":
 				Vector3 a = this.args.ContainsKey("amount") ? (Vector3)this.args["amount"] : Vector3.zero;
-				tr.localPosition = f >= 1f ? this.shakeOrigin : this.shakeOrigin + Vector3.Scale(a, Random.insideUnitSphere) * (1f - f);
+				tr.localPosition = f >= 1f ? this.shakeOrigin : this.shakeOrigin + Vector3.Scale(a, new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))) * (1f - f);
 				break;
 		}
 	}
