@@ -17,6 +17,10 @@ public class ServiceLocator
 	public static GuildLevelCurveManager GuildLevelCurveManager;
 	public static GameTuningManager GameTuningManager;
 	public static ExperimentManager Experiments;
+	public static UIManager UIManager;
+	public static ResourceCache ResourceCache;
+	public static SoundManager SoundManager;
+	public static LoadingScreen LoadingScreen;
 
 	public static BaseScreenController currentScreen;
 
