@@ -22,7 +22,7 @@ public class AchievementComponent : BaseComponent {
 
 	/// <summary>
 	/// Requirements are copied into a fresh list and wrapped under the same key before
-	/// initializing; Grants is never filled here.
+	/// initializing; each entry of Grants becomes a Grant.
 	/// </summary>
 	public override void InitializeComponent(string entityName, Dictionary<string,object> componentData) {
 		if (componentData.ContainsKey ("Requirements")) {
@@ -47,6 +47,7 @@ public class AchievementComponent : BaseComponent {
 		}
 		
 		if (componentData.ContainsKey ("Grants")) {
+			Grants = (componentData ["Grants"] as List<object>).ConvertAll (grant => Grant.FromData (grant as Dictionary<string, object>));
 		}
 		base.InitializeComponent (entityName, componentData);
 	}
@@ -150,7 +151,7 @@ public class AchievementComponent : BaseComponent {
 		get { 
 			string desc = string.Empty;
 
-			// Only the last grant's value is kept; a null Grants list throws.
+			// Only the last grant's value is kept; without a Grants entry in the data this throws.
 			foreach(var grant in this.Grants) {
 				desc = grant.Value.ToString();
 			}

@@ -22,7 +22,7 @@ public class EntityMappingsComponent : BaseComponent
         }
         if (componentData.ContainsKey("entities"))
         {
-            this.EntityIds = componentData["entities"] as List<string>;
+            this.EntityIds = (componentData["entities"] as List<object>).ConvertAll(id => id.ToString());
         }
     }
 }

@@ -16,8 +16,8 @@ public class LootComponent: BaseComponent {
 	public string Open;
 
     /// <summary>
-    /// Rolls is recreated for every roll dictionary, so only the last roll's contents survive.
-    /// String entries are added directly; dictionary entries add their Params EntityTemplateId.
+    /// Rolls collects the contents of every roll dictionary, in order. String entries are added
+    /// directly; dictionary entries add their Params EntityTemplateId.
     /// </summary>
     public override void InitializeComponent(string entityName, Dictionary<string, object> componentData)
     {
@@ -38,7 +38,7 @@ public class LootComponent: BaseComponent {
 
                         if (rollDict != null)
                         {
-                            Rolls = new List<string>();
+                            Rolls = Rolls ?? new List<string>();
                             for (int j = 0; j < rollContents.Count; j++)
                             {
                                 if (rollContents[j] is String)

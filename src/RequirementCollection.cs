@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Requirement sets by name ("Purchase", "Upgrade", "Locked", "Visible"...). Data: { set name:
-/// [ requirement data, ... ] }. A name with no set has no requirements: it passes.
+/// [ requirement data, ... ] }, or { any key: [ { "RequirementName": set name, "Requirements":
+/// [ requirement data, ... ] }, ... ] }. A name with no set has no requirements: it passes.
 /// </summary>
 [Serializable]
 public class RequirementCollection
@@ -19,11 +20,29 @@ public class RequirementCollection
 		}
 		foreach (KeyValuePair<string, object> entry in data)
 		{
-			RequirementSet set = new RequirementSet();
-			set.RequirementName = entry.Key;
-			set.Initialize(entry.Value as List<object>);
-			this.RequirementsByName.Add(set);
+			List<object> list = entry.Value as List<object> ?? new List<object>();
+			Dictionary<string, object> first = list.Count > 0 ? list[0] as Dictionary<string, object> : null;
+			if (first != null && first.ContainsKey("RequirementName"))
+			{
+				foreach (object item in list)
+				{
+					Dictionary<string, object> setData = item as Dictionary<string, object>;
+					this.Add(setData.SafeGetString("RequirementName"), setData.ContainsKey("Requirements") ? setData["Requirements"] as List<object> : null);
+				}
+			}
+			else
+			{
+				this.Add(entry.Key, list);
+			}
 		}
+	}
+
+	private void Add(string name, List<object> requirements)
+	{
+		RequirementSet set = new RequirementSet();
+		set.RequirementName = name;
+		set.Initialize(requirements);
+		this.RequirementsByName.Add(set);
 	}
 
 	public RequirementSet GetRequirementSetByName(string name)

@@ -41,7 +41,7 @@ public class RollComponent : BaseComponent
 
 
                         List<object > content =roll["Contents"] as List<object>;
-                        if (roll != null)
+                        if (content != null)
                         {
                             for (int j = 0; j < content.Count; j++)
                             {

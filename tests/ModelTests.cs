@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class ModelTests
+{
+	private static void SetUp(double serverSeconds = 1000000)
+	{
+		Engine.Reset();
+		ServiceLocator.time = new GameTime();
+		ServiceLocator.time.updateTimers();
+		ServiceLocator.time.serverAbsoluteTimeInMilliseconds = serverSeconds * 1000;
+		ServiceLocator.time.updateTimers();
+		ServiceLocator.Experiments = new ExperimentManager();
+		ServiceLocator.Experiments.loadExperimentData(null);
+		ServiceLocator.EntityTemplates = new EntityTemplateManager();
+		ServiceLocator.EntityTemplates.LoadFromResources();
+		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
+		ServiceLocator.GrowthCurveManager.init();
+		GameState.Player = new Player();
+		GameState.Player.loadFromServerData(new Dictionary<string, object>());
+	}
+
+	private static T Template<T>(string name) where T : Component
+	{
+		return ServiceLocator.EntityTemplates.getEntityTemplateByName(name).GetComponent<T>();
+	}
+
+	[Fact]
+	public void TemplatesLoadTheirComponentsAndMergeOverTheirParents()
+	{
+		SetUp();
+		ResourceComponent coin = Template<ResourceComponent>("e_resource_coin");
+		Assert.Equal("wallet", coin.Storage);
+		Assert.Equal(500, coin.InitialValue);
+		Assert.Equal("e_resource_base", ServiceLocator.EntityTemplates.getEntityTemplateByName("e_resource_coin").Inherits());
+		Assert.Contains(ServiceLocator.EntityTemplates.getEntityTemplateByName("e_event_spring"), ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("event"));
+		Assert.Null(ServiceLocator.EntityTemplates.getEntityTemplateByName("e_nothing", true));
+	}
+
+	[Fact]
+	public void XpConvertsToLevelsAndBack()
+	{
+		SetUp();
+		Assert.Equal(2, ServiceLocator.GrowthCurveManager.GetCurrentAccountLevel(180));
+		Assert.Equal(250, ServiceLocator.GrowthCurveManager.GetXpRequiredForAccountLevel(3));
+		Assert.Equal(3, ServiceLocator.GrowthCurveManager.GetCurrentHeroLevel(150));
+	}
+
+	[Fact]
+	public void TuningLookupsReadTheMasterTuning()
+	{
+		SetUp();
+		GameTuningManager tuning = new GameTuningManager();
+		tuning.init();
+		Assert.Equal(600, tuning.GetInjuryTimeBySeverity("minor"));
+		Assert.Equal(5000, tuning.GetStorageCapacity("e_building_coinvault_01"));
+		Assert.Equal(new List<int> { 10, 20, 40 }, tuning.FindOpponentCosts);
+	}
+
+	[Fact]
+	public void ConfigComponentsLoadFromTemplateData()
+	{
+		SetUp();
+		List<DailyBonusElement> schedule = Template<DailyBonusComponent>("e_dailybonus_01").Schedule;
+		Assert.Equal(3, schedule.Count);
+		Assert.True(schedule[1].IsHero());
+		Assert.Equal(3, schedule[1].Params.StartingLevel);
+		Assert.Equal(new Vector3(3, 5, 0), Template<FormationComponent>("e_formation_default").GetUnitPosition("e_player_fighter_male"));
+		Assert.Equal(new List<string> { "e_resource_premium", "e_item_sword_01" }, Template<LootComponent>("e_loot_spring_top").Rolls);
+		Assert.Equal(2, Template<RollComponent>("e_loot_spring_top").PotentalRewards.Count);
+		Assert.Equal(2, Template<EntityMappingsComponent>("e_mappings_heroes").EntityIds.Count);
+	}
+
+	[Fact]
+	public void LocalisedTextTakesParameters()
+	{
+		SetUp();
+		Assert.Equal("Reach influence level 3", JB.LocWithParams("requirement_influence", Hash.Create("influence_level", "3")));
+		Assert.Equal("5 Gold", "e_resource_coin".FormatResourceAmount(5));
+		Assert.Equal("Gold", "e_resource_coin".FormatResourceAmount(1));
+	}
+
+	[Fact]
+	public void PlayerResourcesLoadGrantAndRead()
+	{
+		SetUp();
+		GameState.Player.loadFromServerData(new Dictionary<string, object> { { "Wallet", new Dictionary<string, object> { { "e_resource_coin", 120L } } } });
+		GameState.Player.GrantResource("e_resource_coin", 30);
+		Assert.Equal(150, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(50, GameState.Player.GetResourceValue("e_resource_premium"));
+		GameState.Player.GrantResource("e_resource_coin", -500);
+		Assert.Equal(0, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(2000, GameState.Player.GetMaxValue("e_resource_coin"));
+	}
+
+	[Fact]
+	public void EnergyRegeneratesOneUnitPerPeriodUpToTheCap()
+	{
+		SetUp();
+		GameState.Player.loadFromServerData(new Dictionary<string, object> {
+			{ "Wallet", new Dictionary<string, object> { { "e_resource_energy", 5L } } },
+			{ "Tickers", new Dictionary<string, object> { { "e_resource_energy", (1000000 - 650) * 1000.0 } } } });
+		Assert.Equal(7, GameState.Player.GetResourceValue("e_resource_energy"));
+		Assert.Equal(250, GameState.Player.GetTimeUntilNextTick("e_resource_energy"));
+	}
+
+	[Fact]
+	public void AchievementReportsProgressAndReward()
+	{
+		SetUp();
+		GameState.Player.loadFromServerData(new Dictionary<string, object> { { "History", new Dictionary<string, object> { { "enemies_defeated", 20L } } } });
+		AchievementComponent achievement = Template<AchievementComponent>("e_achievement_slayer_1");
+		Assert.Equal("20/50", achievement.RequirementDescription);
+		Assert.Equal(0.4f, achievement.PercentComplete);
+		Assert.Equal("10", achievement.RewardDescription);
+	}
+
+	[Fact]
+	public void DailyMessageAutoPopsOncePerRepeat()
+	{
+		SetUp();
+		DailyMessageComponent motd = Template<DailyMessageComponent>("e_motd_welcome");
+		Assert.True(motd.ShouldAutoPop());
+		motd.RecordImpression();
+		Assert.False(motd.ShouldAutoPop());
+	}
+
+	[Fact]
+	public void FirstPlayHeroPicksFillInitialThenSecond()
+	{
+		SetUp();
+		GameState.Player.PickFTUEHero("e_player_fighter_male");
+		GameState.Player.PickFTUEHero("e_hero_rogue_female");
+		Assert.Equal("e_player_fighter_male", GameState.Player.Heroes[GameState.Player.InitialHero].EntityTemplateId);
+		Assert.Equal("e_hero_rogue_female", GameState.Player.Heroes[GameState.Player.SecondHero].EntityTemplateId);
+		Assert.Equal("e_building_house_agi_train_00", Util.ParseTarget("<SECONDARYHOMELV0>"));
+	}
+}
