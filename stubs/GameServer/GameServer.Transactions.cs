@@ -1,0 +1,303 @@
+// Stand-in for the game's server: the transaction types, each computed from the state held and the
+// arguments sent, changing that state as the transaction says.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+	public partial class GameServer
+	{
+		private Dictionary<string, Func<JsonObject, JsonObject, JsonObject>> handlers;
+
+		private Dictionary<string, Func<JsonObject, JsonObject, JsonObject>> Handlers()
+		{
+			if (handlers != null) { return handlers; }
+			handlers = new Dictionary<string, Func<JsonObject, JsonObject, JsonObject>>
+			{
+				// Admin and developer tools
+				["AdminFindScreenNameTransaction"] = (a, x) => FindScreenName(x, false),
+				["AdminAssumeIdentityTransaction"] = (a, x) => FindScreenName(x, true),
+				["AdminSaveBlobTransaction"] = SaveBlob,
+				["AdminGrantResourceTransaction"] = (a, x) => { Grant(a, Str(x, "resource"), Num(x, "amount")); return Ok(new JsonObject()); },
+				["AdminZeroMeTransaction"] = (a, x) => { Obj(Player(a), "Wallet").Clear(); return Sync(a); },
+				["AdminDemiGodMe"] = (a, x) => { foreach (string r in Obj(Player(a), "Wallet").Select(kv => kv.Key).ToList()) { Grant(a, r, 999999); } return Sync(a); },
+				["AdminForceSyncTransaction"] = (a, x) => Sync(a),
+				["AdminClearAllDebrisTransaction"] = (a, x) => { RemoveFixtures(a, id => id.Contains("debris")); return Sync(a); },
+				["AdminRegrowTransaction"] = Regrow,
+				["AdminHarvestReadyTransaction"] = (a, x) => { EachFixture(a, f => { if (f["Harvest"] is JsonObject h) { h["LastHarvestTime"] = 0; } }); return Sync(a); },
+				["AdminClearLTOStateTransaction"] = (a, x) => { Player(a).Remove("LtoOfferHistory"); Player(a).Remove("LastLTOOffered"); return Sync(a); },
+				["AdminResetDailyCountersTransaction"] = (a, x) => { Obj(Player(a), "DailyCounters").Clear(); return Sync(a); },
+				["AdminResetFreeRushesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["free_rushes_used"] = 0; return Sync(a); },
+				["ClearRepeatQuestCoolDownsTransaction"] = (a, x) => { Player(a).Remove("QuestCooldowns"); return Sync(a); },
+				["AdminClearSentGuildInvitesTransaction"] = ClearSentInvites,
+				["AdminSimulateLossTransaction"] = SimulateLoss,
+				["AdminTestChatReceiveMessage"] = (a, x) => Ok(new JsonObject { ["Message"] = new JsonObject { ["MessageId"] = Guid.NewGuid().ToString("N"), ["Type"] = "SYSTEM", ["SentOn"] = Now, ["SentBy"] = "server", ["Payload"] = new JsonObject { ["raw"] = "Test message" } } }),
+				["AdminInboxClearTransaction"] = (a, x) => { Inbox(a).Clear(); return InboxReply(a); },
+				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
+				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
+				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EVENT", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 500 }); return InboxReply(a); },
+				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HERO", new JsonObject()); return InboxReply(a); },
+
+				// Inbox
+				["ClaimInboxItemTransaction"] = ClaimInbox,
+				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? InboxReply(a) : Error("No such message"),
+				["ClaimTreasureChestInboxTransaction"] = ClaimChest,
+
+				// Economy and town
+				["ExchangeCurrencyTransaction"] = Exchange,
+				["CraftResourceTransaction"] = (a, x) => { Grant(a, Str(x, "proposedEtID"), 1); return Ok(new JsonObject { ["Count"] = Resource(a, Str(x, "proposedEtID")) }); },
+				["GearEquipTransaction"] = GearEquip,
+				["StoreHeroTransaction"] = StoreHero,
+				["StartJobTransaction"] = (a, x) => { Count(a, "job_" + Str(x, "jobEtId"), 1); return Ok(new JsonObject { ["Tries"] = Num(Obj(Player(a), "Counters"), "job_" + Str(x, "jobEtId")) }); },
+				["ResetJobTriesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["job_" + Str(x, "jobEtId")] = 0; return Ok(new JsonObject { ["Tries"] = 0 }); },
+				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
+				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
+				["FTUEPickInitialHeroTransaction"] = PickHero,
+				["RebindPlatformIdTransaction"] = (a, x) => { a["AuthToken"] = Guid.NewGuid().ToString("N"); return Ok(new JsonObject { ["AuthToken"] = Str(a, "AuthToken"), ["UserId"] = Str(a, "UserId") }); },
+				["ViewUserTransaction"] = ViewUser,
+
+				// PvP and PvE
+				["RecordPreferredAttackConfiguration"] = (a, x) => { Player(a)["PreferredLeaders"] = x["leaders"]?.DeepClone(); Player(a)["PreferredTroops"] = x["troops"]?.DeepClone(); return Ok(new JsonObject()); },
+				["StartDefendingTransaction"] = StartDefending,
+				["MatchmakingInspectTransaction"] = Inspect,
+				["MatchmakingPassTransaction"] = (a, x) => { Arr(a, "Passed").Add(Str(x, "opponentId")); a.Remove("Match"); return Ok(new JsonObject()); },
+				["StartCombatTransaction"] = StartCombat,
+				["FinishCombatTransaction"] = FinishCombat,
+				["StartPVECombatTransaction"] = (a, x) => { a["Pve"] = Str(x, "entityTemplateId"); return Ok(new JsonObject()); },
+				["FinishPveCombatTransaction"] = FinishPve,
+				["ROTryGetPvpOpponentInfoTransaction"] = TryRevenge,
+				["ROGetPvpLeaderboardTransaction"] = (a, x) => Ok(Board(accounts.Select(Social).ToList(), s => Num(s, "Trophies"), s => Str(s, "PlayerId") == Str(a, "UserId"))),
+				["ROGetEventLeaderboardTransaction"] = EventBoards,
+
+				// Guilds
+				["CreateGuildTransaction"] = CreateGuild,
+				["GuildSearchTransaction"] = (a, x) => Ok(new JsonObject { ["Guilds"] = new JsonArray(guilds.Where(g => Str(g, "Name").IndexOf(Str(x, "searchValue") ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0).Select(g => (JsonNode)Digest(g)).ToArray()) }),
+				["ROGuildGetRecommendations"] = Recommend,
+				["GuildLoadTransaction"] = (a, x) => { JsonObject g = Guild(Str(x, "guildId")); return g == null ? Error("No such guild") : Ok(FullGuild(g)); },
+				["GuildGetLeaderboardTransaction"] = (a, x) => Ok(Board(guilds.Select(Digest).ToList(), d => Num(d, "TotalTrophies"), d => Str(d, "Id") == Str(x, "guildId"))),
+				["JoinGuildTransaction"] = JoinGuild,
+				["LeaveGuildTransaction"] = (a, x) => { JsonObject g = GuildOf(a); if (g == null) { return Error("Not in a guild"); } RemoveMember(g, Str(a, "UserId")); return Ok(new JsonObject { ["Result"] = "OK" }); },
+				["EditGuildMOTDTransaction"] = EditMotd,
+				["PromoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, true),
+				["DemoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, false),
+				["KickGuildMemberTransaction"] = Kick,
+				["ApproveGuildInviteTransaction"] = (a, x) => Invite(a, x, true),
+				["DeclineGuildInviteTransaction"] = (a, x) => Invite(a, x, false),
+			};
+			return handlers;
+		}
+
+		private JsonObject Sync(JsonObject account)
+		{
+			JsonObject reply = Ok(new JsonObject());
+			reply["player"] = PlayerState(account);
+			reply["map"] = Map(account).DeepClone();
+			return reply;
+		}
+
+		private JsonObject FindScreenName(JsonObject args, bool withCredentials)
+		{
+			string name = Str(args, "name");
+			JsonObject found = accounts.FirstOrDefault(o => string.Equals(Str(Player(o), "ScreenName"), name, StringComparison.OrdinalIgnoreCase));
+			JsonObject result = new JsonObject { ["Found"] = found != null, ["ScreenName"] = name };
+			if (found != null)
+			{
+				result["UserId"] = Str(found, "UserId");
+				if (withCredentials) { result["AuthHash"] = Str(found, "AuthToken"); }
+			}
+			return Ok(result);
+		}
+
+		private JsonObject SaveBlob(JsonObject account, JsonObject args)
+		{
+			string name = Str(args, "name");
+			bool ok = !string.IsNullOrWhiteSpace(name);
+			if (ok)
+			{
+				blobs[name] = new JsonObject { ["Pvp"] = args["pvp"]?.DeepClone(), ["Player"] = Player(account).DeepClone(), ["Map"] = Map(account).DeepClone() };
+			}
+			return Ok(new JsonObject { ["Successful"] = ok, ["ScreenName"] = name });
+		}
+
+		private static void EachFixture(JsonObject account, Action<JsonObject> action)
+		{
+			foreach (KeyValuePair<string, JsonNode> f in Obj(Map(account), "Fixtures").ToList())
+			{
+				if (f.Value is JsonObject o) { action(o); }
+			}
+		}
+
+		private static void RemoveFixtures(JsonObject account, Func<string, bool> templateMatches)
+		{
+			JsonObject fixtures = Obj(Map(account), "Fixtures");
+			foreach (string id in fixtures.Where(f => templateMatches(Str(f.Value, "EntityTemplateId") ?? string.Empty)).Select(f => f.Key).ToList())
+			{
+				Arr(account, "ClearedDebris").Add(fixtures[id].DeepClone());
+				fixtures.Remove(id);
+			}
+		}
+
+		/// <summary>Debris cleared earlier grows back in its old place.</summary>
+		private JsonObject Regrow(JsonObject account, JsonObject args)
+		{
+			JsonObject fixtures = Obj(Map(account), "Fixtures");
+			foreach (JsonNode d in Arr(account, "ClearedDebris"))
+			{
+				fixtures[Str(d, "EntityId") ?? Guid.NewGuid().ToString("N")] = d.DeepClone();
+			}
+			Arr(account, "ClearedDebris").Clear();
+			return Sync(account);
+		}
+
+		private JsonObject ClearSentInvites(JsonObject account, JsonObject args)
+		{
+			string me = Str(account, "UserId");
+			foreach (JsonObject g in guilds)
+			{
+				JsonArray pending = Arr(g, "PendingInvites");
+				foreach (JsonNode p in pending.Where(p => Str(p, "PlayerId") == me).ToList()) { pending.Remove(p); }
+			}
+			Arr(Player(account), "GuildInviteSent").Clear();
+			return Sync(account);
+		}
+
+		private JsonObject AddMessage(JsonObject account, string type, JsonObject args)
+		{
+			JsonObject item = new JsonObject
+			{
+				["MessageId"] = Guid.NewGuid().ToString("N"),
+				["MessageType"] = type,
+				["IsAdminMessage"] = true,
+				["SentOn"] = Now,
+				["SentFrom"] = "admin",
+				["Args"] = args,
+			};
+			Inbox(account).Add(item);
+			return item;
+		}
+
+		private JsonObject InboxReply(JsonObject account)
+		{
+			JsonObject reply = Ok(new JsonObject());
+			reply["inbox"] = Inbox(account).DeepClone();
+			return reply;
+		}
+
+		private static JsonObject TakeMessage(JsonObject account, string messageId)
+		{
+			JsonArray inbox = Inbox(account);
+			JsonNode item = inbox.FirstOrDefault(m => Str(m, "MessageId") == messageId);
+			if (item != null) { inbox.Remove(item); }
+			return item as JsonObject;
+		}
+
+		/// <summary>A resource message grants its quantity; an event message grants the items sent with the claim.</summary>
+		private JsonObject ClaimInbox(JsonObject account, JsonObject args)
+		{
+			JsonObject item = TakeMessage(account, Str(args, "messageId"));
+			if (item == null) { return Error("No such message"); }
+			JsonObject itemArgs = item["Args"] as JsonObject;
+			if (itemArgs != null && itemArgs["Resource"] != null)
+			{
+				Grant(account, Str(itemArgs, "Resource"), Num(itemArgs, "Quantity"));
+			}
+			if (args["newItems"] is JsonObject newItems)
+			{
+				foreach (KeyValuePair<string, JsonNode> kv in newItems) { Grant(account, kv.Key, ToNum(kv.Value)); }
+			}
+			return InboxReply(account);
+		}
+
+		/// <summary>Opens a chest message: one of the chest's resource grants, the chest consumed.</summary>
+		private JsonObject ClaimChest(JsonObject account, JsonObject args)
+		{
+			JsonObject item = TakeMessage(account, Str(args, "messageId"));
+			if (item == null) { return Error("No such message"); }
+			string chest = Str(args, "resourceId");
+			JsonObject items = new JsonObject();
+			JsonObject contents = (seed["Chests"] as JsonObject)?[chest] as JsonObject;
+			if (contents != null)
+			{
+				foreach (KeyValuePair<string, JsonNode> kv in contents)
+				{
+					int amount = (int)ToNum(kv.Value);
+					Grant(account, kv.Key, amount);
+					items[kv.Key] = amount;
+				}
+			}
+			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
+		}
+
+		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up.</summary>
+		private JsonObject Exchange(JsonObject account, JsonObject args)
+		{
+			string resource = Str(args, "resource");
+			double amount = Num(args, "resourceAmount");
+			double rate = Num(seed["ExchangeRates"], resource);
+			int cost = (int)Math.Ceiling(amount * (rate > 0 ? rate : 0.01));
+			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough premium currency"); }
+			Grant(account, "e_resource_premium", -cost);
+			Grant(account, resource, amount);
+			return Ok(new JsonObject { ["Cost"] = cost });
+		}
+
+		private static JsonObject Hero(JsonObject account, string heroId)
+		{
+			return Obj(Player(account), "Heroes")[heroId ?? string.Empty] as JsonObject;
+		}
+
+		private JsonObject GearEquip(JsonObject account, JsonObject args)
+		{
+			JsonObject hero = Hero(account, Str(args, "heroId"));
+			string gear = Str(args, "gearId");
+			if (hero == null) { return Error("No such hero"); }
+			if (Resource(account, gear) < 1) { return Error("No gear " + gear); }
+			Grant(account, gear, -1);
+			Obj(Obj(hero, "Stats"), "CurrentEquipment")[Str(args, "slot")] = gear;
+			return Ok(new JsonObject());
+		}
+
+		private JsonObject StoreHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hero = Hero(account, Str(args, "entityId"));
+			if (hero == null) { return Error("No such hero"); }
+			JsonObject stats = Obj(hero, "Stats");
+			stats["StorageTimestamp"] = Now / 1000;
+			stats["StoredFrom"] = Str(args, "sourceBuilding");
+			return Ok(new JsonObject());
+		}
+
+		private JsonObject PickHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hero = args["hero"] as JsonObject;
+			if (hero == null || Str(hero, "EntityId") == null) { return Error("No hero"); }
+			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
+			Player(account)["InitialHero"] = Str(hero, "EntityTemplateId");
+			return Ok(new JsonObject());
+		}
+
+		private JsonObject ViewUser(JsonObject account, JsonObject args)
+		{
+			JsonObject other = Account(Str(args, "userId"));
+			if (other == null) { return Error("No such player"); }
+			return Ok(new JsonObject { ["Player"] = PlayerState(other), ["Map"] = Map(other).DeepClone(), ["Rank"] = Num(args, "rank") });
+		}
+
+		private JsonObject StartDefending(JsonObject account, JsonObject args)
+		{
+			JsonObject building = Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject;
+			if (building == null) { return Error("No such building"); }
+			JsonArray heroes = new JsonArray();
+			foreach (string key in new[] { "leaderIds", "troopIds" })
+			{
+				foreach (JsonNode id in (args[key] as JsonArray) ?? new JsonArray()) { heroes.Add(id.ToString()); }
+			}
+			Obj(building, "Defensive")["HeroIds"] = heroes;
+			Player(account)["DefenseLeaders"] = args["leaderIds"]?.DeepClone();
+			Player(account)["DefenseTroops"] = args["troopIds"]?.DeepClone();
+			return Ok(new JsonObject());
+		}
+	}
+}
