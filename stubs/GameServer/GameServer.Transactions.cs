@@ -180,9 +180,7 @@ namespace GameServerStandIn
 
 		private JsonObject InboxReply(JsonObject account)
 		{
-			JsonObject reply = Ok(new JsonObject());
-			reply["inbox"] = Inbox(account).DeepClone();
-			return reply;
+			return Ok(new JsonObject { ["Inbox"] = Inbox(account).DeepClone() });
 		}
 
 		private static JsonObject TakeMessage(JsonObject account, string messageId)

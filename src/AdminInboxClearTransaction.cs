@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: empties the player's inbox.
+/// </summary>
+public class AdminInboxClearTransaction : BaseTransaction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: sends the player an event reward message.
+/// </summary>
+public class AdminInboxEventMessageTransaction : BaseTransaction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: sends the player a handful of resource messages.
+/// </summary>
+public class AdminInboxFillTransaction : BaseTransaction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: sends the player a premium currency message.
+/// </summary>
+public class AdminInboxResourceMessageTransaction : BaseTransaction
+{
+}

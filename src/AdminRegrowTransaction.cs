@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: grows cleared debris back.
+/// </summary>
+public class AdminRegrowTransaction : BaseTransaction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: gives the player's free rushes back.
+/// </summary>
+public class AdminResetFreeRushesTransaction : BaseTransaction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Developer tool: clears the cooldowns of repeatable quests.
+/// </summary>
+public class ClearRepeatQuestCoolDownsTransaction : BaseTransaction
+{
+}
