@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class LoginManager
 {
-	public static void Login(Callback onLoggedIn)
+	public static void Login(Callback onLoggedIn = null)
 	{
 		Login(onLoggedIn, true);
 	}

@@ -15,6 +15,11 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.CoroutineEngine = this;
 		ServiceLocator.time = new GameTime();
 		ServiceLocator.time.updateTimers();
+		ServiceLocator.persistence = new PersistenceManager();
+		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
+		ServiceLocator.userIdManager = new UserIdentificationManager();
+		ServiceLocator.Stats = new StatsManager();
+		ServiceLocator.SoundManager = this.gameObject.AddComponent<SoundManager>();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}
@@ -28,6 +33,7 @@ public class MainGame : MonoBehaviour
 	private void OnEnvironmentLoaded()
 	{
 		GameLog.info("Environment " + GameEnvironment.ENVIRONMENT + ", version " + GameConstants.APP_VERSION + ", server " + GameConstants.BASE_SERVER_URL);
+		LoginManager.Login();
 	}
 
 	private void Update()

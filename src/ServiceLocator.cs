@@ -10,6 +10,11 @@ public class ServiceLocator
 	public static MonoBehaviour CoroutineEngine;
 	public static ExternalInterface ExternalInterface;
 	public static GameTime time;
+	public static PersistenceManager persistence;
+	public static ExternalPersistence ExternalPersistence;
+	public static UserIdentificationManager userIdManager;
+	public static StatsManager Stats;
+	public static SoundManager SoundManager;
 
 	public static BaseScreenController currentScreen;
 
