@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -46,7 +47,7 @@ public class TransactionQueue
 			JSONHTTPRequest request = new JSONHTTPRequest(GameConstants.BASE_SERVER_URL + "transaction");
 			request.IsPost = true;
 			request.Timeout = TIMEOUT_SECONDS;
-			request.Bytes = transaction.ToJSON().Zip();
+			request.Bytes = new ByteArray { Bytes = Encoding.UTF8.GetBytes(transaction.ToJSON()) };
 			bool done = false;
 			request.OnSuccess += (HTTPRequest r) => { done = true; };
 			request.OnError += (HTTPRequest r) => { done = true; };

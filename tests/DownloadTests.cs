@@ -8,7 +8,7 @@ public class DownloadTests
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			ServiceLocator.CoroutineEngine = new GameObject("Coroutines").AddComponent<SoundManager>();
+			ServiceLocator.CoroutineEngine = new GameObject("Coroutines").AddComponent<CoroutineRunner>();
 			DownloadStatus.Reset();
 			HTTPRequest request = new HTTPRequest(GameConstants.ASSET_URL + "town.bundle");
 			request.AssetBundleRequest = true;
@@ -24,4 +24,8 @@ public class DownloadTests
 			Assert.Equal(1f, status.ProgressPercentage);
 		}
 	}
+}
+
+public class CoroutineRunner : MonoBehaviour
+{
 }
