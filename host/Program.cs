@@ -134,6 +134,11 @@ public static class Program
 
 	private static System.Type FindType(string name)
 	{
+		// The scripts' assemblies sit beside the host; load them before their types are asked for.
+		foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+		{
+			try { Assembly.LoadFrom(dll); } catch (BadImageFormatException) { }
+		}
 		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 		{
 			System.Type t = assembly.GetTypes().FirstOrDefault(x => x.FullName == name || x.Name == name);

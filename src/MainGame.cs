@@ -22,8 +22,25 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
+		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
+		this.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
+	}
+
+	/// <summary>
+	/// The entity templates and the tables read from them.
+	/// </summary>
+	private void LoadGameData()
+	{
+		ServiceLocator.Experiments = new ExperimentManager();
+		ServiceLocator.Experiments.loadExperimentData(null);
+		ServiceLocator.EntityTemplates = new EntityTemplateManager();
+		ServiceLocator.EntityTemplates.LoadFromResources();
+		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
+		ServiceLocator.GrowthCurveManager.init();
+		ServiceLocator.GameTuningManager = new GameTuningManager();
+		ServiceLocator.GameTuningManager.init();
 	}
 
 	private void Start()

@@ -93,7 +93,7 @@ namespace GameServerStandIn
 		{
 			JsonObject reply = Ok(new JsonObject());
 			reply["player"] = PlayerState(account);
-			reply["map"] = Map(account).DeepClone();
+			reply["map"] = MapState(account);
 			return reply;
 		}
 
@@ -280,7 +280,7 @@ namespace GameServerStandIn
 		{
 			JsonObject other = Account(Str(args, "userId"));
 			if (other == null) { return Error("No such player"); }
-			return Ok(new JsonObject { ["Player"] = PlayerState(other), ["Map"] = Map(other).DeepClone(), ["Rank"] = Num(args, "rank") });
+			return Ok(new JsonObject { ["Player"] = PlayerState(other), ["Map"] = MapState(other), ["Rank"] = Num(args, "rank") });
 		}
 
 		private JsonObject StartDefending(JsonObject account, JsonObject args)

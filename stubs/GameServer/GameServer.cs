@@ -174,7 +174,7 @@ namespace GameServerStandIn
 			reply["authToken"] = Str(account, "AuthToken");
 			reply["screenName"] = Str(player, "ScreenName");
 			reply["player"] = PlayerState(account);
-			reply["map"] = account["Map"].DeepClone();
+			reply["map"] = MapState(account);
 			reply["inbox"] = Inbox(account).DeepClone();
 			return reply;
 		}
@@ -197,6 +197,7 @@ namespace GameServerStandIn
 		private JsonNode PlayerState(JsonObject account)
 		{
 			JsonObject player = Player(account).DeepClone().AsObject();
+			player["Heroes"] = Values(player["Heroes"]);
 			JsonObject guild = GuildOf(account);
 			if (guild != null)
 			{
@@ -204,6 +205,35 @@ namespace GameServerStandIn
 				player["Guild"] = FullGuild(guild);
 			}
 			return player;
+		}
+
+		/// <summary>The map as the client loads it: its fixtures as a list.</summary>
+		private static JsonNode MapState(JsonObject account)
+		{
+			JsonObject map = Map(account).DeepClone().AsObject();
+			map["Fixtures"] = Values(map["Fixtures"]);
+			return map;
+		}
+
+		/// <summary>
+		/// The entities of an object keyed by id, as the client's list of { InstanceId, Name,
+		/// PersistentData: { component data } } (the server keeps them by id, flat).
+		/// </summary>
+		private static JsonArray Values(JsonNode byId)
+		{
+			JsonArray list = new JsonArray();
+			if (byId is JsonObject)
+			{
+				foreach (KeyValuePair<string, JsonNode> e in byId.AsObject())
+				{
+					JsonObject data = e.Value.DeepClone().AsObject();
+					string id = Str(data, "EntityId"), template = Str(data, "EntityTemplateId");
+					data.Remove("EntityId");
+					data.Remove("EntityTemplateId");
+					list.Add(new JsonObject { ["InstanceId"] = id, ["Name"] = template, ["PersistentData"] = data });
+				}
+			}
+			return list;
 		}
 
 		// ---- transactions -------------------------------------------------------------------
