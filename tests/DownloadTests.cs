@@ -26,6 +26,20 @@ public class DownloadTests
 	}
 }
 
+public class BundleListingTests
+{
+	[Fact]
+	public void ABundleListsItsContentsAndAMissingBundleListsNothing()
+	{
+		string path = System.IO.Path.GetTempFileName();
+		System.IO.File.WriteAllText(path, "town_a\ntown_b");
+		BundleContents contents = BundleContents.Load(AssetBundle.CreateFromFile(path));
+		Assert.Equal(new[] { "town_a", "town_b" }, contents.Listing);
+		Assert.Empty(BundleContents.Load(null).Listing);
+		System.IO.File.Delete(path);
+	}
+}
+
 public class CoroutineRunner : MonoBehaviour
 {
 }

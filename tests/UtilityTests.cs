@@ -67,5 +67,16 @@ public class UtilityTests
 		Assert.Equal("", Series.GetSeriesId(null));
 		Assert.True(RegexUtilities.IsValidEmail("a.b@example.com"));
 		Assert.False(RegexUtilities.IsValidEmail("a.b@"));
+		Assert.Equal("ui", "ui:icon:x".GetBundleName());
+		Assert.Equal("icon", "ui:icon:x".GetAssetName());
+		Assert.Null("plain".GetAssetName());
+		Assert.Equal(5, "ab[color]cde".getLengthNoMacros());
+		Assert.Equal("a-b-c", "a_b-c".ReplaceFirst("_", "-"));
+		using (System.IO.MemoryStream zipped = new System.IO.MemoryStream("hello".Zip().Bytes))
+		using (System.IO.Compression.GZipStream gz = new System.IO.Compression.GZipStream(zipped, System.IO.Compression.CompressionMode.Decompress))
+		using (System.IO.StreamReader reader = new System.IO.StreamReader(gz))
+		{
+			Assert.Equal("hello", reader.ReadToEnd());
+		}
 	}
 }
