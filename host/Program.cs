@@ -83,6 +83,8 @@ public static class Program
 		for (int i = 0; i < count; i++)
 		{
 			Engine.Step();
+			// Lets replies from the network arrive between frames, as on a device.
+			System.Threading.Thread.Sleep(5);
 		}
 	}
 
