@@ -8,10 +8,13 @@ using UnityEngine;
 public class UIManager : MonoBehaviour
 {
 	public const string FLYUP_PREFAB = "FlyupText";
+	public const string MINI_FLYUP_PREFAB = "MiniFlyupText";
 	public const int POPUP_DEPTH = 100;
 
 	private readonly List<PopupBehavior> openPopups = new List<PopupBehavior>();
 	private readonly List<PopupBehavior> queuedPopups = new List<PopupBehavior>();
+	// Mini flyups come and go often, so their instances are pooled and reused.
+	private readonly MultiObjectPool pool = new MultiObjectPool();
 
 	public bool IsSceneChangeQueued { get; private set; }
 
@@ -213,6 +216,25 @@ public class UIManager : MonoBehaviour
 		{
 			go.GetComponent<FlyupTextBehavior>().Init(text, color.Equals(default(Color)) ? FlyupTextBehavior.DEFAULT : color);
 		}
+	}
+
+	/// <summary>
+	/// A short text that rises by offset from position under parent, then goes back to the pool.
+	/// </summary>
+	public void ShowMiniFlyupText(string text, Color color, GameObject parent, Vector3 position, float offset = 100f, float scale = 1f, EventDelegate.Callback callback = null)
+	{
+		GameObject go = pool.Checkout(MINI_FLYUP_PREFAB);
+		if (go == null || parent == null)
+		{
+			return;
+		}
+		parent.AddChild(go);
+		go.transform.localPosition = position;
+		go.transform.localScale = new Vector3(scale, scale, 1f);
+		MiniFlyupTextBehavior flyup = go.GetComponent<MiniFlyupTextBehavior>();
+		flyup.Flyup.from = Vector3.zero;
+		flyup.Flyup.to = new Vector3(0f, offset, 0f);
+		flyup.Init(text, color, callback);
 	}
 
 	private void Show(PopupBehavior popup)
