@@ -7,6 +7,10 @@ using UnityEngine;
 public class MainGame : MonoBehaviour
 {
 	public const string START_SCENE = "Main";
+	public const string TOWN_HUD_PREFAB = "TownHUD";
+
+	private MapScene town;
+	private GameObject townHud;
 
 	private void Awake()
 	{
@@ -23,6 +27,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
+		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		this.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
@@ -52,7 +57,22 @@ public class MainGame : MonoBehaviour
 	private void OnEnvironmentLoaded()
 	{
 		GameLog.info("Environment " + GameEnvironment.ENVIRONMENT + ", version " + GameConstants.APP_VERSION + ", server " + GameConstants.BASE_SERVER_URL);
-		LoginManager.Login();
+		LoginManager.Login(this.ShowTown);
+	}
+
+	/// <summary>
+	/// The player is in: the town shows, with its HUD under the HUD's UI root.
+	/// </summary>
+	private void ShowTown()
+	{
+		if (this.town == null)
+		{
+			this.town = NGUITools.AddChild(ServiceLocator.GameboardUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME)).GetComponent<MapScene>();
+			ServiceLocator.SceneManager.AddScene(MapScene.NAME, this.town);
+			this.townHud = NGUITools.AddChild(ServiceLocator.HUDUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB));
+		}
+		ServiceLocator.SceneManager.ShowScene(MapScene.NAME);
+		this.townHud.GetComponent<HUDSubmenu>().Refresh();
 	}
 
 	private void Update()

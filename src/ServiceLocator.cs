@@ -18,6 +18,7 @@ public class ServiceLocator
 	public static GameTuningManager GameTuningManager;
 	public static ExperimentManager Experiments;
 	public static UIManager UIManager;
+	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;
