@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class TownTests
+{
+	private static GameObject SetUpUI()
+	{
+		Engine.Reset();
+		ServiceLocator.ResourceCache = new ResourceCache();
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+		ServiceLocator.UIManager = new GameObject("Game").AddComponent<UIManager>();
+		return ServiceLocator.HUDUIRoot;
+	}
+
+	private static void SetServerTime(double ms)
+	{
+		ServiceLocator.time = ServiceLocator.time ?? new GameTime();
+		ServiceLocator.time.updateTimers();
+		ServiceLocator.time.serverAbsoluteTimeInMilliseconds = ms;
+		ServiceLocator.time.updateTimers();
+	}
+
+	private static void LoadTemplates()
+	{
+		Engine.Reset();
+		ServiceLocator.Experiments = new ExperimentManager();
+		ServiceLocator.Experiments.loadExperimentData(null);
+		ServiceLocator.EntityTemplates = new EntityTemplateManager();
+		ServiceLocator.EntityTemplates.LoadFromResources();
+		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
+	}
+
+	[Fact]
+	public void StartShowsTheTownWithThePlayersBuildingsAndTheHud()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			MapScene town = (MapScene)ServiceLocator.SceneManager.GetActiveScene();
+			Assert.True(town.gameObject.activeSelf);
+			foreach (string entityId in GameState.Map.Fixtures.Keys)
+			{
+				Assert.NotNull(town.FixtureContainer.transform.Find(entityId));
+			}
+			HUDSubmenu submenu = Object.FindObjectOfType<HUDSubmenu>();
+			Assert.Equal("Battle Map", submenu.Label.text);
+		}
+	}
+
+	[Fact]
+	public void MiniFlyupRisesAndItsInstanceIsReused()
+	{
+		GameObject root = SetUpUI();
+		ServiceLocator.UIManager.ShowMiniFlyupText("+5", Color.green, root, Vector3.zero, 80f);
+		MiniFlyupTextBehavior first = root.GetComponentInChildren<MiniFlyupTextBehavior>();
+		Assert.Equal("+5", first.Text.text);
+		for (int i = 0; i < 600 && first.gameObject.activeInHierarchy; i++)
+		{
+			Engine.Step();
+		}
+		Assert.Equal(80f, first.Flyup.transform.localPosition.y, 1);
+		Assert.False(first.gameObject.activeInHierarchy);
+
+		ServiceLocator.UIManager.ShowMiniFlyupText("-3", Color.red, root, Vector3.zero);
+		MiniFlyupTextBehavior second = root.GetComponentInChildren<MiniFlyupTextBehavior>();
+		Assert.Same(first, second);
+		Assert.Equal("-3", second.Text.text);
+	}
+
+	[Fact]
+	public void CountdownLabelShowsTheTimeLeftAndCallsBackAtTheEnd()
+	{
+		Engine.Reset();
+		SetServerTime(1000000);
+		TimerDisplay timer = new GameObject("Timer").AddComponent<TimerDisplay>();
+		timer.TimerLabel = timer.gameObject.AddComponent<UILabel>();
+		timer.PanicTime = 0;
+		bool done = false;
+		timer.OnCompleteCallback = () => done = true;
+		timer.Init(90);
+		Assert.Equal(ServiceLocator.time.SecondsToDhmsFormat(90), timer.TimerLabel.text);
+		timer.StartTimer();
+		SetServerTime(1000000 + 30500);
+		Engine.Step();
+		Assert.Equal(ServiceLocator.time.SecondsToDhmsFormat(59), timer.TimerLabel.text);
+		SetServerTime(1000000 + 92000);
+		Engine.Step();
+		Assert.True(done);
+	}
+
+	[Fact]
+	public void GemPriceIsTheAmountAtTheResourcesRateRoundedUp()
+	{
+		LoadTemplates();
+		Assert.Equal(2, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_premium", 11));
+		Assert.Equal(1, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 1));
+		Assert.Equal(0, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_premium", 0));
+	}
+
+	[Fact]
+	public void RushPriceIsForTheUpgradeThatEndsFirst()
+	{
+		LoadTemplates();
+		SetServerTime(1000000);
+		GameState.Map = new Map();
+		foreach (KeyValuePair<string, double> f in new Dictionary<string, double> { { "a", 1000 + 3600 }, { "b", 1000 + 600 }, { "c", 0 } })
+		{
+			EntityPersistentData data = new EntityPersistentData { EntityId = f.Key, EntityTemplateId = "e_resource_coin" };
+			data.Upgrade = new UpgradeData { UpgradeCompleteTime = f.Value };
+			GameState.Map.Fixtures[f.Key] = data;
+		}
+		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
+		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
+		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
+	}
+}
