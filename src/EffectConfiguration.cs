@@ -43,9 +43,8 @@ public class EffectConfiguration
         {
             if (componentData.ContainsKey(field.Name) && Util.isPrimitive(componentData[field.Name]))
             {
-                // The value is set as stored, so its runtime type must already match the field's
-                // type.
-                field.SetValue(this, componentData[field.Name]);
+                // The value is converted to the field's type (parsed numbers come as long or double).
+                field.SetValue(this, Convert.ChangeType(componentData[field.Name], field.FieldType));
             }
         }
     }

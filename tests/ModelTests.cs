@@ -49,6 +49,26 @@ public class ModelTests
 	}
 
 	[Fact]
+	public void GuildLevelCurveGivesAetherPerLevel()
+	{
+		SetUp();
+		GuildLevelCurveManager curve = new GuildLevelCurveManager();
+		curve.init();
+		Assert.Equal(1000, curve.GetAetherRequiredForLevel(2));
+		Assert.Empty(curve.GetRewardsForLevel(2));
+	}
+
+	[Fact]
+	public void ExperimentValuesOverrideDefaults()
+	{
+		SetUp();
+		ServiceLocator.Experiments.loadExperimentData(new Dictionary<string, object> { { "e_resource_coin", new Dictionary<string, object> { { "initial_value", 900L }, { "variant", 2L } } } });
+		Assert.Equal(900, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(2, ServiceLocator.Experiments.getVariant("e_resource_coin"));
+		Assert.Equal(7, ServiceLocator.Experiments.getIntValue("e_resource_food", "initial_value", 7));
+	}
+
+	[Fact]
 	public void TuningLookupsReadTheMasterTuning()
 	{
 		SetUp();
@@ -136,5 +156,50 @@ public class ModelTests
 		Assert.Equal("e_player_fighter_male", GameState.Player.Heroes[GameState.Player.InitialHero].EntityTemplateId);
 		Assert.Equal("e_hero_rogue_female", GameState.Player.Heroes[GameState.Player.SecondHero].EntityTemplateId);
 		Assert.Equal("e_building_house_agi_train_00", Util.ParseTarget("<SECONDARYHOMELV0>"));
+	}
+
+	[Fact]
+	public void EventAndEffectConfigsLoad()
+	{
+		SetUp();
+		EventComponent spring = Template<EventComponent>("e_event_spring");
+		Assert.Equal(2, spring.Actions[0].Multiplier);
+		Assert.Equal("e_loot_spring_top", spring.Rewards[0].LootTable);
+		Assert.True(ServiceLocator.EntityTemplates.IsEntityTemplateActive("e_event_spring"));
+		FxComponent fx = Template<FxComponent>("e_fx_hit");
+		Assert.Equal(40, fx.PrimaryEffect.OffsetY);
+		Assert.Equal(1.5, fx.PrimaryEffect.Scale);
+		Assert.False(fx.HasSecondaryEffect);
+	}
+
+	[Fact]
+	public void HeroStatsGivePowerAndTraitsGrowPerLevel()
+	{
+		SetUp();
+		GameState.Player.PickFTUEHero("e_player_fighter_male");
+		EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
+		Assert.Equal(7, Template<StatisticsComponent>("e_player_fighter_male").GetPower(hero));
+		Assert.Equal(16f, Template<TraitComponent>("e_trait_might").GetTraitValue(4));
+	}
+
+	[Fact]
+	public void HarvestAmountGrowsWithTimeUpToCapacity()
+	{
+		SetUp();
+		EntityPersistentData mine = new EntityPersistentData();
+		mine.Load(new Dictionary<string, object> { { "Harvest", new Dictionary<string, object> { { "LastHarvestTime", 1000000 - 125.0 } } } });
+		HarvestComponent harvest = Template<HarvestComponent>("e_building_coinmine_01");
+		Assert.Equal(62, harvest.GetCurrentHarvestValue(mine));
+		Assert.Equal(0.5, harvest.GetCurrentHarvestRate(mine));
+	}
+
+	[Fact]
+	public void GemConversionIsDiscountedUntilTheFirstPurchase()
+	{
+		SetUp();
+		ResourceComponent coin = Template<ResourceComponent>("e_resource_coin");
+		Assert.Equal(0.005, coin.getPremiumConversionRate());
+		GameState.Player.incrementCounter("e_resource_coin_purchased_discount");
+		Assert.Equal(0.01, coin.getPremiumConversionRate());
 	}
 }

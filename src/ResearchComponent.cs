@@ -1,0 +1,7 @@
+/// <summary>
+/// A research topic and how long (seconds) researching it takes.
+/// </summary>
+public class ResearchComponent : BaseComponent
+{
+	public int DurationSeconds;
+}
