@@ -18,6 +18,10 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ResourceCache = new ResourceCache();
 		ServiceLocator.SoundManager = new SoundManager();
 		ServiceLocator.UIManager = this.gameObject.AddComponent<UIManager>();
+		ServiceLocator.persistence = new PersistenceManager();
+		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
+		ServiceLocator.userIdManager = new UserIdentificationManager();
+		ServiceLocator.Stats = new StatsManager();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}
@@ -31,6 +35,7 @@ public class MainGame : MonoBehaviour
 	private void OnEnvironmentLoaded()
 	{
 		GameLog.info("Environment " + GameEnvironment.ENVIRONMENT + ", version " + GameConstants.APP_VERSION + ", server " + GameConstants.BASE_SERVER_URL);
+		LoginManager.Login();
 	}
 
 	private void Update()

@@ -21,6 +21,9 @@ public class ServiceLocator
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;
+	public static PersistenceManager persistence;
+	public static ExternalPersistence ExternalPersistence;
+	public static UserIdentificationManager userIdManager;
 
 	public static BaseScreenController currentScreen;
 
