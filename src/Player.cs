@@ -377,6 +377,23 @@ public class Player
 		get { return Math.Max(0, (int)(this.ShieldEndTime - ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0)); }
 	}
 
+	/// <summary>
+	/// A town feature shows once first play is done, or earlier when the player's flag of the
+	/// same name (e.g. "CanSeePVP") is set.
+	/// </summary>
+	private bool CanSee(string feature)
+	{
+		return this.HasCompletedFTUE || this.GetFlagValue(feature) > 0;
+	}
+
+	public bool CanSeeEvents { get { return this.CanSee("CanSeeEvents"); } }
+	public bool CanSeePVP { get { return this.CanSee("CanSeePVP"); } }
+	public bool CanSeeShop { get { return this.CanSee("CanSeeShop"); } }
+	public bool CanSeeFood { get { return this.CanSee("CanSeeFood"); } }
+	public bool CanSeePopulation { get { return this.CanSee("CanSeePopulation"); } }
+	public bool CanSeeSubmenu { get { return this.CanSee("CanSeeSubmenu"); } }
+	public bool CanSeeBuildersUpsell { get { return this.CanSee("CanSeeBuildersUpsell"); } }
+
 	public EntityPersistentData GetQuestByEntityTemplateId(string questId)
 	{
 		foreach (EntityPersistentData quest in this.Quests.Values)

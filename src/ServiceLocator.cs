@@ -17,6 +17,7 @@ public class ServiceLocator
 	public static GuildLevelCurveManager GuildLevelCurveManager;
 	public static GameTuningManager GameTuningManager;
 	public static ExperimentManager Experiments;
+	public static EventManager EventManager;
 	public static UIManager UIManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;

@@ -202,4 +202,18 @@ public class ModelTests
 		GameState.Player.incrementCounter("e_resource_coin_purchased_discount");
 		Assert.Equal(0.01, coin.getPremiumConversionRate());
 	}
+
+	[Fact]
+	public void CancellingAnUpgradeRefundsHalfItsCost()
+	{
+		SetUp();
+		ServiceLocator.EventManager = new EventManager();
+		UpgradeComponent upgrade = Template<UpgradeComponent>("e_building_house_str_train_00");
+		UpgradeData data = new UpgradeData { UpgradeCompleteTime = 1000060 };
+		upgrade.CancelUpgrade(data);
+		Assert.Equal(0, data.UpgradeCompleteTime);
+		Assert.Equal(512, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(105, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+		Assert.True(upgrade.Cancellable);
+	}
 }
