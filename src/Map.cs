@@ -75,6 +75,28 @@ public class Map
 	}
 
 	/// <summary>
+	/// The barracks: fixtures whose template makes units.
+	/// </summary>
+	public List<EntityPersistentData> WarColleges
+	{
+		get { return new List<EntityPersistentData>(this.Fixtures.Values).FindAll(fixture => Map.TemplateHas<PvpCraftingComponent>(fixture)); }
+	}
+
+	/// <summary>
+	/// The building the hero stays in to train, null when none.
+	/// </summary>
+	public EntityPersistentData GetTrainPointForHero(string entityId)
+	{
+		return new List<EntityPersistentData>(this.Fixtures.Values).Find(fixture => fixture.Storage != null && fixture.Storage.Residents != null && fixture.Storage.Residents.Contains(entityId));
+	}
+
+	private static bool TemplateHas<T>(EntityPersistentData fixture) where T : Component
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId, true);
+		return template != null && template.GetComponent<T>() != null;
+	}
+
+	/// <summary>
 	/// True when a fixture covers the tile: from its position over its template's size.
 	/// </summary>
 	public bool IsTileOccupied(int xPos, int yPos)

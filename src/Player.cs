@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -455,6 +456,58 @@ public class Player
 		{
 			this.SecondHero = hero.EntityId;
 		}
+	}
+
+	public bool IsHeroQuesting(string heroId)
+	{
+		foreach (EntityPersistentData quest in this.Quests.Values)
+		{
+			if (quest.Quest != null && quest.Quest.Heroes.Contains(heroId))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// True when a town building is recruiting the hero.
+	/// </summary>
+	public bool IsHeroRecruiting(string heroId)
+	{
+		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Recruitment != null && fixture.Recruitment.HeroResult != null && fixture.Recruitment.HeroResult.EntityId == heroId);
+	}
+
+	/// <summary>
+	/// True when the hero lies in a hospital bed of the town.
+	/// </summary>
+	public bool IsHeroInjured(string heroId)
+	{
+		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Hospital != null && fixture.Hospital.HospitalBeds.ContainsKey(heroId));
+	}
+
+	/// <summary>
+	/// An owned hero that is not questing, recruiting or injured.
+	/// </summary>
+	public bool IsHeroAvailable(string id)
+	{
+		return this.Heroes.ContainsKey(id) && !this.IsHeroQuesting(id) && !this.IsHeroRecruiting(id) && !this.IsHeroInjured(id);
+	}
+
+	/// <summary>
+	/// The power of all the player's heroes.
+	/// </summary>
+	public int GetDefensivePower()
+	{
+		return Util.CalculateTotalPower(this, GameState.Map);
+	}
+
+	/// <summary>
+	/// The power of the heroes set to defend.
+	/// </summary>
+	public int GetTotalDefendingHeroPower()
+	{
+		return Util.PowerOf(this.DefenseLeaders.Concat(this.DefenseTroops).Where(id => this.Heroes.ContainsKey(id)).Select(id => this.Heroes[id]));
 	}
 
 	public bool IsHeroDefending(string entityId)

@@ -225,8 +225,16 @@ public static class Util
 	/// </summary>
 	public static int CalculateTotalPower(Player player, Map map)
 	{
+		return Util.PowerOf(player.Heroes.Values);
+	}
+
+	/// <summary>
+	/// The summed power of heroes, by their templates' stats.
+	/// </summary>
+	public static int PowerOf(IEnumerable<EntityPersistentData> heroes)
+	{
 		double power = 0;
-		foreach (EntityPersistentData hero in player.Heroes.Values)
+		foreach (EntityPersistentData hero in heroes)
 		{
 			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(hero.EntityTemplateId, true);
 			StatisticsComponent stats = template == null ? null : template.GetComponent<StatisticsComponent>();

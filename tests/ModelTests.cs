@@ -216,4 +216,25 @@ public class ModelTests
 		Assert.Equal(105, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
 		Assert.True(upgrade.Cancellable);
 	}
+
+	[Fact]
+	public void HeroesOnAQuestOrInHospitalAreNotAvailable()
+	{
+		SetUp();
+		GameState.Player.loadFromServerData(new Dictionary<string, object> {
+			{ "Heroes", new List<object> { Hero("h1"), Hero("h2"), Hero("h3") } },
+			{ "Quests", new List<object> { new Dictionary<string, object> { { "InstanceId", "q1" }, { "Name", "e_quest_01" },
+				{ "PersistentData", new Dictionary<string, object> { { "Quest", new Dictionary<string, object> { { "StartTime", 5L }, { "Heroes", new List<object> { "h1" } } } } } } } } } });
+		GameState.Map = new Map();
+		GameState.Map.loadFromServerData(new Dictionary<string, object> { { "Fixtures", new List<object> { new Dictionary<string, object> { { "InstanceId", "b1" }, { "Name", "e_building_coinmine_01" },
+			{ "PersistentData", new Dictionary<string, object> { { "Hospital", new Dictionary<string, object> { { "HospitalBeds", new Dictionary<string, object> { { "h2", 10L } } } } } } } } } } });
+		Assert.False(GameState.Player.IsHeroAvailable("h1"));
+		Assert.False(GameState.Player.IsHeroAvailable("h2"));
+		Assert.True(GameState.Player.IsHeroAvailable("h3"));
+	}
+
+	private static Dictionary<string, object> Hero(string id)
+	{
+		return new Dictionary<string, object> { { "InstanceId", id }, { "Name", "e_player_fighter_male" }, { "PersistentData", new Dictionary<string, object> { { "Stats", new Dictionary<string, object> { { "XP", 60L } } } } } };
+	}
 }
