@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The saved state of one entity instance: its ids and one data object per saved component.
 /// Server format of an entity: { "InstanceId": id, "Name": template id, "PersistentData": {
-/// field name of this class (e.g. "Stats", "Fixture", "Upgrade"): that component's data } }.
+/// field name of this class (e.g. "Stats", "Fixture", "Upgrade"): that component's data } }, or
+/// flat: { "EntityId", "EntityTemplateId", and the component data beside them }.
 /// </summary>
 public class EntityPersistentData
 {
@@ -40,21 +41,22 @@ public class EntityPersistentData
 			return null;
 		}
 		EntityPersistentData entity = new EntityPersistentData();
-		entity.EntityId = data.SafeGetString("InstanceId");
-		entity.EntityTemplateId = data.SafeGetString("Name");
-		entity.Load(data.GetSubtree("PersistentData") ?? new Dictionary<string, object>());
+		entity.EntityId = data.SafeGetString("InstanceId") ?? data.SafeGetString("EntityId");
+		entity.EntityTemplateId = data.SafeGetString("Name") ?? data.SafeGetString("EntityTemplateId");
+		entity.Load(data.GetSubtree("PersistentData") ?? data);
 		return entity;
 	}
 
-	public static List<EntityPersistentData> ListFromServerData(List<object> data)
+	/// <summary>
+	/// Entities from a list of them, or from an object of entity id to entity.
+	/// </summary>
+	public static List<EntityPersistentData> ListFromServerData(object data)
 	{
 		List<EntityPersistentData> list = new List<EntityPersistentData>();
-		if (data != null)
+		IEnumerable<object> items = data is Dictionary<string, object> ? ((Dictionary<string, object>)data).Values : data as List<object>;
+		foreach (object item in items ?? new List<object>())
 		{
-			foreach (object item in data)
-			{
-				list.Add(EntityPersistentData.FromServerData(item as Dictionary<string, object>));
-			}
+			list.Add(EntityPersistentData.FromServerData(item as Dictionary<string, object>));
 		}
 		return list;
 	}

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A town's placed fixtures (GameState.Map), by entity id. loadFromServerData takes the "Map"
 /// object of the server's login answer: { "Fixtures": [ entity (see EntityPersistentData), with
-/// "Fixture": { "XPos", "YPos" } and any other component data ] }.
+/// "Fixture": { "XPos", "YPos" } and any other component data ] } (or { id: entity }).
 /// </summary>
 public class Map
 {
@@ -13,8 +13,7 @@ public class Map
 	public void loadFromServerData(Dictionary<string, object> mapData)
 	{
 		this.Fixtures = new Dictionary<string, EntityPersistentData>();
-		List<object> fixtures = mapData.ContainsKey("Fixtures") ? mapData["Fixtures"] as List<object> : null;
-		foreach (EntityPersistentData fixture in EntityPersistentData.ListFromServerData(fixtures))
+		foreach (EntityPersistentData fixture in EntityPersistentData.ListFromServerData(mapData.GetOrDefault("Fixtures", null)))
 		{
 			this.Fixtures[fixture.EntityId] = fixture;
 		}

@@ -13,7 +13,7 @@ using UnityEngine;
 ///   "DailyCounters": { name: int }; "SessionState": { name: string };
 ///   "EventResources": { event key: { resource: number } };
 ///   "AchievementsClaimed", "DefenseLeaders", "DefenseTroops": [ string ];
-///   "Inventory", "Heroes", "Quests": [ entity (see EntityPersistentData) ];
+///   "Inventory": [ entity (see EntityPersistentData) ]; "Heroes", "Quests": [ entity ] or { id: entity };
 ///   "DefenseHistory": [ battle result (see PvpBattleResult) ];
 ///   "PendingGrants": { decision id: [ grant (see Grant) ] } }.
 /// Missing keys leave the empty defaults.
@@ -119,7 +119,7 @@ public class Player
 	private static Dictionary<string, EntityPersistentData> EntitiesOf(Dictionary<string, object> data, string key)
 	{
 		Dictionary<string, EntityPersistentData> entities = new Dictionary<string, EntityPersistentData>();
-		foreach (EntityPersistentData entity in EntityPersistentData.ListFromServerData(Player.ListOf(data, key)))
+		foreach (EntityPersistentData entity in EntityPersistentData.ListFromServerData(data.GetOrDefault(key, null)))
 		{
 			entities[entity.EntityId] = entity;
 		}

@@ -11,6 +11,6 @@ public class ProcessingData : BaseComponentPersistentData
 	public override void LoadPersistentData(Dictionary<string, object> componentData, EntityPersistentData bag)
 	{
 		base.LoadPersistentData(componentData, bag);
-		this.Residents = EntityPersistentData.ListFromServerData(componentData.ContainsKey("Residents") ? componentData["Residents"] as List<object> : null);
+		this.Residents = EntityPersistentData.ListFromServerData(componentData.GetOrDefault("Residents", null));
 	}
 }

@@ -14,7 +14,7 @@ public class PvpCraftingData : BaseComponentPersistentData
 	{
 		base.LoadPersistentData(componentData, bag);
 		this.StoredUnits = new Dictionary<string, EntityPersistentData>();
-		foreach (EntityPersistentData unit in EntityPersistentData.ListFromServerData(componentData.ContainsKey("StoredUnits") ? componentData["StoredUnits"] as List<object> : null))
+		foreach (EntityPersistentData unit in EntityPersistentData.ListFromServerData(componentData.GetOrDefault("StoredUnits", null)))
 		{
 			this.StoredUnits[unit.EntityId] = unit;
 		}

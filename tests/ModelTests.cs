@@ -233,6 +233,23 @@ public class ModelTests
 		Assert.True(GameState.Player.IsHeroAvailable("h3"));
 	}
 
+	[Fact]
+	public void LoginStateLoadsFromIdKeyedFlatEntities()
+	{
+		SetUp();
+		Dictionary<string, object> reply = Json.Deserialize("{\"player\": {\"ScreenName\": \"Aldric\", \"Wallet\": {\"e_resource_coin\": 5200}, \"Counters\": {\"GuildhallLevel\": 4}, \"Heroes\": {\"h1\": {\"EntityId\": \"h1\", \"EntityTemplateId\": \"e_player_fighter_male\", \"Stats\": {\"XP\": 60}}}},"
+			+ " \"map\": {\"Fixtures\": {\"f1\": {\"EntityId\": \"f1\", \"EntityTemplateId\": \"e_building_house_str_train_00\", \"Fixture\": {\"XPos\": 3, \"YPos\": 4}}}}}") as Dictionary<string, object>;
+		GameState.Player.loadFromServerData(reply.GetSubtree("player"));
+		Map map = new Map();
+		map.loadFromServerData(reply.GetSubtree("map"));
+		Assert.Equal(5200, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(4, GameState.Player.GetCounterValue("GuildhallLevel"));
+		Assert.Equal(2, GameState.Player.Heroes["h1"].Stats.Level);
+		Assert.True(map.IsTileOccupied(4, 5));
+		Assert.False(map.IsTileOccupied(5, 5));
+		Assert.True(map.HasBuilding("e_building_house_str_train_base"));
+	}
+
 	private static Dictionary<string, object> Hero(string id)
 	{
 		return new Dictionary<string, object> { { "InstanceId", id }, { "Name", "e_player_fighter_male" }, { "PersistentData", new Dictionary<string, object> { { "Stats", new Dictionary<string, object> { { "XP", 60L } } } } } };
