@@ -22,6 +22,17 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
+		ServiceLocator.EntityTemplates = new EntityTemplateManager();
+		ServiceLocator.EntityTemplates.LoadFromResources();
+		ServiceLocator.Experiments = new ExperimentManager();
+		ServiceLocator.Experiments.loadExperimentData(null);
+		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
+		ServiceLocator.GrowthCurveManager.init();
+		ServiceLocator.GameTuningManager = new GameTuningManager();
+		ServiceLocator.GameTuningManager.init();
+		ServiceLocator.EventManager = new EventManager();
+		ServiceLocator.EventManager.Init();
+		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}
