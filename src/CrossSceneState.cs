@@ -1,9 +1,6 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// Values one scene leaves for the next (GameState.CrossSceneState), by name.
+/// State one scene leaves for the next (GameState.CrossSceneState); nothing is carried yet.
 /// </summary>
 public class CrossSceneState
 {
-	public Dictionary<string, object> Values = new Dictionary<string, object>();
 }

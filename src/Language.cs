@@ -9,7 +9,7 @@ public static class Language
 {
 	private static Dictionary<string, Dictionary<string, string>> sheets;
 
-	public static void Load(string json)
+	private static void Load(string json)
 	{
 		Language.sheets = new Dictionary<string, Dictionary<string, string>>();
 		Dictionary<string, object> data = Json.Deserialize(json) as Dictionary<string, object>;

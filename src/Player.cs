@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The signed-in player (GameState.Player). loadFromServerData takes the "Player" object of the
 /// server's login answer:
-/// { "AccountId", "ScreenName", "InitialHero", "SecondHero", "LastLTOOffered": strings;
+/// { "ScreenName", "InitialHero", "SecondHero", "LastLTOOffered": strings;
 ///   "InstallDate" (seconds), "LastLoginDate" (ms), "ShieldEndTime" (seconds): numbers;
 ///   "HasCompletedFTUE", "HasRegisteredForPVP": bools;
 ///   "Wallet", "Counters", "Flags", "History", "JobHistory", "LtoOfferHistory", "Tickers": { name: number };
@@ -20,7 +20,6 @@ using UnityEngine;
 /// </summary>
 public class Player
 {
-	public string AccountId;
 	public string ScreenName;
 	public string InitialHero;
 	public string SecondHero;
@@ -52,7 +51,6 @@ public class Player
 
 	public void loadFromServerData(Dictionary<string, object> playerData)
 	{
-		this.AccountId = playerData.SafeGetString("AccountId");
 		this.ScreenName = playerData.SafeGetString("ScreenName");
 		this.InitialHero = playerData.SafeGetString("InitialHero");
 		this.SecondHero = playerData.SafeGetString("SecondHero");
