@@ -23,7 +23,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
-		this.LoadGameData();
+		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}
@@ -31,7 +31,7 @@ public class MainGame : MonoBehaviour
 	/// <summary>
 	/// The entity templates and the tables read from them.
 	/// </summary>
-	private void LoadGameData()
+	public static void LoadGameData()
 	{
 		ServiceLocator.Experiments = new ExperimentManager();
 		ServiceLocator.Experiments.loadExperimentData(null);

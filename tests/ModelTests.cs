@@ -12,12 +12,7 @@ public class ModelTests
 		ServiceLocator.time.updateTimers();
 		ServiceLocator.time.serverAbsoluteTimeInMilliseconds = serverSeconds * 1000;
 		ServiceLocator.time.updateTimers();
-		ServiceLocator.Experiments = new ExperimentManager();
-		ServiceLocator.Experiments.loadExperimentData(null);
-		ServiceLocator.EntityTemplates = new EntityTemplateManager();
-		ServiceLocator.EntityTemplates.LoadFromResources();
-		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
-		ServiceLocator.GrowthCurveManager.init();
+		MainGame.LoadGameData();
 		GameState.Player = new Player();
 		GameState.Player.loadFromServerData(new Dictionary<string, object>());
 	}
@@ -72,8 +67,7 @@ public class ModelTests
 	public void TuningLookupsReadTheMasterTuning()
 	{
 		SetUp();
-		GameTuningManager tuning = new GameTuningManager();
-		tuning.init();
+		GameTuningManager tuning = ServiceLocator.GameTuningManager;
 		Assert.Equal(600, tuning.GetInjuryTimeBySeverity("minor"));
 		Assert.Equal(5000, tuning.GetStorageCapacity("e_building_coinvault_01"));
 		Assert.Equal(new List<int> { 10, 20, 40 }, tuning.FindOpponentCosts);
@@ -207,7 +201,6 @@ public class ModelTests
 	public void CancellingAnUpgradeRefundsHalfItsCost()
 	{
 		SetUp();
-		ServiceLocator.EventManager = new EventManager();
 		UpgradeComponent upgrade = Template<UpgradeComponent>("e_building_house_str_train_00");
 		UpgradeData data = new UpgradeData { UpgradeCompleteTime = 1000060 };
 		upgrade.CancelUpgrade(data);
