@@ -28,7 +28,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
-		this.LoadGameData();
+		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
 	}
@@ -36,7 +36,7 @@ public class MainGame : MonoBehaviour
 	/// <summary>
 	/// The entity templates and the tables read from them.
 	/// </summary>
-	private void LoadGameData()
+	public static void LoadGameData()
 	{
 		ServiceLocator.Experiments = new ExperimentManager();
 		ServiceLocator.Experiments.loadExperimentData(null);
@@ -46,6 +46,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.GrowthCurveManager.init();
 		ServiceLocator.GameTuningManager = new GameTuningManager();
 		ServiceLocator.GameTuningManager.init();
+		ServiceLocator.EventManager = new EventManager();
+		ServiceLocator.EventManager.Init();
 	}
 
 	private void Start()

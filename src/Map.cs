@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A town's placed fixtures (GameState.Map), by entity id. loadFromServerData takes the "Map"
 /// object of the server's login answer: { "Fixtures": [ entity (see EntityPersistentData), with
-/// "Fixture": { "XPos", "YPos" } and any other component data ] }.
+/// "Fixture": { "XPos", "YPos" } and any other component data ] } (or { id: entity }).
 /// </summary>
 public class Map
 {
@@ -13,8 +13,7 @@ public class Map
 	public void loadFromServerData(Dictionary<string, object> mapData)
 	{
 		this.Fixtures = new Dictionary<string, EntityPersistentData>();
-		List<object> fixtures = mapData.ContainsKey("Fixtures") ? mapData["Fixtures"] as List<object> : null;
-		foreach (EntityPersistentData fixture in EntityPersistentData.ListFromServerData(fixtures))
+		foreach (EntityPersistentData fixture in EntityPersistentData.ListFromServerData(mapData.GetOrDefault("Fixtures", null)))
 		{
 			this.Fixtures[fixture.EntityId] = fixture;
 		}
@@ -72,6 +71,28 @@ public class Map
 	public List<EntityPersistentData> DefenseBuildings
 	{
 		get { return new List<EntityPersistentData>(this.Fixtures.Values).FindAll(fixture => fixture.Defensive != null); }
+	}
+
+	/// <summary>
+	/// The barracks: fixtures whose template makes units.
+	/// </summary>
+	public List<EntityPersistentData> WarColleges
+	{
+		get { return new List<EntityPersistentData>(this.Fixtures.Values).FindAll(fixture => Map.TemplateHas<PvpCraftingComponent>(fixture)); }
+	}
+
+	/// <summary>
+	/// The building the hero stays in to train, null when none.
+	/// </summary>
+	public EntityPersistentData GetTrainPointForHero(string entityId)
+	{
+		return new List<EntityPersistentData>(this.Fixtures.Values).Find(fixture => fixture.Storage != null && fixture.Storage.Residents != null && fixture.Storage.Residents.Contains(entityId));
+	}
+
+	private static bool TemplateHas<T>(EntityPersistentData fixture) where T : Component
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId, true);
+		return template != null && template.GetComponent<T>() != null;
 	}
 
 	/// <summary>

@@ -1,25 +1,25 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The signed-in player (GameState.Player). loadFromServerData takes the "Player" object of the
 /// server's login answer:
-/// { "AccountId", "ScreenName", "InitialHero", "SecondHero", "LastLTOOffered": strings;
+/// { "ScreenName", "InitialHero", "SecondHero", "LastLTOOffered": strings;
 ///   "InstallDate" (seconds), "LastLoginDate" (ms), "ShieldEndTime" (seconds): numbers;
 ///   "HasCompletedFTUE", "HasRegisteredForPVP": bools;
 ///   "Wallet", "Counters", "Flags", "History", "JobHistory", "LtoOfferHistory", "Tickers": { name: number };
 ///   "DailyCounters": { name: int }; "SessionState": { name: string };
 ///   "EventResources": { event key: { resource: number } };
 ///   "AchievementsClaimed", "DefenseLeaders", "DefenseTroops": [ string ];
-///   "Inventory", "Heroes", "Quests": [ entity (see EntityPersistentData) ];
+///   "Inventory": [ entity (see EntityPersistentData) ]; "Heroes", "Quests": [ entity ] or { id: entity };
 ///   "DefenseHistory": [ battle result (see PvpBattleResult) ];
 ///   "PendingGrants": { decision id: [ grant (see Grant) ] } }.
 /// Missing keys leave the empty defaults.
 /// </summary>
 public class Player
 {
-	public string AccountId;
 	public string ScreenName;
 	public string InitialHero;
 	public string SecondHero;
@@ -51,7 +51,6 @@ public class Player
 
 	public void loadFromServerData(Dictionary<string, object> playerData)
 	{
-		this.AccountId = playerData.SafeGetString("AccountId");
 		this.ScreenName = playerData.SafeGetString("ScreenName");
 		this.InitialHero = playerData.SafeGetString("InitialHero");
 		this.SecondHero = playerData.SafeGetString("SecondHero");
@@ -118,7 +117,7 @@ public class Player
 	private static Dictionary<string, EntityPersistentData> EntitiesOf(Dictionary<string, object> data, string key)
 	{
 		Dictionary<string, EntityPersistentData> entities = new Dictionary<string, EntityPersistentData>();
-		foreach (EntityPersistentData entity in EntityPersistentData.ListFromServerData(Player.ListOf(data, key)))
+		foreach (EntityPersistentData entity in EntityPersistentData.ListFromServerData(data.GetOrDefault(key, null)))
 		{
 			entities[entity.EntityId] = entity;
 		}
@@ -377,6 +376,23 @@ public class Player
 		get { return Math.Max(0, (int)(this.ShieldEndTime - ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0)); }
 	}
 
+	/// <summary>
+	/// A town feature shows once first play is done, or earlier when the player's flag of the
+	/// same name (e.g. "CanSeePVP") is set.
+	/// </summary>
+	private bool CanSee(string feature)
+	{
+		return this.HasCompletedFTUE || this.GetFlagValue(feature) > 0;
+	}
+
+	public bool CanSeeEvents { get { return this.CanSee("CanSeeEvents"); } }
+	public bool CanSeePVP { get { return this.CanSee("CanSeePVP"); } }
+	public bool CanSeeShop { get { return this.CanSee("CanSeeShop"); } }
+	public bool CanSeeFood { get { return this.CanSee("CanSeeFood"); } }
+	public bool CanSeePopulation { get { return this.CanSee("CanSeePopulation"); } }
+	public bool CanSeeSubmenu { get { return this.CanSee("CanSeeSubmenu"); } }
+	public bool CanSeeBuildersUpsell { get { return this.CanSee("CanSeeBuildersUpsell"); } }
+
 	public EntityPersistentData GetQuestByEntityTemplateId(string questId)
 	{
 		foreach (EntityPersistentData quest in this.Quests.Values)
@@ -438,6 +454,58 @@ public class Player
 		{
 			this.SecondHero = hero.EntityId;
 		}
+	}
+
+	public bool IsHeroQuesting(string heroId)
+	{
+		foreach (EntityPersistentData quest in this.Quests.Values)
+		{
+			if (quest.Quest != null && quest.Quest.Heroes.Contains(heroId))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// True when a town building is recruiting the hero.
+	/// </summary>
+	public bool IsHeroRecruiting(string heroId)
+	{
+		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Recruitment != null && fixture.Recruitment.HeroResult != null && fixture.Recruitment.HeroResult.EntityId == heroId);
+	}
+
+	/// <summary>
+	/// True when the hero lies in a hospital bed of the town.
+	/// </summary>
+	public bool IsHeroInjured(string heroId)
+	{
+		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Hospital != null && fixture.Hospital.HospitalBeds.ContainsKey(heroId));
+	}
+
+	/// <summary>
+	/// An owned hero that is not questing, recruiting or injured.
+	/// </summary>
+	public bool IsHeroAvailable(string id)
+	{
+		return this.Heroes.ContainsKey(id) && !this.IsHeroQuesting(id) && !this.IsHeroRecruiting(id) && !this.IsHeroInjured(id);
+	}
+
+	/// <summary>
+	/// The power of all the player's heroes.
+	/// </summary>
+	public int GetDefensivePower()
+	{
+		return Util.CalculateTotalPower(this, GameState.Map);
+	}
+
+	/// <summary>
+	/// The power of the heroes set to defend.
+	/// </summary>
+	public int GetTotalDefendingHeroPower()
+	{
+		return Util.PowerOf(this.DefenseLeaders.Concat(this.DefenseTroops).Where(id => this.Heroes.ContainsKey(id)).Select(id => this.Heroes[id]));
 	}
 
 	public bool IsHeroDefending(string entityId)

@@ -12,12 +12,7 @@ public class ModelTests
 		ServiceLocator.time.updateTimers();
 		ServiceLocator.time.serverAbsoluteTimeInMilliseconds = serverSeconds * 1000;
 		ServiceLocator.time.updateTimers();
-		ServiceLocator.Experiments = new ExperimentManager();
-		ServiceLocator.Experiments.loadExperimentData(null);
-		ServiceLocator.EntityTemplates = new EntityTemplateManager();
-		ServiceLocator.EntityTemplates.LoadFromResources();
-		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
-		ServiceLocator.GrowthCurveManager.init();
+		MainGame.LoadGameData();
 		GameState.Player = new Player();
 		GameState.Player.loadFromServerData(new Dictionary<string, object>());
 	}
@@ -49,11 +44,30 @@ public class ModelTests
 	}
 
 	[Fact]
+	public void GuildLevelCurveGivesAetherPerLevel()
+	{
+		SetUp();
+		GuildLevelCurveManager curve = new GuildLevelCurveManager();
+		curve.init();
+		Assert.Equal(1000, curve.GetAetherRequiredForLevel(2));
+		Assert.Empty(curve.GetRewardsForLevel(2));
+	}
+
+	[Fact]
+	public void ExperimentValuesOverrideDefaults()
+	{
+		SetUp();
+		ServiceLocator.Experiments.loadExperimentData(new Dictionary<string, object> { { "e_resource_coin", new Dictionary<string, object> { { "initial_value", 900L }, { "variant", 2L } } } });
+		Assert.Equal(900, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(2, ServiceLocator.Experiments.getVariant("e_resource_coin"));
+		Assert.Equal(7, ServiceLocator.Experiments.getIntValue("e_resource_food", "initial_value", 7));
+	}
+
+	[Fact]
 	public void TuningLookupsReadTheMasterTuning()
 	{
 		SetUp();
-		GameTuningManager tuning = new GameTuningManager();
-		tuning.init();
+		GameTuningManager tuning = ServiceLocator.GameTuningManager;
 		Assert.Equal(600, tuning.GetInjuryTimeBySeverity("minor"));
 		Assert.Equal(5000, tuning.GetStorageCapacity("e_building_coinvault_01"));
 		Assert.Equal(new List<int> { 10, 20, 40 }, tuning.FindOpponentCosts);
@@ -136,5 +150,101 @@ public class ModelTests
 		Assert.Equal("e_player_fighter_male", GameState.Player.Heroes[GameState.Player.InitialHero].EntityTemplateId);
 		Assert.Equal("e_hero_rogue_female", GameState.Player.Heroes[GameState.Player.SecondHero].EntityTemplateId);
 		Assert.Equal("e_building_house_agi_train_00", Util.ParseTarget("<SECONDARYHOMELV0>"));
+	}
+
+	[Fact]
+	public void EventAndEffectConfigsLoad()
+	{
+		SetUp();
+		EventComponent spring = Template<EventComponent>("e_event_spring");
+		Assert.Equal(2, spring.Actions[0].Multiplier);
+		Assert.Equal("e_loot_spring_top", spring.Rewards[0].LootTable);
+		Assert.True(ServiceLocator.EntityTemplates.IsEntityTemplateActive("e_event_spring"));
+		FxComponent fx = Template<FxComponent>("e_fx_hit");
+		Assert.Equal(40, fx.PrimaryEffect.OffsetY);
+		Assert.Equal(1.5, fx.PrimaryEffect.Scale);
+		Assert.False(fx.HasSecondaryEffect);
+	}
+
+	[Fact]
+	public void HeroStatsGivePowerAndTraitsGrowPerLevel()
+	{
+		SetUp();
+		GameState.Player.PickFTUEHero("e_player_fighter_male");
+		EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
+		Assert.Equal(7, Template<StatisticsComponent>("e_player_fighter_male").GetPower(hero));
+		Assert.Equal(16f, Template<TraitComponent>("e_trait_might").GetTraitValue(4));
+	}
+
+	[Fact]
+	public void HarvestAmountGrowsWithTimeUpToCapacity()
+	{
+		SetUp();
+		EntityPersistentData mine = new EntityPersistentData();
+		mine.Load(new Dictionary<string, object> { { "Harvest", new Dictionary<string, object> { { "LastHarvestTime", 1000000 - 125.0 } } } });
+		HarvestComponent harvest = Template<HarvestComponent>("e_building_coinmine_01");
+		Assert.Equal(62, harvest.GetCurrentHarvestValue(mine));
+		Assert.Equal(0.5, harvest.GetCurrentHarvestRate(mine));
+	}
+
+	[Fact]
+	public void GemConversionIsDiscountedUntilTheFirstPurchase()
+	{
+		SetUp();
+		ResourceComponent coin = Template<ResourceComponent>("e_resource_coin");
+		Assert.Equal(0.005, coin.getPremiumConversionRate());
+		GameState.Player.incrementCounter("e_resource_coin_purchased_discount");
+		Assert.Equal(0.01, coin.getPremiumConversionRate());
+	}
+
+	[Fact]
+	public void CancellingAnUpgradeRefundsHalfItsCost()
+	{
+		SetUp();
+		UpgradeComponent upgrade = Template<UpgradeComponent>("e_building_house_str_train_00");
+		UpgradeData data = new UpgradeData { UpgradeCompleteTime = 1000060 };
+		upgrade.CancelUpgrade(data);
+		Assert.Equal(0, data.UpgradeCompleteTime);
+		Assert.Equal(512, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(105, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+		Assert.True(upgrade.Cancellable);
+	}
+
+	[Fact]
+	public void HeroesOnAQuestOrInHospitalAreNotAvailable()
+	{
+		SetUp();
+		GameState.Player.loadFromServerData(new Dictionary<string, object> {
+			{ "Heroes", new List<object> { Hero("h1"), Hero("h2"), Hero("h3") } },
+			{ "Quests", new List<object> { new Dictionary<string, object> { { "InstanceId", "q1" }, { "Name", "e_quest_01" },
+				{ "PersistentData", new Dictionary<string, object> { { "Quest", new Dictionary<string, object> { { "StartTime", 5L }, { "Heroes", new List<object> { "h1" } } } } } } } } } });
+		GameState.Map = new Map();
+		GameState.Map.loadFromServerData(new Dictionary<string, object> { { "Fixtures", new List<object> { new Dictionary<string, object> { { "InstanceId", "b1" }, { "Name", "e_building_coinmine_01" },
+			{ "PersistentData", new Dictionary<string, object> { { "Hospital", new Dictionary<string, object> { { "HospitalBeds", new Dictionary<string, object> { { "h2", 10L } } } } } } } } } } });
+		Assert.False(GameState.Player.IsHeroAvailable("h1"));
+		Assert.False(GameState.Player.IsHeroAvailable("h2"));
+		Assert.True(GameState.Player.IsHeroAvailable("h3"));
+	}
+
+	[Fact]
+	public void LoginStateLoadsFromIdKeyedFlatEntities()
+	{
+		SetUp();
+		Dictionary<string, object> reply = Json.Deserialize("{\"player\": {\"ScreenName\": \"Aldric\", \"Wallet\": {\"e_resource_coin\": 5200}, \"Counters\": {\"GuildhallLevel\": 4}, \"Heroes\": {\"h1\": {\"EntityId\": \"h1\", \"EntityTemplateId\": \"e_player_fighter_male\", \"Stats\": {\"XP\": 60}}}},"
+			+ " \"map\": {\"Fixtures\": {\"f1\": {\"EntityId\": \"f1\", \"EntityTemplateId\": \"e_building_house_str_train_00\", \"Fixture\": {\"XPos\": 3, \"YPos\": 4}}}}}") as Dictionary<string, object>;
+		GameState.Player.loadFromServerData(reply.GetSubtree("player"));
+		Map map = new Map();
+		map.loadFromServerData(reply.GetSubtree("map"));
+		Assert.Equal(5200, GameState.Player.GetResourceValue("e_resource_coin"));
+		Assert.Equal(4, GameState.Player.GetCounterValue("GuildhallLevel"));
+		Assert.Equal(2, GameState.Player.Heroes["h1"].Stats.Level);
+		Assert.True(map.IsTileOccupied(4, 5));
+		Assert.False(map.IsTileOccupied(5, 5));
+		Assert.True(map.HasBuilding("e_building_house_str_train_base"));
+	}
+
+	private static Dictionary<string, object> Hero(string id)
+	{
+		return new Dictionary<string, object> { { "InstanceId", id }, { "Name", "e_player_fighter_male" }, { "PersistentData", new Dictionary<string, object> { { "Stats", new Dictionary<string, object> { { "XP", 60L } } } } } };
 	}
 }

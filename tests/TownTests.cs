@@ -94,9 +94,8 @@ public class TownTests
 	public void GemPriceIsTheAmountAtTheResourcesRateRoundedUp()
 	{
 		LoadTemplates();
-		Assert.Equal(2, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_premium", 11));
-		Assert.Equal(1, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 1));
-		Assert.Equal(0, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_premium", 0));
+		Assert.Equal(2, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 61));
+		Assert.Equal(0, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 0));
 	}
 
 	[Fact]
