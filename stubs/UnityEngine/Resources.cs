@@ -12,8 +12,23 @@ namespace UnityEngine
 	//   TextAsset:  <path>.txt (or .json .bytes .csv .xml), matched case-insensitively;
 	//   GameObject: a prefab named in prefabs.txt, one "PrefabName: ComponentType1, ComponentType2" a line
 	//               ('#' starts a comment; the name may be a full path or a last path segment).
+	//               "PrefabName > Child/Path: Type, ... -> Method" puts components on a child (made
+	//               if the root's fields didn't make it), and "-> Method" wires the child's click, as
+	//               the editor wires a button: OnClick on it sends Method to the prefab's root.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
 	//   Texture/Texture2D/Sprite/AudioClip/Material/Shader: a blank placeholder named after the path.
+	/// <summary>A button click wired in the editor: OnClick sends Method to the prefab's root.</summary>
+	public class ClickRelay : MonoBehaviour
+	{
+		public string Method;
+		[NonSerialized] public GameObject Target;
+
+		void OnClick()
+		{
+			this.Target.SendMessage(this.Method);
+		}
+	}
+
 	public static class Resources
 	{
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml" };
@@ -95,13 +110,43 @@ namespace UnityEngine
 			if (key == null) return null;
 			if (prefabCache.TryGetValue(key, out var cached) && cached) return cached;
 			var go = new GameObject(LastSegment(key), false);
-			foreach (var typeName in list[key])
+			AddListed(go, go, key, list[key]);
+			foreach (var child in list.Keys.Where(k => k.StartsWith(key + " > ")))
 			{
-				var t = FindType(typeName);
-				if (t == null) Debug.LogWarning("prefabs.txt: prefab '" + key + "' names unknown component type '" + typeName + "'");
-				else go.Add(t, 0);
+				Transform t = go.transform;
+				foreach (var part in child.Substring(key.Length + 3).Split('/'))
+				{
+					Transform next = t.Find(part);
+					if (next == null)
+					{
+						next = new GameObject(part, false).transform;
+						next.SetParent(t, false);
+					}
+					t = next;
+				}
+				AddListed(go, t.gameObject, child, list[child]);
 			}
 			return prefabCache[key] = go;
+		}
+
+		static void AddListed(GameObject root, GameObject go, string key, string[] typeNames)
+		{
+			foreach (var entry in typeNames)
+			{
+				string typeName = entry;
+				int arrow = entry.IndexOf("->");
+				if (arrow >= 0)
+				{
+					go.Add(typeof(ClickRelay), 0);
+					go.GetComponent<ClickRelay>().Method = entry.Substring(arrow + 2).Trim();
+					go.GetComponent<ClickRelay>().Target = root;
+					typeName = entry.Substring(0, arrow).Trim();
+					if (typeName.Length == 0) continue;
+				}
+				var t = FindType(typeName);
+				if (t == null) Debug.LogWarning("prefabs.txt: prefab '" + key + "' names unknown component type '" + typeName + "'");
+				else if (go.GetComponent(t) == null) go.Add(t, 0);
+			}
 		}
 
 		static Dictionary<string, string[]> PrefabList()
