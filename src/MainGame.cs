@@ -69,9 +69,11 @@ public class MainGame : MonoBehaviour
 	{
 		if (this.town == null)
 		{
-			this.town = NGUITools.AddChild(ServiceLocator.GameboardUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME)).GetComponent<MapScene>();
+			this.town = ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME).GetComponent<MapScene>();
+			ServiceLocator.GameboardUIRoot.AddChild(this.town.gameObject);
 			ServiceLocator.SceneManager.AddScene(MapScene.NAME, this.town);
-			this.townHud = NGUITools.AddChild(ServiceLocator.HUDUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB));
+			this.townHud = ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB);
+			ServiceLocator.HUDUIRoot.AddChild(this.townHud);
 		}
 		ServiceLocator.SceneManager.ShowScene(MapScene.NAME);
 		this.townHud.GetComponent<HUDSubmenu>().Refresh();
