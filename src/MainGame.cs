@@ -26,6 +26,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
+		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		MainGame.LoadGameData();

@@ -26,6 +26,7 @@ public class ServiceLocator
 	public static PersistenceManager persistence;
 	public static ExternalPersistence ExternalPersistence;
 	public static UserIdentificationManager userIdManager;
+	public static PlatformGamingNetworkManager PlatformGamingNetworkManager;
 
 	public static BaseScreenController currentScreen;
 
