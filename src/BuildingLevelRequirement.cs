@@ -6,14 +6,19 @@ using UnityEngine;
 public class BuildingLevelRequirement : Requirement
 {
 	/// <summary>
-	/// ExtraData must contain "BuildingID", or the indexer throws. A missing fixture or missing
-	/// upgrade data counts as level 0, so the full required level is returned.
+	/// A given "BuildingLevel" is used directly, as in Check; otherwise ExtraData must contain
+	/// "BuildingID". A missing fixture or missing upgrade data counts as level 0, so the full
+	/// required level is returned.
 	/// </summary>
 	public static double Delta(Requirement req, Dictionary<string, object> ExtraData)
 	{
 		double playerVal = 0;
 		double deltaVal = req.Value;
 
+		if (ExtraData.ContainsKey("BuildingLevel"))
+		{
+			return deltaVal - Convert.ToDouble(ExtraData["BuildingLevel"]);
+		}
 		if (!GameState.Map.Fixtures.ContainsKey(ExtraData["BuildingID"].ToString()))
 		{
 			return deltaVal - playerVal;

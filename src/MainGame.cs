@@ -43,6 +43,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.GameTuningManager.init();
 		ServiceLocator.EventManager = new EventManager();
 		ServiceLocator.EventManager.Init();
+		ServiceLocator.AchievementManager = new AchievementManager();
+		ServiceLocator.GearManager = new GearManager();
 	}
 
 	private void Start()

@@ -18,6 +18,8 @@ public class ServiceLocator
 	public static GameTuningManager GameTuningManager;
 	public static ExperimentManager Experiments;
 	public static EventManager EventManager;
+	public static AchievementManager AchievementManager;
+	public static GearManager GearManager;
 	public static UIManager UIManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;

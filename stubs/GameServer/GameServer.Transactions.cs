@@ -259,8 +259,10 @@ namespace GameServerStandIn
 
 		private JsonObject StoreHero(JsonObject account, JsonObject args)
 		{
-			JsonObject hero = Hero(account, Str(args, "entityId"));
+			// entityId is the storage building, residentId the hero moved into it.
+			JsonObject hero = Hero(account, Str(args, "residentId"));
 			if (hero == null) { return Error("No such hero"); }
+			if (Obj(Map(account), "Fixtures")[Str(args, "entityId")] is JsonObject building) { Arr(Obj(building, "Storage"), "Residents").Add(Str(args, "residentId")); }
 			JsonObject stats = Obj(hero, "Stats");
 			stats["StorageTimestamp"] = Now / 1000;
 			stats["StoredFrom"] = Str(args, "sourceBuilding");

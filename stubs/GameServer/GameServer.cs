@@ -83,10 +83,17 @@ namespace GameServerStandIn
 				body = Error(ex.Message).ToJsonString();
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			ctx.Response.ContentType = "application/json; charset=utf-8";
-			ctx.Response.ContentLength64 = bytes.Length;
-			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			ctx.Response.Close();
+			try
+			{
+				ctx.Response.ContentType = "application/json; charset=utf-8";
+				ctx.Response.ContentLength64 = bytes.Length;
+				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				ctx.Response.Close();
+			}
+			catch (Exception)
+			{
+				// Stopped while answering: the client is gone with the listener.
+			}
 		}
 
 		private static byte[] ReadAll(Stream s)
