@@ -25,7 +25,7 @@ public class RequirementTests
 	}
 
 	[Fact]
-	public void PlayerStateRequirementsCheckMeasureAndDescribe()
+	public void PlayerStateRequirementsCheckMeasureDescribeAndSpend()
 	{
 		SetUp();
 		Player player = GameState.Player;
@@ -66,12 +66,7 @@ public class RequirementTests
 		Assert.True(monday.Check());
 		Assert.Equal(-(46 * 60 + 40), monday.Delta());
 		Assert.False(Req("DayOfWeekRequirement", "Monday", ">=", 14).Check());
-	}
 
-	[Fact]
-	public void ResourceCostIsCheckedDescribedAndSpent()
-	{
-		SetUp();
 		Requirement cost = Req("ConsumeResourceRequirement", "e_resource_coin", ">=", 200);
 		Assert.True(cost.Check());
 		Assert.Equal(-300, cost.Delta());
