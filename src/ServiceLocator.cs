@@ -21,6 +21,7 @@ public class ServiceLocator
 	public static AchievementManager AchievementManager;
 	public static GearManager GearManager;
 	public static UIManager UIManager;
+	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;
