@@ -9,4 +9,10 @@ public class AssetComponent : BaseComponent
 	public string Promo;
 	public string Rig;
 	public AssetFixtureStates FixtureStates;
+	public FixtureBone[] Bones;
+
+	public FixtureBone GetFixtureBone(string name)
+	{
+		return this.Bones == null ? null : System.Array.Find(this.Bones, bone => bone.Name == name);
+	}
 }

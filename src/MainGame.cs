@@ -51,6 +51,9 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.EventManager.Init();
 		ServiceLocator.AchievementManager = new AchievementManager();
 		ServiceLocator.GearManager = new GearManager();
+		ServiceLocator.Rewards = new Rewards();
+		ServiceLocator.UIHookManager = new UIHookManager();
+		ServiceLocator.RecordingManager = new RecordingManager();
 	}
 
 	private void Start()

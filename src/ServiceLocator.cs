@@ -20,6 +20,9 @@ public class ServiceLocator
 	public static EventManager EventManager;
 	public static AchievementManager AchievementManager;
 	public static GearManager GearManager;
+	public static Rewards Rewards;
+	public static UIHookManager UIHookManager;
+	public static RecordingManager RecordingManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static ResourceCache ResourceCache;
