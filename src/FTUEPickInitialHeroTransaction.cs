@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Gives the player the starting hero picked in the tutorial; the caller has added it locally.
+/// Gives the player the starting hero picked in the tutorial, with the name given to it; the
+/// caller has added it locally.
 /// </summary>
 public class FTUEPickInitialHeroTransaction : BaseTransaction
 {
@@ -10,6 +11,10 @@ public class FTUEPickInitialHeroTransaction : BaseTransaction
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		data["EntityId"] = hero.EntityId;
 		data["EntityTemplateId"] = hero.EntityTemplateId;
+		if (hero.Stats != null && !string.IsNullOrEmpty(hero.Stats.CustomName))
+		{
+			data["Stats"] = new Dictionary<string, object> { { "CustomName", hero.Stats.CustomName } };
+		}
 		this.Args["hero"] = data;
 	}
 }

@@ -28,6 +28,10 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
+		ServiceLocator.HeroManager = new HeroManager();
+		ServiceLocator.QuestManager = new QuestManager();
+		ServiceLocator.RecruitmentManager = new RecruitmentManager();
+		ServiceLocator.HospitalManager = new HospitalManager();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
@@ -69,9 +73,9 @@ public class MainGame : MonoBehaviour
 	{
 		if (this.town == null)
 		{
-			this.town = NGUITools.AddChild(ServiceLocator.GameboardUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME)).GetComponent<MapScene>();
+			this.town = NGUITools.AddChild(ServiceLocator.GameboardUIRoot, ServiceLocator.ResourceCache.FetchPrefab(MapScene.NAME)).GetComponent<MapScene>();
 			ServiceLocator.SceneManager.AddScene(MapScene.NAME, this.town);
-			this.townHud = NGUITools.AddChild(ServiceLocator.HUDUIRoot, ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB));
+			this.townHud = NGUITools.AddChild(ServiceLocator.HUDUIRoot, ServiceLocator.ResourceCache.FetchPrefab(TOWN_HUD_PREFAB));
 		}
 		ServiceLocator.SceneManager.ShowScene(MapScene.NAME);
 		this.townHud.GetComponent<HUDSubmenu>().Refresh();

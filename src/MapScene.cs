@@ -12,6 +12,14 @@ public class MapScene : BaseScene
 
 	public override bool HUDEnabled { get { return true; } }
 
+	/// <summary>
+	/// Shakes the map by value units for duration seconds.
+	/// </summary>
+	public void ShakeCamera(float value, float duration)
+	{
+		iTween.ShakePosition(this.gameObject, iTween.Hash("amount", new Vector3(value, value, 0f), "time", duration));
+	}
+
 	public override void OnSceneIsAboutToBeShown()
 	{
 		this.RefreshAllInteractions();

@@ -20,7 +20,7 @@ public class MultiObjectPool
 		{
 			return;
 		}
-		GameObject prototype = ServiceLocator.ResourceCache.FetchPrefabFromDisk(prefabPath);
+		GameObject prototype = ServiceLocator.ResourceCache.FetchPrefab(prefabPath);
 		if (prototype == null)
 		{
 			GameLog.error("No prefab " + prefabPath + " to pool");

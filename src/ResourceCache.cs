@@ -11,12 +11,31 @@ public class ResourceCache
 	private readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 	private readonly Dictionary<string, int> liveCounts = new Dictionary<string, int>();
 
+	/// <summary>
+	/// A new instance of the named prefab (null when there is none).
+	/// </summary>
 	public GameObject FetchPrefabFromDisk(string name)
+	{
+		GameObject prefab = FetchPrefab(name);
+		if (prefab == null)
+		{
+			return null;
+		}
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		go.name = prefab.name;
+		return go;
+	}
+
+	/// <summary>
+	/// The named prefab itself, to copy from.
+	/// </summary>
+	public GameObject FetchPrefab(string name)
 	{
 		GameObject prefab;
 		if (!prefabs.TryGetValue(name, out prefab) || prefab == null)
 		{
-			prefab = Resources.Load<GameObject>(name);
+			// "bundle:asset" names an asset of a bundle; the bundles' assets are all in Resources.
+			prefab = Resources.Load<GameObject>(name.Substring(name.LastIndexOf(':') + 1));
 			if (prefab != null)
 			{
 				prefabs[name] = prefab;
@@ -31,7 +50,7 @@ public class ResourceCache
 	/// </summary>
 	public void Create(string name, GameObject parent, Action<GameObject> callback)
 	{
-		GameObject prefab = string.IsNullOrEmpty(name) ? null : FetchPrefabFromDisk(name);
+		GameObject prefab = string.IsNullOrEmpty(name) ? null : FetchPrefab(name);
 		GameObject go = null;
 		if (prefab != null && parent != null)
 		{

@@ -20,6 +20,10 @@ public class ServiceLocator
 	public static EventManager EventManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
+	public static HeroManager HeroManager;
+	public static QuestManager QuestManager;
+	public static RecruitmentManager RecruitmentManager;
+	public static HospitalManager HospitalManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;

@@ -306,7 +306,7 @@ public class UIManager : MonoBehaviour
 
 	private GameObject CreateUIObject(string prefabName, GameObject parent)
 	{
-		GameObject prefab = ServiceLocator.ResourceCache.FetchPrefabFromDisk(prefabName);
+		GameObject prefab = ServiceLocator.ResourceCache.FetchPrefab(prefabName);
 		return prefab != null ? NGUITools.AddChild(parent, prefab) : null;
 	}
 }

@@ -22,7 +22,7 @@ public class WaitingScreen : MonoBehaviour
 	{
 		if (current == null)
 		{
-			GameObject prefab = ServiceLocator.ResourceCache.FetchPrefabFromDisk(PREFAB);
+			GameObject prefab = ServiceLocator.ResourceCache.FetchPrefab(PREFAB);
 			current = NGUITools.AddChild(ServiceLocator.HUDUIRoot, prefab).GetComponent<WaitingScreen>();
 		}
 		current.Message.text = message;

@@ -272,7 +272,7 @@ namespace GameServerStandIn
 			JsonObject hero = args["hero"] as JsonObject;
 			if (hero == null || Str(hero, "EntityId") == null) { return Error("No hero"); }
 			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
-			Player(account)["InitialHero"] = Str(hero, "EntityTemplateId");
+			Player(account)["InitialHero"] = Str(hero, "EntityId");
 			return Ok(new JsonObject());
 		}
 

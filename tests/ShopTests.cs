@@ -1,0 +1,58 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class ShopTests
+{
+	[Fact]
+	public void HeroListShowsThePlayersHeroes()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			YourHeroesPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<YourHeroesPopup>("YourHeroesPopup", true);
+			popup.Init();
+			Engine.Step();
+			HeroPanel panel = Assert.Single(popup.ScrollPanel.GetComponentsInChildren<HeroPanel>());
+			Assert.Equal("h1", panel.heroEntityId);
+			Assert.Equal("Bard", panel.NameLabel.text);
+			Assert.Equal("Level 1 Bard", panel.LevelLabel.text);
+			HeroChiclet chiclet = panel.GetComponentInChildren<HeroChiclet>();
+			Assert.Equal("Lv 1", chiclet.BannerLabel.text);
+			Assert.True(chiclet.BlueBanner.activeSelf);
+			Assert.Equal("hero_chiclet_base", chiclet.Base.spriteName);
+		}
+	}
+
+	[Fact]
+	public void FirstPlayHeroIsPickedNamedAndKeptByTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u3", "t-corwin");
+			FTUEHeroSelectPopup picker = ServiceLocator.UIManager.OpenPopupImmediate<FTUEHeroSelectPopup>("FtueHeroSelectNewPopup", true);
+			picker.StartSequence();
+			picker.PickFighterMale();
+			EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
+			Assert.Equal("e_player_fighter_male", hero.EntityTemplateId);
+
+			FTUENameHeroPopup naming = ServiceLocator.UIManager.OpenPopupImmediate<FTUENameHeroPopup>("FtueNameHeroPopup", true);
+			naming.LabelIcons = new[] { new GameObject("Label").AddComponent<UISprite>() };
+			naming.StarSprites = new[] { new GameObject("Star1"), new GameObject("Star2") };
+			naming.Setup(hero);
+			Assert.False(string.IsNullOrEmpty(naming.NameField.value));
+			naming.NameField.value = "Edda Vane";
+			naming.OnSubmitName();
+			naming.CommitHeroSelect();
+			Assert.Equal(1, GameState.Player.GetCounterValue("HouseOfStrengthUnlocked"));
+			GameServerFixture.StepUntil(() => naming == null);
+			Engine.Step();
+
+			f.StartAs("u3", "t-corwin");
+			EntityPersistentData kept = GameState.Player.Heroes[hero.EntityId];
+			Assert.Equal("Edda Vane", kept.Stats.CustomName);
+			Assert.Equal(hero.EntityId, GameState.Player.InitialHero);
+		}
+	}
+}
