@@ -32,6 +32,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.QuestManager = new QuestManager();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
+		ServiceLocator.ShopManager = new ShopManager();
+		ServiceLocator.IAP = new IAPManager();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();

@@ -24,6 +24,8 @@ public class ServiceLocator
 	public static QuestManager QuestManager;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
+	public static ShopManager ShopManager;
+	public static IAPManager IAP;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;

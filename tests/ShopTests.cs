@@ -55,4 +55,36 @@ public class ShopTests
 			Assert.Equal(hero.EntityId, GameState.Player.InitialHero);
 		}
 	}
+
+	[Fact]
+	public void SoftCurrencyPurchaseGoesThroughTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			IPurchaseResult result = null;
+			ServiceLocator.ShopManager.PurchaseItem("e_shop_builder", r => result = r);
+			Assert.Equal(4900, GameState.Player.GetResourceValue("e_resource_coin"));
+			GameServerFixture.StepUntil(() => result != null);
+			Assert.True(result.Successful);
+			Assert.Equal(1, GameState.Player.GetCounterValue("purchased_e_shop_builder"));
+			Assert.Equal(4900, GameState.Player.GetResourceValue("e_resource_coin"));
+		}
+	}
+
+	[Fact]
+	public void StorePurchaseUnpaidFailsAndGrantsNothing()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			InAppPurchaseComponent pack = Assert.Single(ServiceLocator.IAP.GetAvailablePurchases());
+			int gems = GameState.Player.GetResourceValue("e_resource_premium");
+			IPurchaseResult result = null;
+			ServiceLocator.IAP.BeginPurchase(pack, "shop", "gems", r => result = r);
+			Assert.False(result.Successful);
+			Assert.True(result.Cancelled);
+			Assert.Equal(gems, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
 }

@@ -55,6 +55,7 @@ namespace GameServerStandIn
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
+				["PurchaseItemTransaction"] = Purchase,
 				["RebindPlatformIdTransaction"] = (a, x) => { a["AuthToken"] = Guid.NewGuid().ToString("N"); return Ok(new JsonObject { ["AuthToken"] = Str(a, "AuthToken"), ["UserId"] = Str(a, "UserId") }); },
 				["ViewUserTransaction"] = ViewUser,
 
@@ -274,6 +275,18 @@ namespace GameServerStandIn
 			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
 			Player(account)["InitialHero"] = Str(hero, "EntityId");
 			return Ok(new JsonObject());
+		}
+
+		private JsonObject Purchase(JsonObject account, JsonObject args)
+		{
+			JsonObject cost = args["cost"] as JsonObject ?? new JsonObject();
+			foreach (var price in cost)
+			{
+				if (Resource(account, price.Key) < ToNum(price.Value)) { return Error("Not enough " + price.Key); }
+			}
+			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
+			Count(account, "purchased_" + Str(args, "entityId"), 1);
+			return Sync(account);
 		}
 
 		private JsonObject ViewUser(JsonObject account, JsonObject args)

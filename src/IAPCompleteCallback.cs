@@ -1,0 +1,4 @@
+/// <summary>
+/// A store purchase ended.
+/// </summary>
+public delegate void IAPCompleteCallback(IPurchaseResult result);

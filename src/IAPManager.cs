@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using Soomla.Store;
+using UnityEngine;
+
+/// <summary>
+/// The real-money packs (templates tagged "iap") and their purchase through the platform's store:
+/// only a purchase the store reports paid grants the pack's premium currency. Found as
+/// ServiceLocator.IAP.
+/// </summary>
+public class IAPManager
+{
+	private InAppPurchaseComponent pending;
+	private IAPCompleteCallback pendingCallback;
+
+	public IAPManager()
+	{
+		StoreEvents.OnMarketPurchase = this.OnPaid;
+		StoreEvents.OnMarketPurchaseCancelled = sku => this.Finish(sku, false);
+	}
+
+	public List<InAppPurchaseComponent> GetAvailablePurchases()
+	{
+		List<InAppPurchaseComponent> packs = new List<InAppPurchaseComponent>();
+		foreach (GameObject template in ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("iap"))
+		{
+			packs.Add(template.GetComponent<InAppPurchaseComponent>());
+		}
+		return packs;
+	}
+
+	public void BeginPurchase(InAppPurchaseComponent pack, string source, string sourceId, IAPCompleteCallback callback)
+	{
+		this.pending = pack;
+		this.pendingCallback = callback;
+		ServiceLocator.Stats.Count("iap", "begin", pack.EntityTemplateId, source, sourceId);
+		SoomlaStore.BuyMarketItem(pack.SkuName, source);
+	}
+
+	private void OnPaid(string sku, string payload)
+	{
+		if (this.pending != null && this.pending.SkuName == sku)
+		{
+			GameState.Player.GrantResource(HeroManager.PREMIUM, this.pending.PremiumCurrencyAmount);
+		}
+		this.Finish(sku, true);
+	}
+
+	private void Finish(string sku, bool paid)
+	{
+		if (this.pending == null || this.pending.SkuName != sku)
+		{
+			return;
+		}
+		ShopPurchaseResults result = new ShopPurchaseResults { EntityId = this.pending.EntityTemplateId, Successful = paid, Cancelled = !paid };
+		IAPCompleteCallback callback = this.pendingCallback;
+		this.pending = null;
+		this.pendingCallback = null;
+		if (callback != null)
+		{
+			callback(result);
+		}
+	}
+}
