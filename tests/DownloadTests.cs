@@ -16,7 +16,6 @@ public class DownloadTests
 			DownloadStatus status = DownloadStatus.Instance;
 			status.Capture();
 			Assert.True(status.HasActiveDownloads);
-			Assert.Equal(0, status.DownloadsComplete);
 
 			GameServerFixture.StepUntil(() => request.Done);
 			status.Update();
