@@ -25,11 +25,13 @@ public class Requirement
 	public string[] ExtraArguments;
 
 	/// <summary>
-	/// A requirement from its data: every key that names a field sets it.
+	/// A requirement from its data, as an instance of the class its Type names where that is a
+	/// requirement class: every key that names a field sets it.
 	/// </summary>
 	public static Requirement Create(Dictionary<string, object> data)
 	{
-		Requirement req = new Requirement();
+		System.Type type = data == null ? null : System.Type.GetType(data.SafeGetString("Type") ?? string.Empty);
+		Requirement req = type != null && typeof(Requirement).IsAssignableFrom(type) ? (Requirement)Activator.CreateInstance(type) : new Requirement();
 		if (data != null)
 		{
 			BaseComponent.Fill(req, data);
