@@ -29,6 +29,12 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
+		ServiceLocator.HeroManager = new HeroManager();
+		ServiceLocator.QuestManager = new QuestManager();
+		ServiceLocator.RecruitmentManager = new RecruitmentManager();
+		ServiceLocator.HospitalManager = new HospitalManager();
+		ServiceLocator.ShopManager = new ShopManager();
+		ServiceLocator.IAP = new IAPManager();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();

@@ -31,7 +31,8 @@ public class ResourceCache
 		GameObject prefab;
 		if (!prefabs.TryGetValue(name, out prefab) || prefab == null)
 		{
-			prefab = Resources.Load<GameObject>(name);
+			// "bundle:asset" names an asset of a bundle; the bundles' assets are all in Resources.
+			prefab = Resources.Load<GameObject>(name.Substring(name.LastIndexOf(':') + 1));
 			if (prefab != null)
 			{
 				prefabs[name] = prefab;

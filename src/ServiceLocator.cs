@@ -25,6 +25,12 @@ public class ServiceLocator
 	public static RecordingManager RecordingManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
+	public static HeroManager HeroManager;
+	public static QuestManager QuestManager;
+	public static RecruitmentManager RecruitmentManager;
+	public static HospitalManager HospitalManager;
+	public static ShopManager ShopManager;
+	public static IAPManager IAP;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;
