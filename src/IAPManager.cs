@@ -28,11 +28,14 @@ public class IAPManager
 		return packs;
 	}
 
-	public void BeginPurchase(InAppPurchaseComponent pack, string source, string sourceId, IAPCompleteCallback callback)
+	/// <summary>
+	/// offerId names the limited-time offer the pack is bought for, if any (for the stats).
+	/// </summary>
+	public void BeginPurchase(InAppPurchaseComponent pack, string source, string sourceId, IAPCompleteCallback callback, object extraData = null, string offerId = null)
 	{
 		this.pending = pack;
 		this.pendingCallback = callback;
-		ServiceLocator.Stats.Count("iap", "begin", pack.EntityTemplateId, source, sourceId);
+		ServiceLocator.Stats.Count("iap", "begin", pack.EntityTemplateId, source, sourceId, offerId);
 		SoomlaStore.BuyMarketItem(pack.SkuName, source);
 	}
 

@@ -6,6 +6,7 @@ public class InAppPurchaseComponent : BaseComponent
 {
 	public string SkuName;
 	public string FormattedPrice;
+	public string CurrencySymbol;
 	public float DefaultMSRP;
 	public int PremiumCurrencyAmount;
 	public bool Hidden;

@@ -35,6 +35,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();
 		ServiceLocator.IAP = new IAPManager();
+		ServiceLocator.LtoManager = new LtoManager();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
@@ -76,6 +77,7 @@ public class MainGame : MonoBehaviour
 	/// </summary>
 	private void ShowTown()
 	{
+		ServiceLocator.LtoManager.Initialize();
 		if (this.town == null)
 		{
 			this.town = ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME).GetComponent<MapScene>();

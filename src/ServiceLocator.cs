@@ -28,6 +28,7 @@ public class ServiceLocator
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;
 	public static IAPManager IAP;
+	public static LtoManager LtoManager;
 	public static ResourceCache ResourceCache;
 	public static SoundManager SoundManager;
 	public static LoadingScreen LoadingScreen;

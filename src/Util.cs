@@ -173,6 +173,20 @@ public static class Util
 	}
 
 	/// <summary>
+	/// A hero offered with parameters (e.g. "Level": "5"): "Level 5 Bard", or the class name alone.
+	/// </summary>
+	public static string DescribeHero(string entityTemplateId, Dictionary<string, object> heroParams)
+	{
+		string name = JB.GetEntityFriendlyName(entityTemplateId);
+		object level;
+		if (heroParams != null && heroParams.TryGetValue("Level", out level))
+		{
+			return JB.LocWithParams("hero_level_label", Hash.Create("level", level.ToString(), "class", name));
+		}
+		return name;
+	}
+
+	/// <summary>
 	/// Higher level first, then by template and entity id.
 	/// </summary>
 	public static int HeroSort(EntityPersistentData x, EntityPersistentData y)
