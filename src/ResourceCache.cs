@@ -11,7 +11,22 @@ public class ResourceCache
 	private readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 	private readonly Dictionary<string, int> liveCounts = new Dictionary<string, int>();
 
+	/// <summary>
+	/// A new instance of the named prefab (null when there is none), for the caller to place.
+	/// </summary>
 	public GameObject FetchPrefabFromDisk(string name)
+	{
+		GameObject prefab = this.LoadPrefab(name);
+		if (prefab == null)
+		{
+			return null;
+		}
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		go.name = prefab.name;
+		return go;
+	}
+
+	public GameObject LoadPrefab(string name)
 	{
 		GameObject prefab;
 		if (!prefabs.TryGetValue(name, out prefab) || prefab == null)
@@ -31,7 +46,7 @@ public class ResourceCache
 	/// </summary>
 	public void Create(string name, GameObject parent, Action<GameObject> callback)
 	{
-		GameObject prefab = string.IsNullOrEmpty(name) ? null : FetchPrefabFromDisk(name);
+		GameObject prefab = string.IsNullOrEmpty(name) ? null : this.LoadPrefab(name);
 		GameObject go = null;
 		if (prefab != null && parent != null)
 		{

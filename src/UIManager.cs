@@ -284,7 +284,7 @@ public class UIManager : MonoBehaviour
 
 	private GameObject CreateUIObject(string prefabName, GameObject parent)
 	{
-		GameObject prefab = ServiceLocator.ResourceCache.FetchPrefabFromDisk(prefabName);
+		GameObject prefab = ServiceLocator.ResourceCache.LoadPrefab(prefabName);
 		return prefab != null ? NGUITools.AddChild(parent, prefab) : null;
 	}
 }
