@@ -22,6 +22,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ExternalPersistence = new ExternalPersistence(Application.persistentDataPath + "/external_prefs.json");
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
+		ServiceLocator.Guilds = new GuildManager();
+		ServiceLocator.Chat = new ChatManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		this.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.

@@ -48,6 +48,11 @@ public class Player
 	public Dictionary<string, EntityPersistentData> Quests = new Dictionary<string, EntityPersistentData>();
 	public List<PvpBattleResult> DefenseHistory = new List<PvpBattleResult>();
 	public Dictionary<string, List<Grant>> PendingGrants = new Dictionary<string, List<Grant>>();
+	// Guild: the player's guild with its roster ("Guild": { "Guild", "Roster" }), its digest
+	// ("GuildMembership") and the guilds asked to join ("GuildInviteSent": [ guild id ]).
+	public Guild Guild;
+	public GuildDigest GuildMembership;
+	public List<string> GuildInviteSent = new List<string>();
 
 	public void loadFromServerData(Dictionary<string, object> playerData)
 	{
@@ -103,6 +108,14 @@ public class Player
 		{
 			this.PendingGrants[entry.Key] = (entry.Value as List<object> ?? new List<object>()).ConvertAll(item => Grant.FromData(item as Dictionary<string, object>));
 		}
+		this.Guild = GuildLoadTransaction.LoadGuild(playerData.GetSubtree("Guild") ?? new Dictionary<string, object>());
+		this.GuildMembership = null;
+		if (playerData.GetSubtree("GuildMembership") != null)
+		{
+			this.GuildMembership = new GuildDigest();
+			this.GuildMembership.loadFromServerData(playerData.GetSubtree("GuildMembership"));
+		}
+		this.GuildInviteSent = Player.StringsOf(playerData, "GuildInviteSent");
 	}
 
 	private static List<object> ListOf(Dictionary<string, object> data, string key)

@@ -24,6 +24,9 @@ public class ServiceLocator
 	public static PersistenceManager persistence;
 	public static ExternalPersistence ExternalPersistence;
 	public static UserIdentificationManager userIdManager;
+	public static GuildManager Guilds;
+	public static ChatManager Chat;
+	public static LocalNotifManager LocalNotifManager;
 
 	public static BaseScreenController currentScreen;
 

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: guilds (create, search, join or request, roles, kick, leave,
-// MOTD, recommendations), in the data shapes that Guild, GuildDigest and GuildMember read.
+// MOTD, edits, recommendations), in the data shapes that Guild, GuildDigest and GuildMember read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -197,6 +197,20 @@ namespace GameServerStandIn
 				Arr(guild, "Roster").Add(new JsonObject { ["PlayerId"] = userId, ["Role"] = "MEMBER", ["JoinedOn"] = Now });
 			}
 			return Ok(new JsonObject { ["Result"] = "OK" });
+		}
+
+		/// <summary>The master or an officer changes the guild's sigil, description, policy and honor needed.</summary>
+		private JsonObject EditGuild(JsonObject account, JsonObject args)
+		{
+			JsonObject guild = GuildOf(account);
+			if (guild == null || Rank(Str(Member(guild, Str(account, "UserId")), "Role")) < 1) { return Error("Only officers may edit the guild"); }
+			guild["HeraldShapeChoice"] = Str(args, "icon");
+			guild["HeraldColorChoice"] = Str(args, "banner");
+			guild["HeraldForegoundColorChoice"] = Str(args, "iconColor");
+			guild["Description"] = Str(args, "missionDescription");
+			guild["JoinPolicy"] = Str(args, "visibility");
+			guild["MinTrophies"] = Num(args, "minTrophies");
+			return Ok(FullGuild(guild));
 		}
 
 		private JsonObject EditMotd(JsonObject account, JsonObject args)

@@ -80,6 +80,7 @@ namespace GameServerStandIn
 				["JoinGuildTransaction"] = JoinGuild,
 				["LeaveGuildTransaction"] = (a, x) => { JsonObject g = GuildOf(a); if (g == null) { return Error("Not in a guild"); } RemoveMember(g, Str(a, "UserId")); return Ok(new JsonObject { ["Result"] = "OK" }); },
 				["EditGuildMOTDTransaction"] = EditMotd,
+				["EditGuildTransaction"] = EditGuild,
 				["PromoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, true),
 				["DemoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, false),
 				["KickGuildMemberTransaction"] = Kick,

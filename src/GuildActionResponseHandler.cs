@@ -1,0 +1,1 @@
+public delegate void GuildActionResponseHandler(GuildMember member, string result);
