@@ -90,7 +90,7 @@ public class GuildManageInterior : IGuildInterior
             // The callback is attached after queue(), so it only fires if the transaction
             // completes after this line; it is never invoked on failure, leaving the loading label
             // showing.
-            load.SuccessCallback = (BaseTransaction transaction) => { PopulateRoster(); };
+            load.SuccessCallback = (BaseTransaction transaction) => { GameState.Player.Guild.OnGuildRefreshed(transaction); PopulateRoster(); };
         }
         else
         {
