@@ -39,6 +39,9 @@ public class ServiceLocator
 	public static ExternalPersistence ExternalPersistence;
 	public static UserIdentificationManager userIdManager;
 	public static PlatformGamingNetworkManager PlatformGamingNetworkManager;
+	public static GuildManager Guilds;
+	public static ChatManager Chat;
+	public static LocalNotifManager LocalNotifManager;
 
 	public static BaseScreenController currentScreen;
 
