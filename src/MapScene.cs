@@ -70,7 +70,7 @@ public class MapScene : BaseScene
 	protected virtual void OnFixtureLoaded(string entityId, string entityTemplateId, GameObject fixture, EntityPersistentData fixtureData) {}
 	public void OnRigsLoaded() {} public virtual void OnUIClosed(bool refocusOnBuilding) {} public void ProcessAutoPopups() {}
 	public void RebuildLayer(object guideLayerTileMap, int i) {} public void RemoveOverlay() {} public int requestedFixtures; public tk2dCamera sceneCamera; public Vector2 screenDimensions;
-	public virtual void SetupAmbienceSources() {} public void ShakeCamera(float value, float duration) {} public void ShowOverlay(int d) {} public virtual void StopAmbienceSources() {}
+	public virtual void SetupAmbienceSources() {} public void ShowOverlay(int d) {} public virtual void StopAmbienceSources() {}
 	public Vector2 targetResolution; public MapTerrain Terrain; public float tileWidth; public float transitionCameraZoom; public Vector2 TransitionZoomBounds;
 	protected void Update() {} public void UpdateCameraBounds() {} public Vector2 WorldMax; public Vector2 WorldMin; public Vector2 zoomPoint; public void MaybeDoDailyBonus() {}
 }

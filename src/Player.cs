@@ -536,5 +536,155 @@ public class Player
 		return this.DefenseHistory.FindAll(result => !result.WasDefended).Count;
 	}
 
+	public int GetAttackWins()
+	{
+		return this.GetCounterValue("PVPAttackWins");
+	}
+
+	public int GetAttackLosses()
+	{
+		return this.GetCounterValue("PVPAttackLoss");
+	}
+
+	/// <summary>
+	/// Won and lost battles move it up and down; kept as a counter.
+	/// </summary>
+	public int Happiness
+	{
+		get { return this.GetCounterValue("Happiness"); }
+		set { this.SetCounterValue("Happiness", value); }
+	}
+
+	/// <summary>
+	/// New players attack with training wheels on until the server clears the flag.
+	/// </summary>
+	public bool HasPVPTrainingWheels
+	{
+		get { return this.GetFlagValue("PVPTrainingWheels") > 0; }
+	}
+
+	/// <summary>
+	/// Adds the heroes of a scripted combat as temporary heroes at their configured level.
+	/// </summary>
+	public void loadFromLocalData(List<CombatHeroElement> heroes)
+	{
+		foreach (CombatHeroElement config in heroes)
+		{
+			GameObject heroObject = ServiceLocator.EntityTemplates.createEntityByName(Util.ParseTarget(config.Name));
+			EntityPersistentData hero = heroObject.GetData();
+			hero.Stats.isTemp = true;
+			hero.Stats.heroConfig = config;
+			hero.Stats.EvolveLevel = Math.Max(1, config.Evolve);
+			hero.Stats.XP = ServiceLocator.GrowthCurveManager.GetXpRequiredForHeroLevel(config.Level);
+			hero.Stats.SyncWithCombatConfig(config, heroObject.GetComponent<StatisticsComponent>());
+			this.Heroes[heroObject.GetEntityId()] = hero;
+		}
+	}
+
+	/// <summary>
+	/// An opponent's defense names only heroes it has; with none named, its strongest heroes fill
+	/// the leader and defender places of its defense buildings.
+	/// </summary>
+	public void EnsureDefenseHeroes(Map map)
+	{
+		this.DefenseLeaders.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		this.DefenseTroops.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		if (this.DefenseLeaders.Count + this.DefenseTroops.Count > 0) return;
+		int leaders = 0, troops = 0;
+		foreach (EntityPersistentData building in map.DefenseBuildings)
+		{
+			DefensiveComponent defense = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<DefensiveComponent>();
+			leaders += defense.LeaderCount;
+			troops += defense.DefenderCount;
+		}
+		List<EntityPersistentData> heroes = new List<EntityPersistentData>(this.Heroes.Values);
+		heroes.Sort(Util.HeroSortReverse);
+		foreach (EntityPersistentData hero in heroes)
+		{
+			if (this.DefenseLeaders.Count < leaders) this.DefenseLeaders.Add(hero.EntityId);
+			else if (this.DefenseTroops.Count < troops) this.DefenseTroops.Add(hero.EntityId);
+		}
+	}
+
+	/// <summary>
+	/// How many opponent searches the player's food pays for at the garrison's level.
+	/// </summary>
+	public int GetNumberOfPVPMatchesAvailable()
+	{
+		if (!this.HasRegisteredForPVP) return 0;
+		int cost = ServiceLocator.GameTuningManager.GetFindOpponentFoodCost(this.GetCounterValue("GarrisonLevel"));
+		return cost <= 0 ? 0 : this.GetResourceValue("e_resource_food") / cost;
+	}
+
+	/// <summary>
+	/// What the town's producers of the resource hold, not yet harvested.
+	/// </summary>
+	public int GetResourceValueInProducers(string resource)
+	{
+		double total = 0;
+		foreach (EntityPersistentData fixture in Player.Producers(resource))
+		{
+			total += Player.TemplateOf(fixture).GetComponent<HarvestComponent>().GetCurrentHarvestValue(fixture);
+		}
+		return (int)total;
+	}
+
+	public int GetTotalResourceProductionRatePerHour(string resource)
+	{
+		double total = 0;
+		foreach (EntityPersistentData fixture in Player.Producers(resource))
+		{
+			total += Player.TemplateOf(fixture).GetComponent<HarvestComponent>().GetCurrentHarvestRate(fixture) * 3600;
+		}
+		return (int)total;
+	}
+
+	/// <summary>
+	/// What the town's protecting buildings keep from raiders (coin or materials).
+	/// </summary>
+	public int GetTotalResourcesProtected(string resource)
+	{
+		double total = 0;
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			ResourceProtectionComponent protection = Player.TemplateOf(fixture).GetComponent<ResourceProtectionComponent>();
+			if (protection == null) continue;
+			total += resource == "e_resource_coin" ? protection.CoinProtected : resource == "e_resource_upgradematerials" ? protection.MaterialsProtected : 0;
+		}
+		return (int)total;
+	}
+
+	/// <summary>
+	/// True when the inventory holds a piece of gear that no hero wears.
+	/// </summary>
+	public bool HasEquippableGear()
+	{
+		foreach (InventoryItem item in this.Inventory.Values.Values)
+		{
+			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(item.Resource, false);
+			if (item.Quantity <= 0 || template == null || template.GetComponent<ItemComponent>() == null) continue;
+			if (!this.Heroes.Values.Any(h => h.Stats != null && h.Stats.CurrentEquipment != null && h.Stats.CurrentEquipment.Contains(item.Resource))) return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Opens a mail to support that names the player.
+	/// </summary>
+	public void SendSupportEmail()
+	{
+		Application.OpenURL("mailto:" + GameConstants.SUPPORT_EMAIL + "?subject=" + Uri.EscapeDataString("Support " + GameState.Authentication.PlatformUserId));
+	}
+
+	private static IEnumerable<EntityPersistentData> Producers(string resource)
+	{
+		return GameState.Map.Fixtures.Values.Where(f => f.Harvest != null && Player.TemplateOf(f).GetComponent<HarvestComponent>() != null && Player.TemplateOf(f).GetComponent<HarvestComponent>().HarvestResource == resource);
+	}
+
+	private static GameObject TemplateOf(EntityPersistentData fixture)
+	{
+		return ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId, false);
+	}
+
 	#endregion
 }

@@ -23,6 +23,14 @@ public class ServiceLocator
 	public static Rewards Rewards;
 	public static UIHookManager UIHookManager;
 	public static RecordingManager RecordingManager;
+	public static CombatManager CombatManager;
+	public static PvpManager PvpManager;
+	public static TriggerManager TriggerManager;
+	public static Raffle Raffle;
+	public static DailyBonusManager DailyBonusManager;
+	public static InventoryReportingManager InventoryReportingManager;
+	public static AppReview AppReview;
+	public static MultiObjectPoolManager MultiObjectPoolManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static HeroManager HeroManager;

@@ -1,10 +1,58 @@
+// THROWAWAY PLACEHOLDERS for other areas' classes/members (town2, shop2, guild2). NOT for merge.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
-public class HeroChiclet : MonoBehaviour {}
-public class QuestHeroSelectItem : MonoBehaviour {}
-public class QuestHeroSelectPopup : PopupBehavior {}
+public class QuestHeroSelectItem : MonoBehaviour { public string heroEntityId; public HeroChiclet HeroChiclet; public void SetSelected(bool a, bool b = true) {} }
+public class QuestHeroSelectPopup : PopupBehavior { public void Setup(object a, int b, object c, bool d) {} public List<QuestHeroSelectItem> GetHeroSelectItems() { return null; } }
 public interface IHeroSelectInterface {}
-public enum HeroSelectIconType { None }
-public class TownHUD : MonoBehaviour {}
 public class OutOfResourcePopupBehavior : PopupBehavior {}
-public class InteractionController : MonoBehaviour {}
+public class InteractionController : MonoBehaviour { public GameObject EntityTemplate; public void SetInteractive(bool b) {} public void InitRig(EntityPersistentData d, bool r) {} }
+public class DefensiveInteraction : MonoBehaviour { public void UpdateInteraction() {} }
+public class QuestDetailsPopup : PopupBehavior { public void Init(string k = null) {} }
 public class MapTerrain { public object GuideLayerTileMap; public void ToggleGuideLayer(bool b) {} }
+public class LocalNotifManager { public bool UseOnDemand; public void ScheduleAllNotifs() {} public void ReallyScheduleAllNotifs() {} public void ScheduleLocalNotif(params object[] a) {} }
+public static class ScratchExt
+{
+	extension(UIManager m)
+	{
+		public TownHUD TownHUD => null;
+		public OutOfResourcePopupBehavior ShowOutOfResource(object a, string b, string c, object d, string e, object f = null, bool g = true) => null;
+		public void TimedConfirm(string a, string b, string c, string d, int e, Action f) {}
+		public void ShowFlyupTextForResource(string t, Color c, string r, float d = 0) {}
+		public void ExchangeCurrency(string r, int a, object t, string cb) {}
+		public void ParseTriggersForConversation(string etId, TriggerData[] t) {}
+		public bool IsQuestDetailsNext() => false;
+		public bool IsPopupTypeNext(Type t) => false;
+	}
+	extension(SceneManager m)
+	{
+		public bool IsSceneTransitioning => false;
+		public void OnSceneReady() {}
+	}
+	extension(QuestManager m)
+	{
+		public void HandleHeroRequirementHook(string a, List<string> b, int c) {}
+		public List<string> HandleRequirementHook(string a, string b, int c) => new List<string>();
+		public bool IsQuestRepeat(string q) => false;
+		public bool IsQuestComplete(string q) => false;
+		public void CompleteQuest(string id, bool a, bool b) {}
+	}
+}
+public static class ScratchExt2
+{
+	extension(SceneManager m)
+	{
+		public void ShowScene(string n, bool a, bool b, object c) {}
+		public Action OnSceneTransitionCompleteCallback { get => null; set {} }
+	}
+}
+public class ShopPopup : PopupBehavior { public void Setup(object a, string b, string c, string d, string e) {} }
+public class PvpLeaderboardPopup : PopupBehavior { public void Setup() {} }
+public class LTODetailsPopup : PopupBehavior { public void Setup(object o) {} }
+namespace Valteren.UI.View { public class BuildPopup : PopupBehavior { public void Setup(object o) {} } }
+public static class ScratchExt3
+{
+	extension(HeroManager m) { public int GetTotalOccupiedHeroes() => 0; public int GetTotalHeroesOfType(string t) => 0; }
+	extension(ShopManager m) { public int TotalRegenItemsCount() => 0; public int TotalBuildingsAvailableForPlacement() => 0; }
+	extension(QuestManager m) { public int NumberOfAvailableQuests => 0; public bool HasQuestInProgress() => false; public bool HasQuestComplete() => false; public double GetTimeTilNextComplete() => 0; public float GetNextCompletePercentDone() => 0; public List<string> GetAvailableQuests() => new List<string>(); }
+}
