@@ -38,6 +38,15 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ShopManager = new ShopManager();
 		ServiceLocator.IAP = new IAPManager();
 		ServiceLocator.LtoManager = new LtoManager();
+		ServiceLocator.TriggerManager = new TriggerManager();
+		ServiceLocator.CombatManager = new CombatManager();
+		ServiceLocator.PvpManager = new PvpManager();
+		ServiceLocator.PvpManager.Init();
+		ServiceLocator.Raffle = new Raffle();
+		ServiceLocator.DailyBonusManager = new DailyBonusManager();
+		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
+		ServiceLocator.AppReview = new AppReview();
+		ServiceLocator.MultiObjectPoolManager = this.gameObject.AddComponent<MultiObjectPoolManager>();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
@@ -92,7 +101,9 @@ public class MainGame : MonoBehaviour
 			ServiceLocator.HUDUIRoot.AddChild(this.townHud);
 		}
 		ServiceLocator.SceneManager.ShowScene(MapScene.NAME);
-		this.townHud.GetComponent<HUDSubmenu>().Refresh();
+		TownHUD hud = this.townHud.GetComponent<TownHUD>();
+		hud.ShowHud();
+		hud.Submenu.Refresh();
 	}
 
 	private void Update()

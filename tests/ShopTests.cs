@@ -47,7 +47,8 @@ public class ShopTests
 			naming.CommitHeroSelect();
 			Assert.Equal(1, GameState.Player.GetCounterValue("HouseOfStrengthUnlocked"));
 			GameServerFixture.StepUntil(() => naming == null);
-			Engine.Step();
+			// The pick is queued, not yet answered: let it reach the server before the next login.
+			for (int i = 0; i < 100; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
 
 			f.StartAs("u3", "t-corwin");
 			EntityPersistentData kept = GameState.Player.Heroes[hero.EntityId];

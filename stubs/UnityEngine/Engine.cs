@@ -379,7 +379,10 @@ namespace UnityEngine
 				var ft = f.FieldType;
 				bool isGo = ft == typeof(GameObject);
 				bool isComp = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && Array.IndexOf(engineBases, ft) < 0;
-				if ((!isGo && !isComp) || !IsSerialized(f) || !(f.GetValue(c) is null)) continue;
+				if (!IsSerialized(f) || !(f.GetValue(c) is null)) continue;
+				// A serialized array of scene references comes out of a prefab empty, never null.
+				if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+				if (!isGo && !isComp) continue;
 				var child = new GameObject(f.Name, c.go.inScene);
 				child.transform.SetParent(c.go.transform, false);
 				object value = isGo ? child : ft == typeof(Transform) ? child.transform : (object)child.Add(ft, depth + 1);
