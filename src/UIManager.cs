@@ -219,6 +219,83 @@ public class UIManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A flyup about a resource: the text, then the resource's name; after delay seconds if given.
+	/// </summary>
+	public void ShowFlyupTextForResource(string displayText, Color color, string resourceId, float delay = 0f)
+	{
+		string text = displayText + " " + JB.GetEntityFriendlyName(resourceId);
+		if (delay > 0f)
+		{
+			StartCoroutine(ShowFlyupLater(text, color, delay));
+		}
+		else
+		{
+			ShowFlyupText(text, color);
+		}
+	}
+
+	private System.Collections.IEnumerator ShowFlyupLater(string text, Color color, float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		ShowFlyupText(text, color);
+	}
+
+	// An amount of a resource was gained.
+	public void ShowResourceFlyup(string resource, double amount)
+	{
+		ShowFlyupTextForResource("+" + amount.ToString("N0"), FlyupTextBehavior.GOLD, resource);
+	}
+
+	/// <summary>
+	/// Buys amount of resource with premium currency at its rate: spent and granted here, then
+	/// sent to the server (ExchangeCurrencyTransaction); callback is sent to target after. Short of
+	/// premium currency, an error flyup and nothing changes.
+	/// </summary>
+	public bool ExchangeCurrency(string resource, int amount, MonoBehaviour target, string callback)
+	{
+		int cost = ServiceLocator.PremiumCurrencyManager.GetGemCostForResource(resource, amount);
+		if (cost > GameState.Player.GetResourceValue("e_resource_premium"))
+		{
+			ShowFlyupText(JB.Loc("error_not_enough_premium"), FlyupTextBehavior.ERROR);
+			return false;
+		}
+		GameState.Player.GrantResource("e_resource_premium", -cost);
+		GameState.Player.GrantResource(resource, amount);
+		new ExchangeCurrencyTransaction(resource, amount).queue();
+		if (target != null && callback != null)
+		{
+			new EventDelegate(target, callback).Execute();
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// A two-button confirm whose confirm button wakes only after seconds, counting down on its
+	/// label; onConfirmed runs when it is then tapped. The button texts are localisation keys.
+	/// </summary>
+	public OneButtonPopup TimedConfirm(string title, string message, string cancelKey, string confirmKey, int seconds, System.Action onConfirmed)
+	{
+		OneButtonPopup popup = OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		ConfirmCountdown countdown = popup.gameObject.AddComponent<ConfirmCountdown>();
+		popup.Setup2Buttons(title, message, JB.Loc(cancelKey), JB.Loc(confirmKey), countdown, null, "Confirm");
+		countdown.Init(popup, seconds, onConfirmed);
+		return popup;
+	}
+
+	/// <summary>
+	/// Whether the next popup to show (the first queued) is of the type.
+	/// </summary>
+	public bool IsPopupTypeNext(System.Type type)
+	{
+		return queuedPopups.Count > 0 && type.IsInstanceOfType(queuedPopups[0]);
+	}
+
+	public bool IsQuestDetailsNext()
+	{
+		return queuedPopups.Count > 0 && queuedPopups[0].name.StartsWith("QuestDetails");
+	}
+
+	/// <summary>
 	/// A short text that rises by offset from position under parent, then goes back to the pool.
 	/// </summary>
 	public void ShowMiniFlyupText(string text, Color color, GameObject parent, Vector3 position, float offset = 100f, float scale = 1f, EventDelegate.Callback callback = null)

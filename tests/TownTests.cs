@@ -31,6 +31,16 @@ public class TownTests
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 	}
 
+	// A tap as the host sends it, then a few frames.
+	private static void Tap(GameObject go, string path = null)
+	{
+		(path == null ? go : go.transform.Find(path).gameObject).SendMessage("OnClick");
+		for (int i = 0; i < 3; i++)
+		{
+			Engine.Step();
+		}
+	}
+
 	[Fact]
 	public void StartShowsTheTownWithThePlayersBuildingsAndTheHud()
 	{
@@ -113,5 +123,56 @@ public class TownTests
 		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
 		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
 		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
+	}
+
+	[Fact]
+	public void ConfirmDialogRunsItsCallbackOnConfirmOnly()
+	{
+		SetUpUI();
+		OneButtonPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		CallbackTarget counter = new GameObject("Caller").AddComponent<CallbackTarget>();
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "CloseButton");
+		Assert.Equal(0, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+		popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "GreenButton");
+		Assert.Equal(1, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+	}
+
+	[Fact]
+	public void BuyingAResourceWithGemsChargesThemHereAndOnTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			Assert.True(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 500, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.False(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 100000, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+
+			bool done = false;
+			new AdminFindScreenNameTransaction("brenna") { SuccessCallback = t => done = true }.queue();
+			GameServerFixture.StepUntil(() => done);
+			GameState.Player = null;
+			LoginManager.Login();
+			GameServerFixture.StepUntil(() => GameState.Player != null);
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+		}
+	}
+}
+
+public class CallbackTarget : MonoBehaviour
+{
+	public int Count;
+
+	public void Confirmed()
+	{
+		this.Count++;
 	}
 }
