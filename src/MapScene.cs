@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The scene that shows a town's map: one object a building of GameState.Map under
-/// FixtureContainer, named by its entity id, labelled with its name and placed on its tile.
-/// Tiles are diamonds tileWidth wide and half as high, tile (0, 0) at the container's origin.
+/// FixtureContainer, named by its entity id, labelled with its name, placed on its tile and
+/// carrying an InteractionController; a tap selects it and opens its menu. Tiles are diamonds
+/// tileWidth wide and half as high, tile (0, 0) at the container's origin.
 /// </summary>
 public class MapScene : BaseScene
 {
@@ -13,6 +15,7 @@ public class MapScene : BaseScene
 	[System.NonSerialized] public GameObject HUD;
 	public float tileWidth = 128f;
 
+	protected InteractionController activeFixture;
 	private GameObject overlay;
 
 	public override bool HUDEnabled { get { return true; } }
@@ -23,6 +26,11 @@ public class MapScene : BaseScene
 	public void ShakeCamera(float value, float duration)
 	{
 		iTween.ShakePosition(this.gameObject, iTween.Hash("amount", new Vector3(value, value, 0f), "time", duration));
+	}
+
+	public List<InteractionController> FixtureControllers
+	{
+		get { return new List<InteractionController>(this.FixtureContainer.GetComponentsInChildren<InteractionController>(true)); }
 	}
 
 	public override void OnSceneIsAboutToBeShown()
@@ -43,7 +51,8 @@ public class MapScene : BaseScene
 
 	/// <summary>
 	/// Brings every fixture's object up to date with the game state: new buildings appear, sold
-	/// ones go.
+	/// ones go, a building that became another template (an upgrade) is made anew, and each
+	/// building's menu is refreshed.
 	/// </summary>
 	public virtual void RefreshAllInteractions()
 	{
@@ -51,11 +60,13 @@ public class MapScene : BaseScene
 		{
 			return;
 		}
-		foreach (Transform child in this.FixtureContainer.transform)
+		foreach (InteractionController ic in this.FixtureControllers)
 		{
-			if (!GameState.Map.Fixtures.ContainsKey(child.name))
+			EntityPersistentData data;
+			if (!GameState.Map.Fixtures.TryGetValue(ic.name, out data) || data.EntityTemplateId != ic.EntityTemplateId)
 			{
-				Destroy(child.gameObject);
+				ic.name += " (gone)";
+				Destroy(ic.gameObject);
 			}
 		}
 		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
@@ -70,17 +81,42 @@ public class MapScene : BaseScene
 			{
 				go.transform.position = this.GetTilePosition(fixture.Fixture.XPos, fixture.Fixture.YPos);
 			}
+			InteractionController ic = go.GetComponent<InteractionController>();
+			if (ic == null)
+			{
+				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
+			}
+			else
+			{
+				ic.RefreshChildInteractions();
+			}
+		}
+	}
+
+	public void SelectFixture(InteractionController fixture)
+	{
+		this.DeselectActiveFixture();
+		this.activeFixture = fixture;
+		fixture.Select();
+	}
+
+	public void DeselectActiveFixture()
+	{
+		if (this.activeFixture != null)
+		{
+			this.activeFixture.Deselect();
+			this.activeFixture = null;
 		}
 	}
 
 	public GameObject GetFixtureByPosition(int xPos, int yPos)
 	{
-		foreach (EntityPersistentData data in GameState.Map.Fixtures.Values)
+		foreach (InteractionController ic in this.FixtureControllers)
 		{
-			if (data.Fixture != null && data.Fixture.XPos == xPos && data.Fixture.YPos == yPos)
+			EntityPersistentData data = ic.Data;
+			if (data != null && data.Fixture != null && data.Fixture.XPos == xPos && data.Fixture.YPos == yPos)
 			{
-				Transform go = this.FixtureContainer.transform.Find(data.EntityId);
-				return go != null ? go.gameObject : null;
+				return ic.gameObject;
 			}
 		}
 		return null;
@@ -101,6 +137,43 @@ public class MapScene : BaseScene
 		float up = local.y / (this.tileWidth / 4f);
 		x = Mathf.FloorToInt((up + across) / 2f);
 		y = Mathf.FloorToInt((up - across) / 2f);
+	}
+
+	/// <summary>
+	/// Finishes now the upgrade that a rush costs least for (its gems are paid by the caller).
+	/// </summary>
+	public void RushUpgrade()
+	{
+		EntityPersistentData fixture = RushUtil.GetCheapestRushBuilding();
+		Transform go = fixture != null ? this.FixtureContainer.transform.Find(fixture.EntityId) : null;
+		if (go != null)
+		{
+			go.GetComponent<UpgradeInteraction>().CompleteUpgrade();
+		}
+	}
+
+	public void EnableAllInteractions()
+	{
+		this.EnableAllTouchInteractions();
+		this.RefreshAllInteractions();
+	}
+
+	public void EnableAllTouchInteractions()
+	{
+		this.SetAllInteractive(true);
+	}
+
+	public void DisableAllTouchInteractions()
+	{
+		this.SetAllInteractive(false);
+	}
+
+	private void SetAllInteractive(bool enable)
+	{
+		foreach (InteractionController ic in this.FixtureControllers)
+		{
+			ic.SetInteractive(enable);
+		}
 	}
 
 	/// <summary>

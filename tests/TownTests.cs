@@ -31,6 +31,11 @@ public class TownTests
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 	}
 
+	private static GameObject Fixture(string entityId)
+	{
+		return ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find(entityId).gameObject;
+	}
+
 	// A tap as the host sends it, then a few frames.
 	private static void Tap(GameObject go, string path = null)
 	{
@@ -123,6 +128,47 @@ public class TownTests
 		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
 		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
 		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
+	}
+
+	[Fact]
+	public void TappingABuildingOpensItsMenuAndItsEntriesAct()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			GameObject mine = Fixture("f4");
+			int coin = GameState.Player.GetResourceValue("e_resource_coin");
+			Tap(mine);
+			Assert.True(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Collect 100 Gold", mine.transform.Find("Menu/Harvest").GetComponent<UILabel>().text);
+			Tap(mine, "Menu/Harvest");
+			Assert.Equal(coin + 100, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			Tap(Fixture("f5"));
+			Assert.False(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Units 2/6", Fixture("f5").transform.Find("Menu/PvpCrafting").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
+	public void InfoPopupsShowBarracksSlotsAndCauldronRate()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f5"));
+			Tap(Fixture("f5"), "Menu/Info");
+			InfoPopup barracks = ServiceLocator.UIManager.GetPopup<BarracksInfoPopup>();
+			Assert.Equal("Attack slots: 6", barracks.Capacity.text);
+			Tap(barracks.gameObject, "CloseButton");
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+			Tap(Fixture("f6"));
+			Tap(Fixture("f6"), "Menu/Info");
+			Assert.Equal("Efficiency 3,000", ServiceLocator.UIManager.GetPopup<CauldronInfoPopup>().Capacity.text);
+		}
 	}
 
 	[Fact]
