@@ -31,4 +31,36 @@ public class QuestManager
 		quest.Quest.StartTime -= remaining;
 		return true;
 	}
+
+	/// <summary>Seconds until the soonest running quest completes; 0 with none running.</summary>
+	public int GetTimeTilNextComplete()
+	{
+		EntityPersistentData next = this.NextToComplete();
+		return next == null ? 0 : TimeRemaining(next);
+	}
+
+	/// <summary>The template id of the soonest running quest to complete.</summary>
+	public string GetNextCompleteName()
+	{
+		EntityPersistentData next = this.NextToComplete();
+		return next == null ? string.Empty : next.EntityTemplateId;
+	}
+
+	private EntityPersistentData NextToComplete()
+	{
+		EntityPersistentData next = null;
+		foreach (EntityPersistentData quest in GameState.Player.Quests.Values)
+		{
+			if (quest.Quest != null && TimeRemaining(quest) > 0 && (next == null || TimeRemaining(quest) < TimeRemaining(next)))
+			{
+				next = quest;
+			}
+		}
+		return next;
+	}
+
+	private static int TimeRemaining(EntityPersistentData quest)
+	{
+		return ServiceLocator.EntityTemplates.getEntityTemplateByName(quest.EntityTemplateId).GetComponent<QuestComponent>().GetTimeRemaining(quest);
+	}
 }
