@@ -4,20 +4,32 @@ using Xunit;
 [Collection("Engine")]
 public class GuildTests
 {
+	private static void Tap(Component parent, string child)
+	{
+		parent.transform.Find(child).gameObject.SendMessage("OnClick");
+	}
+
 	[Fact]
 	public void CreatedGuildIsFoundBySearch()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			bool created = false;
-			new CreateGuildTransaction("Ember Watch", "Star", "FFFFFF", "002EB8", "Night patrol", "Open", 0, string.Empty) { SuccessCallback = t => created = true }.queue();
-			GameServerFixture.StepUntil(() => created);
+			GuildManagementPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<GuildManagementPopup>("GuildPopup", true);
+			popup.Setup();
+			Tap(popup, "Tab2ButtonContainer");
+			GuildCreateEditInterior create = popup.GetComponentInChildren<GuildCreateEditInterior>();
+			create.NameInput.value = "Ember Watch";
+			Tap(create, "SubmitButton");
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<GuildManagementPopup>() != null && ServiceLocator.UIManager.GetPopup<GuildManagementPopup>() != popup);
 			Assert.Equal(Guild.RANK_MASTER, GameState.Player.Guild.MyRole);
 
-			GuildSearchInterior search = new GameObject("Search").AddComponent<GuildSearchInterior>();
+			popup = ServiceLocator.UIManager.GetPopup<GuildManagementPopup>();
+			Tap(popup, "Tab3ButtonContainer");
+			GuildSearchInterior search = popup.GetComponentInChildren<GuildSearchInterior>();
+			Assert.Equal(JB.Loc("guild_search_alliance_label"), search.SearchTitleLabel.text);
 			search.SearchBox.value = "ember";
-			search.OnSearchClicked();
+			Tap(search, "SearchButton");
 			GameServerFixture.StepUntil(() => search.ScrollPanel.GetComponentInChildren<GuildListItem>() != null);
 
 			GuildListItem item = search.ScrollPanel.GetComponentInChildren<GuildListItem>();
@@ -44,6 +56,23 @@ public class GuildTests
 			Assert.Equal("u2", row.Member.UserId);
 			Assert.Equal(Guild.RANK_MASTER, row.Member.Role);
 			Assert.Equal("Brenna", row.NameLabel.text);
+		}
+	}
+
+	[Fact]
+	public void ManageTabShowsTheReloadedRoster()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u2", "t-brenna");
+			// The roster held since login has gone stale; the tab reloads the guild from the server.
+			GameState.Player.Guild.Roster.Clear();
+			GuildManagementPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<GuildManagementPopup>("GuildPopup", true);
+			popup.Setup();
+			GuildManageInterior manage = popup.GetComponentInChildren<GuildManageInterior>();
+			GameServerFixture.StepUntil(() => manage.ScrollPanel.GetComponentInChildren<GuildMemberItem>() != null);
+
+			Assert.Equal("Brenna", manage.ScrollPanel.GetComponentInChildren<GuildMemberItem>().NameLabel.text);
 		}
 	}
 }
