@@ -1,0 +1,9 @@
+/// <summary>
+/// How a shop item shows: the prefab of its shelf entry and the popup naming what a bought item
+/// gave.
+/// </summary>
+public class ShopItemConfigurationComponent : BaseComponent
+{
+	public string prefab;
+	public string resultsPopupPrefabName;
+}
