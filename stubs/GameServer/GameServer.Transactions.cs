@@ -35,10 +35,10 @@ namespace GameServerStandIn
 				["AdminSimulateLossTransaction"] = SimulateLoss,
 				["AdminTestChatReceiveMessage"] = (a, x) => Ok(new JsonObject { ["Message"] = new JsonObject { ["MessageId"] = Guid.NewGuid().ToString("N"), ["Type"] = "SYSTEM", ["SentOn"] = Now, ["SentBy"] = "server", ["Payload"] = new JsonObject { ["raw"] = "Test message" } } }),
 				["AdminInboxClearTransaction"] = (a, x) => { Inbox(a).Clear(); return InboxReply(a); },
-				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
-				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
-				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EVENT", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 500 }); return InboxReply(a); },
-				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HERO", new JsonObject()); return InboxReply(a); },
+				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
+				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
+				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EventGrant", new JsonObject { ["EventTitle"] = "Spring Festival", ["EventRank"] = 1, ["EventIcon"] = "event_spring_banner", ["e_resource_coin"] = 500 }); return InboxReply(a); },
+				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HeroGrant", new JsonObject())["Hero"] = new JsonObject { ["Name"] = "e_hero_bard", ["InstanceId"] = Guid.NewGuid().ToString("N"), ["PersistentData"] = new JsonObject() }; return InboxReply(a); },
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
@@ -172,7 +172,7 @@ namespace GameServerStandIn
 				["MessageId"] = Guid.NewGuid().ToString("N"),
 				["MessageType"] = type,
 				["IsAdminMessage"] = true,
-				["SentOn"] = Now,
+				["SentOn"] = Now / 1000,
 				["SentFrom"] = "admin",
 				["Args"] = args,
 			};
@@ -193,19 +193,37 @@ namespace GameServerStandIn
 			return item as JsonObject;
 		}
 
-		/// <summary>A resource message grants its quantity; an event message grants the items sent with the claim.</summary>
+		/// <summary>
+		/// A resource message grants its quantity, a hero message adds its hero; an event message becomes the
+		/// messages the client made of it (newItems: "Hero" or a resource id, to the new message's id).
+		/// </summary>
 		private JsonObject ClaimInbox(JsonObject account, JsonObject args)
 		{
 			JsonObject item = TakeMessage(account, Str(args, "messageId"));
 			if (item == null) { return Error("No such message"); }
-			JsonObject itemArgs = item["Args"] as JsonObject;
-			if (itemArgs != null && itemArgs["Resource"] != null)
+			JsonObject itemArgs = item["Args"] as JsonObject ?? new JsonObject();
+			JsonObject hero = item["Hero"] as JsonObject;
+			switch (Str(item, "MessageType"))
 			{
-				Grant(account, Str(itemArgs, "Resource"), Num(itemArgs, "Quantity"));
-			}
-			if (args["newItems"] is JsonObject newItems)
-			{
-				foreach (KeyValuePair<string, JsonNode> kv in newItems) { Grant(account, kv.Key, ToNum(kv.Value)); }
+				case "ResourceGrant":
+					Grant(account, Str(itemArgs, "Resource"), Num(itemArgs, "Quantity"));
+					break;
+				case "HeroGrant":
+					JsonObject data = (hero["PersistentData"] as JsonObject ?? new JsonObject()).DeepClone().AsObject();
+					data["EntityId"] = Str(hero, "InstanceId");
+					data["EntityTemplateId"] = Str(hero, "Name");
+					Obj(Player(account), "Heroes")[Str(hero, "InstanceId")] = data;
+					break;
+				case "EventGrant":
+					foreach (KeyValuePair<string, JsonNode> kv in args["newItems"] as JsonObject ?? new JsonObject())
+					{
+						JsonObject made = kv.Key == "Hero" ? AddMessage(account, "HeroGrant", new JsonObject())
+							: AddMessage(account, "ResourceGrant", new JsonObject { ["Resource"] = kv.Key, ["Quantity"] = itemArgs[kv.Key]?.DeepClone() });
+						made["MessageId"] = kv.Value?.ToString();
+						made["IsAdminMessage"] = false;
+						if (kv.Key == "Hero") { made["Hero"] = hero?.DeepClone(); }
+					}
+					break;
 			}
 			return InboxReply(account);
 		}
