@@ -377,6 +377,13 @@ namespace UnityEngine
 			foreach (var f in UserFields(c.GetType()).ToArray())
 			{
 				var ft = f.FieldType;
+				// An array or list of objects that the prefab left empty comes as an empty one.
+				var element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				if (element != null && typeof(Object).IsAssignableFrom(element) && IsSerialized(f) && f.GetValue(c) is null)
+				{
+					f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(element, 0) : Activator.CreateInstance(ft));
+					continue;
+				}
 				bool isGo = ft == typeof(GameObject);
 				bool isComp = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && Array.IndexOf(engineBases, ft) < 0;
 				if ((!isGo && !isComp) || !IsSerialized(f) || !(f.GetValue(c) is null)) continue;
