@@ -15,6 +15,7 @@ public class MapScene : BaseScene
 	[System.NonSerialized] public GameObject HUD;
 	public float tileWidth = 128f;
 
+	[System.NonSerialized] public MapRigsManager Rigs;
 	protected InteractionController activeFixture;
 	private GameObject overlay;
 
@@ -38,9 +39,14 @@ public class MapScene : BaseScene
 		this.RefreshAllInteractions();
 	}
 
-	// The town's map is the game state's, loaded already.
+	// The town's map is the game state's, loaded already; the player's heroes walk it.
 	public override void OnShow()
 	{
+		if (this.Rigs == null)
+		{
+			this.Rigs = new MapRigsManager(this, GameState.Map, GameState.Player, false);
+		}
+		this.Rigs.RefreshHeroes();
 		this.OnFinishedLoading();
 	}
 

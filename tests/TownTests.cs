@@ -47,6 +47,21 @@ public class TownTests
 	}
 
 	[Fact]
+	public void TheTownsHeroesWalkFromTileToTile()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			MapRigsManager rigs = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).Rigs;
+			JuiceboxCharacterController hero = rigs.ActiveRigs["h1"];
+			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
+			Vector3 start = hero.transform.position;
+			GameServerFixture.StepUntil(() => hero.transform.position != start);
+		}
+	}
+
+	[Fact]
 	public void StartShowsTheTownWithThePlayersBuildingsAndTheHud()
 	{
 		using (GameServerFixture f = new GameServerFixture())
