@@ -31,6 +31,36 @@ public class TownTests
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 	}
 
+	private static GameObject Fixture(string entityId)
+	{
+		return ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find(entityId).gameObject;
+	}
+
+	// A tap as the host sends it, then a few frames.
+	private static void Tap(GameObject go, string path = null)
+	{
+		(path == null ? go : go.transform.Find(path).gameObject).SendMessage("OnClick");
+		for (int i = 0; i < 3; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	[Fact]
+	public void TheTownsHeroesWalkFromTileToTile()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			MapRigsManager rigs = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).Rigs;
+			JuiceboxCharacterController hero = rigs.ActiveRigs["h1"];
+			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
+			Vector3 start = hero.transform.position;
+			GameServerFixture.StepUntil(() => hero.transform.position != start);
+		}
+	}
+
 	[Fact]
 	public void StartShowsTheTownWithThePlayersBuildingsAndTheHud()
 	{
@@ -113,5 +143,97 @@ public class TownTests
 		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
 		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
 		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
+	}
+
+	[Fact]
+	public void TappingABuildingOpensItsMenuAndItsEntriesAct()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			GameObject mine = Fixture("f4");
+			int coin = GameState.Player.GetResourceValue("e_resource_coin");
+			Tap(mine);
+			Assert.True(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Collect 100 Gold", mine.transform.Find("Menu/Harvest").GetComponent<UILabel>().text);
+			Tap(mine, "Menu/Harvest");
+			Assert.Equal(coin + 100, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			Tap(Fixture("f5"));
+			Assert.False(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Units 2/6", Fixture("f5").transform.Find("Menu/PvpCrafting").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
+	public void InfoPopupsShowBarracksSlotsAndCauldronRate()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f5"));
+			Tap(Fixture("f5"), "Menu/Info");
+			InfoPopup barracks = ServiceLocator.UIManager.GetPopup<BarracksInfoPopup>();
+			Assert.Equal("Attack slots: 6", barracks.Capacity.text);
+			Tap(barracks.gameObject, "CloseButton");
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+			Tap(Fixture("f6"));
+			Tap(Fixture("f6"), "Menu/Info");
+			Assert.Equal("Efficiency 3,000", ServiceLocator.UIManager.GetPopup<CauldronInfoPopup>().Capacity.text);
+		}
+	}
+
+	[Fact]
+	public void ConfirmDialogRunsItsCallbackOnConfirmOnly()
+	{
+		SetUpUI();
+		OneButtonPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		CallbackTarget counter = new GameObject("Caller").AddComponent<CallbackTarget>();
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "CloseButton");
+		Assert.Equal(0, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+		popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "GreenButton");
+		Assert.Equal(1, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+	}
+
+	[Fact]
+	public void BuyingAResourceWithGemsChargesThemHereAndOnTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			Assert.True(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 500, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.False(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 100000, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+
+			bool done = false;
+			new AdminFindScreenNameTransaction("brenna") { SuccessCallback = t => done = true }.queue();
+			GameServerFixture.StepUntil(() => done);
+			GameState.Player = null;
+			LoginManager.Login();
+			GameServerFixture.StepUntil(() => GameState.Player != null);
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+		}
+	}
+}
+
+public class CallbackTarget : MonoBehaviour
+{
+	public int Count;
+
+	public void Confirmed()
+	{
+		this.Count++;
 	}
 }

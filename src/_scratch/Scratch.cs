@@ -6,28 +6,14 @@ public class QuestHeroSelectItem : MonoBehaviour { public string heroEntityId; p
 public class QuestHeroSelectPopup : PopupBehavior { public void Setup(object a, int b, object c, bool d) {} public List<QuestHeroSelectItem> GetHeroSelectItems() { return null; } }
 public interface IHeroSelectInterface {}
 public class OutOfResourcePopupBehavior : PopupBehavior {}
-public class InteractionController : MonoBehaviour { public GameObject EntityTemplate; public void SetInteractive(bool b) {} public void InitRig(EntityPersistentData d, bool r) {} }
-public class DefensiveInteraction : MonoBehaviour { public void UpdateInteraction() {} }
 public class QuestDetailsPopup : PopupBehavior { public void Init(string k = null) {} }
 public class MapTerrain { public object GuideLayerTileMap; public void ToggleGuideLayer(bool b) {} }
-public class LocalNotifManager { public bool UseOnDemand; public void ScheduleAllNotifs() {} public void ReallyScheduleAllNotifs() {} public void ScheduleLocalNotif(params object[] a) {} }
 public static class ScratchExt
 {
 	extension(UIManager m)
 	{
 		public TownHUD TownHUD => null;
 		public OutOfResourcePopupBehavior ShowOutOfResource(object a, string b, string c, object d, string e, object f = null, bool g = true) => null;
-		public void TimedConfirm(string a, string b, string c, string d, int e, Action f) {}
-		public void ShowFlyupTextForResource(string t, Color c, string r, float d = 0) {}
-		public void ExchangeCurrency(string r, int a, object t, string cb) {}
-		public void ParseTriggersForConversation(string etId, TriggerData[] t) {}
-		public bool IsQuestDetailsNext() => false;
-		public bool IsPopupTypeNext(Type t) => false;
-	}
-	extension(SceneManager m)
-	{
-		public bool IsSceneTransitioning => false;
-		public void OnSceneReady() {}
 	}
 	extension(QuestManager m)
 	{
@@ -36,14 +22,6 @@ public static class ScratchExt
 		public bool IsQuestRepeat(string q) => false;
 		public bool IsQuestComplete(string q) => false;
 		public void CompleteQuest(string id, bool a, bool b) {}
-	}
-}
-public static class ScratchExt2
-{
-	extension(SceneManager m)
-	{
-		public void ShowScene(string n, bool a, bool b, object c) {}
-		public Action OnSceneTransitionCompleteCallback { get => null; set {} }
 	}
 }
 public class ShopPopup : PopupBehavior { public void Setup(object a, string b, string c, string d, string e) {} }

@@ -377,12 +377,16 @@ namespace UnityEngine
 			foreach (var f in UserFields(c.GetType()).ToArray())
 			{
 				var ft = f.FieldType;
+				// An array or list of objects that the prefab left empty comes as an empty one.
+				var element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				if (element != null && typeof(Object).IsAssignableFrom(element) && IsSerialized(f) && f.GetValue(c) is null)
+				{
+					f.SetValue(c, ft.IsArray ? (object)Array.CreateInstance(element, 0) : Activator.CreateInstance(ft));
+					continue;
+				}
 				bool isGo = ft == typeof(GameObject);
 				bool isComp = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && Array.IndexOf(engineBases, ft) < 0;
-				if (!IsSerialized(f) || !(f.GetValue(c) is null)) continue;
-				// A serialized array of scene references comes out of a prefab empty, never null.
-				if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
-				if (!isGo && !isComp) continue;
+				if ((!isGo && !isComp) || !IsSerialized(f) || !(f.GetValue(c) is null)) continue;
 				var child = new GameObject(f.Name, c.go.inScene);
 				child.transform.SetParent(c.go.transform, false);
 				object value = isGo ? child : ft == typeof(Transform) ? child.transform : (object)child.Add(ft, depth + 1);
