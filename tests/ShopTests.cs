@@ -87,4 +87,30 @@ public class ShopTests
 			Assert.Equal(gems, GameState.Player.GetResourceValue("e_resource_premium"));
 		}
 	}
+
+	[Fact]
+	public void ShopListsItemsByCategoryAndBuysWithGold()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			ShopPopup shop = ServiceLocator.UIManager.OpenPopupImmediate<ShopPopup>("ShopPopup", true);
+			shop.TabLabels = new UILabel[0];
+			shop.Setup(null, "", "Treasure", "hud", "shop_button");
+			Assert.Equal("5,200", shop.Coins.text);
+			SimpleShopItemEntry builder = Assert.Single(shop.ScrollPanels["Treasure"].GetComponentsInChildren<SimpleShopItemEntry>());
+			Assert.Equal("Shop_e_shop_builder", builder.name);
+			Assert.Equal("300", builder.ItemPrice.text);
+
+			builder.BuyButton.SendMessage("OnClick");
+			Assert.Equal(4900, GameState.Player.GetResourceValue("e_resource_coin"));
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_builder") == 1);
+			Engine.Step();
+			Assert.Equal("4,900", shop.Coins.text);
+
+			shop.CurrentSelectedTab = "Resources";
+			Assert.False(shop.Containers[0].gameObject.activeSelf);
+			Assert.Equal("Shop_e_shop_supply_crate", Assert.Single(shop.ScrollPanels["Resources"].GetComponentsInChildren<SimpleShopItemEntry>()).name);
+		}
+	}
 }
