@@ -2,9 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-public class QuestHeroSelectItem : MonoBehaviour { public string heroEntityId; public HeroChiclet HeroChiclet; public void SetSelected(bool a, bool b = true) {} }
-public class QuestHeroSelectPopup : PopupBehavior { public void Setup(object a, int b, object c, bool d) {} public List<QuestHeroSelectItem> GetHeroSelectItems() { return null; } }
-public interface IHeroSelectInterface {}
 public class OutOfResourcePopupBehavior : PopupBehavior {}
 public class QuestDetailsPopup : PopupBehavior { public void Init(string k = null) {} }
 public class MapTerrain { public object GuideLayerTileMap; public void ToggleGuideLayer(bool b) {} }
@@ -24,7 +21,6 @@ public static class ScratchExt
 		public void CompleteQuest(string id, bool a, bool b) {}
 	}
 }
-public class ShopPopup : PopupBehavior { public void Setup(object a, string b, string c, string d, string e) {} }
 public class PvpLeaderboardPopup : PopupBehavior { public void Setup() {} }
 public class LTODetailsPopup : PopupBehavior { public void Setup(object o) {} }
 namespace Valteren.UI.View { public class BuildPopup : PopupBehavior { public void Setup(object o) {} } }
