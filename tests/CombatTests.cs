@@ -32,3 +32,59 @@ public class CombatTests
 		Assert.Equal(JB.Loc("requirement_undefined"), round.GetLocalizedString());
 	}
 }
+
+[Collection("Engine")]
+public class PvpCombatTests
+{
+	private static Requirement Req(string type, string checkType, int value, string counter = null, string stringValue = null)
+	{
+		return Requirement.Create(new Dictionary<string, object> { { "Type", type }, { "CheckType", checkType }, { "Value", (long)value }, { "CounterName", counter }, { "StringValue", stringValue } });
+	}
+
+	[Fact]
+	public void CombatCounterEntryStatsAndTeamRequirementsReadTheRunningCombat()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			CombatManager combat = ServiceLocator.CombatManager;
+			ServiceLocator.PvpManager.CombatLog = new PvpBattleLog();
+			combat.Init();
+			combat.Offense.AddHero("h1", "e_hero_bard", new GameObject("h1"), true, false);
+			combat.StartRealtimeCombat();
+			CombatEntryComponent bard = combat.GetEntry("h1");
+			Dictionary<string, object> extra = new Dictionary<string, object> { { "Entry", bard }, { "HeroData", GameState.Player.Heroes["h1"] } };
+
+			Assert.True(Req("CombatCounterRequirement", "==", 1, CombatManager.COUNTER_OFFENSE_HEROES_TOTAL).Check(extra));
+			Assert.False(Req("CombatCounterRequirement", ">", 0, CombatManager.COUNTER_OFFENSE_HEROES_DEAD).Check(extra));
+			Assert.True(Req("CombatEntryRequirement", "==", 0, null, "e_hero_bard").Check(extra));
+			Assert.False(Req("CombatEntryRequirement", "==", 0, null, "e_hero_knight").Check(extra));
+			Assert.True(Req("CombatEntryStatsRequirement", "==", 1, "PercentHp").Check(extra));
+			Assert.True(Req("CombatEntryStatsRequirement", ">", 0, "Hp").Check(extra));
+			Assert.True(Req("CombatEntryTeamRequirement", "==", 0, null, "Offense").Check(extra));
+			Assert.False(Req("CombatEntryTeamRequirement", "==", 0, null, "Defense").Check(extra));
+		}
+	}
+}
+
+[Collection("Engine")]
+public class TriggerTests
+{
+	[Fact]
+	public void AnEntitysTriggerGrantsAndCountsAndSkipsWhatItsRequirementsBar()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
+			int gems = GameState.Player.GetResourceValue("e_resource_premium");
+			GameObject script = ServiceLocator.EntityTemplates.getEntityTemplateByName("e_script_welcome");
+
+			ServiceLocator.TriggerManager.HandleTrigger(script, TriggerComponent.TRIGGER_ON_VIEW);
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("welcome_seen") == 1);
+
+			Assert.Equal(coins + 50, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(gems, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
+}

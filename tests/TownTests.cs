@@ -237,3 +237,25 @@ public class CallbackTarget : MonoBehaviour
 		this.Count++;
 	}
 }
+
+[Collection("Engine")]
+public class TownHudTests
+{
+	[Fact]
+	public void TownHudShowsTheResourcesAndRefreshesAfterAGrant()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			TownHUD hud = Object.FindObjectOfType<TownHUD>();
+			Assert.Equal("5,200", hud.CoinLabel.text);
+			Assert.Equal("640", hud.MaterialLabel.text);
+			Assert.Equal("120", hud.PremiumLabel.text);
+			Assert.Equal("Aldric", hud.UserName.text);
+
+			hud.AddPremiumCurrency();
+			GameServerFixture.StepUntil(() => hud.PremiumLabel.text == "122");
+			Assert.Equal(122, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
+}
