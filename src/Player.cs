@@ -28,7 +28,10 @@ public class Player
 	public double LastLoginDate;
 	public double ShieldEndTime;
 	public bool HasCompletedFTUE;
-	public bool HasRegisteredForPVP;
+	/// <summary>
+	/// Registration is the "registered_for_pvp" counter that PvpManager.RegisterForPvp sets.
+	/// </summary>
+	public bool HasRegisteredForPVP { get { return this.GetCounterValue("registered_for_pvp") > 0; } }
 
 	public Wallet Wallet = new Wallet();
 	public Inventory Inventory = new Inventory();
@@ -64,13 +67,13 @@ public class Player
 		this.LastLoginDate = playerData.SafeGetDouble("LastLoginDate");
 		this.ShieldEndTime = playerData.SafeGetDouble("ShieldEndTime");
 		this.HasCompletedFTUE = playerData.SafeGetBool("HasCompletedFTUE");
-		this.HasRegisteredForPVP = playerData.SafeGetBool("HasRegisteredForPVP");
 
 		this.Wallet = new Wallet();
 		this.Wallet.loadFromServerData(playerData.GetSubtree("Wallet") ?? new Dictionary<string, object>());
 		this.Inventory = new Inventory();
 		this.Inventory.loadFromServerData(Player.ListOf(playerData, "Inventory"));
 		Player.Fill(this.Counters, playerData.GetSubtree("Counters"));
+		if (playerData.SafeGetBool("HasRegisteredForPVP")) this.SetCounterValue("registered_for_pvp", 1);
 		Player.Fill(this.Flags, playerData.GetSubtree("Flags"));
 		Player.Fill(this.History, playerData.GetSubtree("History"));
 		Player.Fill(this.JobHistory, playerData.GetSubtree("JobHistory"));
