@@ -17,6 +17,7 @@ public class GameConstants
 	/// </summary>
 	public static string BASE_SERVER_URL_OVERRIDE;
 	public static string DEFAULT_SERVER_URL = "http://localhost:8600/";
+	public static string SUPPORT_EMAIL = "support@localhost";
 	public static string BASE_SERVER_URL
 	{
 		get { return string.IsNullOrEmpty(BASE_SERVER_URL_OVERRIDE) ? DEFAULT_SERVER_URL : BASE_SERVER_URL_OVERRIDE; }

@@ -54,6 +54,40 @@ public class HeroManager
 	}
 
 	/// <summary>
+	/// The player's heroes whose primary attribute is the type ("Strength", "Agility", "Intellect").
+	/// </summary>
+	public int GetTotalHeroesOfType(string type)
+	{
+		int count = 0;
+		foreach (EntityPersistentData hero in GameState.Player.Heroes.Values)
+		{
+			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(hero.EntityTemplateId, true);
+			StatisticsComponent stats = template == null ? null : template.GetComponent<StatisticsComponent>();
+			if (stats != null && stats.PrimaryAttribute == type)
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The player's heroes that are questing, being recruited or injured.
+	/// </summary>
+	public int GetTotalOccupiedHeroes()
+	{
+		int count = 0;
+		foreach (string heroId in GameState.Player.Heroes.Keys)
+		{
+			if (!GameState.Player.IsHeroAvailable(heroId))
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	/// <summary>
 	/// A busy hero gets the red banner with its status and a defender the shield icon (level-only
 	/// mode skips both); any other hero the blue banner with its level, or "max" at its top level.
 	/// </summary>

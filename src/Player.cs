@@ -282,6 +282,97 @@ public class Player
 		return value + added;
 	}
 
+	/// <summary>
+	/// Harvest rate (per second) of the town's producers of the resource, as units per hour.
+	/// </summary>
+	public int GetTotalResourceProductionRatePerHour(string resource)
+	{
+		return (int)Player.Producers(resource).Sum(p => p.Value.GetCurrentHarvestRate(p.Key) * 3600);
+	}
+
+	/// <summary>
+	/// What the town's producers of the resource have gathered and not yet handed over.
+	/// </summary>
+	public int GetResourceValueInProducers(string resource)
+	{
+		return (int)Player.Producers(resource).Sum(p => p.Value.GetCurrentHarvestValue(p.Key));
+	}
+
+	/// <summary>
+	/// The town's fixtures with a harvest clock whose template harvests the resource.
+	/// </summary>
+	private static IEnumerable<KeyValuePair<EntityPersistentData, HarvestComponent>> Producers(string resource)
+	{
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			HarvestComponent harvest = Player.TemplateOf<HarvestComponent>(fixture.EntityTemplateId);
+			if (fixture.Harvest != null && harvest != null && harvest.HarvestResource == resource)
+			{
+				yield return new KeyValuePair<EntityPersistentData, HarvestComponent>(fixture, harvest);
+			}
+		}
+	}
+
+	/// <summary>
+	/// What the town's buildings keep safe of coin or upgrade materials (their
+	/// ResourceProtectionComponents); other resources have no protection.
+	/// </summary>
+	public int GetTotalResourcesProtected(string resource)
+	{
+		double total = 0;
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			ResourceProtectionComponent protection = Player.TemplateOf<ResourceProtectionComponent>(fixture.EntityTemplateId);
+			if (protection != null)
+			{
+				total += resource == "e_resource_coin" ? protection.CoinProtected : resource == "e_resource_upgradematerials" ? protection.MaterialsProtected : 0;
+			}
+		}
+		return (int)total;
+	}
+
+	private static T TemplateOf<T>(string entityTemplateId) where T : Component
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId, true);
+		return template == null ? null : template.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Attacks the player's food pays for: each one costs the food its garrison level asks.
+	/// </summary>
+	public int GetNumberOfPVPMatchesAvailable()
+	{
+		int cost = ServiceLocator.GameTuningManager.GetFindOpponentFoodCost(this.GetCounterValue("GarrisonLevel"));
+		return cost > 0 ? this.GetResourceValue("e_resource_food") / cost : 0;
+	}
+
+	/// <summary>
+	/// True when a gear piece in the inventory can go on a hero who doesn't wear it yet (its
+	/// "Equip" requirements pass for that hero).
+	/// </summary>
+	public bool HasEquippableGear()
+	{
+		foreach (InventoryItem item in this.Inventory.Values.Values)
+		{
+			ItemComponent gear = item.Quantity > 0 ? Player.TemplateOf<ItemComponent>(item.Resource) : null;
+			if (gear != null && this.Heroes.Values.Any(hero => (hero.Stats == null || !hero.Stats.CurrentEquipment.Contains(item.Resource))
+				&& gear.Requirements.Check("Equip", null, new Dictionary<string, object> { { "HeroID", hero.EntityId } }).Success))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Opens a mail to support, with what support needs to find the player.
+	/// </summary>
+	public void SendSupportEmail()
+	{
+		string body = "Player: " + this.ScreenName + "\nUser: " + ServiceLocator.userIdManager.UserId + "\nVersion: " + GameConstants.APP_VERSION + "\nDevice: " + GameConstants.deviceUniqueIdentifier + "\n\n";
+		Application.OpenURL("mailto:" + GameConstants.SUPPORT_EMAIL + "?subject=" + "Feedback" + "&body=" + Uri.EscapeDataString(body));
+	}
+
 	public double GetEventResourceValue(string resourceName, string remoteEventKey)
 	{
 		Dictionary<string, double> resources;

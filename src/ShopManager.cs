@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -35,5 +37,74 @@ public class ShopManager
 		transaction.SuccessCallback = t => { result.Successful = true; callback(result); };
 		transaction.ErrorCallback = t => { result.Message = t.ErrorMessage; callback(result); };
 		transaction.queue();
+	}
+
+	/// <summary>
+	/// Shop items the player can take now for resources that come back by themselves: every cost
+	/// of their "Purchase" set is a regenerating resource and the set passes.
+	/// </summary>
+	public int TotalRegenItemsCount()
+	{
+		int count = 0;
+		foreach (GameObject template in ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("shop"))
+		{
+			ShopComponent shop = template.GetComponent<ShopComponent>();
+			Dictionary<string, int> cost = shop == null ? null : shop.ShopRequirements.GetConsumeAmounts("Purchase");
+			if (cost != null && cost.Count > 0 && cost.Keys.All(ShopManager.Regenerates) && shop.ShopRequirements.Check("Purchase").Success)
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	private static bool Regenerates(string resource)
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(resource, true);
+		ResourceComponent rc = template == null ? null : template.GetComponent<ResourceComponent>();
+		return rc != null && rc.Regen;
+	}
+
+	/// <summary>
+	/// Buildings of the build shop the player may still place: for each one its "Locked" set lets
+	/// through, its owned limit (a capacity of 0 counts as 1) less those of its kind in the town.
+	/// Buildings without a limit add nothing.
+	/// </summary>
+	public int TotalBuildingsAvailableForPlacement()
+	{
+		int total = 0;
+		foreach (GameObject template in ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("shop_Buildings"))
+		{
+			ShopComponent shop = template.GetComponent<ShopComponent>();
+			if (shop == null || !shop.ShopRequirements.Check("Locked").Success)
+			{
+				continue;
+			}
+			int limit = Math.Max(1, shop.ShopRequirements.GetBuildingOwnedCapacity("Locked", null));
+			if (limit != Int32.MaxValue)
+			{
+				total += Math.Max(0, limit - ShopManager.OwnedOfKind(template.GetEntityTemplateId()));
+			}
+		}
+		return total;
+	}
+
+	/// <summary>
+	/// Fixtures of the template or of a template with the same parent.
+	/// </summary>
+	private static int OwnedOfKind(string entityTemplateId)
+	{
+		string parent = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId).GetComponent<JuiceboxGameObjectComponent>().Inherits;
+		int count = 0;
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId, true);
+			string fixtureParent = template == null ? null : template.GetComponent<JuiceboxGameObjectComponent>().Inherits;
+			if (fixture.EntityTemplateId == entityTemplateId || (!string.IsNullOrEmpty(parent) && fixtureParent == parent))
+			{
+				count++;
+			}
+		}
+		return count;
 	}
 }
