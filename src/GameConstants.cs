@@ -51,7 +51,6 @@ public class GameConstants
 	public static bool ENABLE_PVP_GUIDE = true;
 	public static bool IMMORTAL_KOMBAT = false;
 	public static bool SUPPORT_SHIELD_LN = true;
-	public static string SUPPORT_EMAIL = "support@example.com";
 	public static bool USE_DOUBLE_DOUBLE = false;
 
 	public static int HUD_LAYER = 8;

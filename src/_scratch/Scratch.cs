@@ -26,7 +26,5 @@ public class LTODetailsPopup : PopupBehavior { public void Setup(object o) {} }
 namespace Valteren.UI.View { public class BuildPopup : PopupBehavior { public void Setup(object o) {} } }
 public static class ScratchExt3
 {
-	extension(HeroManager m) { public int GetTotalOccupiedHeroes() => 0; public int GetTotalHeroesOfType(string t) => 0; }
-	extension(ShopManager m) { public int TotalRegenItemsCount() => 0; public int TotalBuildingsAvailableForPlacement() => 0; }
 	extension(QuestManager m) { public int NumberOfAvailableQuests => 0; public bool HasQuestInProgress() => false; public bool HasQuestComplete() => false; public double GetTimeTilNextComplete() => 0; public float GetNextCompletePercentDone() => 0; public List<string> GetAvailableQuests() => new List<string>(); }
 }
