@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A quest: its mission and category, how long it runs (seconds), its tasks, and its
-/// requirement sets ("Start", "Rush"...).
+/// requirement sets ("Start", "Rush"...), and the resources it rewards.
 /// </summary>
 public class QuestComponent : BaseComponent
 {
@@ -11,6 +11,7 @@ public class QuestComponent : BaseComponent
 	public int QuestDuration;
 	public RequirementSet QuestTasks;
 	public RequirementCollection Requirements;
+	public Dictionary<string, double> Rewards;
 
 	public override void InitializeComponent(string entityName, Dictionary<string, object> componentData)
 	{

@@ -22,4 +22,17 @@ public class RecruitmentManager
 		building.Recruitment.RecruitmentStartTime -= remaining;
 		return true;
 	}
+
+	/// <summary>
+	/// Names the hero (entity id) that the building recruited, here and on the server.
+	/// </summary>
+	public void NameHero(string buildingId, string entityId, string customName)
+	{
+		EntityPersistentData hero;
+		if (GameState.Player.Heroes.TryGetValue(entityId, out hero) && hero.Stats != null)
+		{
+			hero.Stats.CustomName = customName;
+		}
+		new NameHeroTransaction(buildingId, entityId, customName).queue();
+	}
 }

@@ -43,9 +43,9 @@ public class ResourceCache
 
 	/// <summary>
 	/// Makes an instance of the named prefab for parent and hands it to callback (null when there
-	/// is no such prefab, or when parent is gone).
+	/// is no such prefab, or when parent is gone). Loading is immediate here, async or not.
 	/// </summary>
-	public void Create(string name, GameObject parent, Action<GameObject> callback)
+	public void Create(string name, GameObject parent, Action<GameObject> callback, bool async = true)
 	{
 		GameObject prefab = string.IsNullOrEmpty(name) ? null : this.LoadPrefab(name);
 		GameObject go = null;

@@ -50,6 +50,8 @@ namespace GameServerStandIn
 				["CraftResourceTransaction"] = (a, x) => { Grant(a, Str(x, "proposedEtID"), 1); return Ok(new JsonObject { ["Count"] = Resource(a, Str(x, "proposedEtID")) }); },
 				["GearEquipTransaction"] = GearEquip,
 				["StoreHeroTransaction"] = StoreHero,
+				["NameHeroTransaction"] = NameHero,
+				["CompleteQuestTransaction"] = CompleteQuest,
 				["StartJobTransaction"] = (a, x) => { Count(a, "job_" + Str(x, "jobEtId"), 1); return Ok(new JsonObject { ["Tries"] = Num(Obj(Player(a), "Counters"), "job_" + Str(x, "jobEtId")) }); },
 				["ResetJobTriesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["job_" + Str(x, "jobEtId")] = 0; return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
@@ -267,6 +269,28 @@ namespace GameServerStandIn
 			JsonObject stats = Obj(hero, "Stats");
 			stats["StorageTimestamp"] = Now / 1000;
 			stats["StoredFrom"] = Str(args, "sourceBuilding");
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Only a quest the player has: its rewards, the claim count and time, and it ends.</summary>
+		private JsonObject CompleteQuest(JsonObject account, JsonObject args)
+		{
+			if (!Obj(Player(account), "Quests").Remove(Str(args, "entityId") ?? string.Empty)) { return Error("No such quest"); }
+			foreach (var reward in args["rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
+			string etId = Str(args, "entityTemplateId");
+			Count(account, etId + "_completions", 1);
+			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>The hero is the player's, or still the building's recruit.</summary>
+		private JsonObject NameHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hero = Hero(account, Str(args, "entityId"));
+			JsonObject recruit = (Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject)?["Recruitment"]?["HeroResult"] as JsonObject;
+			hero = hero ?? (recruit != null && Str(recruit, "EntityId") == Str(args, "entityId") ? recruit : null);
+			if (hero == null || string.IsNullOrEmpty(Str(args, "customName"))) { return Error("No such hero"); }
+			Obj(hero, "Stats")["CustomName"] = Str(args, "customName");
 			return Ok(new JsonObject());
 		}
 

@@ -1,0 +1,50 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class QuestTests
+{
+	[Fact]
+	public void SidebarListsTheAvailableQuestsAndSelectsTheCompleteOne()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u4", "t-dorran");
+			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
+			popup.Init();
+			string[] items = popup.Sidebar.ScrollPanel.GetChildList().Select(t => t.name).ToArray();
+			// The campaign sorts first with one entry for its quests; the level-gated quest is left out.
+			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_002_main" }, items);
+			Assert.Equal("e_quest_001_side", popup.CurrentQuestEntityTemplateID);
+			Assert.Equal("Wolves at the Mill", popup.TitleLabel.text);
+			Assert.True(popup.ClaimButton.activeSelf);
+			QuestSidebarItem campaign = popup.Sidebar.ScrollPanel.GetChild(0).GetComponent<QuestSidebarItem>();
+			Assert.Equal("Campaign", campaign.CampaignLabel.text);
+		}
+	}
+
+	[Fact]
+	public void ClaimingACompleteQuestGrantsItsRewardsAndTheServerKeepsThem()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u4", "t-dorran");
+			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
+			popup.Init();
+			popup.OnClaimClick();
+			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.False(ServiceLocator.QuestManager.HasQuestComplete());
+			Assert.Equal(3, ServiceLocator.QuestManager.NumberOfAvailableQuests);
+			// A sync queued after the claim reloads the player as the server now holds it.
+			bool synced = false;
+			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
+			GameServerFixture.StepUntil(() => synced);
+			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(40, GameState.Player.GetResourceValue("e_resource_accountxp"));
+			Assert.Empty(GameState.Player.Quests);
+			Assert.True(ServiceLocator.QuestManager.IsQuestClaimed("e_quest_001_side"));
+			Assert.DoesNotContain("e_quest_001_side", ServiceLocator.QuestManager.GetAvailableQuests());
+		}
+	}
+}
