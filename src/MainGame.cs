@@ -31,6 +31,9 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		ServiceLocator.HeroManager = new HeroManager();
 		ServiceLocator.QuestManager = new QuestManager();
+		ServiceLocator.DailyBonusManager = new DailyBonusManager();
+		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
+		ServiceLocator.Raffle = new RaffleManager();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();

@@ -27,6 +27,9 @@ public class ServiceLocator
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static HeroManager HeroManager;
 	public static QuestManager QuestManager;
+	public static DailyBonusManager DailyBonusManager;
+	public static InventoryReportingManager InventoryReportingManager;
+	public static RaffleManager Raffle;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;

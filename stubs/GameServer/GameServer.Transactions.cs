@@ -52,6 +52,7 @@ namespace GameServerStandIn
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
 				["CompleteQuestTransaction"] = CompleteQuest,
+				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["StartJobTransaction"] = (a, x) => { Count(a, "job_" + Str(x, "jobEtId"), 1); return Ok(new JsonObject { ["Tries"] = Num(Obj(Player(a), "Counters"), "job_" + Str(x, "jobEtId")) }); },
 				["ResetJobTriesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["job_" + Str(x, "jobEtId")] = 0; return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
@@ -280,6 +281,19 @@ namespace GameServerStandIn
 			string etId = Str(args, "entityTemplateId");
 			Count(account, etId + "_completions", 1);
 			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>One claim a server day (the day sent is today's): a new hero, or the resource.</summary>
+		private JsonObject ClaimDailyBonus(JsonObject account, JsonObject args)
+		{
+			JsonObject counters = Obj(Player(account), "Counters");
+			double day = Num(args, "day");
+			if (day != Math.Floor(Now / 86400000d) || Num(counters, "daily_bonus_last_day") >= day) { return Error("Already claimed"); }
+			if (args["hero"] is JsonObject hero) { Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone(); }
+			else { Grant(account, Str(args, "key"), Num(args, "quantity")); }
+			counters["daily_bonus_last_day"] = day;
+			Count(account, "daily_bonus_days", 1);
 			return Ok(new JsonObject());
 		}
 
