@@ -7,7 +7,23 @@ using UnityEngine;
 /// </summary>
 public class QuestManager
 {
-	public int NumberOfAvailableQuests;
+	protected int availableCount;
+	protected Player countedFor;
+
+	/// <summary>
+	/// Available quests not yet started; counted again for a newly loaded player, or on request.
+	/// </summary>
+	public int NumberOfAvailableQuests
+	{
+		get
+		{
+			if (this.countedFor != GameState.Player)
+			{
+				this.RecalculateNumberOfAvailableQuests();
+			}
+			return this.availableCount;
+		}
+	}
 
 	/// <summary>
 	/// Quest templates (tag "quest") the player may see: running ones, and those passing "Visible"
@@ -52,7 +68,8 @@ public class QuestManager
 				count++;
 			}
 		}
-		this.NumberOfAvailableQuests = count;
+		this.availableCount = count;
+		this.countedFor = GameState.Player;
 	}
 
 	public bool IsQuestRepeat(string questName)
