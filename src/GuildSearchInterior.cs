@@ -30,7 +30,7 @@ public class GuildSearchInterior : IGuildInterior {
 
 	public string LastSearchValue;
 
-	public virtual void Setup(GuildManagementPopup parent) {
+	public override void Setup(GuildManagementPopup parent) {
 		base.Setup(parent);
         DoLocalize();
     }

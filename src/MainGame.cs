@@ -27,6 +27,9 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
+		ServiceLocator.Guilds = new GuildManager();
+		ServiceLocator.Chat = new ChatManager();
+		ServiceLocator.LocalNotifManager = new LocalNotifManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		ServiceLocator.HeroManager = new HeroManager();

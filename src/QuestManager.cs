@@ -161,7 +161,7 @@ public class QuestManager
 	public string GetNextCompleteName()
 	{
 		EntityPersistentData next = this.NextToComplete();
-		return next == null ? null : next.EntityTemplateId;
+		return next == null ? string.Empty : next.EntityTemplateId;
 	}
 
 	/// <summary>
