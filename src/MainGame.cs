@@ -36,7 +36,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.QuestManager = new QuestManager();
 		ServiceLocator.DailyBonusManager = new DailyBonusManager();
 		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
-		ServiceLocator.Raffle = new RaffleManager();
+		ServiceLocator.Raffle = new Raffle();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -95,7 +96,65 @@ public class QuestManager
 			return false;
 		}
 		QuestComponent quest = ServiceLocator.EntityTemplates.getEntityTemplateByName(questId).GetComponent<QuestComponent>();
-		return quest.GetTimeRemaining(data) <= 0 && quest.QuestTasks.CheckRequirements(null);
+		if (quest.GetTimeRemaining(data) > 0)
+		{
+			return false;
+		}
+		// Each task is checked against the progress counted for it (see HandleRequirementHook).
+		Requirement[] tasks = quest.QuestTasks.Requirements;
+		for (int i = 0; i < tasks.Length; i++)
+		{
+			Dictionary<string, object> vars = new Dictionary<string, object>();
+			vars["Progress"] = i < data.Quest.Progress.Count ? data.Quest.Progress[i] : 0d;
+			if (!tasks[i].Check(vars))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Counts amount towards the running quests' tasks of this requirement type on the target
+	/// (e.g. the combat won); the template ids of the quests it counted for.
+	/// </summary>
+	public List<string> HandleRequirementHook(string requirementType, string target, int amount)
+	{
+		return this.AddProgress(requirementType, amount, counterName => counterName == target);
+	}
+
+	/// <summary>
+	/// As HandleRequirementHook, for tasks naming the hero template of one of the heroes (entity
+	/// ids), or naming none.
+	/// </summary>
+	public void HandleHeroRequirementHook(string requirementType, List<string> heroList, int amount)
+	{
+		this.AddProgress(requirementType, amount, counterName => string.IsNullOrEmpty(counterName) || heroList.Exists(id => GameState.Player.Heroes.ContainsKey(id) && GameState.Player.Heroes[id].EntityTemplateId == counterName));
+	}
+
+	protected List<string> AddProgress(string requirementType, int amount, Predicate<string> matches)
+	{
+		List<string> ret = new List<string>();
+		foreach (EntityPersistentData data in GameState.Player.Quests.Values)
+		{
+			Requirement[] tasks = data.Quest != null ? this.Template(data).QuestTasks.Requirements : new Requirement[0];
+			for (int i = 0; i < tasks.Length; i++)
+			{
+				if (tasks[i].Type == requirementType && matches(tasks[i].CounterName))
+				{
+					while (data.Quest.Progress.Count <= i)
+					{
+						data.Quest.Progress.Add(0d);
+					}
+					data.Quest.Progress[i] += amount;
+					if (!ret.Contains(data.EntityTemplateId))
+					{
+						ret.Add(data.EntityTemplateId);
+					}
+				}
+			}
+		}
+		return ret;
 	}
 
 	public bool IsQuestInProgress(string questEntityTemplateId)

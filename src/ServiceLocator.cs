@@ -29,7 +29,7 @@ public class ServiceLocator
 	public static QuestManager QuestManager;
 	public static DailyBonusManager DailyBonusManager;
 	public static InventoryReportingManager InventoryReportingManager;
-	public static RaffleManager Raffle;
+	public static Raffle Raffle;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;

@@ -14,8 +14,9 @@ public class QuestTests
 			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
 			popup.Init();
 			string[] items = popup.Sidebar.ScrollPanel.GetChildList().Select(t => t.name).ToArray();
-			// The campaign sorts first with one entry for its quests; the level-gated quest is left out.
-			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_002_main" }, items);
+			// The campaign sorts first with one entry for its quests, then complete, running and new
+			// quests; the level-gated quest is left out.
+			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_020_bridge", "quest_item_e_quest_002_main" }, items);
 			Assert.Equal("e_quest_001_side", popup.CurrentQuestEntityTemplateID);
 			Assert.Equal("Wolves at the Mill", popup.TitleLabel.text);
 			Assert.True(popup.ClaimButton.activeSelf);
@@ -34,7 +35,7 @@ public class QuestTests
 			popup.Init();
 			popup.OnClaimClick();
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.False(ServiceLocator.QuestManager.HasQuestComplete());
+			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.Equal(3, ServiceLocator.QuestManager.NumberOfAvailableQuests);
 			// A sync queued after the claim reloads the player as the server now holds it.
 			bool synced = false;
@@ -42,9 +43,26 @@ public class QuestTests
 			GameServerFixture.StepUntil(() => synced);
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
 			Assert.Equal(40, GameState.Player.GetResourceValue("e_resource_accountxp"));
-			Assert.Empty(GameState.Player.Quests);
+			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.True(ServiceLocator.QuestManager.IsQuestClaimed("e_quest_001_side"));
 			Assert.DoesNotContain("e_quest_001_side", ServiceLocator.QuestManager.GetAvailableQuests());
+		}
+	}
+
+	[Fact]
+	public void CombatQuestCompletesOnlyOnceItsCombatsAreWon()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u4", "t-dorran");
+			QuestManager quests = ServiceLocator.QuestManager;
+			Assert.Empty(quests.HandleRequirementHook("CombatRequirement", "e_combat_other", 1));
+			Assert.Equal(new[] { "e_quest_020_bridge" }, quests.HandleRequirementHook("CombatRequirement", "e_combat_bridge", 1));
+			Assert.False(quests.IsQuestComplete("e_quest_020_bridge"));
+			quests.HandleRequirementHook("CombatRequirement", "e_combat_bridge", 1);
+			Assert.True(quests.IsQuestComplete("e_quest_020_bridge"));
+			Assert.True(quests.CompleteQuest("q2", false, false));
+			Assert.Equal(550, GameState.Player.GetResourceValue("e_resource_food"));
 		}
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Raffle tickets the player earns for feats (a first win, feedback...): each feat's tickets add
 /// to the total kept on the device and are reported to analytics. Found as ServiceLocator.Raffle.
 /// </summary>
-public class RaffleManager
+public class Raffle
 {
 	public const string TICKETS = "raffle_tickets";
 
