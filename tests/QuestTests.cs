@@ -15,8 +15,8 @@ public class QuestTests
 			popup.Init();
 			string[] items = popup.Sidebar.ScrollPanel.GetChildList().Select(t => t.name).ToArray();
 			// The campaign sorts first with one entry for its quests, then complete, running and new
-			// quests; the level-gated quest is left out.
-			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_020_bridge", "quest_item_e_quest_002_main" }, items);
+			// quests, repeat quests last; the level-gated quest is left out.
+			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_020_bridge", "quest_item_e_quest_002_main", "quest_item_e_quest_030_patrol" }, items);
 			Assert.Equal("e_quest_001_side", popup.CurrentQuestEntityTemplateID);
 			Assert.Equal("Wolves at the Mill", popup.TitleLabel.text);
 			Assert.True(popup.ClaimButton.activeSelf);
@@ -36,7 +36,7 @@ public class QuestTests
 			popup.OnClaimClick();
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
 			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
-			Assert.Equal(3, ServiceLocator.QuestManager.NumberOfAvailableQuests);
+			Assert.Equal(4, ServiceLocator.QuestManager.NumberOfAvailableQuests);
 			// A sync queued after the claim reloads the player as the server now holds it.
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
@@ -63,6 +63,21 @@ public class QuestTests
 			Assert.True(quests.IsQuestComplete("e_quest_020_bridge"));
 			Assert.True(quests.CompleteQuest("q2", false, false));
 			Assert.Equal(550, GameState.Player.GetResourceValue("e_resource_food"));
+		}
+	}
+
+	[Fact]
+	public void RepeatQuestComesBackAfterItsCoolDown()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u4", "t-dorran");
+			int now = (int)(ServiceLocator.time.projectedServerTimeInMilliseconds / 1000);
+			GameState.Player.SetCounterValue("e_quest_030_patrol_completions", 1);
+			GameState.Player.SetCounterValue("e_quest_030_patrol_completetime", now - 600);
+			Assert.DoesNotContain("e_quest_030_patrol", ServiceLocator.QuestManager.GetAvailableQuests());
+			GameState.Player.SetCounterValue("e_quest_030_patrol_completetime", now - 3600);
+			Assert.Contains("e_quest_030_patrol", ServiceLocator.QuestManager.GetAvailableQuests());
 		}
 	}
 }
