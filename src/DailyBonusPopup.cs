@@ -1,21 +1,44 @@
 using System.Collections.Generic;
 using System.Text;
+using UnityEngine;
 
 /// <summary>
-/// Shows the daily bonus schedule: one line a day with what that day grants.
+/// The daily bonus schedule, a line a day with today's marked, and the button to claim today's.
 /// </summary>
 public class DailyBonusPopup : PopupBehavior
 {
-	public UILabel Schedule;
+	public UILabel ScheduleLabel;
+	public UILabel TodayLabel;
+	public GameObject ClaimButton;
 
 	public void Setup(List<DailyBonusElement> elements)
 	{
-		StringBuilder sb = new StringBuilder();
+		int today = ServiceLocator.DailyBonusManager.TodayIndex();
+		StringBuilder text = new StringBuilder();
 		for (int i = 0; i < elements.Count; i++)
 		{
-			DailyBonusElement e = elements[i];
-			sb.Append(i + 1).Append(": ").Append(e.Quantity).Append(" ").Append(JB.GetEntityFriendlyName(e.Key)).Append("\n");
+			text.Append(i == today ? "> " : "  ").Append(JB.LocWithParams("daily_bonus_day", Hash.Create("day", (i + 1).ToString()))).Append(": ").Append(DailyBonusPopup.Describe(elements[i])).Append('\n');
 		}
-		this.Schedule.text = sb.ToString();
+		this.ScheduleLabel.text = text.ToString().TrimEnd('\n');
+		bool canClaim = ServiceLocator.DailyBonusManager.CanClaimToday();
+		this.TodayLabel.text = canClaim ? DailyBonusPopup.Describe(elements[today]) : JB.Loc("daily_bonus_claimed");
+		this.ClaimButton.SetActive(canClaim);
+		ServiceLocator.UIManager.OnPopupReady(this);
+	}
+
+	protected static string Describe(DailyBonusElement element)
+	{
+		string name = JB.GetEntityFriendlyName(element.Key);
+		return element.IsHero() ? JB.LocWithParams("daily_bonus_hero", Hash.Create("name", name, "level", element.Params.StartingLevel.ToString())) : element.Quantity.ToString("N0") + " " + name;
+	}
+
+	public void OnClaimClick()
+	{
+		DailyBonusElement claimed = ServiceLocator.DailyBonusManager.ClaimToday();
+		if (claimed != null)
+		{
+			ServiceLocator.UIManager.ShowFlyupText(DailyBonusPopup.Describe(claimed));
+		}
+		this.Close();
 	}
 }

@@ -34,6 +34,9 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		ServiceLocator.HeroManager = new HeroManager();
 		ServiceLocator.QuestManager = new QuestManager();
+		ServiceLocator.DailyBonusManager = new DailyBonusManager();
+		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
+		ServiceLocator.Raffle = new Raffle();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();
@@ -43,9 +46,6 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.CombatManager = new CombatManager();
 		ServiceLocator.PvpManager = new PvpManager();
 		ServiceLocator.PvpManager.Init();
-		ServiceLocator.Raffle = new Raffle();
-		ServiceLocator.DailyBonusManager = new DailyBonusManager();
-		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
 		ServiceLocator.AppReview = new AppReview();
 		ServiceLocator.MultiObjectPoolManager = this.gameObject.AddComponent<MultiObjectPoolManager>();
 		MainGame.LoadGameData();

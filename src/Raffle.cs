@@ -1,17 +1,17 @@
-using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// Raffle entries the player earned this session: tickets by raffle, also counted in the stats.
+/// Raffle tickets the player earns for feats (a first win, feedback...): each feat's tickets add
+/// to the total kept on the device and are reported to analytics. Found as ServiceLocator.Raffle.
 /// </summary>
 public class Raffle
 {
-	public readonly Dictionary<string, int> Tickets = new Dictionary<string, int>();
+	public const string TICKETS = "raffle_tickets";
 
 	public void RecordRaffleTicket(string raffleId, int ticketValue)
 	{
-		int count;
-		this.Tickets.TryGetValue(raffleId, out count);
-		this.Tickets[raffleId] = count + ticketValue;
-		ServiceLocator.Stats.Count("raffle", raffleId);
+		PlayerPrefs.SetInt(TICKETS, PlayerPrefs.GetInt(TICKETS, 0) + ticketValue);
+		PlayerPrefs.Save();
+		ServiceLocator.Stats.Count("raffle", "ticket", raffleId, ticketValue.ToString());
 	}
 }

@@ -43,7 +43,7 @@ public class ResourceCache
 
 	/// <summary>
 	/// Makes an instance of the named prefab for parent and hands it to callback (null when there
-	/// is no such prefab, or when parent is gone). Loading is always immediate here, async or not.
+	/// is no such prefab, or when parent is gone). Loading is immediate here, async or not.
 	/// </summary>
 	public void Create(string name, GameObject parent, Action<GameObject> callback, bool async = true)
 	{

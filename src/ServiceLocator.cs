@@ -26,15 +26,15 @@ public class ServiceLocator
 	public static CombatManager CombatManager;
 	public static PvpManager PvpManager;
 	public static TriggerManager TriggerManager;
-	public static Raffle Raffle;
-	public static DailyBonusManager DailyBonusManager;
-	public static InventoryReportingManager InventoryReportingManager;
 	public static AppReview AppReview;
 	public static MultiObjectPoolManager MultiObjectPoolManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static HeroManager HeroManager;
 	public static QuestManager QuestManager;
+	public static DailyBonusManager DailyBonusManager;
+	public static InventoryReportingManager InventoryReportingManager;
+	public static Raffle Raffle;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;
