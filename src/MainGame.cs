@@ -37,6 +37,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.DailyBonusManager = new DailyBonusManager();
 		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
 		ServiceLocator.Raffle = new Raffle();
+		ServiceLocator.AppReview = new AppReview();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();

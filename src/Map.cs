@@ -117,4 +117,32 @@ public class Map
 		}
 		return false;
 	}
+	/// <summary>
+	/// Places a scripted combat's defense units as fixtures at their cells and levels.
+	/// </summary>
+	public void loadFromLocalData(List<CombatUnitElement> units)
+	{
+		foreach (CombatUnitElement unit in units)
+		{
+			GameObject unitObject = ServiceLocator.EntityTemplates.createEntityByName(unit.Name);
+			EntityPersistentData data = unitObject.GetData();
+			if (data.Fixture == null) data.Fixture = new FixtureData();
+			data.Fixture.XPos = unit.XPos;
+			data.Fixture.YPos = unit.YPos;
+			if (data.Stats != null)
+			{
+				data.Stats.EvolveLevelOverride = unit.Level;
+				data.Stats.unitConfig = unit;
+			}
+			this.Fixtures[unitObject.GetEntityId()] = data;
+		}
+	}
+
+	/// <summary>
+	/// The power of the fixtures that fight (those with statistics).
+	/// </summary>
+	public int GetTotalDefensePower()
+	{
+		return Util.PowerOf(this.Fixtures.Values);
+	}
 }

@@ -28,7 +28,10 @@ public class Player
 	public double LastLoginDate;
 	public double ShieldEndTime;
 	public bool HasCompletedFTUE;
-	public bool HasRegisteredForPVP;
+	/// <summary>
+	/// Registration is the "registered_for_pvp" counter that PvpManager.RegisterForPvp sets.
+	/// </summary>
+	public bool HasRegisteredForPVP { get { return this.GetCounterValue("registered_for_pvp") > 0; } }
 
 	public Wallet Wallet = new Wallet();
 	public Inventory Inventory = new Inventory();
@@ -64,13 +67,13 @@ public class Player
 		this.LastLoginDate = playerData.SafeGetDouble("LastLoginDate");
 		this.ShieldEndTime = playerData.SafeGetDouble("ShieldEndTime");
 		this.HasCompletedFTUE = playerData.SafeGetBool("HasCompletedFTUE");
-		this.HasRegisteredForPVP = playerData.SafeGetBool("HasRegisteredForPVP");
 
 		this.Wallet = new Wallet();
 		this.Wallet.loadFromServerData(playerData.GetSubtree("Wallet") ?? new Dictionary<string, object>());
 		this.Inventory = new Inventory();
 		this.Inventory.loadFromServerData(Player.ListOf(playerData, "Inventory"));
 		Player.Fill(this.Counters, playerData.GetSubtree("Counters"));
+		if (playerData.SafeGetBool("HasRegisteredForPVP")) this.SetCounterValue("registered_for_pvp", 1);
 		Player.Fill(this.Flags, playerData.GetSubtree("Flags"));
 		Player.Fill(this.History, playerData.GetSubtree("History"));
 		Player.Fill(this.JobHistory, playerData.GetSubtree("JobHistory"));
@@ -625,6 +628,76 @@ public class Player
 	public int GetDefenseLosses()
 	{
 		return this.DefenseHistory.FindAll(result => !result.WasDefended).Count;
+	}
+
+	public int GetAttackWins()
+	{
+		return this.GetCounterValue("PVPAttackWins");
+	}
+
+	public int GetAttackLosses()
+	{
+		return this.GetCounterValue("PVPAttackLoss");
+	}
+
+	/// <summary>
+	/// Won and lost battles move it up and down; kept as a counter.
+	/// </summary>
+	public int Happiness
+	{
+		get { return this.GetCounterValue("Happiness"); }
+		set { this.SetCounterValue("Happiness", value); }
+	}
+
+	/// <summary>
+	/// New players attack with training wheels on until the server clears the flag.
+	/// </summary>
+	public bool HasPVPTrainingWheels
+	{
+		get { return this.GetFlagValue("PVPTrainingWheels") > 0; }
+	}
+
+	/// <summary>
+	/// Adds the heroes of a scripted combat as temporary heroes at their configured level.
+	/// </summary>
+	public void loadFromLocalData(List<CombatHeroElement> heroes)
+	{
+		foreach (CombatHeroElement config in heroes)
+		{
+			GameObject heroObject = ServiceLocator.EntityTemplates.createEntityByName(Util.ParseTarget(config.Name));
+			EntityPersistentData hero = heroObject.GetData();
+			hero.Stats.isTemp = true;
+			hero.Stats.heroConfig = config;
+			hero.Stats.EvolveLevel = Math.Max(1, config.Evolve);
+			hero.Stats.XP = ServiceLocator.GrowthCurveManager.GetXpRequiredForHeroLevel(config.Level);
+			hero.Stats.SyncWithCombatConfig(config, heroObject.GetComponent<StatisticsComponent>());
+			this.Heroes[heroObject.GetEntityId()] = hero;
+		}
+	}
+
+	/// <summary>
+	/// An opponent's defense names only heroes it has; with none named, its strongest heroes fill
+	/// the leader and defender places of its defense buildings.
+	/// </summary>
+	public void EnsureDefenseHeroes(Map map)
+	{
+		this.DefenseLeaders.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		this.DefenseTroops.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		if (this.DefenseLeaders.Count + this.DefenseTroops.Count > 0) return;
+		int leaders = 0, troops = 0;
+		foreach (EntityPersistentData building in map.DefenseBuildings)
+		{
+			DefensiveComponent defense = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<DefensiveComponent>();
+			leaders += defense.LeaderCount;
+			troops += defense.DefenderCount;
+		}
+		List<EntityPersistentData> heroes = new List<EntityPersistentData>(this.Heroes.Values);
+		heroes.Sort(Util.HeroSortReverse);
+		foreach (EntityPersistentData hero in heroes)
+		{
+			if (this.DefenseLeaders.Count < leaders) this.DefenseLeaders.Add(hero.EntityId);
+			else if (this.DefenseTroops.Count < troops) this.DefenseTroops.Add(hero.EntityId);
+		}
 	}
 
 	#endregion

@@ -30,6 +30,7 @@ public class ServiceLocator
 	public static DailyBonusManager DailyBonusManager;
 	public static InventoryReportingManager InventoryReportingManager;
 	public static Raffle Raffle;
+	public static AppReview AppReview;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;
