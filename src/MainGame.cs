@@ -47,7 +47,6 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.CombatManager = new CombatManager();
 		ServiceLocator.PvpManager = new PvpManager();
 		ServiceLocator.PvpManager.Init();
-		ServiceLocator.AppReview = new AppReview();
 		ServiceLocator.MultiObjectPoolManager = this.gameObject.AddComponent<MultiObjectPoolManager>();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.

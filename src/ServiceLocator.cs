@@ -26,7 +26,6 @@ public class ServiceLocator
 	public static CombatManager CombatManager;
 	public static PvpManager PvpManager;
 	public static TriggerManager TriggerManager;
-	public static AppReview AppReview;
 	public static MultiObjectPoolManager MultiObjectPoolManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
