@@ -47,8 +47,7 @@ public class ShopTests
 			naming.CommitHeroSelect();
 			Assert.Equal(1, GameState.Player.GetCounterValue("HouseOfStrengthUnlocked"));
 			GameServerFixture.StepUntil(() => naming == null);
-			// The pick is queued, not yet answered: let it reach the server before the next login.
-			for (int i = 0; i < 100; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+			Engine.Step();
 
 			f.StartAs("u3", "t-corwin");
 			EntityPersistentData kept = GameState.Player.Heroes[hero.EntityId];
