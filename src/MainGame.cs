@@ -17,6 +17,8 @@ public class MainGame : MonoBehaviour
 		DontDestroyOnLoad(this.gameObject);
 		ServiceLocator.MainGame = this;
 		ServiceLocator.CoroutineEngine = this;
+		// The managers made below listen for the state load; those of an earlier start must not.
+		GameState.OnStateLoaded = null;
 		ServiceLocator.time = new GameTime();
 		ServiceLocator.time.updateTimers();
 		ServiceLocator.ResourceCache = new ResourceCache();
