@@ -100,6 +100,10 @@ public class MainGame : MonoBehaviour
 			this.town = ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME).GetComponent<MapScene>();
 			ServiceLocator.GameboardUIRoot.AddChild(this.town.gameObject);
 			ServiceLocator.SceneManager.AddScene(MapScene.NAME, this.town);
+			PvpMapScene battle = ServiceLocator.ResourceCache.FetchPrefabFromDisk("PvpMapScene").GetComponent<PvpMapScene>();
+			ServiceLocator.GameboardUIRoot.AddChild(battle.gameObject);
+			battle.gameObject.SetActive(false);
+			ServiceLocator.SceneManager.AddScene("PvpMapScene", battle);
 			this.townHud = ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB);
 			ServiceLocator.HUDUIRoot.AddChild(this.townHud);
 		}
