@@ -70,7 +70,7 @@ public class ModelTests
 		GameTuningManager tuning = ServiceLocator.GameTuningManager;
 		Assert.Equal(600, tuning.GetInjuryTimeBySeverity("minor"));
 		Assert.Equal(5000, tuning.GetStorageCapacity("e_building_coinvault_01"));
-		Assert.Equal(new List<int> { 10, 20, 40 }, tuning.FindOpponentCosts);
+		Assert.Equal(new List<int> { 10, 20, 40, 60, 80 }, tuning.FindOpponentCosts);
 	}
 
 	[Fact]
