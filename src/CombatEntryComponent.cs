@@ -11,11 +11,12 @@ using UnityEngine;
 public class CombatEntryComponent : BaseComponent
 {
 	public string EntityId;
-	public GameObject EntityTemplate;
+	// Set when the entry is set up (the entry is added at run time, never wired in a prefab).
+	[System.NonSerialized] public GameObject EntityTemplate;
 	public EntityPersistentData Data;
 	public CombatTeam Team;
-	public HealthBar HealthBar;
-	public FixtureComponent FixtureComponent;
+	[System.NonSerialized] public HealthBar HealthBar;
+	[System.NonSerialized] public FixtureComponent FixtureComponent;
 	public GameObject BottomTarget;
 	public Vector3 StartPos;
 	public Vector3 EffectsPos;
@@ -26,15 +27,15 @@ public class CombatEntryComponent : BaseComponent
 	public bool HoldsFormation;
 	public IFormation Formation;
 
-	public CombatEntryComponent CurrentTarget;
+	[System.NonSerialized] public CombatEntryComponent CurrentTarget;
 	public string CurrentPriority;
 	public int InitialTargetTileDist;
 	public List<CombatEntryComponent> PriorityTargets = new List<CombatEntryComponent>();
 	public bool QueueTargetRefresh;
 	public Dictionary<string, float> HateValues = new Dictionary<string, float>();
 
-	public CombatActionComponent CurrentCombatAction;
-	public TraitComponent CurrentTrait;
+	[System.NonSerialized] public CombatActionComponent CurrentCombatAction;
+	[System.NonSerialized] public TraitComponent CurrentTrait;
 	public bool IsAttacking;
 	public float CurrentSpeed;
 	public float CurrentAcceleration;
