@@ -99,8 +99,9 @@ public class QuestNarrationPopup : PopupBehavior
 		Step step = this.steps[this.current];
 		DecisionOption option = step.Element.DecisionOptions[index];
 		Dictionary<string, object> extra = new Dictionary<string, object>();
-		extra["DecisionId"] = step.Trigger != null ? step.Trigger.ActionKey : step.EtId;
-		extra["Choice"] = option.ID;
+		// The options of one step share their id; the loot rolled for a choice is kept as "id#index".
+		extra["DecisionId"] = option.ID;
+		extra["Choice"] = index;
 		if (option.Triggers != null)
 		{
 			ServiceLocator.TriggerManager.TriggerNarrativeAction(step.EtId, option.Triggers, extra);
