@@ -6,7 +6,7 @@ public static class ScratchExt
 {
 	extension(UIManager m)
 	{
-		public TownHUD TownHUD => null;
+		public TownHUD TownHUD => UnityEngine.Object.FindObjectOfType<TownHUD>();
 		public OutOfResourcePopupBehavior ShowOutOfResource(object a, string b, string c, object d, string e, object f = null, bool g = true) => null;
 	}
 }
