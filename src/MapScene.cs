@@ -19,6 +19,26 @@ public class MapScene : BaseScene
 	protected InteractionController activeFixture;
 	private GameObject overlay;
 
+	// Loading: the fixtures asked for and made, and whether the heroes' rigs are in.
+	[System.NonSerialized] public bool mapLoaded, fixturesLoaded;
+	[System.NonSerialized] public int requestedFixtures;
+	private int loadedFixtures;
+	private bool rigsLoaded, gateClosed;
+	public MapTerrain Terrain;
+	public string groundLayerAsset;
+	public Vector3 groundLayerPosition;
+
+	// Camera: the view is targetResolution world units at zoom 1; its centre stays inside
+	// MinX..MaxX/MinY..MaxY, so the view never leaves WorldMin..WorldMax.
+	[System.NonSerialized] public tk2dCamera sceneCamera;
+	public Vector2 nativeResolution = new Vector2(1024f, 768f), targetResolution = new Vector2(1024f, 768f), screenDimensions;
+	public Vector3 initialCameraPosition;
+	public float initialCameraZoom = 1f, transitionCameraZoom = 1f, minZoom = 0.35f, maxZoom = 1f;
+	public Vector2 TransitionZoomBounds = Vector2.one, WorldMin, WorldMax, zoomPoint;
+	[System.NonSerialized] public float MinX, MaxX, MinY, MaxY;
+	// The HUD object the current touch began on (null for a touch on the map).
+	[System.NonSerialized] public GameObject HudObjectTouched;
+
 	public override bool HUDEnabled { get { return true; } }
 
 	/// <summary>
@@ -54,6 +74,241 @@ public class MapScene : BaseScene
 	{
 		ServiceLocator.SceneManager.OnSceneReady();
 	}
+
+	public override void OnHide()
+	{
+		EasyTouch.On_SimpleTap -= this.OnClick;
+		EasyTouch.On_TouchStart -= this.OnTouchStart;
+		this.StopAmbienceSources();
+		base.OnHide();
+	}
+
+	protected void Update()
+	{
+		this.OnUpdate();
+	}
+
+	/// <summary>
+	/// Starts a map load: the ground layer (groundLayerAsset at groundLayerPosition, when it has
+	/// art), the terrain with its hidden guide layer, and the map's ambience.
+	/// </summary>
+	public void InitMap()
+	{
+		this.loadedFixtures = 0;
+		this.fixturesLoaded = this.rigsLoaded = this.gateClosed = false;
+		GameObject ground = string.IsNullOrEmpty(this.groundLayerAsset) ? null : ServiceLocator.ResourceCache.FetchPrefabFromDisk(this.groundLayerAsset);
+		if (ground != null)
+		{
+			this.gameObject.AddChild(ground);
+			ground.transform.position = this.groundLayerPosition;
+		}
+		this.Terrain = new MapTerrain(this.gameObject);
+		this.mapLoaded = true;
+		this.SetupAmbienceSources();
+	}
+
+	/// <summary>
+	/// Makes a building's object under FixtureContainer on its tile (tile offsets included; higher
+	/// on the map lies further back) and reports it loaded. An interactive one gets its menu
+	/// (selected at once with select); showLevel adds the level to its label.
+	/// </summary>
+	public void LoadFixture(FixtureComponent fixture, AssetComponent asset, EntityPersistentData data, bool interactive, bool select, bool showLevel)
+	{
+		GameObject go = NGUITools.AddChild(this.FixtureContainer);
+		go.name = data.EntityId;
+		int level = data.Upgrade != null ? data.Upgrade.UpgradeLevel : 1;
+		go.AddComponent<UILabel>().text = JB.GetEntityFriendlyName(data.EntityTemplateId) + (showLevel ? " " + JB.LocWithParams("building_level_label", Hash.Create("level", level.ToString())) : "");
+		Vector3 pos = this.GetTilePosition(data.Fixture.XPos + data.Fixture.XTileOffset, data.Fixture.YPos + data.Fixture.YTileOffset);
+		pos.z = pos.y / 10f - 1000f;
+		go.transform.position = pos;
+		if (interactive)
+		{
+			InteractionController ic = go.AddComponent<InteractionController>();
+			ic.Init(data, GameState.IsViewingAnotherPlayer);
+			if (select)
+			{
+				this.SelectFixture(ic);
+			}
+		}
+		this.OnFixtureLoaded(data.EntityId, data.EntityTemplateId, go, data);
+	}
+
+	// Once every requested fixture and the rigs are in, the map has finished loading.
+	protected virtual void OnFixtureLoaded(string entityId, string entityTemplateId, GameObject fixture, EntityPersistentData fixtureData)
+	{
+		if (++this.loadedFixtures == this.requestedFixtures)
+		{
+			this.fixturesLoaded = true;
+			if (this.rigsLoaded)
+			{
+				this.OnFinishedLoading();
+			}
+		}
+	}
+
+	public void OnRigsLoaded()
+	{
+		this.rigsLoaded = true;
+		if (this.fixturesLoaded)
+		{
+			this.OnFinishedLoading();
+		}
+	}
+
+	/// <summary>
+	/// Closes the map's gate behind the attackers: true the first time, when the map has a
+	/// gatehouse.
+	/// </summary>
+	public bool CloseGate()
+	{
+		if (this.gateClosed || GameState.Map == null)
+		{
+			return false;
+		}
+		foreach (EntityPersistentData f in GameState.Map.Fixtures.Values)
+		{
+			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(f.EntityTemplateId);
+			if (template != null && template.Inherits("e_building_gatehouse_base"))
+			{
+				return this.gateClosed = true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Redraws a tile map layer: one guide tile (at depth layer) on every tile a building covers.
+	/// </summary>
+	public void RebuildLayer(GameObject tileMap, int layer)
+	{
+		foreach (Transform child in new List<Transform>(tileMap.transform.GetComponentsInChildren<Transform>(true)))
+		{
+			if (child != tileMap.transform)
+			{
+				Destroy(child.gameObject);
+			}
+		}
+		foreach (EntityPersistentData f in GameState.Map.Fixtures.Values)
+		{
+			GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(f.EntityTemplateId);
+			FixtureComponent size = template != null ? template.GetComponent<FixtureComponent>() : null;
+			for (int x = 0; f.Fixture != null && x < (size != null ? size.XSize : 1); x++)
+			{
+				for (int y = 0; y < (size != null ? size.YSize : 1); y++)
+				{
+					UISprite tile = NGUITools.AddChild(tileMap).AddComponent<UISprite>();
+					tile.spriteName = "guide_tile";
+					tile.depth = layer;
+					tile.transform.position = this.GetTilePosition(f.Fixture.XPos + x, f.Fixture.YPos + y);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Takes the gameboard camera to initialCameraPosition at initialCameraZoom, inside the bounds.
+	/// </summary>
+	public void InitCamera()
+	{
+		this.sceneCamera = ServiceLocator.GameboardCamera;
+		this.screenDimensions = new Vector2(Screen.width, Screen.height);
+		if (this.sceneCamera != null)
+		{
+			this.sceneCamera.ZoomFactor = Mathf.Clamp(this.initialCameraZoom, this.minZoom, this.maxZoom);
+			this.sceneCamera.transform.position = this.initialCameraPosition;
+			this.UpdateCameraBounds();
+			this.MoveWorld(Vector3.zero);
+		}
+	}
+
+	public void UpdateCameraBounds()
+	{
+		Vector2 half = this.targetResolution / (2f * (this.sceneCamera != null ? this.sceneCamera.ZoomFactor : 1f));
+		this.MinX = this.WorldMin.x + half.x;
+		this.MaxX = this.WorldMax.x - half.x;
+		this.MinY = this.WorldMin.y + half.y;
+		this.MaxY = this.WorldMax.y - half.y;
+		// A view wider (higher) than the world stays on its middle.
+		if (this.MinX > this.MaxX)
+		{
+			this.MinX = this.MaxX = (this.WorldMin.x + this.WorldMax.x) / 2f;
+		}
+		if (this.MinY > this.MaxY)
+		{
+			this.MinY = this.MaxY = (this.WorldMin.y + this.WorldMax.y) / 2f;
+		}
+	}
+
+	// Moves the camera by delta, kept inside the bounds.
+	public void MoveWorld(Vector3 delta)
+	{
+		if (this.sceneCamera == null)
+		{
+			return;
+		}
+		Vector3 pos = this.sceneCamera.transform.position + delta;
+		pos.x = Mathf.Clamp(pos.x, this.MinX, this.MaxX);
+		pos.y = Mathf.Clamp(pos.y, this.MinY, this.MaxY);
+		this.sceneCamera.transform.position = pos;
+	}
+
+	public void InitEasyTouch()
+	{
+		EasyTouch.On_SimpleTap -= this.OnClick;
+		EasyTouch.On_SimpleTap += this.OnClick;
+		EasyTouch.On_TouchStart -= this.OnTouchStart;
+		EasyTouch.On_TouchStart += this.OnTouchStart;
+	}
+
+	private void OnTouchStart(Gesture gesture)
+	{
+		GameObject touched = gesture.pickObject;
+		this.HudObjectTouched = touched != null && this.HUD != null && touched.transform.IsChildOf(this.HUD.transform) ? touched : null;
+	}
+
+	// A tap on the map off any building closes the selected building's menu.
+	public virtual void OnClick(Gesture gesture)
+	{
+		if (this.HudObjectTouched == null && (gesture.pickObject == null || gesture.pickObject.GetComponentInParent<InteractionController>() == null))
+		{
+			this.DeselectActiveFixture();
+		}
+	}
+
+	// A closed screen gives the map back its touch; the building stays selected with refocusOnBuilding.
+	public virtual void OnUIClosed(bool refocusOnBuilding)
+	{
+		if (!refocusOnBuilding)
+		{
+			this.DeselectActiveFixture();
+		}
+		this.EnableAllTouchInteractions();
+	}
+
+	// The popups the town opens by itself on arrival.
+	public void ProcessAutoPopups()
+	{
+		this.MaybeDoDailyBonus();
+	}
+
+	// Offers today's daily bonus unless it is claimed or already on screen.
+	public void MaybeDoDailyBonus()
+	{
+		DailyBonusManager bonus = ServiceLocator.DailyBonusManager;
+		if (bonus != null && bonus.CanClaimToday() && ServiceLocator.UIManager.GetPopup<DailyBonusPopup>() == null)
+		{
+			DailyBonusPopup popup = ServiceLocator.UIManager.QueuePopup<DailyBonusPopup>("DailyBonusPopup", true, true);
+			if (popup != null)
+			{
+				popup.Setup(bonus.GetDailyBonuses());
+			}
+		}
+	}
+
+	// The town has no ambient sound sources of its own; maps with some add them here.
+	public virtual void SetupAmbienceSources() { }
+
+	public virtual void StopAmbienceSources() { }
 
 	/// <summary>
 	/// Brings every fixture's object up to date with the game state: new buildings appear, sold
