@@ -23,6 +23,12 @@ public class UIManager : MonoBehaviour
 		get { return ServiceLocator.HUDUIRoot; }
 	}
 
+	// The town's HUD, under the HUD's UI root (null when none is shown).
+	public TownHUD TownHUD
+	{
+		get { return UIRoot != null ? UIRoot.GetComponentInChildren<TownHUD>(true) : null; }
+	}
+
 	// The topmost open popup.
 	public PopupBehavior CurrentPopup
 	{
@@ -267,6 +273,30 @@ public class UIManager : MonoBehaviour
 			new EventDelegate(target, callback).Execute();
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// Offers to buy the missing amounts (deltas) with gems: callback is sent to target after the
+	/// purchase, failCallback when the player declines. Short of gems themselves, the player is
+	/// sent to the gem shop instead (and null comes back).
+	/// </summary>
+	public OutOfResourcePopupBehavior ShowOutOfResource(Dictionary<string, int> deltas, string source, string sourceId, MonoBehaviour target, string callback, string failCallback = null, bool showMask = true)
+	{
+		int premium;
+		if (deltas.TryGetValue("e_resource_premium", out premium) && premium > 0)
+		{
+			OpenPopupImmediate<OutOfPremiumPopup>("OutOfPremiumPopup", showMask).Setup(JB.Loc("oor_pop_header"), JB.Loc("oor_pop_body"), JB.Loc("oor_pop_button"), source, sourceId, null, null);
+			return null;
+		}
+		OutOfResourcePopupBehavior popup = OpenPopupImmediate<OutOfResourcePopupBehavior>("OutOfResourcePopup", showMask);
+		// The prefab list cannot fill arrays: the popup's two resource slots are made here.
+		if (popup.ResourceDeltaLabels.Length == 0)
+		{
+			popup.ResourceDeltaIconRoots = new GameObject[] { NGUITools.AddChild(popup.gameObject), NGUITools.AddChild(popup.gameObject) };
+			popup.ResourceDeltaLabels = new UILabel[] { NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>(), NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>() };
+		}
+		popup.InitMultiple(deltas, source, sourceId, target != null && callback != null ? new EventDelegate(target, callback) : null, target != null && failCallback != null ? new EventDelegate(target, failCallback) : null);
+		return popup;
 	}
 
 	/// <summary>
