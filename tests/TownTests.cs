@@ -205,6 +205,26 @@ public class TownTests
 	}
 
 	[Fact]
+	public void ShortOfAResourceThePlayerBuysTheMissingAmountWithGemsOrGoesToTheGemShop()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			CallbackTarget caller = new GameObject("Caller").AddComponent<CallbackTarget>();
+			OutOfResourcePopupBehavior oor = ServiceLocator.UIManager.ShowOutOfResource(new Dictionary<string, int> { { "e_resource_upgradematerials", 100 } }, "test", "materials", caller, "Confirmed");
+			Tap(oor.gameObject, "BuyButton");
+			Assert.Equal(118, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(740, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+			Assert.Equal(1, caller.Count);
+
+			Assert.Null(ServiceLocator.UIManager.ShowOutOfResource(new Dictionary<string, int> { { "e_resource_premium", 500 } }, "test", "gems", caller, "Confirmed"));
+			Tap(ServiceLocator.UIManager.CurrentPopup.gameObject, "GreenButton");
+			Assert.NotNull(ServiceLocator.UIManager.GetPopup<ShopPopup>());
+			Assert.Equal(1, caller.Count);
+		}
+	}
+
+	[Fact]
 	public void BuyingAResourceWithGemsChargesThemHereAndOnTheServer()
 	{
 		using (GameServerFixture f = new GameServerFixture())
