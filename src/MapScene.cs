@@ -461,30 +461,4 @@ public class MapScene : BaseScene
 			this.overlay = null;
 		}
 	}
-
-	// SCRATCH (town2 owns these): placeholders with the behaviour PvpMapScene expects; NOT for merge.
-	public bool CloseGate() { return false; }
-	public bool fixturesLoaded; public string groundLayerAsset; public Vector3 groundLayerPosition; public GameObject HudObjectTouched;
-	public void InitCamera() {} public void InitEasyTouch() {} public Vector3 initialCameraPosition; public float initialCameraZoom;
-	public void InitMap() { this.Terrain = new MapTerrain(); }
-	private int loadedFixtures; private bool rigsLoaded;
-	public void LoadFixture(FixtureComponent fixture, AssetComponent asset, EntityPersistentData value, bool a, bool b, bool c)
-	{
-		GameObject go = new GameObject(value.EntityId);
-		this.FixtureContainer.AddChild(go);
-		go.transform.position = this.GetTilePosition(value.Fixture.XPos, value.Fixture.YPos);
-		this.OnFixtureLoaded(value.EntityId, value.EntityTemplateId, go, value);
-	}
-	public bool mapLoaded; public float MaxX, MaxY, maxZoom, MinX, MinY, minZoom; public void MoveWorld(Vector3 w) {} public Vector2 nativeResolution;
-	public virtual void OnClick(Gesture gesture) {}
-	protected virtual void OnFixtureLoaded(string entityId, string entityTemplateId, GameObject fixture, EntityPersistentData fixtureData)
-	{
-		if (++this.loadedFixtures == this.requestedFixtures) { this.fixturesLoaded = true; if (this.rigsLoaded) this.OnFinishedLoading(); }
-	}
-	public void OnRigsLoaded() { this.rigsLoaded = true; if (this.fixturesLoaded) this.OnFinishedLoading(); }
-	public virtual void OnUIClosed(bool refocusOnBuilding) {} public void ProcessAutoPopups() {}
-	public void RebuildLayer(object guideLayerTileMap, int i) {} public int requestedFixtures; public tk2dCamera sceneCamera; public Vector2 screenDimensions;
-	public virtual void SetupAmbienceSources() {} public virtual void StopAmbienceSources() {}
-	public Vector2 targetResolution; public MapTerrain Terrain; public float transitionCameraZoom; public Vector2 TransitionZoomBounds;
-	protected void Update() {} public void UpdateCameraBounds() {} public Vector2 WorldMax; public Vector2 WorldMin; public Vector2 zoomPoint; public void MaybeDoDailyBonus() {}
 }
