@@ -1,3 +1,2 @@
-// THROWAWAY PLACEHOLDERS for other areas' classes (shop2, guild2). NOT for merge.
+// THROWAWAY PLACEHOLDER for the guild area's class (guild2). NOT for merge.
 public class PvpLeaderboardPopup : PopupBehavior { public void Setup() {} }
-namespace Valteren.UI.View { public class BuildPopup : PopupBehavior { public void Setup(object o) {} } }
