@@ -17,6 +17,8 @@ public class MainGame : MonoBehaviour
 		DontDestroyOnLoad(this.gameObject);
 		ServiceLocator.MainGame = this;
 		ServiceLocator.CoroutineEngine = this;
+		// The managers made below listen for the state load; those of an earlier start must not.
+		GameState.OnStateLoaded = null;
 		ServiceLocator.time = new GameTime();
 		ServiceLocator.time.updateTimers();
 		ServiceLocator.ResourceCache = new ResourceCache();
@@ -27,10 +29,17 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.userIdManager = new UserIdentificationManager();
 		ServiceLocator.Stats = new StatsManager();
 		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
+		ServiceLocator.Guilds = new GuildManager();
+		ServiceLocator.Chat = new ChatManager();
+		ServiceLocator.LocalNotifManager = new LocalNotifManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 		ServiceLocator.HeroManager = new HeroManager();
 		ServiceLocator.QuestManager = new QuestManager();
+		ServiceLocator.DailyBonusManager = new DailyBonusManager();
+		ServiceLocator.InventoryReportingManager = new InventoryReportingManager();
+		ServiceLocator.Raffle = new Raffle();
+		ServiceLocator.AppReview = new AppReview();
 		ServiceLocator.RecruitmentManager = new RecruitmentManager();
 		ServiceLocator.HospitalManager = new HospitalManager();
 		ServiceLocator.ShopManager = new ShopManager();

@@ -28,7 +28,10 @@ public class Player
 	public double LastLoginDate;
 	public double ShieldEndTime;
 	public bool HasCompletedFTUE;
-	public bool HasRegisteredForPVP;
+	/// <summary>
+	/// Registration is the "registered_for_pvp" counter that PvpManager.RegisterForPvp sets.
+	/// </summary>
+	public bool HasRegisteredForPVP { get { return this.GetCounterValue("registered_for_pvp") > 0; } }
 
 	public Wallet Wallet = new Wallet();
 	public Inventory Inventory = new Inventory();
@@ -48,6 +51,11 @@ public class Player
 	public Dictionary<string, EntityPersistentData> Quests = new Dictionary<string, EntityPersistentData>();
 	public List<PvpBattleResult> DefenseHistory = new List<PvpBattleResult>();
 	public Dictionary<string, List<Grant>> PendingGrants = new Dictionary<string, List<Grant>>();
+	// Guild: the player's guild with its roster ("Guild": { "Guild", "Roster" }), its digest
+	// ("GuildMembership") and the guilds asked to join ("GuildInviteSent": [ guild id ]).
+	public Guild Guild;
+	public GuildDigest GuildMembership;
+	public List<string> GuildInviteSent = new List<string>();
 
 	public void loadFromServerData(Dictionary<string, object> playerData)
 	{
@@ -59,13 +67,13 @@ public class Player
 		this.LastLoginDate = playerData.SafeGetDouble("LastLoginDate");
 		this.ShieldEndTime = playerData.SafeGetDouble("ShieldEndTime");
 		this.HasCompletedFTUE = playerData.SafeGetBool("HasCompletedFTUE");
-		this.HasRegisteredForPVP = playerData.SafeGetBool("HasRegisteredForPVP");
 
 		this.Wallet = new Wallet();
 		this.Wallet.loadFromServerData(playerData.GetSubtree("Wallet") ?? new Dictionary<string, object>());
 		this.Inventory = new Inventory();
 		this.Inventory.loadFromServerData(Player.ListOf(playerData, "Inventory"));
 		Player.Fill(this.Counters, playerData.GetSubtree("Counters"));
+		if (playerData.SafeGetBool("HasRegisteredForPVP")) this.SetCounterValue("registered_for_pvp", 1);
 		Player.Fill(this.Flags, playerData.GetSubtree("Flags"));
 		Player.Fill(this.History, playerData.GetSubtree("History"));
 		Player.Fill(this.JobHistory, playerData.GetSubtree("JobHistory"));
@@ -102,6 +110,14 @@ public class Player
 		{
 			this.PendingGrants[entry.Key] = (entry.Value as List<object> ?? new List<object>()).ConvertAll(item => Grant.FromData(item as Dictionary<string, object>));
 		}
+		this.Guild = GuildLoadTransaction.LoadGuild(playerData.GetSubtree("Guild") ?? new Dictionary<string, object>());
+		this.GuildMembership = null;
+		if (playerData.GetSubtree("GuildMembership") != null)
+		{
+			this.GuildMembership = new GuildDigest();
+			this.GuildMembership.loadFromServerData(playerData.GetSubtree("GuildMembership"));
+		}
+		this.GuildInviteSent = Player.StringsOf(playerData, "GuildInviteSent");
 	}
 
 	private static List<object> ListOf(Dictionary<string, object> data, string key)
@@ -267,6 +283,97 @@ public class Player
 		this.Tickers[name] = value + added >= max ? now : last + added * period;
 		this.SetStored(rc, value + added);
 		return value + added;
+	}
+
+	/// <summary>
+	/// Harvest rate (per second) of the town's producers of the resource, as units per hour.
+	/// </summary>
+	public int GetTotalResourceProductionRatePerHour(string resource)
+	{
+		return (int)Player.Producers(resource).Sum(p => p.Value.GetCurrentHarvestRate(p.Key) * 3600);
+	}
+
+	/// <summary>
+	/// What the town's producers of the resource have gathered and not yet handed over.
+	/// </summary>
+	public int GetResourceValueInProducers(string resource)
+	{
+		return (int)Player.Producers(resource).Sum(p => p.Value.GetCurrentHarvestValue(p.Key));
+	}
+
+	/// <summary>
+	/// The town's fixtures with a harvest clock whose template harvests the resource.
+	/// </summary>
+	private static IEnumerable<KeyValuePair<EntityPersistentData, HarvestComponent>> Producers(string resource)
+	{
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			HarvestComponent harvest = Player.TemplateOf<HarvestComponent>(fixture.EntityTemplateId);
+			if (fixture.Harvest != null && harvest != null && harvest.HarvestResource == resource)
+			{
+				yield return new KeyValuePair<EntityPersistentData, HarvestComponent>(fixture, harvest);
+			}
+		}
+	}
+
+	/// <summary>
+	/// What the town's buildings keep safe of coin or upgrade materials (their
+	/// ResourceProtectionComponents); other resources have no protection.
+	/// </summary>
+	public int GetTotalResourcesProtected(string resource)
+	{
+		double total = 0;
+		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
+		{
+			ResourceProtectionComponent protection = Player.TemplateOf<ResourceProtectionComponent>(fixture.EntityTemplateId);
+			if (protection != null)
+			{
+				total += resource == "e_resource_coin" ? protection.CoinProtected : resource == "e_resource_upgradematerials" ? protection.MaterialsProtected : 0;
+			}
+		}
+		return (int)total;
+	}
+
+	private static T TemplateOf<T>(string entityTemplateId) where T : Component
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId, true);
+		return template == null ? null : template.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Attacks the player's food pays for: each one costs the food its garrison level asks.
+	/// </summary>
+	public int GetNumberOfPVPMatchesAvailable()
+	{
+		int cost = ServiceLocator.GameTuningManager.GetFindOpponentFoodCost(this.GetCounterValue("GarrisonLevel"));
+		return cost > 0 ? this.GetResourceValue("e_resource_food") / cost : 0;
+	}
+
+	/// <summary>
+	/// True when a gear piece in the inventory can go on a hero who doesn't wear it yet (its
+	/// "Equip" requirements pass for that hero).
+	/// </summary>
+	public bool HasEquippableGear()
+	{
+		foreach (InventoryItem item in this.Inventory.Values.Values)
+		{
+			ItemComponent gear = item.Quantity > 0 ? Player.TemplateOf<ItemComponent>(item.Resource) : null;
+			if (gear != null && this.Heroes.Values.Any(hero => (hero.Stats == null || !hero.Stats.CurrentEquipment.Contains(item.Resource))
+				&& gear.Requirements.Check("Equip", null, new Dictionary<string, object> { { "HeroID", hero.EntityId } }).Success))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Opens a mail to support, with what support needs to find the player.
+	/// </summary>
+	public void SendSupportEmail()
+	{
+		string body = "Player: " + this.ScreenName + "\nUser: " + ServiceLocator.userIdManager.UserId + "\nVersion: " + GameConstants.APP_VERSION + "\nDevice: " + GameConstants.deviceUniqueIdentifier + "\n\n";
+		Application.OpenURL("mailto:" + GameConstants.SUPPORT_EMAIL + "?subject=" + "Feedback" + "&body=" + Uri.EscapeDataString(body));
 	}
 
 	public double GetEventResourceValue(string resourceName, string remoteEventKey)
@@ -521,6 +628,76 @@ public class Player
 	public int GetDefenseLosses()
 	{
 		return this.DefenseHistory.FindAll(result => !result.WasDefended).Count;
+	}
+
+	public int GetAttackWins()
+	{
+		return this.GetCounterValue("PVPAttackWins");
+	}
+
+	public int GetAttackLosses()
+	{
+		return this.GetCounterValue("PVPAttackLoss");
+	}
+
+	/// <summary>
+	/// Won and lost battles move it up and down; kept as a counter.
+	/// </summary>
+	public int Happiness
+	{
+		get { return this.GetCounterValue("Happiness"); }
+		set { this.SetCounterValue("Happiness", value); }
+	}
+
+	/// <summary>
+	/// New players attack with training wheels on until the server clears the flag.
+	/// </summary>
+	public bool HasPVPTrainingWheels
+	{
+		get { return this.GetFlagValue("PVPTrainingWheels") > 0; }
+	}
+
+	/// <summary>
+	/// Adds the heroes of a scripted combat as temporary heroes at their configured level.
+	/// </summary>
+	public void loadFromLocalData(List<CombatHeroElement> heroes)
+	{
+		foreach (CombatHeroElement config in heroes)
+		{
+			GameObject heroObject = ServiceLocator.EntityTemplates.createEntityByName(Util.ParseTarget(config.Name));
+			EntityPersistentData hero = heroObject.GetData();
+			hero.Stats.isTemp = true;
+			hero.Stats.heroConfig = config;
+			hero.Stats.EvolveLevel = Math.Max(1, config.Evolve);
+			hero.Stats.XP = ServiceLocator.GrowthCurveManager.GetXpRequiredForHeroLevel(config.Level);
+			hero.Stats.SyncWithCombatConfig(config, heroObject.GetComponent<StatisticsComponent>());
+			this.Heroes[heroObject.GetEntityId()] = hero;
+		}
+	}
+
+	/// <summary>
+	/// An opponent's defense names only heroes it has; with none named, its strongest heroes fill
+	/// the leader and defender places of its defense buildings.
+	/// </summary>
+	public void EnsureDefenseHeroes(Map map)
+	{
+		this.DefenseLeaders.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		this.DefenseTroops.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		if (this.DefenseLeaders.Count + this.DefenseTroops.Count > 0) return;
+		int leaders = 0, troops = 0;
+		foreach (EntityPersistentData building in map.DefenseBuildings)
+		{
+			DefensiveComponent defense = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<DefensiveComponent>();
+			leaders += defense.LeaderCount;
+			troops += defense.DefenderCount;
+		}
+		List<EntityPersistentData> heroes = new List<EntityPersistentData>(this.Heroes.Values);
+		heroes.Sort(Util.HeroSortReverse);
+		foreach (EntityPersistentData hero in heroes)
+		{
+			if (this.DefenseLeaders.Count < leaders) this.DefenseLeaders.Add(hero.EntityId);
+			else if (this.DefenseTroops.Count < troops) this.DefenseTroops.Add(hero.EntityId);
+		}
 	}
 
 	#endregion

@@ -27,6 +27,10 @@ public class ServiceLocator
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static HeroManager HeroManager;
 	public static QuestManager QuestManager;
+	public static DailyBonusManager DailyBonusManager;
+	public static InventoryReportingManager InventoryReportingManager;
+	public static Raffle Raffle;
+	public static AppReview AppReview;
 	public static RecruitmentManager RecruitmentManager;
 	public static HospitalManager HospitalManager;
 	public static ShopManager ShopManager;
@@ -39,6 +43,9 @@ public class ServiceLocator
 	public static ExternalPersistence ExternalPersistence;
 	public static UserIdentificationManager userIdManager;
 	public static PlatformGamingNetworkManager PlatformGamingNetworkManager;
+	public static GuildManager Guilds;
+	public static ChatManager Chat;
+	public static LocalNotifManager LocalNotifManager;
 
 	public static BaseScreenController currentScreen;
 

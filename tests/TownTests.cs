@@ -31,6 +31,36 @@ public class TownTests
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
 	}
 
+	private static GameObject Fixture(string entityId)
+	{
+		return ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find(entityId).gameObject;
+	}
+
+	// A tap as the host sends it, then a few frames.
+	private static void Tap(GameObject go, string path = null)
+	{
+		(path == null ? go : go.transform.Find(path).gameObject).SendMessage("OnClick");
+		for (int i = 0; i < 3; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	[Fact]
+	public void TheTownsHeroesWalkFromTileToTile()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			MapRigsManager rigs = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).Rigs;
+			JuiceboxCharacterController hero = rigs.ActiveRigs["h1"];
+			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
+			Vector3 start = hero.transform.position;
+			GameServerFixture.StepUntil(() => hero.transform.position != start);
+		}
+	}
+
 	[Fact]
 	public void StartShowsTheTownWithThePlayersBuildingsAndTheHud()
 	{
@@ -113,5 +143,129 @@ public class TownTests
 		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
 		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
 		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
+	}
+
+	[Fact]
+	public void TappingABuildingOpensItsMenuAndItsEntriesAct()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			GameObject mine = Fixture("f4");
+			int coin = GameState.Player.GetResourceValue("e_resource_coin");
+			Tap(mine);
+			Assert.True(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Collect 100 Gold", mine.transform.Find("Menu/Harvest").GetComponent<UILabel>().text);
+			Tap(mine, "Menu/Harvest");
+			Assert.Equal(coin + 100, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			Tap(Fixture("f5"));
+			Assert.False(mine.transform.Find("Menu").gameObject.activeSelf);
+			Assert.Equal("Units 2/6", Fixture("f5").transform.Find("Menu/PvpCrafting").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
+	public void InfoPopupsShowBarracksSlotsAndCauldronRate()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f5"));
+			Tap(Fixture("f5"), "Menu/Info");
+			InfoPopup barracks = ServiceLocator.UIManager.GetPopup<BarracksInfoPopup>();
+			Assert.Equal("Attack slots: 6", barracks.Capacity.text);
+			Tap(barracks.gameObject, "CloseButton");
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+			Tap(Fixture("f6"));
+			Tap(Fixture("f6"), "Menu/Info");
+			Assert.Equal("Efficiency 3,000", ServiceLocator.UIManager.GetPopup<CauldronInfoPopup>().Capacity.text);
+		}
+	}
+
+	[Fact]
+	public void ConfirmDialogRunsItsCallbackOnConfirmOnly()
+	{
+		SetUpUI();
+		OneButtonPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		CallbackTarget counter = new GameObject("Caller").AddComponent<CallbackTarget>();
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "CloseButton");
+		Assert.Equal(0, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+
+		popup = ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true);
+		popup.Setup("Sell?", "Sure?", "Yes", counter, "Confirmed");
+		Tap(popup.gameObject, "GreenButton");
+		Assert.Equal(1, counter.Count);
+		Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+	}
+
+	[Fact]
+	public void BuyingAResourceWithGemsChargesThemHereAndOnTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			Assert.True(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 500, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.False(ServiceLocator.UIManager.ExchangeCurrency("e_resource_food", 100000, null, null));
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+
+			bool done = false;
+			new AdminFindScreenNameTransaction("brenna") { SuccessCallback = t => done = true }.queue();
+			GameServerFixture.StepUntil(() => done);
+			GameState.Player = null;
+			LoginManager.Login();
+			GameServerFixture.StepUntil(() => GameState.Player != null);
+			Assert.Equal(115, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2300, GameState.Player.GetResourceValue("e_resource_food"));
+		}
+	}
+
+	[Fact]
+	public void HudTooltipNumbersComeFromTheTownsBuildingsHeroesAndStock()
+	{
+		Engine.Reset();
+		SetServerTime(1000000 * 1000.0);
+		MainGame.LoadGameData();
+		ServiceLocator.HeroManager = new HeroManager();
+		ServiceLocator.ShopManager = new ShopManager();
+		Dictionary<string, object> reply = Json.Deserialize("{\"player\": {\"Wallet\": {\"e_resource_food\": 45}, \"Counters\": {\"GarrisonLevel\": 1}, \"Inventory\": [{\"InstanceId\": \"i1\", \"Name\": \"e_item_helm_01\", \"PersistentData\": {\"Resource\": {\"Quantity\": 1}}}],"
+			+ " \"Heroes\": {\"h1\": {\"EntityId\": \"h1\", \"EntityTemplateId\": \"e_player_fighter_male\", \"Stats\": {}}, \"h2\": {\"EntityId\": \"h2\", \"EntityTemplateId\": \"e_hero_rogue_female\", \"Stats\": {}}},"
+			+ " \"Quests\": {\"q1\": {\"EntityId\": \"q1\", \"EntityTemplateId\": \"e_quest\", \"Quest\": {\"Heroes\": [\"h2\"]}}}},"
+			+ " \"map\": {\"Fixtures\": {\"m1\": {\"EntityId\": \"m1\", \"EntityTemplateId\": \"e_building_coinmine_01\", \"Harvest\": {\"LastHarvestTime\": 999900}},"
+			+ " \"m2\": {\"EntityId\": \"m2\", \"EntityTemplateId\": \"e_building_coinmine_01\", \"Harvest\": {\"LastHarvestTime\": 999000}},"
+			+ " \"f1\": {\"EntityId\": \"f1\", \"EntityTemplateId\": \"e_building_farm_01\", \"Harvest\": {\"LastHarvestTime\": 999600}}, \"v1\": {\"EntityId\": \"v1\", \"EntityTemplateId\": \"e_building_coinvault_01\"}}}}") as Dictionary<string, object>;
+		GameState.Player = new Player();
+		GameState.Player.loadFromServerData(reply.GetSubtree("player"));
+		GameState.Map = new Map();
+		GameState.Map.loadFromServerData(reply.GetSubtree("map"));
+		Player player = GameState.Player;
+		// One mine holds 0.5/s * 100 s, the other is full at 100; the farm 0.25/s * 400 s.
+		Assert.Equal(150, player.GetResourceValueInProducers("e_resource_coin"));
+		Assert.Equal(3600, player.GetTotalResourceProductionRatePerHour("e_resource_coin"));
+		Assert.Equal(100, player.GetResourceValueInProducers("e_resource_food"));
+		Assert.Equal(900, player.GetTotalResourceProductionRatePerHour("e_resource_food"));
+		Assert.Equal(300, player.GetTotalResourcesProtected("e_resource_coin"));
+		Assert.Equal(100, player.GetTotalResourcesProtected("e_resource_upgradematerials"));
+		Assert.Equal(4, player.GetNumberOfPVPMatchesAvailable());
+		Assert.True(player.HasEquippableGear());
+		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalHeroesOfType("Agility"));
+		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalOccupiedHeroes());
+	}
+}
+
+public class CallbackTarget : MonoBehaviour
+{
+	public int Count;
+
+	public void Confirmed()
+	{
+		this.Count++;
 	}
 }

@@ -35,10 +35,10 @@ namespace GameServerStandIn
 				["AdminSimulateLossTransaction"] = SimulateLoss,
 				["AdminTestChatReceiveMessage"] = (a, x) => Ok(new JsonObject { ["Message"] = new JsonObject { ["MessageId"] = Guid.NewGuid().ToString("N"), ["Type"] = "SYSTEM", ["SentOn"] = Now, ["SentBy"] = "server", ["Payload"] = new JsonObject { ["raw"] = "Test message" } } }),
 				["AdminInboxClearTransaction"] = (a, x) => { Inbox(a).Clear(); return InboxReply(a); },
-				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
-				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "RESOURCE", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
-				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EVENT", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 500 }); return InboxReply(a); },
-				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HERO", new JsonObject()); return InboxReply(a); },
+				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
+				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
+				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EventGrant", new JsonObject { ["EventTitle"] = "Spring Festival", ["EventRank"] = 1, ["EventIcon"] = "event_spring_banner", ["e_resource_coin"] = 500 }); return InboxReply(a); },
+				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HeroGrant", new JsonObject())["Hero"] = new JsonObject { ["Name"] = "e_hero_bard", ["InstanceId"] = Guid.NewGuid().ToString("N"), ["PersistentData"] = new JsonObject() }; return InboxReply(a); },
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
@@ -50,6 +50,9 @@ namespace GameServerStandIn
 				["CraftResourceTransaction"] = (a, x) => { Grant(a, Str(x, "proposedEtID"), 1); return Ok(new JsonObject { ["Count"] = Resource(a, Str(x, "proposedEtID")) }); },
 				["GearEquipTransaction"] = GearEquip,
 				["StoreHeroTransaction"] = StoreHero,
+				["NameHeroTransaction"] = NameHero,
+				["CompleteQuestTransaction"] = CompleteQuest,
+				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["StartJobTransaction"] = (a, x) => { Count(a, "job_" + Str(x, "jobEtId"), 1); return Ok(new JsonObject { ["Tries"] = Num(Obj(Player(a), "Counters"), "job_" + Str(x, "jobEtId")) }); },
 				["ResetJobTriesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["job_" + Str(x, "jobEtId")] = 0; return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
@@ -81,6 +84,7 @@ namespace GameServerStandIn
 				["JoinGuildTransaction"] = JoinGuild,
 				["LeaveGuildTransaction"] = (a, x) => { JsonObject g = GuildOf(a); if (g == null) { return Error("Not in a guild"); } RemoveMember(g, Str(a, "UserId")); return Ok(new JsonObject { ["Result"] = "OK" }); },
 				["EditGuildMOTDTransaction"] = EditMotd,
+				["EditGuildTransaction"] = EditGuild,
 				["PromoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, true),
 				["DemoteGuildMemberTransaction"] = (a, x) => RoleChange(a, x, false),
 				["KickGuildMemberTransaction"] = Kick,
@@ -171,7 +175,7 @@ namespace GameServerStandIn
 				["MessageId"] = Guid.NewGuid().ToString("N"),
 				["MessageType"] = type,
 				["IsAdminMessage"] = true,
-				["SentOn"] = Now,
+				["SentOn"] = Now / 1000,
 				["SentFrom"] = "admin",
 				["Args"] = args,
 			};
@@ -192,19 +196,37 @@ namespace GameServerStandIn
 			return item as JsonObject;
 		}
 
-		/// <summary>A resource message grants its quantity; an event message grants the items sent with the claim.</summary>
+		/// <summary>
+		/// A resource message grants its quantity, a hero message adds its hero; an event message becomes the
+		/// messages the client made of it (newItems: "Hero" or a resource id, to the new message's id).
+		/// </summary>
 		private JsonObject ClaimInbox(JsonObject account, JsonObject args)
 		{
 			JsonObject item = TakeMessage(account, Str(args, "messageId"));
 			if (item == null) { return Error("No such message"); }
-			JsonObject itemArgs = item["Args"] as JsonObject;
-			if (itemArgs != null && itemArgs["Resource"] != null)
+			JsonObject itemArgs = item["Args"] as JsonObject ?? new JsonObject();
+			JsonObject hero = item["Hero"] as JsonObject;
+			switch (Str(item, "MessageType"))
 			{
-				Grant(account, Str(itemArgs, "Resource"), Num(itemArgs, "Quantity"));
-			}
-			if (args["newItems"] is JsonObject newItems)
-			{
-				foreach (KeyValuePair<string, JsonNode> kv in newItems) { Grant(account, kv.Key, ToNum(kv.Value)); }
+				case "ResourceGrant":
+					Grant(account, Str(itemArgs, "Resource"), Num(itemArgs, "Quantity"));
+					break;
+				case "HeroGrant":
+					JsonObject data = (hero["PersistentData"] as JsonObject ?? new JsonObject()).DeepClone().AsObject();
+					data["EntityId"] = Str(hero, "InstanceId");
+					data["EntityTemplateId"] = Str(hero, "Name");
+					Obj(Player(account), "Heroes")[Str(hero, "InstanceId")] = data;
+					break;
+				case "EventGrant":
+					foreach (KeyValuePair<string, JsonNode> kv in args["newItems"] as JsonObject ?? new JsonObject())
+					{
+						JsonObject made = kv.Key == "Hero" ? AddMessage(account, "HeroGrant", new JsonObject())
+							: AddMessage(account, "ResourceGrant", new JsonObject { ["Resource"] = kv.Key, ["Quantity"] = itemArgs[kv.Key]?.DeepClone() });
+						made["MessageId"] = kv.Value?.ToString();
+						made["IsAdminMessage"] = false;
+						if (kv.Key == "Hero") { made["Hero"] = hero?.DeepClone(); }
+					}
+					break;
 			}
 			return InboxReply(account);
 		}
@@ -267,6 +289,41 @@ namespace GameServerStandIn
 			JsonObject stats = Obj(hero, "Stats");
 			stats["StorageTimestamp"] = Now / 1000;
 			stats["StoredFrom"] = Str(args, "sourceBuilding");
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Only a quest the player has: its rewards, the claim count and time, and it ends.</summary>
+		private JsonObject CompleteQuest(JsonObject account, JsonObject args)
+		{
+			if (!Obj(Player(account), "Quests").Remove(Str(args, "entityId") ?? string.Empty)) { return Error("No such quest"); }
+			foreach (var reward in args["rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
+			string etId = Str(args, "entityTemplateId");
+			Count(account, etId + "_completions", 1);
+			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>One claim a server day (the day sent is today's): a new hero, or the resource.</summary>
+		private JsonObject ClaimDailyBonus(JsonObject account, JsonObject args)
+		{
+			JsonObject counters = Obj(Player(account), "Counters");
+			double day = Num(args, "day");
+			if (day != Math.Floor(Now / 86400000d) || Num(counters, "daily_bonus_last_day") >= day) { return Error("Already claimed"); }
+			if (args["hero"] is JsonObject hero) { Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone(); }
+			else { Grant(account, Str(args, "key"), Num(args, "quantity")); }
+			counters["daily_bonus_last_day"] = day;
+			Count(account, "daily_bonus_days", 1);
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>The hero is the player's, or still the building's recruit.</summary>
+		private JsonObject NameHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hero = Hero(account, Str(args, "entityId"));
+			JsonObject recruit = (Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject)?["Recruitment"]?["HeroResult"] as JsonObject;
+			hero = hero ?? (recruit != null && Str(recruit, "EntityId") == Str(args, "entityId") ? recruit : null);
+			if (hero == null || string.IsNullOrEmpty(Str(args, "customName"))) { return Error("No such hero"); }
+			Obj(hero, "Stats")["CustomName"] = Str(args, "customName");
 			return Ok(new JsonObject());
 		}
 
