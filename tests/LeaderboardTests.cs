@@ -22,4 +22,29 @@ public class LeaderboardTests
 			Assert.Equal(2, ServiceLocator.EventManager.GetPlayerRankInEvent("e_event_spring"));
 		}
 	}
+
+	[Fact]
+	public void PvpLeaderboardListsPlayersByTrophiesThenGuildsByHonor()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			PvpLeaderboardPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<PvpLeaderboardPopup>("PVPLeaderboardPopup", true);
+			popup.Setup();
+			GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>().Length == 4);
+			PvpLeaderboardEntry[] rows = popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>();
+			Assert.Equal("Brenna", rows[0].PlayerName.text);
+			Assert.Equal("450", rows[0].TrophyLabel.text);
+			Assert.Equal("2", rows[1].PlayerRank.text);
+			Assert.Equal(Color.yellow, rows[1].PlayerName.color);
+
+			popup.transform.Find("GuildsTab").gameObject.SendMessage("OnClick");
+			GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<GuildLeaderboardItem>().Length == 2);
+			GuildLeaderboardItem[] guilds = popup.ScrollPanel.GetComponentsInChildren<GuildLeaderboardItem>();
+			Assert.Equal("Iron Vanguard", guilds[0].NameLabel.text);
+			Assert.Equal("450", guilds[0].HonorLabel.text);
+			Assert.Equal("2", guilds[1].RankLabel.text);
+			Assert.Empty(popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>());
+		}
+	}
 }
