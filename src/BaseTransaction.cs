@@ -106,5 +106,13 @@ public class BaseTransaction
 			GameState.Map = map;
 			GameState.PlayerMap = map;
 		}
+		// The login carries the inbox; the inbox transactions answer with it in their result.
+		Dictionary<string, object> result = reply.GetSubtree("result");
+		List<object> inbox = reply.ContainsKey("inbox") ? reply["inbox"] as List<object>
+			: result != null && result.ContainsKey("Inbox") ? result["Inbox"] as List<object> : null;
+		if (inbox != null && ServiceLocator.Inbox != null)
+		{
+			ServiceLocator.Inbox.Load(inbox);
+		}
 	}
 }

@@ -31,6 +31,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
 		ServiceLocator.Guilds = new GuildManager();
 		ServiceLocator.Chat = new ChatManager();
+		ServiceLocator.Inbox = new InboxManager();
 		ServiceLocator.LocalNotifManager = new LocalNotifManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();

@@ -470,6 +470,11 @@ public class Player
 		get { return this.AccountLevel; }
 	}
 
+	public bool IsAtPopulationCap
+	{
+		get { return this.Heroes.Count >= this.GetCounterValue("PopulationMax"); }
+	}
+
 	public bool IsAtMaxLevel
 	{
 		get { return ServiceLocator.GrowthCurveManager.GetXpRequiredForAccountLevel(this.AccountLevel + 1) == 0; }

@@ -49,6 +49,7 @@ public class ServiceLocator
 	public static PlatformGamingNetworkManager PlatformGamingNetworkManager;
 	public static GuildManager Guilds;
 	public static ChatManager Chat;
+	public static InboxManager Inbox;
 	public static LocalNotifManager LocalNotifManager;
 
 	public static BaseScreenController currentScreen;
