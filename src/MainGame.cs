@@ -45,6 +45,11 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.ShopManager = new ShopManager();
 		ServiceLocator.IAP = new IAPManager();
 		ServiceLocator.LtoManager = new LtoManager();
+		ServiceLocator.TriggerManager = new TriggerManager();
+		ServiceLocator.CombatManager = new CombatManager();
+		ServiceLocator.PvpManager = new PvpManager();
+		ServiceLocator.PvpManager.Init();
+		ServiceLocator.MultiObjectPoolManager = this.gameObject.AddComponent<MultiObjectPoolManager>();
 		MainGame.LoadGameData();
 		// Made before Start, so a host environment sent to it is applied when the environment loads.
 		ServiceLocator.ExternalInterface = ExternalInterface.Init();
@@ -95,11 +100,17 @@ public class MainGame : MonoBehaviour
 			this.town = ServiceLocator.ResourceCache.FetchPrefabFromDisk(MapScene.NAME).GetComponent<MapScene>();
 			ServiceLocator.GameboardUIRoot.AddChild(this.town.gameObject);
 			ServiceLocator.SceneManager.AddScene(MapScene.NAME, this.town);
+			PvpMapScene battle = ServiceLocator.ResourceCache.FetchPrefabFromDisk("PvpMapScene").GetComponent<PvpMapScene>();
+			ServiceLocator.GameboardUIRoot.AddChild(battle.gameObject);
+			battle.gameObject.SetActive(false);
+			ServiceLocator.SceneManager.AddScene("PvpMapScene", battle);
 			this.townHud = ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB);
 			ServiceLocator.HUDUIRoot.AddChild(this.townHud);
 		}
 		ServiceLocator.SceneManager.ShowScene(MapScene.NAME);
-		this.townHud.GetComponent<HUDSubmenu>().Refresh();
+		TownHUD hud = this.townHud.GetComponent<TownHUD>();
+		hud.ShowHud();
+		hud.Submenu.Refresh();
 	}
 
 	private void Update()

@@ -23,6 +23,10 @@ public class ServiceLocator
 	public static Rewards Rewards;
 	public static UIHookManager UIHookManager;
 	public static RecordingManager RecordingManager;
+	public static CombatManager CombatManager;
+	public static PvpManager PvpManager;
+	public static TriggerManager TriggerManager;
+	public static MultiObjectPoolManager MultiObjectPoolManager;
 	public static UIManager UIManager;
 	public static PremiumCurrencyManager PremiumCurrencyManager;
 	public static HeroManager HeroManager;
