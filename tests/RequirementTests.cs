@@ -110,4 +110,19 @@ public class RequirementTests
 		Assert.False(fighter.Check(hero));
 		Assert.Equal(2 - GameState.Player.Heroes[heroId].Stats.Level, fighter.Delta(hero));
 	}
+
+	[Fact]
+	public void BuildingsOwnedCountsUpgradedBuildingsAndFindsTheOneThatUpgradesIntoATarget()
+	{
+		SetUp();
+		GameState.Map.Fixtures["f3"] = new EntityPersistentData { EntityId = "f3", EntityTemplateId = "e_building_house_str_train_00" };
+		Assert.True(Req("BuildingsOwnedRequirement", "e_building_house_str_train_base", ">=", 1).Check());
+		Requirement next = Req("BuildingsOwnedRequirement", "e_building_house_str_train_01", ">=", 1);
+		Assert.False(next.Check());
+		Assert.Equal("f3", BuildingsOwnedRequirement.UpgradeTarget(next));
+
+		GameState.Map.Fixtures["f3"].EntityTemplateId = "e_building_house_str_train_01";
+		Assert.True(Req("BuildingsOwnedRequirement", "e_building_house_str_train_00", ">=", 1).Check());
+		Assert.Equal(string.Empty, BuildingsOwnedRequirement.UpgradeTarget(next));
+	}
 }
