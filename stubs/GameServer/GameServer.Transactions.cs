@@ -38,7 +38,7 @@ namespace GameServerStandIn
 				["AdminInboxFillTransaction"] = (a, x) => { for (int i = 0; i < 5; i++) { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_coin", ["Quantity"] = 100 * (i + 1) }); } return InboxReply(a); },
 				["AdminInboxResourceMessageTransaction"] = (a, x) => { AddMessage(a, "ResourceGrant", new JsonObject { ["Resource"] = "e_resource_premium", ["Quantity"] = 50 }); return InboxReply(a); },
 				["AdminInboxEventMessageTransaction"] = (a, x) => { AddMessage(a, "EventGrant", new JsonObject { ["EventTitle"] = "Spring Festival", ["EventRank"] = 1, ["EventIcon"] = "event_spring_banner", ["e_resource_coin"] = 500 }); return InboxReply(a); },
-				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HeroGrant", new JsonObject())["Hero"] = new JsonObject { ["Name"] = "e_hero_bard", ["InstanceId"] = Guid.NewGuid().ToString("N"), ["PersistentData"] = new JsonObject() }; return InboxReply(a); },
+				["AdminInboxHeroMessageTransaction"] = (a, x) => { AddMessage(a, "HeroGrant", new JsonObject())["Hero"] = new JsonObject { ["Name"] = "e_hero_bard", ["InstanceId"] = Guid.NewGuid().ToString("N"), ["PersistentData"] = new JsonObject { ["Stats"] = new JsonObject { ["Level"] = 10 } } }; return InboxReply(a); },
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
