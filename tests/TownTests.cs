@@ -278,6 +278,28 @@ public class TownTests
 		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalHeroesOfType("Agility"));
 		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalOccupiedHeroes());
 	}
+
+	[Fact]
+	public void TheHudHidesItsPartsAndShowsThemAgainUnlessBlocked()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			TownHUD hud = Object.FindObjectOfType<TownHUD>();
+			hud.HideHud();
+			Assert.False(hud.BottomHUDVisible);
+			Assert.False(hud.TopLeftContainer.activeSelf);
+			Assert.Equal(0f, hud.GetComponent<UIPanel>().alpha);
+			hud.BlockShow = true;
+			hud.ShowHud();
+			Assert.False(hud.BottomHUDVisible);
+			hud.BlockShow = false;
+			hud.ShowHud();
+			Assert.True(hud.BottomHUDVisible);
+			Assert.True(hud.TopLeftContainer.activeSelf);
+			Assert.Equal(1f, hud.GetComponent<UIPanel>().alpha);
+		}
+	}
 }
 
 public class CallbackTarget : MonoBehaviour
