@@ -15,6 +15,8 @@ public sealed class GameServerFixture : IDisposable
 	public GameServerFixture()
 	{
 		Engine.Reset();
+		// Each test keeps its device files (the external settings mirror) to itself.
+		Engine.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
