@@ -28,9 +28,9 @@ public class HeroDetailsPopup : PopupBehavior
 		this.SyncPopup();
 	}
 
+	// The gear panel has equipped it already.
 	public void OnGearEquip(string gearId, int slot)
 	{
-		ServiceLocator.GearManager.EquipGear(this.heroId, gearId, slot);
 		this.SyncPopup();
 	}
 

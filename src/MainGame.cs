@@ -72,6 +72,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.EventManager.Init();
 		ServiceLocator.AchievementManager = new AchievementManager();
 		ServiceLocator.GearManager = new GearManager();
+		ServiceLocator.JobManager = new JobManager();
+		ServiceLocator.JobManager.Init();
 		ServiceLocator.Rewards = new Rewards();
 		ServiceLocator.UIHookManager = new UIHookManager();
 		ServiceLocator.RecordingManager = new RecordingManager();

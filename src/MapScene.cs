@@ -54,6 +54,15 @@ public class MapScene : BaseScene
 		get { return new List<InteractionController>(this.FixtureContainer.GetComponentsInChildren<InteractionController>(true)); }
 	}
 
+	/// <summary>
+	/// The entity id of the town's forge, or null when it has none.
+	/// </summary>
+	public string FindForgeBuilding()
+	{
+		InteractionController forge = this.FixtureControllers.Find(ic => ic.GetComponent<ForgeInteraction>() != null);
+		return forge != null ? forge.EntityId : null;
+	}
+
 	public override void OnSceneIsAboutToBeShown()
 	{
 		this.RefreshAllInteractions();

@@ -357,14 +357,22 @@ public class Player
 	{
 		foreach (InventoryItem item in this.Inventory.Values.Values)
 		{
-			ItemComponent gear = item.Quantity > 0 ? Player.TemplateOf<ItemComponent>(item.Resource) : null;
-			if (gear != null && this.Heroes.Values.Any(hero => (hero.Stats == null || !hero.Stats.CurrentEquipment.Contains(item.Resource))
-				&& gear.Requirements.Check("Equip", null, new Dictionary<string, object> { { "HeroID", hero.EntityId } }).Success))
+			if (item.Quantity > 0 && this.CanUseGear(item.Resource))
 			{
 				return true;
 			}
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// Whether the item is gear that a hero not wearing it yet may equip.
+	/// </summary>
+	public bool CanUseGear(string key)
+	{
+		ItemComponent gear = Player.TemplateOf<ItemComponent>(key);
+		return gear != null && this.Heroes.Values.Any(hero => (hero.Stats == null || !hero.Stats.CurrentEquipment.Contains(key))
+			&& gear.Requirements.Check("Equip", null, new Dictionary<string, object> { { "HeroID", hero.EntityId } }).Success);
 	}
 
 	/// <summary>

@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The quest screen: the sidebar of available quests and campaigns, and the details of the one
-/// selected; a complete quest can be claimed here.
+/// selected; a complete quest can be claimed here (QuestRewardsPopup shows and grants its rewards).
 /// </summary>
 public class QuestDetailsPopup : PopupBehavior
 {
@@ -80,7 +81,9 @@ public class QuestDetailsPopup : PopupBehavior
 		EntityPersistentData quest = this.currentQuest == null ? null : GameState.Player.GetQuestByEntityTemplateId(this.currentQuest);
 		if (quest != null && ServiceLocator.QuestManager.IsQuestComplete(this.currentQuest))
 		{
-			ServiceLocator.QuestManager.CompleteQuest(quest.EntityId, false, false);
+			// The rewards popup follows this one and grants the rewards when it is done.
+			QuestComponent template = ServiceLocator.EntityTemplates.getEntityTemplateByName(this.currentQuest).GetComponent<QuestComponent>();
+			QuestRewardsPopup.ShowPopup(quest.EntityId, "Success", null, null, template.Rewards == null ? new Dictionary<string, double>() : new Dictionary<string, double>(template.Rewards), null);
 			this.Close();
 		}
 	}

@@ -1,5 +1,5 @@
 /// <summary>
-/// Resets the tries of a job at a building.
+/// Resets the tries of a job at a building, for the gems the reset costs.
 /// </summary>
 public class ResetJobTriesTransaction : BaseTransaction
 {
@@ -7,5 +7,6 @@ public class ResetJobTriesTransaction : BaseTransaction
 	{
 		this.Args["eId"] = eId;
 		this.Args["jobEtId"] = jobEtId;
+		this.Args["cost"] = ServiceLocator.JobManager.CostToResetJob(jobEtId);
 	}
 }

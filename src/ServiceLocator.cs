@@ -20,6 +20,7 @@ public class ServiceLocator
 	public static EventManager EventManager;
 	public static AchievementManager AchievementManager;
 	public static GearManager GearManager;
+	public static JobManager JobManager;
 	public static Rewards Rewards;
 	public static UIHookManager UIHookManager;
 	public static RecordingManager RecordingManager;

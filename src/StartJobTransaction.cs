@@ -1,5 +1,6 @@
 /// <summary>
-/// Starts a job at a building.
+/// Starts a job at a building; the server rolls the job's loot and the result goes to the
+/// JobManager (Result: the item's template id).
 /// </summary>
 public class StartJobTransaction : BaseTransaction
 {
@@ -7,5 +8,10 @@ public class StartJobTransaction : BaseTransaction
 	{
 		this.Args["eId"] = eId;
 		this.Args["jobEtId"] = jobEtId;
+	}
+
+	protected override void OnResults()
+	{
+		ServiceLocator.JobManager.HandleJobResult(this.Result);
 	}
 }

@@ -26,7 +26,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void ClaimingACompleteQuestGrantsItsRewardsAndTheServerKeepsThem()
+	public void ClaimingACompleteQuestShowsItsRewardsAndDoneGrantsThem()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -34,6 +34,13 @@ public class QuestTests
 			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
 			popup.Init();
 			popup.OnClaimClick();
+			// The rewards popup follows, showing the influence earned; its Done grants the rewards.
+			QuestRewardsPopup rewards = null;
+			GameServerFixture.StepUntil(() => (rewards = ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>()) != null);
+			Assert.Equal("40", rewards.InfluenceLabel.text);
+			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_coin"));
+			rewards.DoneButton.SendMessage("OnClick");
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>() == null);
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
 			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.Equal(4, ServiceLocator.QuestManager.NumberOfAvailableQuests);

@@ -187,6 +187,21 @@ public class TownTests
 	}
 
 	[Fact]
+	public void CoinVaultInfoShowsItsCapacity()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f8"));
+			Tap(Fixture("f8"), "Menu/Info");
+			CoinVaultInfoPopup vault = ServiceLocator.UIManager.GetPopup<CoinVaultInfoPopup>();
+			Assert.Equal("Gold Vault", vault.Title.text);
+			Assert.Equal("Holds 3,000 Gold", vault.Capacity.text);
+		}
+	}
+
+	[Fact]
 	public void ConfirmDialogRunsItsCallbackOnConfirmOnly()
 	{
 		SetUpUI();

@@ -53,8 +53,8 @@ namespace GameServerStandIn
 				["NameHeroTransaction"] = NameHero,
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
-				["StartJobTransaction"] = (a, x) => { Count(a, "job_" + Str(x, "jobEtId"), 1); return Ok(new JsonObject { ["Tries"] = Num(Obj(Player(a), "Counters"), "job_" + Str(x, "jobEtId")) }); },
-				["ResetJobTriesTransaction"] = (a, x) => { Obj(Player(a), "Counters")["job_" + Str(x, "jobEtId")] = 0; return Ok(new JsonObject { ["Tries"] = 0 }); },
+				["StartJobTransaction"] = StartJob,
+				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
@@ -276,7 +276,10 @@ namespace GameServerStandIn
 			if (hero == null) { return Error("No such hero"); }
 			if (Resource(account, gear) < 1) { return Error("No gear " + gear); }
 			Grant(account, gear, -1);
-			Obj(Obj(hero, "Stats"), "CurrentEquipment")[Str(args, "slot")] = gear;
+			JsonArray slots = Arr(Obj(hero, "Stats"), "CurrentEquipment");
+			int slot = (int)Num(args, "slot");
+			while (slots.Count <= slot) { slots.Add(string.Empty); }
+			slots[slot] = gear;
 			return Ok(new JsonObject());
 		}
 
@@ -301,6 +304,19 @@ namespace GameServerStandIn
 			Count(account, etId + "_completions", 1);
 			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
 			return Ok(new JsonObject());
+		}
+
+		/// <summary>A job rolls one of its loot (seed "Jobs") and counts a try in the player's job history.</summary>
+		private JsonObject StartJob(JsonObject account, JsonObject args)
+		{
+			string job = Str(args, "jobEtId") ?? string.Empty;
+			JsonArray loot = (seed["Jobs"] as JsonObject)?[job] as JsonArray;
+			if (loot == null || loot.Count == 0) { return Error("No such job " + job); }
+			string result = loot[new Random().Next(loot.Count)].GetValue<string>();
+			Grant(account, result, 1);
+			JsonObject history = Obj(Player(account), "JobHistory");
+			history[job] = Num(history, job) + 1;
+			return Ok(new JsonObject { ["Result"] = result, ["Tries"] = Num(history, job) });
 		}
 
 		/// <summary>One claim a server day (the day sent is today's): a new hero, or the resource.</summary>

@@ -23,6 +23,7 @@ namespace GameServerStandIn
 		private readonly List<JsonObject> guilds = new List<JsonObject>();
 		private readonly Dictionary<string, JsonObject> sessions = new Dictionary<string, JsonObject>();
 		private readonly Dictionary<string, JsonObject> blobs = new Dictionary<string, JsonObject>();
+		private static readonly HashSet<string> inventoryItems = new HashSet<string>();
 
 		/// <summary>The log batches that clients posted to /log, one form a batch.</summary>
 		public readonly List<Dictionary<string, string>> Logs = new List<Dictionary<string, string>>();
@@ -38,6 +39,7 @@ namespace GameServerStandIn
 			seed = JsonNode.Parse(File.ReadAllText(seedPath)).AsObject();
 			foreach (JsonNode a in seed["Players"].AsArray()) { accounts.Add(a.DeepClone().AsObject()); }
 			foreach (JsonNode g in seed["Guilds"].AsArray()) { guilds.Add(g.DeepClone().AsObject()); }
+			foreach (JsonNode n in seed["InventoryItems"]?.AsArray() ?? new JsonArray()) { inventoryItems.Add(n.GetValue<string>()); }
 		}
 
 		public static GameServer Start(int port, string seedPath = null)
@@ -205,6 +207,7 @@ namespace GameServerStandIn
 		{
 			JsonObject player = Player(account).DeepClone().AsObject();
 			player["Heroes"] = Values(player["Heroes"]);
+			player["Inventory"] = Values(player["Inventory"]);
 			JsonObject guild = GuildOf(account);
 			if (guild != null)
 			{
@@ -304,13 +307,26 @@ namespace GameServerStandIn
 
 		private static double Resource(JsonObject account, string name)
 		{
-			return Num(Obj(Player(account), "Wallet"), name);
+			string key;
+			return Num(Stock(account, name, out key), key);
 		}
 
 		private static void Grant(JsonObject account, string name, double amount)
 		{
-			JsonObject wallet = Obj(Player(account), "Wallet");
-			wallet[name] = Math.Max(0, Num(wallet, name) + amount);
+			string key;
+			JsonObject stock = Stock(account, name, out key);
+			stock[key] = Math.Max(0, Num(stock, key) + amount);
+		}
+
+		/// <summary>Where a resource is kept: the wallet, or for an inventory item (seed "InventoryItems") its entity in the inventory.</summary>
+		private static JsonObject Stock(JsonObject account, string name, out string key)
+		{
+			key = "Quantity";
+			if (!inventoryItems.Contains(name)) { key = name; return Obj(Player(account), "Wallet"); }
+			JsonObject item = Obj(Obj(Player(account), "Inventory"), name);
+			item["EntityId"] = name;
+			item["EntityTemplateId"] = name;
+			return Obj(item, "Resource");
 		}
 
 		private static void Count(JsonObject account, string counter, double amount)
