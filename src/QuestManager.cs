@@ -281,6 +281,10 @@ public class QuestManager
 		GameState.Player.SetCounterValue(data.EntityTemplateId + "_completetime", QuestManager.Now);
 		GameState.Player.Quests.Remove(questId);
 		new CompleteQuestTransaction(questId, data.EntityTemplateId, quest.Rewards).queue();
+		if (ServiceLocator.UIManager != null && ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(false);
+		}
 	}
 
 	protected static int Now
