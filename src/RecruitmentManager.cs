@@ -1,8 +1,32 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// Recruiting heroes at the portal buildings. Found as ServiceLocator.RecruitmentManager.
 /// </summary>
 public class RecruitmentManager
 {
+	/// <summary>
+	/// Starts a recruit at the controller's building with the heroes (entity ids): spends the
+	/// building's Recruit requirements and tells the server. False when the building already holds
+	/// a recruit or the player can't pay.
+	/// </summary>
+	public bool StartRecruiting(InteractionController ic, string[] heroes)
+	{
+		EntityPersistentData building = ic.Data;
+		RequirementCollection requirements = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<RecruitmentComponent>().RecruitRequirements;
+		if ((building.Recruitment != null && building.Recruitment.HeroResult != null) || !requirements.Check("Recruit").Success)
+		{
+			return false;
+		}
+		Dictionary<string, int> cost = requirements.GetConsumeAmounts("Recruit");
+		requirements.Process("Recruit");
+		building.Recruitment = new RecruitmentData();
+		building.Recruitment.Data = building;
+		building.Recruitment.RecruitmentStartTime = (int)(ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0);
+		new StartRecruitingTransaction(building, heroes, cost).queue();
+		return true;
+	}
+
 	/// <summary>
 	/// Finishes the recruitment of the hero (its entity id) now for the gems its time left costs.
 	/// </summary>

@@ -51,6 +51,7 @@ namespace GameServerStandIn
 				["GearEquipTransaction"] = GearEquip,
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
+				["StartRecruitingTransaction"] = StartRecruiting,
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["StartJobTransaction"] = StartJob,
@@ -341,6 +342,22 @@ namespace GameServerStandIn
 			if (hero == null || string.IsNullOrEmpty(Str(args, "customName"))) { return Error("No such hero"); }
 			Obj(hero, "Stats")["CustomName"] = Str(args, "customName");
 			return Ok(new JsonObject());
+		}
+
+		/// <summary>Two of the player's heroes at a portal holding no recruit: the cost sent is paid and a new
+		/// level-1 hero of one of their kinds becomes the building's recruit.</summary>
+		private JsonObject StartRecruiting(JsonObject account, JsonObject args)
+		{
+			JsonObject building = Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject;
+			if (building == null || building["Recruitment"]?["HeroResult"] != null) { return Error("No free portal"); }
+			List<JsonObject> heroes = (args["heroes"] as JsonArray ?? new JsonArray()).Select(h => Hero(account, h?.ToString())).ToList();
+			if (heroes.Count != 2 || heroes.Contains(null)) { return Error("No such hero"); }
+			JsonObject cost = args["cost"] as JsonObject ?? new JsonObject();
+			if (cost.Any(price => Resource(account, price.Key) < ToNum(price.Value))) { return Error("Not enough resources"); }
+			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
+			JsonObject hero = new JsonObject { ["EntityId"] = Guid.NewGuid().ToString("N"), ["EntityTemplateId"] = Str(heroes[new Random().Next(2)], "EntityTemplateId"), ["Stats"] = new JsonObject { ["Level"] = 1 } };
+			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["HeroResult"] = hero };
+			return Ok(new JsonObject { ["Recruitment"] = building["Recruitment"].DeepClone() });
 		}
 
 		private JsonObject PickHero(JsonObject account, JsonObject args)
