@@ -23,7 +23,11 @@ public class RecruitmentManager
 		building.Recruitment = new RecruitmentData();
 		building.Recruitment.Data = building;
 		building.Recruitment.RecruitmentStartTime = (int)(ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0);
-		new StartRecruitingTransaction(building, heroes, cost).queue();
+		new StartRecruitingTransaction(building, heroes, cost) { SuccessCallback = t => ic.RefreshChildInteractions() }.queue();
+		if (ServiceLocator.UIManager != null && ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(false);
+		}
 		return true;
 	}
 

@@ -35,7 +35,7 @@ public class RecruitmentPopup : PopupBehavior
 
 	public void Refresh()
 	{
-		this.PickedLabel.text = JB.LocWithParams("recruit_heroes_picked", Hash.Create("count", this.Picked.Count, "max", HERO_COUNT));
+		this.PickedLabel.text = JB.LocWithParams("recruit_heroes_picked", Hash.Create("count", this.Picked.Count.ToString(), "max", HERO_COUNT.ToString()));
 	}
 
 	// A tap picks the hero, or drops it when already picked.
