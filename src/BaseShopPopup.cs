@@ -36,13 +36,18 @@ public class BaseShopPopup : PopupBehavior, IShopPopup
 	public virtual void Setup(TownHUD HUD, string spotlightId = "", string defaultShopCategoryId = "", params object[] shopParams)
 	{
 		this.HUD = HUD;
-		this.InitConfig();
-		this.InitUI();
-		this.Localize();
 		if (string.IsNullOrEmpty(defaultShopCategoryId))
 		{
 			defaultShopCategoryId = this.CategoryIds[0];
 		}
+		// A shop opened on a category it doesn't list (the build popup's "Buildings") shows that one alone.
+		if (this.GetShopCategoryIdx(defaultShopCategoryId) < 0)
+		{
+			this.CategoryIds = new[] { defaultShopCategoryId };
+		}
+		this.InitConfig();
+		this.InitUI();
+		this.Localize();
 		this.CurrentSelectedTab = defaultShopCategoryId;
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}
@@ -126,9 +131,18 @@ public class BaseShopPopup : PopupBehavior, IShopPopup
 		return entries;
 	}
 
+	// The entry made from the prefab the template's ShopItemConfigurationComponent names (null without).
 	protected virtual GameObject GetItemEntry(string EntityId)
 	{
-		return null;
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(EntityId);
+		ShopItemConfigurationComponent config = template == null ? null : template.GetComponent<ShopItemConfigurationComponent>();
+		GameObject entry = config == null || config.prefab == null ? null : ServiceLocator.ResourceCache.FetchPrefabFromDisk(config.prefab);
+		if (entry != null)
+		{
+			entry.GetComponent<IShopItemEntry>().Init(EntityId, this);
+			entry.name = "Shop_" + EntityId;
+		}
+		return entry;
 	}
 
 	public virtual void HideTooltips()

@@ -370,6 +370,34 @@ public class MapScene : BaseScene
 		}
 	}
 
+	/// <summary>
+	/// Buys a building from the build shop and places it on the first free spot of its size (tiles
+	/// scanned row by row from the town's corner).
+	/// </summary>
+	public void EnableBuyPlacementState(string entityTemplateId)
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId);
+		FixtureComponent size = template.GetComponent<FixtureComponent>();
+		for (int n = 0; n < 40 * 40; n++)
+		{
+			int x = n % 40, y = n / 40;
+			bool free = true;
+			for (int i = 0; free && i < Mathf.Max(1, size.XSize) * Mathf.Max(1, size.YSize); i++)
+			{
+				free = !GameState.Map.IsTileOccupied(x + i % Mathf.Max(1, size.XSize), y + i / Mathf.Max(1, size.XSize));
+			}
+			if (free)
+			{
+				EntityPersistentData data = ServiceLocator.ShopManager.PurchaseBuilding(entityTemplateId, x, y);
+				if (data != null)
+				{
+					this.LoadFixture(size, template.GetComponent<AssetComponent>(), data, true, false, false);
+				}
+				return;
+			}
+		}
+	}
+
 	public GameObject GetFixtureByPosition(int xPos, int yPos)
 	{
 		foreach (InteractionController ic in this.FixtureControllers)

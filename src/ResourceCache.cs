@@ -64,6 +64,12 @@ public class ResourceCache
 		}
 	}
 
+	// The shop's form (a load priority and a keep-cached flag, which don't matter when loading is immediate).
+	public void Create(string name, int priority, GameObject parent, bool async, bool keep, Action<GameObject> callback)
+	{
+		this.Create(name, parent, callback, async);
+	}
+
 	public int LiveCount(string name)
 	{
 		int count;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Building entry: shows name, cost line items, lock state and owned count from the template's
 /// ShopComponent.
 /// </summary>
-public class ShopItemEntry : MonoBehaviour
+public class ShopItemEntry : MonoBehaviour, IShopItemEntry
 {
     public UISprite Background;
     public UISprite TitleBgL;
@@ -24,14 +24,14 @@ public class ShopItemEntry : MonoBehaviour
     public UILabel BuiltLabel;
 
     protected string entityTemplateId;
-    protected ShopPopup shop;
+    protected BaseShopPopup shop;
 
     protected bool isLocked;
 
-    public void Init(string entityTemplateId, ShopPopup caller)
+    public void Init(string entityTemplateId, IShopPopup caller)
     {
         this.entityTemplateId = entityTemplateId;
-        this.shop = caller;
+        this.shop = (BaseShopPopup)caller;
 
         ItemName.text = JB.Loc(entityTemplateId + "_title", "Buildings");
         ItemDescription.text = JB.Loc(entityTemplateId + "_desc", "Buildings");
@@ -80,9 +80,9 @@ public class ShopItemEntry : MonoBehaviour
                         string buildingType = GameState.Map.Fixtures[fixtureId].EntityTemplateId;
                         GameObject fixtureTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(buildingType);
                         JuiceboxGameObjectComponent fixtureComponent = fixtureTemplate.GetComponent<JuiceboxGameObjectComponent>();
-                        // Buildings count as the same kind when their Inherits values match, so
-                        // variants of one base type share the limit.
-                        if(fixtureComponent.Inherits == entityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits)
+                        // Buildings count as the same kind when they share the template or a parent
+                        // (Inherits), so variants of one base type share the limit.
+                        if(buildingType == this.entityTemplateId || (!string.IsNullOrEmpty(fixtureComponent.Inherits) && fixtureComponent.Inherits == entityTemplate.GetComponent<JuiceboxGameObjectComponent>().Inherits))
                             numBuilt++;
                     }
 

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Buys shop items with the player's soft currency, through the server. Found as
+/// Buys shop items (soft currency, gem refills, shields, buildings), through the server. Found as
 /// ServiceLocator.ShopManager.
 /// </summary>
 public class ShopManager
@@ -37,6 +37,74 @@ public class ShopManager
 		transaction.SuccessCallback = t => { result.Successful = true; callback(result); };
 		transaction.ErrorCallback = t => { result.Message = t.ErrorMessage; callback(result); };
 		transaction.queue();
+	}
+
+	/// <summary>
+	/// Pays refillCost gems for refillAmount of the resource (the gems and the refill change here and
+	/// on the server).
+	/// </summary>
+	public void PurchaseResourceRefill(string entityId, string resourceName, int refillAmount, int refillCost)
+	{
+		this.Buy(entityId, new Dictionary<string, int> { { HeroManager.PREMIUM, refillCost } }, "refill", new Dictionary<string, int> { { resourceName, refillAmount } });
+	}
+
+	/// <summary>
+	/// Pays the item's "Purchase" cost for a shield of amount seconds, added to any shield still up.
+	/// </summary>
+	public void PurchaseShield(string entityId, double amount)
+	{
+		ShopComponent shop = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityId).GetComponent<ShopComponent>();
+		Player player = GameState.Player;
+		double now = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
+		if (this.Buy(entityId, shop.ShopRequirements.GetConsumeAmounts("Purchase"), "shieldSeconds", amount))
+		{
+			player.ShieldEndTime = Math.Max(player.ShieldEndTime, now) + amount;
+		}
+	}
+
+	/// <summary>
+	/// Pays the building's "Purchase" cost and puts it on the town's map at tile (x, y), here and on
+	/// the server; null when the player is short.
+	/// </summary>
+	public EntityPersistentData PurchaseBuilding(string entityTemplateId, int x, int y)
+	{
+		ShopComponent shop = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId).GetComponent<ShopComponent>();
+		Dictionary<string, object> fixture = new Dictionary<string, object>
+		{
+			{ "EntityId", Guid.NewGuid().ToString("N") }, { "EntityTemplateId", entityTemplateId },
+			{ "Fixture", new Dictionary<string, object> { { "XPos", x }, { "YPos", y } } }
+		};
+		if (!this.Buy(entityTemplateId, shop.ShopRequirements.GetConsumeAmounts("Purchase"), "fixture", fixture))
+		{
+			return null;
+		}
+		EntityPersistentData data = EntityPersistentData.FromServerData(fixture);
+		GameState.Map.Fixtures[data.EntityId] = data;
+		return data;
+	}
+
+	// Spends the cost locally and sends the purchase with its grant (nothing when the player is short).
+	private bool Buy(string entityId, Dictionary<string, int> cost, string grantKey, object grant)
+	{
+		if (cost.Any(price => GameState.Player.GetResourceValue(price.Key) < price.Value))
+		{
+			ServiceLocator.UIManager.ShowFlyupText(JB.Loc("not_enough_resources"), FlyupTextBehavior.ERROR, "FlyupText");
+			return false;
+		}
+		foreach (KeyValuePair<string, int> price in cost)
+		{
+			GameState.Player.GrantResource(price.Key, -price.Value);
+		}
+		Dictionary<string, int> refill = grant as Dictionary<string, int>;
+		if (refill != null)
+		{
+			foreach (KeyValuePair<string, int> r in refill)
+			{
+				GameState.Player.GrantResource(r.Key, r.Value);
+			}
+		}
+		new PurchaseItemTransaction(entityId, cost, grantKey, grant).queue();
+		return true;
 	}
 
 	/// <summary>

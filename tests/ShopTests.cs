@@ -98,7 +98,7 @@ public class ShopTests
 			shop.TabLabels = new UILabel[0];
 			shop.Setup(null, "", "Treasure", "hud", "shop_button");
 			Assert.Equal("5,200", shop.Coins.text);
-			SimpleShopItemEntry builder = Assert.Single(shop.ScrollPanels["Treasure"].GetComponentsInChildren<SimpleShopItemEntry>());
+			SimpleShopItemEntry builder = shop.ScrollPanels["Treasure"].GetComponentsInChildren<SimpleShopItemEntry>().Single(e => e.name == "Shop_e_shop_builder");
 			Assert.Equal("Shop_e_shop_builder", builder.name);
 			Assert.Equal("300", builder.ItemPrice.text);
 
@@ -110,7 +110,68 @@ public class ShopTests
 
 			shop.CurrentSelectedTab = "Resources";
 			Assert.False(shop.Containers[0].gameObject.activeSelf);
-			Assert.Equal("Shop_e_shop_supply_crate", Assert.Single(shop.ScrollPanels["Resources"].GetComponentsInChildren<SimpleShopItemEntry>()).name);
+			Assert.Equal(new[] { "Shop_e_shop_refill_archon", "Shop_e_shop_supply_crate" }, shop.ScrollPanels["Resources"].GetComponentsInChildren<SimpleShopItemEntry>().Select(e => e.name));
+		}
+	}
+
+	[Fact]
+	public void GemPackFromTheGemTabWithTheStoreUnpaidGrantsNothing()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+			f.StartAs("u1", "t-aldric");
+			Object.FindObjectOfType<TownHUD>().OnOpenIap();
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			Valteren.UI.View.IapShopItemEntry pack = Assert.Single(shop.ScrollPanels["Gems"].GetComponentsInChildren<Valteren.UI.View.IapShopItemEntry>());
+			Assert.Equal("$0.99", pack.LineItem1Text.text);
+			pack.GetComponentInChildren<UIButton>().SendMessage("OnClick");
+			Engine.Step();
+			Assert.Equal(120, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal("120", shop.Gems.text);
+		}
+	}
+
+	[Fact]
+	public void ResourceRefillIsBoughtWithGems()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+			f.StartAs("u1", "t-aldric");
+			Object.FindObjectOfType<TownHUD>().OnOpenShopResources();
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			ResourceRefillShopItemEntry refill = Assert.Single(shop.ScrollPanels["Resources"].GetComponentsInChildren<ResourceRefillShopItemEntry>());
+			int cost = int.Parse(refill.ItemPrice.text);
+			Assert.True(cost > 0);
+			refill.BuyButton.SendMessage("OnClick");
+			ServiceLocator.UIManager.GetPopup<OneButtonPopup>().Confirm();
+			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_refill_archon") == 1);
+			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+			Assert.Equal(120 - cost, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
+
+	[Fact]
+	public void BuildingBoughtFromTheBuildPopupIsPlacedAndKeptByTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+			f.StartAs("u1", "t-aldric");
+			Object.FindObjectOfType<TownHUD>().OnOpenBuild();
+			Valteren.UI.View.BuildPopup build = ServiceLocator.UIManager.GetPopup<Valteren.UI.View.BuildPopup>();
+			ShopItemEntry vault = Assert.Single(build.ScrollPanels["Buildings"].GetComponentsInChildren<ShopItemEntry>());
+			Assert.Equal("0/2", vault.BuiltLabel.text);
+			vault.Click();
+			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));
+			// The server's reply replaces the map and wallet: the building is kept there.
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_building_coinvault_01") == 1);
+			EntityPersistentData placed = Assert.Single(GameState.Map.GetFixturesByEntityTemplateId("e_building_coinvault_01"));
+			// The first free 2x2 spot, beside the 3x3 guildhall at (0, 0).
+			Assert.Equal((3, 0), (placed.Fixture.XPos, placed.Fixture.YPos));
+			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
 }

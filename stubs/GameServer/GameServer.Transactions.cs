@@ -344,6 +344,14 @@ namespace GameServerStandIn
 				if (Resource(account, price.Key) < ToNum(price.Value)) { return Error("Not enough " + price.Key); }
 			}
 			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
+			foreach (var r in args["refill"] as JsonObject ?? new JsonObject()) { Grant(account, r.Key, ToNum(r.Value)); }
+			double shield = Num(args, "shieldSeconds");
+			if (shield > 0)
+			{
+				account["ShieldUntil"] = Math.Max(Num(account, "ShieldUntil"), Now) + shield * 1000;
+				Player(account)["ShieldEndTime"] = Num(account, "ShieldUntil") / 1000;
+			}
+			if (args["fixture"] is JsonObject fixture) { Obj(Map(account), "Fixtures")[Str(fixture, "EntityId")] = fixture.DeepClone(); }
 			Count(account, "purchased_" + Str(args, "entityId"), 1);
 			return Sync(account);
 		}

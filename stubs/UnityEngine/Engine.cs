@@ -122,6 +122,9 @@ namespace UnityEngine
 			var m = FindMethod(mb.GetType(), name, 1);
 			if (m != null && (arg == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
 				return Invoke(mb, m, new[] { arg });
+			// A method whose one parameter is optional takes its default (as a button's OnStartPurchase(skipConfirm = false)).
+			if (arg == null && m != null && m.GetParameters()[0].HasDefaultValue && FindMethod(mb.GetType(), name, 0) == null)
+				return Invoke(mb, m, new[] { m.GetParameters()[0].DefaultValue });
 			return Invoke(mb, FindMethod(mb.GetType(), name, 0), null);
 		}
 
