@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// A shop with one shelf (a panel with a grid) a category. A category's items are the shop
 /// templates tagged "shop_" + category id; a shelf is filled when first opened (or when asked to
-/// refresh). Shelves the prefab doesn't give are made here.
+/// refresh). Shelves the prefab doesn't give are made here (named category id + "Shelf").
 /// </summary>
 public class BaseShopPopup : PopupBehavior, IShopPopup
 {
@@ -64,7 +64,7 @@ public class BaseShopPopup : PopupBehavior, IShopPopup
 			UIPanel panel = this.Containers != null && i < this.Containers.Length ? this.Containers[i] : null;
 			if (panel == null)
 			{
-				panel = new GameObject(this.CategoryIds[i]).AddComponent<UIPanel>();
+				panel = new GameObject(this.CategoryIds[i] + "Shelf").AddComponent<UIPanel>();
 				this.gameObject.AddChild(panel.gameObject);
 			}
 			UIGrid grid = panel.GetComponentInChildren<UIGrid>(true);

@@ -372,7 +372,7 @@ public class MapScene : BaseScene
 
 	/// <summary>
 	/// Buys a building from the build shop and places it on the first free spot of its size (tiles
-	/// scanned row by row from the town's corner).
+	/// scanned row by row from the town's corner); the HUD shows the cost paid.
 	/// </summary>
 	public void EnableBuyPlacementState(string entityTemplateId)
 	{
@@ -392,6 +392,10 @@ public class MapScene : BaseScene
 				if (data != null)
 				{
 					this.LoadFixture(size, template.GetComponent<AssetComponent>(), data, true, false, false);
+					if (ServiceLocator.UIManager.TownHUD != null)
+					{
+						ServiceLocator.UIManager.TownHUD.SyncHUD();
+					}
 				}
 				return;
 			}

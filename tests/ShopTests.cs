@@ -174,4 +174,24 @@ public class ShopTests
 			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
+
+	[Fact]
+	public void ShieldIsBoughtWithGemsAndKeptByTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+			f.StartAs("u1", "t-aldric");
+			Object.FindObjectOfType<TownHUD>().OnOpenShop("Treasure");
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			ShieldShopItemEntry shield = Assert.Single(shop.ScrollPanels["Treasure"].GetComponentsInChildren<ShieldShopItemEntry>());
+			Assert.Equal("20", shield.ItemPrice.text);
+			shield.BuyButton.SendMessage("OnClick");
+			ServiceLocator.UIManager.GetPopup<OneButtonPopup>().Confirm();
+			Assert.Equal(100, GameState.Player.GetResourceValue("e_resource_premium"));
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_shield_1d") == 1);
+			Assert.InRange(GameState.Player.ShieldTimeRemaining, 86390, 86400);
+			Assert.Equal(100, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
 }
