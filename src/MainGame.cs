@@ -31,6 +31,7 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.PlatformGamingNetworkManager = new PlatformGamingNetworkManager();
 		ServiceLocator.Guilds = new GuildManager();
 		ServiceLocator.Chat = new ChatManager();
+		ServiceLocator.Inbox = new InboxManager();
 		ServiceLocator.LocalNotifManager = new LocalNotifManager();
 		ServiceLocator.SceneManager = this.gameObject.AddComponent<SceneManager>();
 		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
@@ -72,6 +73,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.EventManager.Init();
 		ServiceLocator.AchievementManager = new AchievementManager();
 		ServiceLocator.GearManager = new GearManager();
+		ServiceLocator.JobManager = new JobManager();
+		ServiceLocator.JobManager.Init();
 		ServiceLocator.Rewards = new Rewards();
 		ServiceLocator.UIHookManager = new UIHookManager();
 		ServiceLocator.RecordingManager = new RecordingManager();

@@ -20,6 +20,7 @@ public class ServiceLocator
 	public static EventManager EventManager;
 	public static AchievementManager AchievementManager;
 	public static GearManager GearManager;
+	public static JobManager JobManager;
 	public static Rewards Rewards;
 	public static UIHookManager UIHookManager;
 	public static RecordingManager RecordingManager;
@@ -49,6 +50,7 @@ public class ServiceLocator
 	public static PlatformGamingNetworkManager PlatformGamingNetworkManager;
 	public static GuildManager Guilds;
 	public static ChatManager Chat;
+	public static InboxManager Inbox;
 	public static LocalNotifManager LocalNotifManager;
 
 	public static BaseScreenController currentScreen;

@@ -163,12 +163,12 @@ public class ShopTests
 			Object.FindObjectOfType<TownHUD>().OnOpenBuild();
 			Valteren.UI.View.BuildPopup build = ServiceLocator.UIManager.GetPopup<Valteren.UI.View.BuildPopup>();
 			ShopItemEntry vault = Assert.Single(build.ScrollPanels["Buildings"].GetComponentsInChildren<ShopItemEntry>());
-			Assert.Equal("0/2", vault.BuiltLabel.text);
+			Assert.Equal("1/2", vault.BuiltLabel.text);
 			vault.Click();
 			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));
 			// The server's reply replaces the map and wallet: the building is kept there.
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_building_coinvault_01") == 1);
-			EntityPersistentData placed = Assert.Single(GameState.Map.GetFixturesByEntityTemplateId("e_building_coinvault_01"));
+			EntityPersistentData placed = GameState.Map.GetFixturesByEntityTemplateId("e_building_coinvault_01").Single(v => v.Fixture.XPos != 12);
 			// The first free 2x2 spot, beside the 3x3 guildhall at (0, 0).
 			Assert.Equal((3, 0), (placed.Fixture.XPos, placed.Fixture.YPos));
 			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));

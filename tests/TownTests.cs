@@ -187,6 +187,21 @@ public class TownTests
 	}
 
 	[Fact]
+	public void CoinVaultInfoShowsItsCapacity()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f8"));
+			Tap(Fixture("f8"), "Menu/Info");
+			CoinVaultInfoPopup vault = ServiceLocator.UIManager.GetPopup<CoinVaultInfoPopup>();
+			Assert.Equal("Gold Vault", vault.Title.text);
+			Assert.Equal("Holds 3,000 Gold", vault.Capacity.text);
+		}
+	}
+
+	[Fact]
 	public void ConfirmDialogRunsItsCallbackOnConfirmOnly()
 	{
 		SetUpUI();
@@ -277,6 +292,28 @@ public class TownTests
 		Assert.True(player.HasEquippableGear());
 		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalHeroesOfType("Agility"));
 		Assert.Equal(1, ServiceLocator.HeroManager.GetTotalOccupiedHeroes());
+	}
+
+	[Fact]
+	public void TheHudHidesItsPartsAndShowsThemAgainUnlessBlocked()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			TownHUD hud = Object.FindObjectOfType<TownHUD>();
+			hud.HideHud();
+			Assert.False(hud.BottomHUDVisible);
+			Assert.False(hud.TopLeftContainer.activeSelf);
+			Assert.Equal(0f, hud.GetComponent<UIPanel>().alpha);
+			hud.BlockShow = true;
+			hud.ShowHud();
+			Assert.False(hud.BottomHUDVisible);
+			hud.BlockShow = false;
+			hud.ShowHud();
+			Assert.True(hud.BottomHUDVisible);
+			Assert.True(hud.TopLeftContainer.activeSelf);
+			Assert.Equal(1f, hud.GetComponent<UIPanel>().alpha);
+		}
 	}
 }
 
