@@ -29,6 +29,7 @@ namespace GameServerStandIn
 		public readonly List<Dictionary<string, string>> Logs = new List<Dictionary<string, string>>();
 		/// <summary>Added to the real clock, so the server's time can differ from the client's.</summary>
 		public long ClockOffsetMs;
+		public string NewDevicesPlayAs;
 		public int Port { get; private set; }
 
 		public long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffsetMs; } }
@@ -167,6 +168,10 @@ namespace GameServerStandIn
 			if (account == null && !string.IsNullOrEmpty(device))
 			{
 				account = accounts.FirstOrDefault(a => Str(a, "DeviceId") == device);
+			}
+			if (account == null && NewDevicesPlayAs != null)
+			{
+				account = accounts.FirstOrDefault(a => Str(a, "UserId") == NewDevicesPlayAs);
 			}
 			if (account == null)
 			{
