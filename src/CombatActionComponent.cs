@@ -574,6 +574,20 @@ public class CombatEventAction
 	}
 } // CombatEventAction
 
+[System.Serializable]
+public class AnimationSequenceAction
+{
+	public string Key;
+	public int Loop;
+	public float Speed;
+	public void Initialize(Dictionary<string,object> data) 
+	{
+		Key = data.SafeGetString("Key");
+		Loop = data.SafeGetInt("Loop",1);
+		Speed = (float)data.SafeGetDouble("Speed",1);
+	}
+}
+
 /// <summary>
 /// Carries per-run state through a sequence; a crit is only a Proc equal to "Critical".
 /// </summary>
