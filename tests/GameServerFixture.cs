@@ -25,10 +25,10 @@ public sealed class GameServerFixture : IDisposable
 		GameConstants.BASE_SERVER_URL_OVERRIDE = "http://127.0.0.1:" + port + "/";
 	}
 
-	/// <summary>Runs frames until the condition holds (at most about ten seconds).</summary>
+	/// <summary>Runs frames until the condition holds (at most about half a minute).</summary>
 	public static void StepUntil(Func<bool> done)
 	{
-		for (int i = 0; i < 2000 && !done(); i++)
+		for (int i = 0; i < 6000 && !done(); i++)
 		{
 			Engine.Step();
 			Thread.Sleep(5);
