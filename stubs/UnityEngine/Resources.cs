@@ -15,6 +15,9 @@ namespace UnityEngine
 	//               "PrefabName > Child/Path: Type, ... -> Method" puts components on a child (made
 	//               if the root's fields didn't make it), and "-> Method" wires the child's click, as
 	//               the editor wires a button: OnClick on it sends Method to the prefab's root.
+	//               Children named Field0, Field1, ... of an object fill that object's components'
+	//               empty serialized array or list Field, in order, as the editor's slot lists do;
+	//               "Prefab > Field[3]: Types" makes the three children Field0 to Field2.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
 	//   Texture/Texture2D/Sprite/AudioClip/Material/Shader: a blank placeholder named after the path.
 	/// <summary>A button click wired in the editor: OnClick sends Method to the prefab's root.</summary>
@@ -113,20 +116,48 @@ namespace UnityEngine
 			AddListed(go, go, key, list[key]);
 			foreach (var child in list.Keys.Where(k => k.StartsWith(key + " > ")))
 			{
-				Transform t = go.transform;
-				foreach (var part in child.Substring(key.Length + 3).Split('/'))
+				// "Field[3]" as the last part stands for the slots Field0, Field1 and Field2.
+				var childPath = child.Substring(key.Length + 3);
+				var range = System.Text.RegularExpressions.Regex.Match(childPath, @"^(.*)\[(\d+)\]$");
+				for (int slot = 0; slot < (range.Success ? int.Parse(range.Groups[2].Value) : 1); slot++)
 				{
-					Transform next = t.Find(part);
-					if (next == null)
+					Transform t = go.transform;
+					foreach (var part in (range.Success ? range.Groups[1].Value + slot : childPath).Split('/'))
 					{
-						next = new GameObject(part, false).transform;
-						next.SetParent(t, false);
+						Transform next = t.Find(part);
+						if (next == null)
+						{
+							next = new GameObject(part, false).transform;
+							next.SetParent(t, false);
+						}
+						t = next;
 					}
-					t = next;
+					AddListed(go, t.gameObject, child, list[child]);
 				}
-				AddListed(go, t.gameObject, child, list[child]);
 			}
+			foreach (var g in Engine.Subtree(go).ToArray())
+				foreach (var c in g.GetComponents<Component>())
+					FillSlots(c);
 			return prefabCache[key] = go;
+		}
+
+		static void FillSlots(Component c)
+		{
+			foreach (var f in Engine.UserFields(c.GetType()))
+			{
+				var ft = f.FieldType;
+				var element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				var current = element == null || !Engine.IsSerialized(f) ? null : f.GetValue(c) as System.Collections.IList;
+				if (current == null || current.Count > 0 || !typeof(Object).IsAssignableFrom(element)) continue;
+				var slots = new List<object>();
+				for (Transform t; (t = c.transform.Find(f.Name + slots.Count)) != null; )
+					slots.Add(element == typeof(GameObject) ? t.gameObject : (object)(t.GetComponent(element) ?? t.gameObject.Add(element, 0)));
+				if (slots.Count == 0) continue;
+				var filled = ft.IsArray ? Array.CreateInstance(element, slots.Count) : (System.Collections.IList)Activator.CreateInstance(ft);
+				for (int i = 0; i < slots.Count; i++)
+					if (ft.IsArray) ((Array)filled).SetValue(slots[i], i); else filled.Add(slots[i]);
+				f.SetValue(c, filled);
+			}
 		}
 
 		static void AddListed(GameObject root, GameObject go, string key, string[] typeNames)
