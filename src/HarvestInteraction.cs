@@ -33,6 +33,10 @@ public class HarvestInteraction : BaseInteraction
 		GameState.Player.GrantResource(this.Harvest.HarvestResource, amount);
 		this.Data.Harvest.LastHarvestTime = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
 		ServiceLocator.UIManager.ShowResourceFlyup(this.Harvest.HarvestResource, amount);
+		if (ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(false);
+		}
 		this.UpdateInteraction();
 	}
 }
