@@ -102,13 +102,15 @@ public class HeroManager
 				: player.IsHeroRecruiting(entityId) ? "status_recruiting" : null;
 		}
 		bool defending = status == null && labelMode == HeroLabelMode.LevelAndBanner && player.IsHeroDefending(entityId);
-		EntityPersistentData hero = player.Heroes[entityId];
-		bannerLabel.gameObject.SetActive(!defending);
+		// A hero not yet owned (one in an inbox message) has no level banner.
+		EntityPersistentData hero;
+		bool owned = player.Heroes.TryGetValue(entityId, out hero);
+		bannerLabel.gameObject.SetActive(!defending && owned);
 		bannerLabel.text = status != null ? JB.Loc(status)
 			: atMaxLevel ? JB.Loc("status_max_level")
-			: JB.LocWithParams("level_label", Hash.Create("level", hero.Stats.Level.ToString("N0")));
+			: owned ? JB.LocWithParams("level_label", Hash.Create("level", hero.Stats.Level.ToString("N0"))) : "";
 		redBanner.SetActive(status != null);
-		blueBanner.SetActive(status == null && !defending);
+		blueBanner.SetActive(status == null && !defending && owned);
 		if (greyBanner != null)
 		{
 			greyBanner.SetActive(false);

@@ -126,9 +126,6 @@ public class InboxPopup : PopupBehavior
     {
         ServiceLocator.Stats.Count("inbox", "view");
 
-        // Tell the UIManager that we're ready to open.
-        ServiceLocator.UIManager.OnPopupReady(this);
-
         TitleLabel.text = JB.Loc("mailbox_title");
 
         UpdateBars();
@@ -136,6 +133,9 @@ public class InboxPopup : PopupBehavior
         // The list starts fully transparent and is faded in by OnOpen after the grid has been
         // repositioned.
         ScrollRoot.GetComponent<UIPanel>().alpha = 0.0f;
+
+        // Tell the UIManager that we're ready to open.
+        ServiceLocator.UIManager.OnPopupReady(this);
     }
 
     public override void OnOpen()

@@ -502,6 +502,11 @@ public class TownHUD : MonoBehaviour
 		popup.Init(currentEventETID);
 	}
 
+	public void OnOpenInbox() {
+		InboxPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<InboxPopup>("InboxPopup", showMask:true);
+		popup.Setup();
+	}
+
 	public void OnPopulationClicked() {
 		ServiceLocator.SoundManager.ButtonClick();  
 		TweenUtil.FadeIn(PopulationToolTipGO, 0.25f, 0f, null);

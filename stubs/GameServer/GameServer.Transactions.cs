@@ -42,7 +42,7 @@ namespace GameServerStandIn
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
-				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? InboxReply(a) : Error("No such message"),
+				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? Ok(new JsonObject()) : Error("No such message"),
 				["ClaimTreasureChestInboxTransaction"] = ClaimChest,
 
 				// Economy and town
@@ -229,7 +229,8 @@ namespace GameServerStandIn
 					}
 					break;
 			}
-			return InboxReply(account);
+			// The client keeps its own list (rows hold its messages), so the claim doesn't send the inbox back.
+			return Ok(new JsonObject());
 		}
 
 		/// <summary>Opens a chest message: one of the chest's resource grants, the chest consumed.</summary>
