@@ -22,6 +22,8 @@ public static class Program
 			else if (args[i] == "--send") { sends.Add(new[] { args[i + 1], args[i + 2], args[i + 3] }); i += 3; }
 		}
 		Application.LevelLoader = LoadScene;
+		// The device keeps its settings in its own folder, read back at the next start.
+		PlayerPrefs.FilePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 		LoadScene(scene);
 		// What a native host sends the engine once the scene is up, before its first frame.
 		foreach (string[] send in sends)
@@ -42,6 +44,7 @@ public static class Program
 				switch (parts[0])
 				{
 				case "quit":
+					Application.Quit();
 					return 0;
 				case "frames":
 					RunFrames(int.Parse(rest));
@@ -75,6 +78,7 @@ public static class Program
 				Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
 			}
 		}
+		Application.Quit();
 		return 0;
 	}
 
@@ -149,17 +153,36 @@ public static class Program
 		throw new ArgumentException("no component type " + name);
 	}
 
+	/// <summary>An active object by its path; "Name#2" is the second active child called Name.</summary>
 	private static GameObject Find(string path)
 	{
-		GameObject go = GameObject.Find(path);
+		GameObject go = path.Contains('#') ? null : GameObject.Find(path);
+		IEnumerable<Transform> level = Engine.Roots.Select(r => r.transform);
+		foreach (string part in path.Contains('#') ? path.Split('/') : new string[0])
+		{
+			int hash = part.LastIndexOf('#');
+			string name = hash < 0 ? part : part.Substring(0, hash);
+			int nth = hash < 0 ? 1 : int.Parse(part.Substring(hash + 1));
+			go = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).Skip(nth - 1).Select(t => t.gameObject).FirstOrDefault();
+			if (go == null) break;
+			level = go.transform.Cast<Transform>();
+		}
 		if (go == null) throw new ArgumentException("no active object " + path);
 		return go;
 	}
 
-	/// <summary>A tap as the UI package hands it: every component of the object hears OnClick.</summary>
+	/// <summary>
+	/// A tap as the UI package hands it: every component of the object hears OnClick, unless a
+	/// widget on it is disabled (its collider is off then).
+	/// </summary>
 	private static void Tap(string path)
 	{
-		Find(path).SendMessage("OnClick");
+		GameObject go = Find(path);
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			if (c.GetType().GetProperty("isEnabled")?.GetValue(c) is false) return;
+		}
+		go.SendMessage("OnClick");
 	}
 
 	/// <summary>Text typed into an input field, then submitted.</summary>

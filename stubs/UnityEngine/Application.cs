@@ -60,6 +60,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			Engine.SendToAll("OnApplicationQuit");
+			PlayerPrefs.Save();
 			Engine.QuitRequested = true;
 		}
 
@@ -176,7 +177,16 @@ namespace UnityEngine
 	{
 		public static string deviceModel => "Stand-in Device";
 		public static string deviceName => Environment.MachineName;
-		public static string deviceUniqueIdentifier => "standin-" + Environment.MachineName.ToLowerInvariant();
+		// One id a device folder (persistentDataPath), made at its first use.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				var file = Path.Combine(Application.persistentDataPath, "device-id");
+				if (!File.Exists(file)) File.WriteAllText(file, "standin-" + Guid.NewGuid().ToString("N"));
+				return File.ReadAllText(file).Trim();
+			}
+		}
 		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 		public static int processorCount => Environment.ProcessorCount;

@@ -114,6 +114,7 @@ namespace UnityEngine
 				copy.destroyQueued = false;
 				copy.go = dst;
 				copy.ResetEngineState();
+				FreshUnserialized(copy);
 				dst.comps.Add(copy);
 				map[c] = copy;
 			}
@@ -123,6 +124,19 @@ namespace UnityEngine
 				cc.transform.SetParent(dt, false);
 			}
 			return dst;
+		}
+
+		// The engine copies only serialized fields: the game's other fields start as its class's own
+		// initializers make them (the stand-in's widgets keep all their state, as if serialized).
+		static void FreshUnserialized(Component copy)
+		{
+			Component fresh = null;
+			foreach (var f in Engine.UserFields(copy.GetType()))
+			{
+				if (Engine.IsSerialized(f) || f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+				fresh = fresh ?? (Component)Activator.CreateInstance(copy.GetType(), true);
+				f.SetValue(copy, f.GetValue(fresh));
+			}
 		}
 
 		// Fields of the copy: references into the copied tree point to the copies; arrays, lists and

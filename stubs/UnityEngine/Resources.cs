@@ -18,17 +18,40 @@ namespace UnityEngine
 	//               Children named Field0, Field1, ... of an object fill that object's components'
 	//               empty serialized array or list Field, in order, as the editor's slot lists do;
 	//               "Prefab > Field[3]: Types" makes the three children Field0 to Field2.
+	//               "-> Method" on a part with a UIToggle wires its onChange, on one with a UIInput its
+	//               onSubmit. "inactive" among the types saves the part switched off; a part whose
+	//               only type is "empty" leaves its parent's serialized field of that name unset.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
 	//   Texture/Texture2D/Sprite/AudioClip/Material/Shader: a blank placeholder named after the path.
-	/// <summary>A button click wired in the editor: OnClick sends Method to the prefab's root.</summary>
+	/// <summary>
+	/// A button click wired in the editor: OnClick sends Method to the prefab's root, Up levels above.
+	/// On a toggle or an input it runs from the toggle's onChange or the input's onSubmit instead.
+	/// A disabled button or an inactive object hears no tap.
+	/// </summary>
 	public class ClickRelay : MonoBehaviour
 	{
 		public string Method;
-		[NonSerialized] public GameObject Target;
+		public int Up;
+
+		void Awake()
+		{
+			if (this.GetComponent<UIToggle>() is UIToggle toggle) EventDelegate.Add(toggle.onChange, this.Send);
+			else if (this.GetComponent<UIInput>() is UIInput input) EventDelegate.Add(input.onSubmit, this.Send);
+		}
 
 		void OnClick()
 		{
-			this.Target.SendMessage(this.Method);
+			UIButton button = this.GetComponent<UIButton>();
+			if (!this.gameObject.activeInHierarchy || (button != null && !button.isEnabled)
+				|| this.GetComponent<UIToggle>() != null || this.GetComponent<UIInput>() != null) return;
+			this.Send();
+		}
+
+		void Send()
+		{
+			Transform target = this.transform;
+			for (int i = 0; i < this.Up; i++) target = target.parent;
+			target.gameObject.SendMessage(this.Method);
 		}
 	}
 
@@ -132,7 +155,13 @@ namespace UnityEngine
 						}
 						t = next;
 					}
-					AddListed(go, t.gameObject, child, list[child]);
+					if (list[child].Length == 1 && list[child][0] == "empty")
+					{
+						foreach (var c in t.parent.GetComponents<Component>())
+							Engine.UserFields(c.GetType()).FirstOrDefault(f => f.Name == t.name)?.SetValue(c, null);
+						Engine.DestroyNow(t.gameObject, true);
+					}
+					else AddListed(go, t.gameObject, child, list[child]);
 				}
 			}
 			foreach (var g in Engine.Subtree(go).ToArray())
@@ -170,9 +199,14 @@ namespace UnityEngine
 				{
 					go.Add(typeof(ClickRelay), 0);
 					go.GetComponent<ClickRelay>().Method = entry.Substring(arrow + 2).Trim();
-					go.GetComponent<ClickRelay>().Target = root;
+					for (var up = go.transform; up != root.transform; up = up.parent) go.GetComponent<ClickRelay>().Up++;
 					typeName = entry.Substring(0, arrow).Trim();
 					if (typeName.Length == 0) continue;
+				}
+				if (typeName == "inactive")
+				{
+					go.SetActive(false);
+					continue;
 				}
 				var t = FindType(typeName);
 				if (t == null) Debug.LogWarning("prefabs.txt: prefab '" + key + "' names unknown component type '" + typeName + "'");
