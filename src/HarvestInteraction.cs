@@ -31,6 +31,7 @@ public class HarvestInteraction : BaseInteraction
 			return;
 		}
 		GameState.Player.GrantResource(this.Harvest.HarvestResource, amount);
+		ServiceLocator.EventManager.Track(this.Harvest.HarvestResource, (int)amount, "Harvest");
 		this.Data.Harvest.LastHarvestTime = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
 		ServiceLocator.UIManager.ShowResourceFlyup(this.Harvest.HarvestResource, amount);
 		if (ServiceLocator.UIManager.TownHUD != null)

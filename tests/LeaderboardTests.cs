@@ -4,22 +4,54 @@ using Xunit;
 [Collection("Engine")]
 public class LeaderboardTests
 {
+	private static EventLeaderboardEntry[] OpenEventBoard(GameObject hud)
+	{
+		hud.transform.Find("EventButton").gameObject.SendMessage("OnClick");
+		EventLeaderboardPopup popup = Object.FindObjectOfType<EventLeaderboardPopup>();
+		GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<EventLeaderboardEntry>().Length == 2);
+		return popup.ScrollPanel.GetComponentsInChildren<EventLeaderboardEntry>();
+	}
+
 	[Fact]
-	public void EventLeaderboardFillsFromTheServer()
+	public void AHarvestRaisesThePlayersScoreOnTheEventBoard()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			EventLeaderboardPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<EventLeaderboardPopup>("EventsPopup", true);
-			popup.Init("e_event_spring");
-			GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<EventLeaderboardEntry>().Length == 2);
-
-			EventLeaderboardEntry[] rows = popup.ScrollPanel.GetComponentsInChildren<EventLeaderboardEntry>();
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			GameObject hud = Object.FindObjectOfType<TownHUD>().gameObject;
+			EventLeaderboardEntry[] rows = OpenEventBoard(hud);
 			Assert.Equal("Brenna", rows[0].PlayerName.text);
-			Assert.Equal("520", rows[0].ResourceLabel.text);
-			Assert.Equal("Aldric", rows[1].PlayerName.text);
+			Assert.False(rows[0].YouBanner.activeSelf);
+			Assert.Equal("340", rows[1].ResourceLabel.text);
 			Assert.True(rows[1].YouBanner.activeSelf);
-			Assert.Equal(2, ServiceLocator.EventManager.GetPlayerRankInEvent("e_event_spring"));
+			rows[0].transform.parent.parent.Find("CloseButton").gameObject.SendMessage("OnClick");
+
+			GameObject mine = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f4").gameObject;
+			mine.SendMessage("OnClick");
+			mine.transform.Find("Menu/Harvest").gameObject.SendMessage("OnClick");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<EventLeaderboardPopup>() == null);
+			rows = OpenEventBoard(hud);
+			Assert.Equal("Aldric", rows[0].PlayerName.text);
+			Assert.Equal("540", rows[0].ResourceLabel.text);
+		}
+	}
+
+	[Fact]
+	public void TheEventBoardsPrizeListsEachRankBandsRewards()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			OpenEventBoard(Object.FindObjectOfType<TownHUD>().gameObject);
+			Object.FindObjectOfType<EventLeaderboardPopup>().PrizeContainer.SendMessage("OnClick");
+			EventPrizeEntry band = Object.FindObjectOfType<EventPrizePopup>().PrizeGrid.GetComponentInChildren<EventPrizeEntry>();
+			Assert.Equal("1 - 10", band.HeaderLabel.text);
+			Assert.True(band.YouBanner.activeSelf);
+			Assert.Equal("Gold <500", band.ItemLabels[0].text);
+			Assert.Equal("Festival Chest <1", band.ItemLabels[1].text);
+			Assert.Equal("gear_icon", band.IconContainers[1].transform.GetChild(0).name);
 		}
 	}
 

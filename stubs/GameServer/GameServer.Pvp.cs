@@ -145,10 +145,10 @@ namespace GameServerStandIn
 		private JsonObject EventBoards(JsonObject account, JsonObject args)
 		{
 			JsonObject events = new JsonObject();
-			IEnumerable<string> keys = accounts.SelectMany(o => Obj(o, "EventScores").Select(kv => kv.Key)).Distinct().ToList();
+			IEnumerable<string> keys = accounts.SelectMany(o => EventScores(o).Select(kv => kv.Key)).Distinct().ToList();
 			foreach (string key in keys)
 			{
-				List<JsonObject> rows = accounts.Where(o => Obj(o, "EventScores")[key] != null).Select(Social).ToList();
+				List<JsonObject> rows = accounts.Where(o => EventScores(o)[key] != null).Select(Social).ToList();
 				events[key] = Board(rows, s => Num(s["EventScores"], key), s => Str(s, "PlayerId") == Str(account, "UserId"));
 			}
 			return Ok(new JsonObject { ["Events"] = events });

@@ -342,6 +342,17 @@ namespace GameServerStandIn
 
 		private static double Trophies(JsonObject account) { return Resource(account, "e_resource_pvp_trophy"); }
 
+		/// <summary>Each event key's score: the sum of the player's event resources under that key.</summary>
+		private static JsonObject EventScores(JsonObject account)
+		{
+			JsonObject scores = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> kv in Obj(Player(account), "EventResources"))
+			{
+				scores[kv.Key] = (kv.Value as JsonObject ?? new JsonObject()).Sum(r => ToNum(r.Value));
+			}
+			return scores;
+		}
+
 		/// <summary>The leaderboard and roster view of a player (PlayerSocial's fields).</summary>
 		private JsonObject Social(JsonObject account)
 		{
@@ -357,7 +368,7 @@ namespace GameServerStandIn
 				["LastLoginDate"] = Num(player, "LastLoginDate"),
 				["PVPAttackWins"] = Num(counters, "pvp_attack_wins"),
 				["PVPDefenseWins"] = Num(counters, "pvp_defense_wins"),
-				["EventScores"] = Obj(account, "EventScores").DeepClone(),
+				["EventScores"] = EventScores(account),
 			};
 			JsonObject guild = GuildOf(account);
 			if (guild != null)
