@@ -207,7 +207,7 @@ public static class Program
 	{
 		GameObject go = Find(objectName);
 		if (arg == null) go.SendMessage(method);
-		else go.SendMessage(method, arg);
+		else go.SendMessage(method, bool.TryParse(arg, out bool flag) ? flag : arg);
 	}
 
 	/// <summary>

@@ -123,6 +123,30 @@ public class MainGame : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Going to the background or closing schedules the local notifications; coming back cancels them.
+	/// </summary>
+	private void OnApplicationPause(bool paused)
+	{
+		if (GameState.Player == null)
+		{
+			return;
+		}
+		if (paused)
+		{
+			ServiceLocator.LocalNotifManager.ReallyScheduleAllNotifs();
+		}
+		else
+		{
+			ServiceLocator.LocalNotifManager.CancelLocalNotifs();
+		}
+	}
+
+	private void OnApplicationQuit()
+	{
+		this.OnApplicationPause(true);
+	}
+
+	/// <summary>
 	/// Something went so wrong that the session can't go on: log it and start over.
 	/// </summary>
 	public void Panic(string msg)

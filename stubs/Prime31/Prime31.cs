@@ -29,6 +29,7 @@ namespace Prime31
 		{
 			int id = nextId++;
 			Scheduled[id] = config;
+			UnityEngine.Debug.Log("Notification " + id + " in " + config.secondsFromNow + "s: " + config.subtitle);
 			return id;
 		}
 
