@@ -49,6 +49,10 @@ public class ExternalInterface : MonoBehaviour {
 		{
 			GameEnvironment.ENVIRONMENT = Environment["ENVIRONMENT"] as string;
 		}
+		if (Environment.ContainsKey("ENABLE_DEV_PANEL"))
+		{
+			GameConstants.ENABLE_DEV_PANEL = Convert.ToBoolean(Environment["ENABLE_DEV_PANEL"]);
+		}
 		if (Environment.ContainsKey("BASE_SERVER_URL"))
 		{
 			GameConstants.BASE_SERVER_URL_OVERRIDE = Environment["BASE_SERVER_URL"] as string;

@@ -63,6 +63,8 @@ public class PopupBehavior : MonoBehaviour
 			scale.method = UITweener.Method.EaseOut;
 			tween = scale;
 		}
+		// The panels' prefabs end their intro tween in OnIntroTweenComplete.
+		tween.SetOnFinished(() => this.SendMessage("OnIntroTweenComplete", SendMessageOptions.DontRequireReceiver));
 		tween.ResetToBeginning();
 		tween.PlayForward();
 	}
