@@ -45,6 +45,11 @@ public class InteractionController : MonoBehaviour
 			this.AddInteraction(component);
 		}
 		this.RefreshChildInteractions();
+		// A fixture of the player's own town has come into view.
+		if (!isReadOnly)
+		{
+			ServiceLocator.TriggerManager.HandleTrigger(this.EntityTemplate, TriggerComponent.TRIGGER_ON_VIEW);
+		}
 	}
 
 	/// <summary>

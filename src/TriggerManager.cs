@@ -399,6 +399,42 @@ public class TriggerManager
 					}
 					break;
 
+				case "GrantHero":
+					{
+						ServiceLocator.Rewards.DoGrant(new Grant { GrantType = "HeroGrant", EntityTemplateId = trigger.ActionKey, Value = trigger.ActionQuantity, Source = "trigger", SourceId = etId });
+					}
+					break;
+
+				case "GrantCreature":
+					{
+						// The creatures join the units stored in the town's first crafting building.
+						EntityPersistentData barracks = new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Find(fixture => fixture.PvpCrafting != null);
+						for (int c = 0; barracks != null && c < (int)trigger.ActionQuantity; c++)
+						{
+							EntityPersistentData unit = ServiceLocator.EntityTemplates.createEntityByName(trigger.ActionKey).GetData();
+							barracks.PvpCrafting.StoredUnits[unit.EntityId] = unit;
+						}
+					}
+					break;
+
+				case "GrantShield":
+					{
+						// ActionQuantity seconds, added to any shield still up.
+						double now = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
+						GameState.Player.ShieldEndTime = Math.Max(GameState.Player.ShieldEndTime, now) + trigger.ActionQuantity;
+					}
+					break;
+
+				case "GrantRefill":
+					{
+						// RefillAmount is a fraction of the resource's capacity, limited to the room left.
+						string refillResource = trigger.Params.SafeGetString("EntityTemplateId");
+						double cap = GameState.Player.GetMaxValue(refillResource);
+						double refill = Math.Min(Convert.ToDouble(trigger.Params["RefillAmount"]) * cap, cap - GameState.Player.GetResourceValue(refillResource));
+						GameState.Player.GrantResource(refillResource, Math.Max(0, (int)refill));
+					}
+					break;
+
 				case "DescribeDialogBox":
                 case "NarratorLeftDialogBox":
                 case "NarratorRightDialogBox":

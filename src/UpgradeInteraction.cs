@@ -66,6 +66,7 @@ public class UpgradeInteraction : BaseInteraction
 		data.Upgrade.UpgradeLevel++;
 		data.Upgrade.UpgradeCompleteTime = 0;
 		GameState.Map.Fixtures[data.EntityId] = data;
+		ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(data.EntityTemplateId), TriggerComponent.TRIGGER_ON_UPGRADE_COMPLETE);
 		MapScene scene = ServiceLocator.SceneManager.GetActiveScene() as MapScene;
 		if (scene != null)
 		{

@@ -71,20 +71,19 @@ public class PvpCombatTests
 public class TriggerTests
 {
 	[Fact]
-	public void AnEntitysTriggerGrantsAndCountsAndSkipsWhatItsRequirementsBar()
+	public void ABuildingComingIntoViewRunsItsTriggersAGrantAndANarration()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			f.StartAs("u1", "t-aldric");
-			int coins = GameState.Player.GetResourceValue("e_resource_coin");
-			int gems = GameState.Player.GetResourceValue("e_resource_premium");
-			GameObject script = ServiceLocator.EntityTemplates.getEntityTemplateByName("e_script_welcome");
-
-			ServiceLocator.TriggerManager.HandleTrigger(script, TriggerComponent.TRIGGER_ON_VIEW);
-			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("welcome_seen") == 1);
-
-			Assert.Equal(coins + 50, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Equal(gems, GameState.Player.GetResourceValue("e_resource_premium"));
+			f.StartAs("u2", "t-brenna");
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.CurrentPopup is QuestNarrationPopup);
+			QuestNarrationPopup popup = (QuestNarrationPopup)ServiceLocator.UIManager.CurrentPopup;
+			Assert.Equal("Knight", popup.Speaker.text);
+			Assert.Equal("The watch keeps the road. Take this gold for the guards.", popup.Body.text);
+			Assert.Equal(8050, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(1, GameState.Player.GetCounterValue("watchtower_seen"));
+			popup.transform.Find("ContinueButton").gameObject.SendMessage("OnClick");
+			Assert.True(popup.IsClosed);
 		}
 	}
 }
