@@ -817,6 +817,10 @@ public class CombatEntryComponent : BaseComponent
 			((RowFormation)this.Formation).RemoveMember(this);
 		}
 		CombatManager manager = ServiceLocator.CombatManager;
+		if (!this.Team.IsOffense && !this.IsFixture)
+		{
+			ServiceLocator.AchievementManager.UpdateAchievementProgress(AchievementManager.ENEMIES_DEFEATED, 1, 0);
+		}
 		if (!this.Team.IsOffense && this.IsHero && this.Team.ActiveHeroes.Count == 0)
 		{
 			manager.OnDefenseHeroesDestroyed();

@@ -54,6 +54,7 @@ namespace GameServerStandIn
 				["StartRecruitingTransaction"] = StartRecruiting,
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
+				["UpdateAchievementTransaction"] = UpdateAchievement,
 				["StartJobTransaction"] = StartJob,
 				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
@@ -230,6 +231,15 @@ namespace GameServerStandIn
 					break;
 			}
 			// The client keeps its own list (rows hold its messages), so the claim doesn't send the inbox back.
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>An achievement counter's new value, and the achievements it completed with their grants.</summary>
+		private JsonObject UpdateAchievement(JsonObject account, JsonObject args)
+		{
+			Obj(Player(account), "History")[Str(args, "counterName")] = Num(args, "value");
+			foreach (JsonNode id in args["claimed"] as JsonArray ?? new JsonArray()) { Arr(Player(account), "AchievementsClaimed").Add(id?.ToString()); }
+			foreach (KeyValuePair<string, JsonNode> kv in args["grants"] as JsonObject ?? new JsonObject()) { Grant(account, kv.Key, ToNum(kv.Value)); }
 			return Ok(new JsonObject());
 		}
 
