@@ -23,7 +23,7 @@ namespace GameServerStandIn
 		private readonly List<JsonObject> guilds = new List<JsonObject>();
 		private readonly Dictionary<string, JsonObject> sessions = new Dictionary<string, JsonObject>();
 		private readonly Dictionary<string, JsonObject> blobs = new Dictionary<string, JsonObject>();
-		private static readonly HashSet<string> inventoryItems = new HashSet<string>();
+		private readonly HashSet<string> inventoryItems = new HashSet<string>();
 
 		/// <summary>The log batches that clients posted to /log, one form a batch.</summary>
 		public readonly List<Dictionary<string, string>> Logs = new List<Dictionary<string, string>>();
@@ -310,13 +310,13 @@ namespace GameServerStandIn
 			return accounts.FirstOrDefault(a => Str(a, "UserId") == userId);
 		}
 
-		private static double Resource(JsonObject account, string name)
+		private double Resource(JsonObject account, string name)
 		{
 			string key;
 			return Num(Stock(account, name, out key), key);
 		}
 
-		private static void Grant(JsonObject account, string name, double amount)
+		private void Grant(JsonObject account, string name, double amount)
 		{
 			string key;
 			JsonObject stock = Stock(account, name, out key);
@@ -324,7 +324,7 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>Where a resource is kept: the wallet, or for an inventory item (seed "InventoryItems") its entity in the inventory.</summary>
-		private static JsonObject Stock(JsonObject account, string name, out string key)
+		private JsonObject Stock(JsonObject account, string name, out string key)
 		{
 			key = "Quantity";
 			if (!inventoryItems.Contains(name)) { key = name; return Obj(Player(account), "Wallet"); }
@@ -340,7 +340,7 @@ namespace GameServerStandIn
 			counters[counter] = Num(counters, counter) + amount;
 		}
 
-		private static double Trophies(JsonObject account) { return Resource(account, "e_resource_pvp_trophy"); }
+		private double Trophies(JsonObject account) { return Resource(account, "e_resource_pvp_trophy"); }
 
 		/// <summary>The leaderboard and roster view of a player (PlayerSocial's fields).</summary>
 		private JsonObject Social(JsonObject account)
