@@ -13,7 +13,11 @@ public class LoginTests
 			Assert.Equal("Aldric", GameState.Authentication.ScreenName);
 			Assert.False(string.IsNullOrEmpty(GameState.SessionId));
 			Assert.Equal(5200, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.True(GameState.Map.Fixtures.ContainsKey("f1"));
+			Assert.Equal(4, GameState.Player.GetCounterValue("GuildhallLevel"));
+			// The training house f3 stands at (4, 2): its tiles are taken, the one beside them free.
+			Assert.True(GameState.Map.IsTileOccupied(5, 3));
+			Assert.False(GameState.Map.IsTileOccupied(6, 3));
+			Assert.True(GameState.Map.HasBuilding("e_building_house_str_train_base"));
 			Assert.InRange(ServiceLocator.time.gameTime - f.Server.Now, -5000, 5000);
 		}
 	}

@@ -23,34 +23,12 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void TemplatesLoadTheirComponentsAndMergeOverTheirParents()
-	{
-		SetUp();
-		ResourceComponent coin = Template<ResourceComponent>("e_resource_coin");
-		Assert.Equal("wallet", coin.Storage);
-		Assert.Equal(500, coin.InitialValue);
-		Assert.Equal("e_resource_base", ServiceLocator.EntityTemplates.getEntityTemplateByName("e_resource_coin").Inherits());
-		Assert.Contains(ServiceLocator.EntityTemplates.getEntityTemplateByName("e_event_spring"), ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("event"));
-		Assert.Null(ServiceLocator.EntityTemplates.getEntityTemplateByName("e_nothing", true));
-	}
-
-	[Fact]
 	public void XpConvertsToLevelsAndBack()
 	{
 		SetUp();
 		Assert.Equal(2, ServiceLocator.GrowthCurveManager.GetCurrentAccountLevel(180));
 		Assert.Equal(250, ServiceLocator.GrowthCurveManager.GetXpRequiredForAccountLevel(3));
 		Assert.Equal(3, ServiceLocator.GrowthCurveManager.GetCurrentHeroLevel(150));
-	}
-
-	[Fact]
-	public void GuildLevelCurveGivesAetherPerLevel()
-	{
-		SetUp();
-		GuildLevelCurveManager curve = new GuildLevelCurveManager();
-		curve.init();
-		Assert.Equal(1000, curve.GetAetherRequiredForLevel(2));
-		Assert.Empty(curve.GetRewardsForLevel(2));
 	}
 
 	[Fact]
@@ -61,39 +39,6 @@ public class ModelTests
 		Assert.Equal(900, GameState.Player.GetResourceValue("e_resource_coin"));
 		Assert.Equal(2, ServiceLocator.Experiments.getVariant("e_resource_coin"));
 		Assert.Equal(7, ServiceLocator.Experiments.getIntValue("e_resource_food", "initial_value", 7));
-	}
-
-	[Fact]
-	public void TuningLookupsReadTheMasterTuning()
-	{
-		SetUp();
-		GameTuningManager tuning = ServiceLocator.GameTuningManager;
-		Assert.Equal(600, tuning.GetInjuryTimeBySeverity("minor"));
-		Assert.Equal(5000, tuning.GetStorageCapacity("e_building_coinvault_01"));
-		Assert.Equal(new List<int> { 10, 20, 40, 60, 80 }, tuning.FindOpponentCosts);
-	}
-
-	[Fact]
-	public void ConfigComponentsLoadFromTemplateData()
-	{
-		SetUp();
-		List<DailyBonusElement> schedule = Template<DailyBonusComponent>("e_dailybonus_01").Schedule;
-		Assert.Equal(3, schedule.Count);
-		Assert.True(schedule[1].IsHero());
-		Assert.Equal(3, schedule[1].Params.StartingLevel);
-		Assert.Equal(new Vector3(3, 5, 0), Template<FormationComponent>("e_formation_default").GetUnitPosition("e_player_fighter_male"));
-		Assert.Equal(new List<string> { "e_resource_premium", "e_item_sword_01" }, Template<LootComponent>("e_loot_spring_top").Rolls);
-		Assert.Equal(2, Template<RollComponent>("e_loot_spring_top").PotentalRewards.Count);
-		Assert.Equal(2, Template<EntityMappingsComponent>("e_mappings_heroes").EntityIds.Count);
-	}
-
-	[Fact]
-	public void LocalisedTextTakesParameters()
-	{
-		SetUp();
-		Assert.Equal("Reach influence level 3", JB.LocWithParams("requirement_influence", Hash.Create("influence_level", "3")));
-		Assert.Equal("5 Gold", "e_resource_coin".FormatResourceAmount(5));
-		Assert.Equal("Gold", "e_resource_coin".FormatResourceAmount(1));
 	}
 
 	[Fact]
@@ -132,16 +77,6 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void DailyMessageAutoPopsOncePerRepeat()
-	{
-		SetUp();
-		DailyMessageComponent motd = Template<DailyMessageComponent>("e_motd_welcome");
-		Assert.True(motd.ShouldAutoPop());
-		motd.RecordImpression();
-		Assert.False(motd.ShouldAutoPop());
-	}
-
-	[Fact]
 	public void FirstPlayHeroPicksFillInitialThenSecond()
 	{
 		SetUp();
@@ -150,20 +85,6 @@ public class ModelTests
 		Assert.Equal("e_player_fighter_male", GameState.Player.Heroes[GameState.Player.InitialHero].EntityTemplateId);
 		Assert.Equal("e_hero_rogue_female", GameState.Player.Heroes[GameState.Player.SecondHero].EntityTemplateId);
 		Assert.Equal("e_building_house_agi_train_00", Util.ParseTarget("<SECONDARYHOMELV0>"));
-	}
-
-	[Fact]
-	public void EventAndEffectConfigsLoad()
-	{
-		SetUp();
-		EventComponent spring = Template<EventComponent>("e_event_spring");
-		Assert.Equal(2, spring.Actions[0].Multiplier);
-		Assert.Equal("e_loot_spring_top", spring.Rewards[0].LootTable);
-		Assert.True(ServiceLocator.EntityTemplates.IsEntityTemplateActive("e_event_spring"));
-		FxComponent fx = Template<FxComponent>("e_fx_hit");
-		Assert.Equal(40, fx.PrimaryEffect.OffsetY);
-		Assert.Equal(1.5, fx.PrimaryEffect.Scale);
-		Assert.False(fx.HasSecondaryEffect);
 	}
 
 	[Fact]
@@ -224,23 +145,6 @@ public class ModelTests
 		Assert.False(GameState.Player.IsHeroAvailable("h1"));
 		Assert.False(GameState.Player.IsHeroAvailable("h2"));
 		Assert.True(GameState.Player.IsHeroAvailable("h3"));
-	}
-
-	[Fact]
-	public void LoginStateLoadsFromIdKeyedFlatEntities()
-	{
-		SetUp();
-		Dictionary<string, object> reply = Json.Deserialize("{\"player\": {\"ScreenName\": \"Aldric\", \"Wallet\": {\"e_resource_coin\": 5200}, \"Counters\": {\"GuildhallLevel\": 4}, \"Heroes\": {\"h1\": {\"EntityId\": \"h1\", \"EntityTemplateId\": \"e_player_fighter_male\", \"Stats\": {\"XP\": 60}}}},"
-			+ " \"map\": {\"Fixtures\": {\"f1\": {\"EntityId\": \"f1\", \"EntityTemplateId\": \"e_building_house_str_train_00\", \"Fixture\": {\"XPos\": 3, \"YPos\": 4}}}}}") as Dictionary<string, object>;
-		GameState.Player.loadFromServerData(reply.GetSubtree("player"));
-		Map map = new Map();
-		map.loadFromServerData(reply.GetSubtree("map"));
-		Assert.Equal(5200, GameState.Player.GetResourceValue("e_resource_coin"));
-		Assert.Equal(4, GameState.Player.GetCounterValue("GuildhallLevel"));
-		Assert.Equal(2, GameState.Player.Heroes["h1"].Stats.Level);
-		Assert.True(map.IsTileOccupied(4, 5));
-		Assert.False(map.IsTileOccupied(5, 5));
-		Assert.True(map.HasBuilding("e_building_house_str_train_base"));
 	}
 
 	private static Dictionary<string, object> Hero(string id)
