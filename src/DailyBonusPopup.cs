@@ -38,6 +38,7 @@ public class DailyBonusPopup : PopupBehavior
 		if (claimed != null)
 		{
 			ServiceLocator.UIManager.ShowFlyupText(DailyBonusPopup.Describe(claimed));
+			MapScene.SyncTownHUD();
 		}
 		this.Close();
 	}

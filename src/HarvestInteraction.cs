@@ -32,6 +32,7 @@ public class HarvestInteraction : BaseInteraction
 		}
 		GameState.Player.GrantResource(this.Harvest.HarvestResource, amount);
 		this.Data.Harvest.LastHarvestTime = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0;
+		new HarvestTransaction(this.Data.EntityId, this.Harvest.HarvestResource, amount, this.Data.Harvest.LastHarvestTime).queue();
 		ServiceLocator.UIManager.ShowResourceFlyup(this.Harvest.HarvestResource, amount);
 		if (ServiceLocator.UIManager.TownHUD != null)
 		{

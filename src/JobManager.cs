@@ -174,6 +174,7 @@ public class JobManager
 		// Local state is charged and reset before the transaction is queued, so the UI reflects
 		// the reset immediately.
 		GameState.Player.GrantResource("e_resource_premium", -1 * cost);
+		MapScene.SyncTownHUD();
 
 		GameState.Player.ResetJobHistory(jobEtId);
 
@@ -229,6 +230,7 @@ public class JobManager
 	public void HandleJobResult(string resultId)
 	{
 		GameState.Player.GrantResource(resultId, 1.0);
+		MapScene.SyncTownHUD();
 		ServiceLocator.EventManager.Track(resultId, 1, "Jobs");
 		resultPop.GetResult(resultId);
 	}

@@ -114,6 +114,7 @@ public class MainGame : MonoBehaviour
 		TownHUD hud = this.townHud.GetComponent<TownHUD>();
 		hud.ShowHud();
 		hud.Submenu.Refresh();
+		this.town.ProcessAutoPopups();
 	}
 
 	private void Update()

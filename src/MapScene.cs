@@ -76,6 +76,7 @@ public class MapScene : BaseScene
 			this.Rigs = new MapRigsManager(this, GameState.Map, GameState.Player, false);
 		}
 		this.Rigs.RefreshHeroes();
+		MapScene.SyncTownHUD();
 		this.OnFinishedLoading();
 	}
 
@@ -442,7 +443,7 @@ public class MapScene : BaseScene
 	}
 
 	/// <summary>
-	/// Finishes now the upgrade that a rush costs least for (its gems are paid by the caller).
+	/// Finishes now, for its gems, the upgrade that a rush costs least for.
 	/// </summary>
 	public void RushUpgrade()
 	{
@@ -450,7 +451,20 @@ public class MapScene : BaseScene
 		Transform go = fixture != null ? this.FixtureContainer.transform.Find(fixture.EntityId) : null;
 		if (go != null)
 		{
-			go.GetComponent<UpgradeInteraction>().CompleteUpgrade();
+			int cost = RushUtil.GetRushCost(fixture);
+			GameState.Player.GrantResource("e_resource_premium", -cost);
+			go.GetComponent<UpgradeInteraction>().CompleteUpgrade(cost);
+		}
+	}
+
+	/// <summary>
+	/// Brings the town HUD up to date with the player's state, when it is there.
+	/// </summary>
+	public static void SyncTownHUD()
+	{
+		if (ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(true);
 		}
 	}
 

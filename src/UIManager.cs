@@ -278,9 +278,10 @@ public class UIManager : MonoBehaviour
 	/// <summary>
 	/// Offers to buy the missing amounts (deltas) with gems: callback is sent to target after the
 	/// purchase, failCallback when the player declines. Short of gems themselves, the player is
-	/// sent to the gem shop instead (and null comes back).
+	/// sent to the gem shop instead (and null comes back). withBuilder adds a rush of the upgrade
+	/// that ends first, to free its builder.
 	/// </summary>
-	public OutOfResourcePopupBehavior ShowOutOfResource(Dictionary<string, int> deltas, string source, string sourceId, MonoBehaviour target, string callback, string failCallback = null, bool showMask = true)
+	public OutOfResourcePopupBehavior ShowOutOfResource(Dictionary<string, int> deltas, string source, string sourceId, MonoBehaviour target, string callback, string failCallback = null, bool showMask = true, bool withBuilder = false)
 	{
 		int premium;
 		if (deltas.TryGetValue("e_resource_premium", out premium) && premium > 0)
@@ -295,7 +296,7 @@ public class UIManager : MonoBehaviour
 			popup.ResourceDeltaIconRoots = new GameObject[] { NGUITools.AddChild(popup.gameObject), NGUITools.AddChild(popup.gameObject) };
 			popup.ResourceDeltaLabels = new UILabel[] { NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>(), NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>() };
 		}
-		popup.InitMultiple(deltas, source, sourceId, target != null && callback != null ? new EventDelegate(target, callback) : null, target != null && failCallback != null ? new EventDelegate(target, failCallback) : null);
+		popup.InitMultiple(deltas, source, sourceId, target != null && callback != null ? new EventDelegate(target, callback) : null, target != null && failCallback != null ? new EventDelegate(target, failCallback) : null, withBuilder);
 		return popup;
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -32,7 +33,9 @@ public class UpgradeInteraction : BaseInteraction
 	}
 
 	/// <summary>
-	/// Short of a requirement, an error flyup names what is missing and nothing is spent.
+	/// Short of a resource, the out-of-resource popup offers the missing amounts for gems (with no
+	/// free builder, also a rush of the upgrade that ends first) and starts the upgrade after;
+	/// short of only a builder or another requirement, an error flyup names it.
 	/// </summary>
 	public void StartUpgrade()
 	{
@@ -41,9 +44,16 @@ public class UpgradeInteraction : BaseInteraction
 			return;
 		}
 		RequirementCollection reqs = this.Upgrade.UpgradeRequirements;
-		if (!reqs.Check("Upgrade").Success)
+		Dictionary<string, int> deltas = reqs.GetConsumeDeltas("Upgrade", null);
+		bool noBuilder = GameState.Map.CurrentlyUpgradingCount >= GameState.Player.GetResourceValue("e_resource_builders");
+		if (deltas.Count > 0)
 		{
-			ServiceLocator.UIManager.ShowFlyupText(reqs.GetLocalizedMessage("Upgrade"), FlyupTextBehavior.ERROR);
+			ServiceLocator.UIManager.ShowOutOfResource(deltas, "building", this.Controller.EntityTemplateId, this, "StartUpgrade", null, true, noBuilder);
+			return;
+		}
+		if (noBuilder || !reqs.Check("Upgrade").Success)
+		{
+			ServiceLocator.UIManager.ShowFlyupText(noBuilder ? JB.Loc("upgrade_no_builder") : reqs.GetLocalizedMessage("Upgrade"), FlyupTextBehavior.ERROR);
 			return;
 		}
 		reqs.Process("Upgrade");
@@ -53,24 +63,28 @@ public class UpgradeInteraction : BaseInteraction
 			data.Upgrade = new UpgradeData { UpgradeLevel = 1, Data = data };
 		}
 		data.Upgrade.UpgradeCompleteTime = ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0 + this.Upgrade.UpgradeTime;
+		new StartUpgradeTransaction(data.EntityId, reqs.GetConsumeAmounts("Upgrade"), data.Upgrade.UpgradeCompleteTime).queue();
 		this.Controller.RefreshChildInteractions();
+		MapScene.SyncTownHUD();
 	}
 
 	/// <summary>
-	/// The building becomes its next template, one level up.
+	/// The building becomes its next template, one level up; a rush has paid gemCost for it.
 	/// </summary>
-	public void CompleteUpgrade()
+	public void CompleteUpgrade(int gemCost = 0)
 	{
 		EntityPersistentData data = this.Data;
 		data.EntityTemplateId = this.Upgrade.UpgradeEntityTemplateId;
 		data.Upgrade.UpgradeLevel++;
 		data.Upgrade.UpgradeCompleteTime = 0;
 		GameState.Map.Fixtures[data.EntityId] = data;
+		new CompleteUpgradeTransaction(data.EntityId, data.EntityTemplateId, gemCost).queue();
 		MapScene scene = ServiceLocator.SceneManager.GetActiveScene() as MapScene;
 		if (scene != null)
 		{
 			scene.RefreshAllInteractions();
 		}
+		MapScene.SyncTownHUD();
 	}
 
 	private void Update()

@@ -15,6 +15,8 @@ public sealed class GameServerFixture : IDisposable
 	public GameServerFixture()
 	{
 		Engine.Reset();
+		// The scene's HUD root, which the town's HUD goes under.
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		// Each test keeps its device files (the external settings mirror) to itself.
 		Engine.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

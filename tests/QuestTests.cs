@@ -31,6 +31,9 @@ public class QuestTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u4", "t-dorran");
+			// Dorran's daily bonus, due on arrival, is closed first.
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<DailyBonusPopup>() != null);
+			ServiceLocator.UIManager.GetPopup<DailyBonusPopup>().Close();
 			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
 			popup.Init();
 			popup.OnClaimClick();

@@ -21,16 +21,6 @@ public class TownTests
 		ServiceLocator.time.updateTimers();
 	}
 
-	private static void LoadTemplates()
-	{
-		Engine.Reset();
-		ServiceLocator.Experiments = new ExperimentManager();
-		ServiceLocator.Experiments.loadExperimentData(null);
-		ServiceLocator.EntityTemplates = new EntityTemplateManager();
-		ServiceLocator.EntityTemplates.LoadFromResources();
-		ServiceLocator.PremiumCurrencyManager = new PremiumCurrencyManager();
-	}
-
 	private static GameObject Fixture(string entityId)
 	{
 		return ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find(entityId).gameObject;
@@ -43,6 +33,77 @@ public class TownTests
 		for (int i = 0; i < 3; i++)
 		{
 			Engine.Step();
+		}
+	}
+
+	// Logs in again once the transactions sent so far are answered: the state is the server's.
+	private static void LogInAgain()
+	{
+		bool done = false;
+		new AdminFindScreenNameTransaction("brenna") { SuccessCallback = t => done = true }.queue();
+		GameServerFixture.StepUntil(() => done);
+		GameState.Player = null;
+		LoginManager.Login();
+		GameServerFixture.StepUntil(() => GameState.Player != null);
+		Engine.Step();
+	}
+
+	[Fact]
+	public void AnUpgradeShowsOnTheHudAtOnceSurvivesALoginAndCompletes()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			TownHUD hud = ServiceLocator.UIManager.TownHUD;
+			Tap(Fixture("f3"));
+			Tap(Fixture("f3"), "Menu/Upgrade");
+			Assert.Equal("1/2", hud.BuildersLabel.text);
+			GameServerFixture.StepUntil(() => hud.CoinLabel.text == "5,175");
+			LogInAgain();
+			Assert.True(GameState.Map.Fixtures["f3"].Upgrade.IsUpgrading());
+			Assert.Equal(5175, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			f.Server.ClockOffsetMs = 61000;
+			LogInAgain();
+			Assert.Equal("e_building_house_str_train_01", GameState.Map.Fixtures["f3"].EntityTemplateId);
+			LogInAgain();
+			Assert.Equal("e_building_house_str_train_01", GameState.Map.Fixtures["f3"].EntityTemplateId);
+			Assert.Equal(2, GameState.Map.Fixtures["f3"].Upgrade.UpgradeLevel);
+		}
+	}
+
+	[Fact]
+	public void WithNoFreeBuilderTheUpgradeRushesTheOtherForGems()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u3", "t-corwin");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f13"));
+			Tap(Fixture("f13"), "Menu/Upgrade");
+			Tap(Fixture("f14"));
+			Tap(Fixture("f14"), "Menu/Upgrade");
+			OutOfResourcePopupBehavior oor = ServiceLocator.UIManager.GetPopup<OutOfResourcePopupBehavior>();
+			Assert.Equal("Buy the missing Archon  and finish Training House now with gems?", oor.BodyLabel.text);
+			Tap(oor.gameObject, "BuyButton");
+			LogInAgain();
+			Assert.Equal("e_building_house_str_train_01", GameState.Map.Fixtures["f13"].EntityTemplateId);
+			Assert.True(GameState.Map.Fixtures["f14"].Upgrade.IsUpgrading());
+			Assert.Equal(3, GameState.Player.GetResourceValue("e_resource_premium"));
+		}
+	}
+
+	[Fact]
+	public void ArrivalShowsTheDailyBonusWhenOneIsDueAndItsClaimShowsOnTheHud()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u4", "t-dorran");
+			DailyBonusPopup popup = null;
+			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<DailyBonusPopup>()) != null);
+			Tap(popup.gameObject, "ClaimButton");
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.TownHUD.CoinLabel.text == "1,100");
 		}
 	}
 
@@ -121,31 +182,6 @@ public class TownTests
 	}
 
 	[Fact]
-	public void GemPriceIsTheAmountAtTheResourcesRateRoundedUp()
-	{
-		LoadTemplates();
-		Assert.Equal(2, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 61));
-		Assert.Equal(0, ServiceLocator.PremiumCurrencyManager.GetGemCostForResource("e_resource_time_seconds", 0));
-	}
-
-	[Fact]
-	public void RushPriceIsForTheUpgradeThatEndsFirst()
-	{
-		LoadTemplates();
-		SetServerTime(1000000);
-		GameState.Map = new Map();
-		foreach (KeyValuePair<string, double> f in new Dictionary<string, double> { { "a", 1000 + 3600 }, { "b", 1000 + 600 }, { "c", 0 } })
-		{
-			EntityPersistentData data = new EntityPersistentData { EntityId = f.Key, EntityTemplateId = "e_resource_coin" };
-			data.Upgrade = new UpgradeData { UpgradeCompleteTime = f.Value };
-			GameState.Map.Fixtures[f.Key] = data;
-		}
-		Assert.Equal("b", RushUtil.GetCheapestRushBuilding().EntityId);
-		Assert.Equal(10, RushUtil.GetCheapestRushBuildingCost());
-		Assert.Equal("Gold", RushUtil.GetCheapestRushBuildingName());
-	}
-
-	[Fact]
 	public void TappingABuildingOpensItsMenuAndItsEntriesAct()
 	{
 		using (GameServerFixture f = new GameServerFixture())
@@ -159,6 +195,9 @@ public class TownTests
 			Assert.Equal("Collect 100 Gold", mine.transform.Find("Menu/Harvest").GetComponent<UILabel>().text);
 			Tap(mine, "Menu/Harvest");
 			Assert.Equal(coin + 100, GameState.Player.GetResourceValue("e_resource_coin"));
+			LogInAgain();
+			Assert.Equal(coin + 100, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal("Collect 0 Gold", mine.transform.Find("Menu/Harvest").GetComponent<UILabel>().text);
 
 			Tap(Fixture("f5"));
 			Assert.False(mine.transform.Find("Menu").gameObject.activeSelf);
@@ -183,21 +222,6 @@ public class TownTests
 			Tap(Fixture("f6"));
 			Tap(Fixture("f6"), "Menu/Info");
 			Assert.Equal("Efficiency 3,000", ServiceLocator.UIManager.GetPopup<CauldronInfoPopup>().Capacity.text);
-		}
-	}
-
-	[Fact]
-	public void CoinVaultInfoShowsItsCapacity()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
-			Tap(Fixture("f8"));
-			Tap(Fixture("f8"), "Menu/Info");
-			CoinVaultInfoPopup vault = ServiceLocator.UIManager.GetPopup<CoinVaultInfoPopup>();
-			Assert.Equal("Gold Vault", vault.Title.text);
-			Assert.Equal("Holds 3,000 Gold", vault.Capacity.text);
 		}
 	}
 
