@@ -1,5 +1,6 @@
 /// <summary>
-/// Buys an amount of a resource with premium currency; the caller has done it locally.
+/// Buys an amount of a resource with premium currency; the caller has done it locally. A purchase
+/// at the resource's first-purchase rate ends that rate (its "_purchased_discount" counter).
 /// </summary>
 public class ExchangeCurrencyTransaction : BaseTransaction
 {
@@ -7,5 +8,10 @@ public class ExchangeCurrencyTransaction : BaseTransaction
 	{
 		this.Args["resource"] = resource;
 		this.Args["resourceAmount"] = resourceAmount;
+		ResourceComponent rc = ServiceLocator.EntityTemplates.getEntityTemplateByName(resource).GetComponent<ResourceComponent>();
+		if (rc != null && rc.hasRelevantInitialPricing)
+		{
+			GameState.Player.incrementCounter(resource + "_purchased_discount");
+		}
 	}
 }

@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The real-money packs (templates tagged "iap") and their purchase through the platform's store:
-/// only a purchase the store reports paid grants the pack's premium currency. Found as
+/// only a purchase the store reports paid, and the server then keeps, grants the pack's premium
+/// currency. Found as
 /// ServiceLocator.IAP.
 /// </summary>
 public class IAPManager
@@ -39,13 +40,17 @@ public class IAPManager
 		SoomlaStore.BuyMarketItem(pack.SkuName, source);
 	}
 
+	// A paid order goes to the server, which grants the pack; the purchase ends with its answer.
 	private void OnPaid(string sku, string payload)
 	{
-		if (this.pending != null && this.pending.SkuName == sku)
+		if (this.pending == null || this.pending.SkuName != sku)
 		{
-			GameState.Player.GrantResource(HeroManager.PREMIUM, this.pending.PremiumCurrencyAmount);
+			return;
 		}
-		this.Finish(sku, true);
+		VerifyPurchaseTransaction transaction = new VerifyPurchaseTransaction(sku, System.Guid.NewGuid().ToString("N"), this.pending.PremiumCurrencyAmount);
+		transaction.SuccessCallback = t => this.Finish(sku, ((VerifyPurchaseTransaction)t).Order.verified);
+		transaction.ErrorCallback = t => this.Finish(sku, false);
+		transaction.queue();
 	}
 
 	private void Finish(string sku, bool paid)

@@ -17,6 +17,11 @@ public class MapScene : BaseScene
 
 	[System.NonSerialized] public MapRigsManager Rigs;
 	protected InteractionController activeFixture;
+	// The building being placed (EnableBuyPlacementState) and its spot.
+	[System.NonSerialized] public GameObject Placement;
+	private UILabel placementLabel;
+	private string placingTemplateId;
+	private int placeX, placeY;
 	private GameObject overlay;
 
 	// Loading: the fixtures asked for and made, and whether the heroes' rigs are in.
@@ -380,34 +385,91 @@ public class MapScene : BaseScene
 	}
 
 	/// <summary>
-	/// Buys a building from the build shop and places it on the first free spot of its size (tiles
-	/// scanned row by row from the town's corner); the HUD shows the cost paid.
+	/// Placement of a building bought from the build shop: it stands on the first free spot of its
+	/// size (tiles scanned row by row from the town's corner) under Placement, whose buttons move it
+	/// to the next free spot left, right, up or down, pay for it there (Confirm: placed, the HUD
+	/// shows the cost paid) or drop it (Cancel: nothing paid).
 	/// </summary>
 	public void EnableBuyPlacementState(string entityTemplateId)
 	{
-		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId);
-		FixtureComponent size = template.GetComponent<FixtureComponent>();
-		for (int n = 0; n < 40 * 40; n++)
+		this.CancelPlacement();
+		this.placingTemplateId = entityTemplateId;
+		int n = 0;
+		while (n < 40 * 40 - 1 && !this.IsSpotFree(n % 40, n / 40))
 		{
-			int x = n % 40, y = n / 40;
-			bool free = true;
-			for (int i = 0; free && i < Mathf.Max(1, size.XSize) * Mathf.Max(1, size.YSize); i++)
+			n++;
+		}
+		this.placeX = n % 40;
+		this.placeY = n / 40;
+		this.Placement = NGUITools.AddChild(this.gameObject);
+		this.Placement.name = "Placement";
+		this.placementLabel = NGUITools.AddChild(this.Placement).AddComponent<UILabel>();
+		this.placementLabel.name = "Tile";
+		this.AddPlacementButton("Left", () => this.MovePlacement(-1, 0));
+		this.AddPlacementButton("Right", () => this.MovePlacement(1, 0));
+		this.AddPlacementButton("Up", () => this.MovePlacement(0, 1));
+		this.AddPlacementButton("Down", () => this.MovePlacement(0, -1));
+		this.AddPlacementButton("Confirm", this.ConfirmPlacement);
+		this.AddPlacementButton("Cancel", this.CancelPlacement);
+		this.MovePlacement(0, 0);
+	}
+
+	private void AddPlacementButton(string name, EventDelegate.Callback call)
+	{
+		UIButton button = NGUITools.AddChild(this.Placement).AddComponent<UIButton>();
+		button.name = name;
+		button.onClick.Add(new EventDelegate(call));
+	}
+
+	// The building's whole size is inside the town and on free tiles at (x, y).
+	private bool IsSpotFree(int x, int y)
+	{
+		FixtureComponent size = ServiceLocator.EntityTemplates.getEntityTemplateByName(this.placingTemplateId).GetComponent<FixtureComponent>();
+		int xSize = Mathf.Max(1, size.XSize), ySize = Mathf.Max(1, size.YSize);
+		bool free = x >= 0 && y >= 0 && x + xSize <= 40 && y + ySize <= 40;
+		for (int i = 0; free && i < xSize * ySize; i++)
+		{
+			free = !GameState.Map.IsTileOccupied(x + i % xSize, y + i / xSize);
+		}
+		return free;
+	}
+
+	// To the next free spot that way (none: it stays).
+	private void MovePlacement(int dx, int dy)
+	{
+		for (int x = this.placeX + dx, y = this.placeY + dy; (dx != 0 || dy != 0) && x >= 0 && y >= 0 && x < 40 && y < 40; x += dx, y += dy)
+		{
+			if (this.IsSpotFree(x, y))
 			{
-				free = !GameState.Map.IsTileOccupied(x + i % Mathf.Max(1, size.XSize), y + i / Mathf.Max(1, size.XSize));
+				this.placeX = x;
+				this.placeY = y;
+				break;
 			}
-			if (free)
+		}
+		this.placementLabel.text = JB.Loc(this.placingTemplateId + "_title", "Buildings") + " (" + this.placeX + ", " + this.placeY + ")";
+	}
+
+	public void ConfirmPlacement()
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(this.placingTemplateId);
+		EntityPersistentData data = ServiceLocator.ShopManager.PurchaseBuilding(this.placingTemplateId, this.placeX, this.placeY);
+		if (data != null)
+		{
+			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, false);
+			if (ServiceLocator.UIManager.TownHUD != null)
 			{
-				EntityPersistentData data = ServiceLocator.ShopManager.PurchaseBuilding(entityTemplateId, x, y);
-				if (data != null)
-				{
-					this.LoadFixture(size, template.GetComponent<AssetComponent>(), data, true, false, false);
-					if (ServiceLocator.UIManager.TownHUD != null)
-					{
-						ServiceLocator.UIManager.TownHUD.SyncHUD();
-					}
-				}
-				return;
+				ServiceLocator.UIManager.TownHUD.SyncHUD();
 			}
+		}
+		this.CancelPlacement();
+	}
+
+	public void CancelPlacement()
+	{
+		if (this.Placement != null)
+		{
+			Destroy(this.Placement);
+			this.Placement = null;
 		}
 	}
 

@@ -119,6 +119,13 @@ public class ResourceRefillShopItemEntry : SimpleShopItemEntry
         }
     }
     
+    public override void ShowOutOfResourcePopup()
+    {
+        // The refill is priced in gems, not by the template's "Purchase" set: short of gems.
+        Dictionary<string, int> shortage = new Dictionary<string, int> { { "e_resource_premium", refillCost - (int)GameState.Player.GetResourceValue("e_resource_premium") } };
+        ServiceLocator.UIManager.ShowOutOfResource(shortage, "shop", entityId, this, "OnPurchaseConfirmed");
+    }
+
     public override void ShowConfirmPopup()
     {
         string titleText = JB.Loc(this.entityId + "_confirm_title");

@@ -13,12 +13,14 @@ public class ShopManager
 
 	/// <summary>
 	/// Spends the item's "Purchase" cost (its ShopComponent) and asks the server to buy it; the
-	/// callback hears the server's answer. A player short of the cost buys nothing.
+	/// callback hears the server's answer, with what the server rolled for the item (a crate's
+	/// Items). A player short of the cost buys nothing.
 	/// </summary>
 	public void PurchaseItem(string entityId, CompleteCallback callback)
 	{
 		ShopPurchaseResults result = new ShopPurchaseResults { EntityId = entityId };
-		ShopComponent shop = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityId).GetComponent<ShopComponent>();
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityId);
+		ShopComponent shop = template.GetComponent<ShopComponent>();
 		Dictionary<string, int> cost = shop.ShopRequirements.GetConsumeAmounts("Purchase");
 		foreach (KeyValuePair<string, int> price in cost)
 		{
@@ -33,8 +35,16 @@ public class ShopManager
 		{
 			GameState.Player.GrantResource(price.Key, -price.Value);
 		}
-		PurchaseItemTransaction transaction = new PurchaseItemTransaction(entityId, cost);
-		transaction.SuccessCallback = t => { result.Successful = true; callback(result); };
+		// The item's OnSuccess resource grants (a builder) come with it, here and on the server.
+		TriggerComponent triggers = template.GetComponent<TriggerComponent>();
+		Dictionary<string, int> grants = new Dictionary<string, int>();
+		foreach (KeyValuePair<string, double> grant in ServiceLocator.TriggerManager.GetGrants(triggers == null ? null : triggers.GetTriggersByKey("OnSuccess")))
+		{
+			grants[grant.Key] = (int)grant.Value;
+			GameState.Player.GrantResource(grant.Key, grant.Value);
+		}
+		PurchaseItemTransaction transaction = new PurchaseItemTransaction(entityId, cost, "refill", grants);
+		transaction.SuccessCallback = t => { result.Successful = true; result.Items = ((PurchaseItemTransaction)t).Items; callback(result); };
 		transaction.ErrorCallback = t => { result.Message = t.ErrorMessage; callback(result); };
 		transaction.queue();
 	}

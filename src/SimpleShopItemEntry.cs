@@ -126,7 +126,7 @@ public class SimpleShopItemEntry : MonoBehaviour, IShopItemEntry
 		popup.SetupBuy(JB.Loc(this.entityId + "_confirm_title"), JB.LocWithParams("shop_confirm_body", Hash.Create("item", JB.Loc(this.entityId + "_title"))), this.ItemPrice.text, confirm);
 	}
 
-	public void ShowOutOfResourcePopup()
+	public virtual void ShowOutOfResourcePopup()
 	{
 		Dictionary<string, int> shortage = this.sc.ShopRequirements.GetConsumeDeltas("Purchase", null);
 		ServiceLocator.UIManager.ShowOutOfResource(shortage, "shop", this.entityId, this, "OnPurchaseConfirmed");
@@ -154,6 +154,14 @@ public class SimpleShopItemEntry : MonoBehaviour, IShopItemEntry
 		{
 			ServiceLocator.Stats.Count("ui", "shop_complete", this.entityId);
 			ServiceLocator.UIManager.ShowFlyupText(JB.LocWithParams("shop_after_purchase", Hash.Create("item", JB.Loc(this.entityId + "_title"))), FlyupTextBehavior.DEFAULT, "FlyupText");
+			// An item that names a results popup (a crate) shows what the server rolled for it.
+			ShopItemConfigurationComponent config = ServiceLocator.EntityTemplates.getEntityTemplateByName(this.entityId).GetComponent<ShopItemConfigurationComponent>();
+			if (config != null && !string.IsNullOrEmpty(config.resultsPopupPrefabName))
+			{
+				ShopResultsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<ShopResultsPopup>(config.resultsPopupPrefabName, true, false);
+				popup.Setup(this, new Dictionary<string, object> { { "PurchasedItems", ((ShopPurchaseResults)result).Items } }, null, null);
+				popup.CompleteInit();
+			}
 		}
 		else
 		{
@@ -162,6 +170,10 @@ public class SimpleShopItemEntry : MonoBehaviour, IShopItemEntry
 		if (this.shop != null)
 		{
 			this.shop.SyncResources();
+		}
+		if (ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(false);
 		}
 	}
 }

@@ -1243,6 +1243,11 @@ public class TownHUD : MonoBehaviour
 		{
 			ServiceLocator.UIManager.ShowFlyupText(JB.Loc("unlock_pvp_flyup"));
 		}
+		else if (GameState.Player.ShieldTimeRemaining > 0)
+		{
+			// Shielded: the warning's attack button opens the army selection.
+			ServiceLocator.UIManager.OpenPopupImmediate<ShieldActivePopup>("ShieldActivePopup", true).Setup();
+		}
 		else
 		{
 			// The attack popup is queued rather than opened at once, so it appears after popups

@@ -60,6 +60,7 @@ namespace GameServerStandIn
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
 				["PurchaseItemTransaction"] = Purchase,
+				["VerifyPurchaseTransaction"] = VerifyPurchase,
 				["RebindPlatformIdTransaction"] = (a, x) => { a["AuthToken"] = Guid.NewGuid().ToString("N"); return Ok(new JsonObject { ["AuthToken"] = Str(a, "AuthToken"), ["UserId"] = Str(a, "UserId") }); },
 				["ViewUserTransaction"] = ViewUser,
 
@@ -252,12 +253,19 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
 		}
 
-		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up.</summary>
+		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up; the
+		/// first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one.</summary>
 		private JsonObject Exchange(JsonObject account, JsonObject args)
 		{
 			string resource = Str(args, "resource");
 			double amount = Num(args, "resourceAmount");
 			double rate = Num(seed["ExchangeRates"], resource);
+			double initial = Num(seed["InitialExchangeRates"], resource);
+			if (initial > 0 && Num(Obj(Player(account), "Counters"), resource + "_purchased_discount") <= 0)
+			{
+				rate = initial;
+				Count(account, resource + "_purchased_discount", 1);
+			}
 			int cost = (int)Math.Ceiling(amount * (rate > 0 ? rate : 0.01));
 			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough premium currency"); }
 			Grant(account, "e_resource_premium", -cost);
@@ -385,8 +393,31 @@ namespace GameServerStandIn
 				Player(account)["ShieldEndTime"] = Num(account, "ShieldUntil") / 1000;
 			}
 			if (args["fixture"] is JsonObject fixture) { Obj(Map(account), "Fixtures")[Str(fixture, "EntityId")] = fixture.DeepClone(); }
+			// An item with loot (seed "ShopLoot", a crate) rolls one of its grants.
+			JsonObject items = new JsonObject();
+			JsonArray loot = (seed["ShopLoot"] as JsonObject)?[Str(args, "entityId") ?? string.Empty] as JsonArray;
+			if (loot != null && loot.Count > 0)
+			{
+				foreach (var kv in (JsonObject)loot[new Random().Next(loot.Count)]) { Grant(account, kv.Key, ToNum(kv.Value)); items[kv.Key] = ToNum(kv.Value); }
+			}
 			Count(account, "purchased_" + Str(args, "entityId"), 1);
-			return Sync(account);
+			JsonObject reply = Sync(account);
+			reply["result"] = new JsonObject { ["Items"] = items };
+			return reply;
+		}
+
+		/// <summary>A store order paid on the device, once by its transaction id: the pack's premium
+		/// currency granted and the order kept.</summary>
+		private JsonObject VerifyPurchase(JsonObject account, JsonObject args)
+		{
+			JsonObject orders = Obj(account, "PurchaseOrders");
+			string id = Str(args, "transactionId") ?? string.Empty;
+			if (orders[id] != null) { return Error("Order already processed"); }
+			orders[id] = new JsonObject { ["TransactionId"] = id, ["Sku"] = Str(args, "sku"), ["verified"] = true, ["Date"] = Now / 1000 };
+			Grant(account, "e_resource_premium", Num(args, "premium"));
+			JsonObject reply = Sync(account);
+			reply["result"] = new JsonObject { ["Order"] = orders[id].DeepClone() };
+			return reply;
 		}
 
 		private JsonObject ViewUser(JsonObject account, JsonObject args)

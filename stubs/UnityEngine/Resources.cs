@@ -125,6 +125,8 @@ namespace UnityEngine
 					foreach (var part in (range.Success ? range.Groups[1].Value + slot : childPath).Split('/'))
 					{
 						Transform next = t.Find(part);
+						// A part the root's fields made goes where the line puts it ("Root/Part").
+						if (next == null && t != go.transform && (next = go.transform.Find(part)) != null) next.SetParent(t, false);
 						if (next == null)
 						{
 							next = new GameObject(part, false).transform;
