@@ -313,6 +313,10 @@ public class ShopTests
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_shield_1d") == 1);
 			Assert.InRange(GameState.Player.ShieldTimeRemaining, 86390, 86400);
 			Assert.Equal(100, GameState.Player.GetResourceValue("e_resource_premium"));
+
+			// Attacking while shielded warns first.
+			Tap(hud.gameObject, "PvpButton");
+			Assert.Equal("Your shield is up", ServiceLocator.UIManager.GetPopup<ShieldActivePopup>().Title.text);
 		}
 	}
 }
