@@ -5,8 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The real-money packs (templates tagged "iap") and their purchase through the platform's store:
 /// only a purchase the store reports paid, and the server then keeps, grants the pack's premium
-/// currency. Found as
-/// ServiceLocator.IAP.
+/// currency. Found as ServiceLocator.IAP.
 /// </summary>
 public class IAPManager
 {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Buys a shop item for soft currency: the server takes the cost from the wallet and counts the
-/// purchase; the caller has spent it locally. A grant goes with it: "refill" (resource to amount),
+/// purchase; the caller has spent it locally. A grant goes with it: "refill" (resource to amount
+/// added: a refill, an item's resource grants),
 /// "shieldSeconds" or "fixture" (a building put on the map). The server answers with the items it
 /// rolled for the item (a crate's), granted there.
 /// </summary>
