@@ -290,12 +290,6 @@ public class UIManager : MonoBehaviour
 			return null;
 		}
 		OutOfResourcePopupBehavior popup = OpenPopupImmediate<OutOfResourcePopupBehavior>("OutOfResourcePopup", showMask);
-		// The prefab list cannot fill arrays: the popup's two resource slots are made here.
-		if (popup.ResourceDeltaLabels.Length == 0)
-		{
-			popup.ResourceDeltaIconRoots = new GameObject[] { NGUITools.AddChild(popup.gameObject), NGUITools.AddChild(popup.gameObject) };
-			popup.ResourceDeltaLabels = new UILabel[] { NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>(), NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>() };
-		}
 		popup.InitMultiple(deltas, source, sourceId, target != null && callback != null ? new EventDelegate(target, callback) : null, target != null && failCallback != null ? new EventDelegate(target, failCallback) : null, withBuilder);
 		return popup;
 	}
