@@ -171,17 +171,11 @@ public class CombatEntryComponent : BaseComponent
 			this.baseStats[StatisticsComponent.STAT_MAXHP] = 1;
 		}
 		this.RefreshStats();
-		if (this.attack == null)
-		{
-			this.attack = CombatActionComponent.CreateBasicAttack(this.gameObject);
-			// A defense building cannot walk up to its target: it shoots across the wall.
-			this.attack.Targeting.RangeMax = this.IsFixture ? 6 : 1;
-		}
 	}
 
 	/// <summary>
-	/// The hero's trait actions: the first ability action is its ability, the first other one
-	/// replaces the basic attack.
+	/// The hero's trait actions: the first ability action is its ability, the first other one is
+	/// its attack.
 	/// </summary>
 	private void LoadActions(StatisticsComponent statistics, StatisticsData data)
 	{

@@ -626,6 +626,11 @@ public class CombatManager
 
 		Offense.InitAI();
 		Defense.InitAI();
+
+		// A town with no defenders is beaten as soon as the fight starts.
+		if (CombatEndConditions) {
+			OnCombatEnd();
+		}
 	}
 
 	public bool CombatEndConditions

@@ -105,6 +105,7 @@ public class MapScene : BaseScene
 	{
 		this.loadedFixtures = 0;
 		this.fixturesLoaded = this.rigsLoaded = this.gateClosed = false;
+		this.FixtureContainer.DestroyAllChildrenRIGHTNOW();
 		GameObject ground = string.IsNullOrEmpty(this.groundLayerAsset) ? null : ServiceLocator.ResourceCache.FetchPrefabFromDisk(this.groundLayerAsset);
 		if (ground != null)
 		{

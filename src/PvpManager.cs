@@ -398,7 +398,6 @@ public class PvpManager {
 		OpponentMap.loadFromServerData(mapData);
 		OpponentPlayer = new Player();
 		OpponentPlayer.loadFromServerData(playerData);
-		OpponentPlayer.EnsureDefenseHeroes(OpponentMap);
 
 		ServiceLocator.SceneManager.ShowScene("PvpMapScene");
 	} // SetupPvpScene ()
@@ -901,6 +900,7 @@ public class PvpManager {
 		// elsewhere leaves the current scene alone.
 		if (changeScenes && ServiceLocator.SceneManager.ActiveScene == "PvpMapScene") {
 			ServiceLocator.SceneManager.ShowScene("MapScene");
+			ServiceLocator.UIManager.TownHUD.SyncHUD();
 		}
 	} // DoExitCombat ()
 

@@ -29,9 +29,9 @@ public class SceneManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hides the active scene and shows the named one; an unknown name is logged and changes
-	/// nothing. The other arguments are the callers' transition options; the change looks the
-	/// same either way here.
+	/// Hides the active scene (the same one too, so it shows afresh) and shows the named one; an
+	/// unknown name is logged and changes nothing. The other arguments are the callers' transition
+	/// options; the change looks the same either way here.
 	/// </summary>
 	public void ShowScene(string name, bool playTransition = false, bool hideLoadingScreen = false, object data = null)
 	{
@@ -42,7 +42,7 @@ public class SceneManager : MonoBehaviour
 			return;
 		}
 		BaseScene current = this.GetActiveScene();
-		if (current != null && current != next)
+		if (current != null)
 		{
 			current.OnHide();
 		}

@@ -62,19 +62,4 @@ public class CombatActionComponent : BaseComponent
 		}
 		return false;
 	}
-
-	/// <summary>
-	/// The blow of an entry without trait actions: the attack animation, then physical damage to
-	/// the target one tile away.
-	/// </summary>
-	public static CombatActionComponent CreateBasicAttack(GameObject owner)
-	{
-		CombatActionComponent attack = owner.AddComponent<CombatActionComponent>();
-		attack.CombatAttribute = "Physical";
-		attack.Events[EVENT_ACTIVATE] = CombatEvent.Create(new List<object> {
-			new Dictionary<string, object> { { "Type", "PlayAnimation" }, { "Key", RigComponent.ATTACK }, { "Origin", "Self" } },
-			new Dictionary<string, object> { { "Type", "CombatResolution" }, { "Effect", "Damage" }, { "TargetAttribute", "PhysicalAttack" } }
-		});
-		return attack;
-	}
 }
