@@ -71,7 +71,7 @@ public class PvpCombatTests
 public class TriggerTests
 {
 	[Fact]
-	public void ABuildingComingIntoViewRunsItsTriggersAGrantAndANarration()
+	public void ATownFixtureComingIntoViewRunsItsTriggersAGrantAndANarration()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -79,9 +79,9 @@ public class TriggerTests
 			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.CurrentPopup is QuestNarrationPopup);
 			QuestNarrationPopup popup = (QuestNarrationPopup)ServiceLocator.UIManager.CurrentPopup;
 			Assert.Equal("Knight", popup.Speaker.text);
-			Assert.Equal("The watch keeps the road. Take this gold for the guards.", popup.Body.text);
+			Assert.Equal("The east road leads to the festival. Take this gold for the journey.", popup.Body.text);
 			Assert.Equal(8050, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Equal(1, GameState.Player.GetCounterValue("watchtower_seen"));
+			Assert.Equal(1, GameState.Player.GetCounterValue("signpost_seen"));
 			popup.transform.Find("ContinueButton").gameObject.SendMessage("OnClick");
 			Assert.True(popup.IsClosed);
 		}

@@ -34,6 +34,10 @@ public class LeaderboardTests
 			rows = OpenEventBoard(hud);
 			Assert.Equal("Aldric", rows[0].PlayerName.text);
 			Assert.Equal("540", rows[0].ResourceLabel.text);
+
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			Assert.Equal("540", OpenEventBoard(Object.FindObjectOfType<TownHUD>().gameObject)[0].ResourceLabel.text);
 		}
 	}
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 	//   GameObject: a prefab named in prefabs.txt, one "PrefabName: ComponentType1, ComponentType2" a line
 	//               ('#' starts a comment; the name may be a full path or a last path segment).
 	//               "PrefabName > Child/Path: Type, ... -> Method" puts components on a child (made
-	//               if the root's fields didn't make it), and "-> Method" wires the child's click, as
+	//               if the root's fields didn't make it; one they made moves to that path), and "-> Method" wires the child's click, as
 	//               the editor wires a button: OnClick on it sends Method to the prefab's root.
 	//               Children named Field0, Field1, ... of an object fill that object's components'
 	//               empty serialized array or list Field, in order, as the editor's slot lists do;
@@ -148,6 +148,8 @@ namespace UnityEngine
 					foreach (var part in (range.Success ? range.Groups[1].Value + slot : childPath).Split('/'))
 					{
 						Transform next = t.Find(part);
+						// A part the root's fields made goes where the line puts it ("Root/Part").
+						if (next == null && t != go.transform && (next = go.transform.Find(part)) != null) next.SetParent(t, false);
 						if (next == null)
 						{
 							next = new GameObject(part, false).transform;
