@@ -5,24 +5,28 @@ using Xunit;
 public class DailyBonusTests
 {
 	[Fact]
-	public void TodaysBonusIsGrantedOnceAndTheServerKeepsIt()
+	public void TheBonusOnArrivalIsClaimedOnceADayAndTheServerKeepsIt()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u4", "t-dorran");
-			DailyBonusPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<DailyBonusPopup>("DailyBonusPopup", true, true);
-			popup.Setup(ServiceLocator.DailyBonusManager.GetDailyBonuses());
+			DailyBonusPopup popup = null;
+			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<DailyBonusPopup>()) != null);
 			Assert.Equal("> Day 1: 100 Gold\n  Day 2: Rogue (level 3)\n  Day 3: 5 Gems", popup.ScheduleLabel.text);
 			Assert.Equal("100 Gold", popup.TodayLabel.text);
-			popup.OnClaimClick();
+			popup.transform.Find("ClaimButton").gameObject.SendMessage("OnClick");
 			Assert.Equal(1100, GameState.Player.GetResourceValue("e_resource_coin"));
 			Assert.Null(ServiceLocator.DailyBonusManager.ClaimToday());
-
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
 			GameServerFixture.StepUntil(() => synced);
+
+			// Back the same day: the claim is kept and the bonus doesn't show again.
+			f.StartAs("u4", "t-dorran");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			for (int i = 0; i < 30; i++) { Engine.Step(); }
+			Assert.Null(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>());
 			Assert.Equal(1100, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.False(ServiceLocator.DailyBonusManager.CanClaimToday());
 			Assert.Equal(1, ServiceLocator.DailyBonusManager.TodayIndex());
 		}
 	}
