@@ -1,24 +1,33 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class AchievementTests
 {
+	private static void Tap(Component root, string path)
+	{
+		root.transform.Find(path).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 5; i++) { Engine.Step(); }
+	}
+
 	[Fact]
 	public void TheFirstBattleCompletesTheDuelistAchievementWhoseRewardTheServerKeeps()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
 			ServiceLocator.GameboardCamera = new GameObject("GameboardCamera").AddComponent<tk2dCamera>();
 			int gems = GameState.Player.GetResourceValue("e_resource_premium");
-			PvpManager pvp = ServiceLocator.PvpManager;
-			pvp.AttackUnits = new Dictionary<string, int>();
-			pvp.AttackUnitData = new Dictionary<string, EntityPersistentData>();
-			pvp.FindPvpOpponent(new List<string> { "h1" }, new List<string>(), true);
+			Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+			AttackPopup army = null;
+			GameServerFixture.StepUntil(() => (army = Object.FindObjectOfType<AttackPopup>()) != null && army.gameObject.activeInHierarchy);
+			// The battle button answers half a second after the popup opens.
+			for (int i = 0; i < 60; i++) { Engine.Step(); }
+			Tap(army, "AutoFillButton");
+			Tap(army, "SelectOpponentButton");
 			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null);
-			Object.FindObjectOfType<PvpViewOpponentHUD>().OnFightClick();
+			Tap(Object.FindObjectOfType<PvpViewOpponentHUD>(), "FooterRoot/FightButton");
 			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpVictoryPopup>() != null);
 			Assert.Equal(gems + 15, GameState.Player.GetResourceValue("e_resource_premium"));
 			Assert.Contains("e_achievement_duelist_1", GameState.Player.AchievementsClaimed);
