@@ -48,6 +48,8 @@ public class LoginManager
 		auth.ScreenName = reply.SafeGetString("screenName");
 		auth.DeviceId = GameConstants.deviceUniqueIdentifier;
 		ServiceLocator.userIdManager.recordAccountCredentials(auth.PlatformUserId, auth.AuthenticationToken);
+		// The player's experiment values, read as the player and its templates load.
+		ServiceLocator.Experiments.loadExperimentData(reply.GetSubtree("experiments"));
 		BaseTransaction.ApplyServerState(reply);
 		GameLog.info("Logged in as " + auth.ScreenName + " (" + auth.PlatformUserId + ")");
 		if (GameState.OnStateLoaded != null)

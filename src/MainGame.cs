@@ -67,6 +67,8 @@ public class MainGame : MonoBehaviour
 		ServiceLocator.EntityTemplates.LoadFromResources();
 		ServiceLocator.GrowthCurveManager = new GrowthCurveManager();
 		ServiceLocator.GrowthCurveManager.init();
+		ServiceLocator.GuildLevelCurveManager = new GuildLevelCurveManager();
+		ServiceLocator.GuildLevelCurveManager.init();
 		ServiceLocator.GameTuningManager = new GameTuningManager();
 		ServiceLocator.GameTuningManager.init();
 		ServiceLocator.EventManager = new EventManager();
@@ -107,6 +109,10 @@ public class MainGame : MonoBehaviour
 			ServiceLocator.GameboardUIRoot.AddChild(battle.gameObject);
 			battle.gameObject.SetActive(false);
 			ServiceLocator.SceneManager.AddScene("PvpMapScene", battle);
+			ViewUserMapScene view = ServiceLocator.ResourceCache.FetchPrefabFromDisk(ViewUserMapScene.NAME).GetComponent<ViewUserMapScene>();
+			ServiceLocator.GameboardUIRoot.AddChild(view.gameObject);
+			view.gameObject.SetActive(false);
+			ServiceLocator.SceneManager.AddScene(ViewUserMapScene.NAME, view);
 			this.townHud = ServiceLocator.ResourceCache.FetchPrefabFromDisk(TOWN_HUD_PREFAB);
 			ServiceLocator.HUDUIRoot.AddChild(this.townHud);
 		}

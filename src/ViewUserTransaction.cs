@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Loads another player's state and map to look at (GameState.ViewPlayer and ViewMap).
+/// Loads another player's state and map to look at (GameState.ViewPlayer and ViewMap) and shows
+/// them in the ViewUserMapScene.
 /// </summary>
 public class ViewUserTransaction : BaseTransaction
 {
@@ -26,5 +27,7 @@ public class ViewUserTransaction : BaseTransaction
 		GameState.ViewMap = map;
 		GameState.ViewRank = Convert.ToInt32(this.ResultsRaw["Rank"]);
 		GameState.IsViewingAnotherPlayer = true;
+		// The scene change that the caller queued: the other player's town shows.
+		ServiceLocator.SceneManager.ShowScene(ViewUserMapScene.NAME);
 	}
 }

@@ -47,4 +47,32 @@ public class LeaderboardTests
 			Assert.Empty(popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>());
 		}
 	}
+
+	[Fact]
+	public void PlayerCardFromTheLeaderboardShowsThatPlayersTown()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+			f.StartAs("u1", "t-aldric");
+			ServiceLocator.UIManager.TownHUD.transform.Find("PvpLeaderboardButton").gameObject.SendMessage("OnClick");
+			PvpLeaderboardPopup popup = ServiceLocator.UIManager.GetPopup<PvpLeaderboardPopup>();
+			GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>().Length == 4);
+			popup.ScrollPanel.GetComponentInChildren<PvpLeaderboardEntry>().SendMessage("OnClick");
+			LeaderboardFlyout card = ServiceLocator.UIManager.GetPopup<LeaderboardFlyout>();
+			Assert.Equal("Brenna", card.PlayerName.text);
+			Assert.Equal("Honor 450", card.HonorLabel.text);
+
+			card.transform.Find("ViewBaseButton").gameObject.SendMessage("OnClick");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.ActiveScene == ViewUserMapScene.NAME);
+			ViewPlayerHUD hud = Object.FindObjectOfType<ViewPlayerHUD>();
+			Assert.Equal("Brenna", hud.UserName.text);
+			Assert.Equal(GameState.ViewMap, GameState.Map);
+			Assert.NotNull(Object.FindObjectOfType<ViewUserMapScene>().FixtureContainer.transform.Find("f9"));
+
+			hud.transform.Find("HomeButton").gameObject.SendMessage("OnClick");
+			Assert.Equal(MapScene.NAME, ServiceLocator.SceneManager.ActiveScene);
+			Assert.Equal(GameState.PlayerMap, GameState.Map);
+		}
+	}
 }

@@ -45,6 +45,7 @@ namespace GameServerStandIn
 		{
 			JsonObject data = guild.DeepClone().AsObject();
 			data["TotalTrophies"] = GuildTrophies(guild);
+			data["Wallet"] = new JsonObject { ["e_resource_guild_capacity"] = Num(guild, "MaxCapacity") };
 			JsonObject social = new JsonObject();
 			foreach (JsonNode m in Arr(data, "Roster").Concat(Arr(data, "PendingInvites")))
 			{

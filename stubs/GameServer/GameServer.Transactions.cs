@@ -252,12 +252,13 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
 		}
 
-		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up.</summary>
+		/// <summary>Premium pays for the resource at the player's experiment rate or else the seed's (premium per unit), rounded up.</summary>
 		private JsonObject Exchange(JsonObject account, JsonObject args)
 		{
 			string resource = Str(args, "resource");
 			double amount = Num(args, "resourceAmount");
-			double rate = Num(seed["ExchangeRates"], resource);
+			double rate = Num(account["Experiments"]?[resource], "premium_currency_conversion_rate");
+			rate = rate > 0 ? rate : Num(seed["ExchangeRates"], resource);
 			int cost = (int)Math.Ceiling(amount * (rate > 0 ? rate : 0.01));
 			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough premium currency"); }
 			Grant(account, "e_resource_premium", -cost);

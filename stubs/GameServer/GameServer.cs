@@ -190,6 +190,7 @@ namespace GameServerStandIn
 			reply["player"] = PlayerState(account);
 			reply["map"] = MapState(account);
 			reply["inbox"] = Inbox(account).DeepClone();
+			reply["experiments"] = account["Experiments"]?.DeepClone() ?? new JsonObject();
 			return reply;
 		}
 
