@@ -9,6 +9,113 @@ public class GuildTests
 		parent.transform.Find(child).gameObject.SendMessage("OnClick");
 	}
 
+	/// <summary>A device starts the game as this player (on the fixture's server) and opens the guild popup from the town.</summary>
+	private static GuildManagementPopup OpenGuildPopupAs(GameServerFixture f, string userId, string token)
+	{
+		Engine.Reset();
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+		f.StartAs(userId, token);
+		Tap(ServiceLocator.UIManager.TownHUD, "Sigil");
+		return ServiceLocator.UIManager.GetPopup<GuildManagementPopup>();
+	}
+
+	/// <summary>Taps a listed guild and waits for its details and roster.</summary>
+	private static GuildViewInterior ViewGuild(GuildSearchInterior search, string name)
+	{
+		GameServerFixture.StepUntil(() => search.ScrollPanel.transform.Find("Guild " + name) != null);
+		Tap(search.ScrollPanel, "Guild " + name);
+		GameServerFixture.StepUntil(() => search.ViewInterior != null && search.ViewInterior.ScrollPanel.GetComponentInChildren<GuildMemberItem>() != null);
+		return search.ViewInterior;
+	}
+
+	[Fact]
+	public void OpenGuildIsJoinedByTap()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			GuildManagementPopup popup = OpenGuildPopupAs(f, "u4", "t-dorran");
+			Tap(ViewGuild(popup.GetComponentInChildren<GuildSearchInterior>(), "Iron Vanguard"), "JoinButtonGO");
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<GuildManagementPopup>() != null && ServiceLocator.UIManager.GetPopup<GuildManagementPopup>().GetComponentInChildren<GuildManageInterior>() != null);
+			Assert.Equal("Members 2/30", ServiceLocator.UIManager.GetPopup<GuildManagementPopup>().GetComponentInChildren<GuildManageInterior>().MembersLabel.text);
+
+			OpenGuildPopupAs(f, "u4", "t-dorran");
+			Assert.Equal("Iron Vanguard", GameState.Player.Guild.GuildName);
+		}
+	}
+
+	[Fact]
+	public void RequestToAClosedGuildIsApprovedByItsMaster()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			GuildSearchInterior search = OpenGuildPopupAs(f, "u1", "t-aldric").GetComponentInChildren<GuildSearchInterior>();
+			search.SearchBox.value = "silent";
+			Tap(search, "SearchButton");
+			Tap(ViewGuild(search, "Silent Lanterns"), "JoinButtonGO");
+			GameServerFixture.StepUntil(() => GameState.Player.GuildInviteSent.Contains("g2"));
+			Assert.Null(GameState.Player.Guild);
+
+			GuildManagementPopup popup = OpenGuildPopupAs(f, "u3", "t-corwin");
+			// The guild reloads as the popup opens; the master answers once the roster shows.
+			GameServerFixture.StepUntil(() => popup.GetComponentInChildren<GuildManageInterior>().ScrollPanel.GetComponentInChildren<GuildMemberItem>() != null);
+			Tap(popup, "Tab2ButtonContainer");
+			GuildPendingInviteItem request = popup.GetComponentInChildren<GuildRequestsInterior>().ScrollPanel.GetComponentInChildren<GuildPendingInviteItem>();
+			Assert.Equal("Aldric", request.NameLabel.text);
+			Tap(request, "YesButton");
+			GameServerFixture.StepUntil(() => GameState.Player.Guild.ReceivedGuildRequests.Count == 0 && GameState.Player.Guild.Roster.Count == 2);
+
+			OpenGuildPopupAs(f, "u1", "t-aldric");
+			Assert.Equal("Silent Lanterns", GameState.Player.Guild.GuildName);
+		}
+	}
+
+	[Fact]
+	public void GuildIsCreatedWithItsSigilButNotWithoutAName()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			GuildManagementPopup popup = OpenGuildPopupAs(f, "u4", "t-dorran");
+			Tap(popup, "Tab2ButtonContainer");
+			GuildCreateEditInterior create = popup.GetComponentInChildren<GuildCreateEditInterior>();
+			Tap(create, "SubmitButton");
+			Assert.Equal("Enter a name", ServiceLocator.HUDUIRoot.GetComponentInChildren<FlyupTextBehavior>().GetComponentInChildren<UILabel>().text);
+
+			create.NameInput.value = "Ash Circle";
+			create.SigilGrid.GetComponentsInChildren<GuildSigilSelectItem>()[1].SendMessage("OnClick");
+			create.BackgroundGrid.GetComponentsInChildren<GuildColorSelectItem>()[2].SendMessage("OnClick");
+			create.ForegroundGrid.GetComponentsInChildren<GuildColorSelectItem>()[1].SendMessage("OnClick");
+			Tap(create, "PolicyButton");
+			Tap(create, "SubmitButton");
+			GameServerFixture.StepUntil(() => GameState.Player.Guild != null);
+
+			OpenGuildPopupAs(f, "u4", "t-dorran");
+			Guild guild = GameState.Player.Guild;
+			Assert.Equal(new[] { "Ash Circle", "Star", "33FF66", "FFD700", "Invite" }, new[] { guild.GuildName, guild.Herald, guild.HeraldColorChoice, guild.HeraldForegroundColorChoice, guild.Policy });
+		}
+	}
+
+	[Fact]
+	public void EditedGuildKeepsItsDescriptionAndMessageOfTheDayIsSaved()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			GuildManageInterior manage = OpenGuildPopupAs(f, "u2", "t-brenna").GetComponentInChildren<GuildManageInterior>();
+			GameServerFixture.StepUntil(() => manage.ScrollPanel.GetComponentInChildren<GuildMemberItem>() != null);
+			Tap(manage, "EditMOTDGO");
+			manage.MOTDInput.value = "Meet at dawn";
+			manage.MOTDInput.Submit();
+			Tap(manage, "EditGuildGO");
+			Assert.Equal("We hold the line", manage.EditInterior.DescriptionInput.value);
+			manage.EditInterior.MinTrophiesInput.value = "40";
+			Tap(manage.EditInterior, "SubmitButton");
+			GameServerFixture.StepUntil(() => GameState.Player.Guild.RequiredTrophies == 40);
+
+			OpenGuildPopupAs(f, "u2", "t-brenna");
+			Guild guild = GameState.Player.Guild;
+			Assert.Equal(new[] { "We hold the line", "Chevron", "40", "Meet at dawn" }, new[] { guild.Description, guild.Herald, guild.RequiredTrophies.ToString(), guild.GuildMOTD });
+		}
+	}
+
 	[Fact]
 	public void CreatedGuildIsFoundBySearch()
 	{
