@@ -117,6 +117,38 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void GuildMembersSeeEachOthersChatAndTheGuildsUpdates()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			GuildManagementPopup popup = OpenGuildPopupAs(f, "u4", "t-dorran");
+			Tap(ViewGuild(popup.GetComponentInChildren<GuildSearchInterior>(), "Iron Vanguard"), "JoinButtonGO");
+			GameServerFixture.StepUntil(() => GameState.Player.Guild != null);
+			ChatView chat = ServiceLocator.Chat.View;
+			chat.MessageInput.value = "Hello guild";
+			chat.MessageInput.Submit();
+			chat.MessageInput.value = " ";
+			chat.MessageInput.Submit();
+			GameServerFixture.StepUntil(() => chat.ScrollPanel.GetComponentInChildren<ChatMessageItem>() != null);
+
+			GuildManageInterior manage = OpenGuildPopupAs(f, "u2", "t-brenna").GetComponentInChildren<GuildManageInterior>();
+			GameServerFixture.StepUntil(() => manage.ScrollPanel.GetComponentInChildren<GuildMemberItem>() != null);
+			Tap(manage, "EditMOTDGO");
+			manage.MOTDInput.value = "Meet at dawn";
+			manage.MOTDInput.Submit();
+			chat = ServiceLocator.Chat.View;
+			GameServerFixture.StepUntil(() => chat.ScrollPanel.GetComponentsInChildren<ChatMessageItem>().Length == 2);
+			ChatMessageItem[] rows = chat.ScrollPanel.GetComponentsInChildren<ChatMessageItem>();
+			Assert.Equal(new[] { "Dorran", "Hello guild", "Brenna updated the guild" }, new[] { rows[0].SenderLabel.text, rows[0].TextLabel.text, rows[1].TextLabel.text });
+			Tap(rows[0], "SenderLabel");
+			Assert.Equal("Dorran", ServiceLocator.UIManager.GetPopup<GuildMemberDetails>().PlayerName.text);
+
+			OpenGuildPopupAs(f, "u4", "t-dorran");
+			GameServerFixture.StepUntil(() => ServiceLocator.Chat.View.ScrollPanel.GetComponentsInChildren<ChatMessageItem>().Length == 2);
+		}
+	}
+
+	[Fact]
 	public void CreatedGuildIsFoundBySearch()
 	{
 		using (GameServerFixture f = new GameServerFixture())

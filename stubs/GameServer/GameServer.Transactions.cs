@@ -20,6 +20,7 @@ namespace GameServerStandIn
 				["AdminFindScreenNameTransaction"] = (a, x) => FindScreenName(x, false),
 				["AdminAssumeIdentityTransaction"] = (a, x) => FindScreenName(x, true),
 				["AdminSaveBlobTransaction"] = SaveBlob,
+				["AdminTestChatReceiveMessage"] = ChatTestMessage,
 				["AdminGrantResourceTransaction"] = (a, x) => { Grant(a, Str(x, "resource"), Num(x, "amount")); return Ok(new JsonObject()); },
 				["AdminZeroMeTransaction"] = (a, x) => { Obj(Player(a), "Wallet").Clear(); return Sync(a); },
 				["AdminDemiGodMe"] = (a, x) => { foreach (string r in Obj(Player(a), "Wallet").Select(kv => kv.Key).ToList()) { Grant(a, r, 999999); } return Sync(a); },

@@ -113,6 +113,7 @@ namespace GameServerStandIn
 				Logs.Add(Form(raw));
 				return Ok(new JsonObject());
 			case "transaction": return Transaction(Body(raw));
+			case "chat": return Chat(Form(raw));
 			default: return Error("Unknown path " + path);
 			}
 		}
