@@ -16,5 +16,8 @@ public class FTUEPickInitialHeroTransaction : BaseTransaction
 			data["Stats"] = new Dictionary<string, object> { { "CustomName", hero.Stats.CustomName } };
 		}
 		this.Args["hero"] = data;
+		// The house the pick unlocks (see FTUENameHeroPopup.CommitHeroSelect), kept with the player.
+		string attribute = ServiceLocator.EntityTemplates.getEntityTemplateByName(hero.EntityTemplateId).GetComponent<StatisticsComponent>().PrimaryAttribute;
+		this.Args["counter"] = "HouseOf" + (attribute == "Strength" || attribute == "Agility" ? attribute : "Intellect") + "Unlocked";
 	}
 }

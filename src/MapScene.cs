@@ -355,6 +355,11 @@ public class MapScene : BaseScene
 			if (ic == null)
 			{
 				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
+				// A building of the player's own town coming into view runs its OnView triggers.
+				if (!GameState.IsViewingAnotherPlayer)
+				{
+					ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId), TriggerComponent.TRIGGER_ON_VIEW);
+				}
 			}
 			else
 			{

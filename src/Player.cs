@@ -556,8 +556,8 @@ public class Player
 	}
 
 	/// <summary>
-	/// Recruits a first-play hero of the template: the first pick becomes the initial hero, the
-	/// next the second hero.
+	/// Makes a first-play hero of the template and opens its naming popup, which adds it to the
+	/// roster once named: the first pick becomes the initial hero, the next the second hero.
 	/// </summary>
 	public void PickFTUEHero(string entityTemplateId)
 	{
@@ -565,7 +565,7 @@ public class Player
 		EntityPersistentData hero = entity.GetData();
 		hero.Initialize(entity);
 		UnityEngine.Object.Destroy(entity);
-		this.Heroes[hero.EntityId] = hero;
+		ServiceLocator.UIManager.QueuePopup<FTUENameHeroPopup>("FtueNameHeroPopup", true).Setup(hero);
 		if (string.IsNullOrEmpty(this.InitialHero))
 		{
 			this.InitialHero = hero.EntityId;

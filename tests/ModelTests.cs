@@ -142,17 +142,6 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void FirstPlayHeroPicksFillInitialThenSecond()
-	{
-		SetUp();
-		GameState.Player.PickFTUEHero("e_player_fighter_male");
-		GameState.Player.PickFTUEHero("e_hero_rogue_female");
-		Assert.Equal("e_player_fighter_male", GameState.Player.Heroes[GameState.Player.InitialHero].EntityTemplateId);
-		Assert.Equal("e_hero_rogue_female", GameState.Player.Heroes[GameState.Player.SecondHero].EntityTemplateId);
-		Assert.Equal("e_building_house_agi_train_00", Util.ParseTarget("<SECONDARYHOMELV0>"));
-	}
-
-	[Fact]
 	public void EventAndEffectConfigsLoad()
 	{
 		SetUp();
@@ -170,8 +159,9 @@ public class ModelTests
 	public void HeroStatsGivePowerAndTraitsGrowPerLevel()
 	{
 		SetUp();
-		GameState.Player.PickFTUEHero("e_player_fighter_male");
-		EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
+		GameObject entity = ServiceLocator.EntityTemplates.createEntityByName("e_player_fighter_male");
+		EntityPersistentData hero = entity.GetData();
+		hero.Initialize(entity);
 		Assert.Equal(7, Template<StatisticsComponent>("e_player_fighter_male").GetPower(hero));
 		Assert.Equal(16f, Template<TraitComponent>("e_trait_might").GetTraitValue(4));
 	}

@@ -101,8 +101,11 @@ public class RequirementTests
 		Assert.Equal(100, progress.Delta());
 		Assert.Equal("Needs 100 Gold", progress.GetLocalizedString());
 
-		GameState.Player.PickFTUEHero("e_player_fighter_male");
-		string heroId = GameState.Player.InitialHero;
+		GameObject entity = ServiceLocator.EntityTemplates.createEntityByName("e_player_fighter_male");
+		EntityPersistentData data = entity.GetData();
+		data.Initialize(entity);
+		string heroId = data.EntityId;
+		GameState.Player.Heroes[heroId] = data;
 		Requirement fighter = Req("HeroRequirement", null, ">=", 2);
 		fighter.StringValue = "e_player_fighter_male";
 		Dictionary<string, object> hero = new Dictionary<string, object> { { "HeroID", heroId } };

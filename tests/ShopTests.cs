@@ -26,37 +26,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void FirstPlayHeroIsPickedNamedAndKeptByTheServer()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u3", "t-corwin");
-			FTUEHeroSelectPopup picker = ServiceLocator.UIManager.OpenPopupImmediate<FTUEHeroSelectPopup>("FtueHeroSelectNewPopup", true);
-			picker.StartSequence();
-			picker.PickFighterMale();
-			EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
-			Assert.Equal("e_player_fighter_male", hero.EntityTemplateId);
-
-			FTUENameHeroPopup naming = ServiceLocator.UIManager.OpenPopupImmediate<FTUENameHeroPopup>("FtueNameHeroPopup", true);
-			naming.LabelIcons = new[] { new GameObject("Label").AddComponent<UISprite>() };
-			naming.StarSprites = new[] { new GameObject("Star1"), new GameObject("Star2") };
-			naming.Setup(hero);
-			Assert.False(string.IsNullOrEmpty(naming.NameField.value));
-			naming.NameField.value = "Edda Vane";
-			naming.OnSubmitName();
-			naming.CommitHeroSelect();
-			Assert.Equal(1, GameState.Player.GetCounterValue("HouseOfStrengthUnlocked"));
-			GameServerFixture.StepUntil(() => naming == null);
-			Engine.Step();
-
-			f.StartAs("u3", "t-corwin");
-			EntityPersistentData kept = GameState.Player.Heroes[hero.EntityId];
-			Assert.Equal("Edda Vane", kept.Stats.CustomName);
-			Assert.Equal(hero.EntityId, GameState.Player.InitialHero);
-		}
-	}
-
-	[Fact]
 	public void SoftCurrencyPurchaseGoesThroughTheServer()
 	{
 		using (GameServerFixture f = new GameServerFixture())

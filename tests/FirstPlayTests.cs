@@ -1,0 +1,55 @@
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class FirstPlayTests
+{
+	// A tap as the host sends it on a part of the popup, then a few frames.
+	private static void Tap(Component popup, string path)
+	{
+		popup.transform.Find(path).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 5; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	[Fact]
+	public void NewAccountPicksEachKindOfHeroAndNamesItAndTheServerKeepsIt()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("new", "none");
+			FTUEHeroSelectPopup picker = null;
+			GameServerFixture.StepUntil(() => (picker = ServiceLocator.UIManager.GetPopup<FTUEHeroSelectPopup>()) != null);
+			FTUENameHeroPopup naming = null;
+			// Every kind can be picked; starting over opens the picker again.
+			foreach (string root in new[] { "FighterMaleRoot", "FighterFemaleRoot", "MagicianMaleRoot", "MagicianFemaleRoot", "RogueMaleRoot", "RogueFemaleRoot" })
+			{
+				if (naming != null)
+				{
+					Tap(naming, "StartOverButton");
+					GameServerFixture.StepUntil(() => (picker = ServiceLocator.UIManager.GetPopup<FTUEHeroSelectPopup>()) != null);
+				}
+				Tap(picker, root);
+				GameServerFixture.StepUntil(() => (naming = ServiceLocator.UIManager.GetPopup<FTUENameHeroPopup>()) != null && naming.gameObject.activeInHierarchy);
+			}
+			Assert.Equal("Rogue", naming.ClassText.text);
+			naming.NameField.value = string.Empty;
+			Tap(naming, "ProcessButton");
+			Assert.False(naming.IsClosed);
+			naming.NameField.value = "Vela Thorne";
+			Tap(naming, "ProcessButton");
+			Assert.True(naming.IsClosed);
+			Assert.Single(GameState.Player.Heroes);
+
+			bool synced = false;
+			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
+			GameServerFixture.StepUntil(() => synced);
+			EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
+			Assert.Equal("e_player_rogue_female", hero.EntityTemplateId);
+			Assert.Equal("Vela Thorne", hero.Stats.CustomName);
+			Assert.Equal(1, GameState.Player.GetCounterValue("HouseOfAgilityUnlocked"));
+		}
+	}
+}
