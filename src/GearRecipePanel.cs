@@ -14,7 +14,13 @@ public class GearRecipePanel : PopupBehavior
 		this.etId = entityTemplateId;
 		this.parent = parent;
 		ItemComponent item = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId).GetComponent<ItemComponent>();
-		this.RecipeLabel.text = item.Requirements.GetLocalizedMessage("Recipe");
+		// Every ingredient of the recipe, whether the player holds it or not.
+		System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+		foreach (Requirement req in item.Requirements.GetRequirementSetByName("Recipe").Requirements)
+		{
+			lines.Add(req.GetLocalizedString());
+		}
+		this.RecipeLabel.text = string.Join("\n", lines.ToArray());
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}
 

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// One hero's name, level and stats, paged through a list of heroes; the gear panel hands gear
-/// equipped into a slot back to it.
+/// One hero's name, level, stats and gear slots, paged through a list of heroes. As the popup
+/// shown for a hero it names the hero too (its NameButton opens NameHeroPopup). A gear slot opens
+/// the GearStatsPanel of the gear it takes, which hands gear equipped into the slot back to it.
 /// </summary>
-public class HeroDetailsPopup : PopupBehavior
+public class HeroDetailsPopup : RecruitSuccessPopup
 {
-	public UILabel NameLabel;
-	public UILabel LevelLabel;
 	public UILabel StatsLabel;
+	public UIButton[] GearSlots;
 
 	protected string heroId;
 	protected List<string> heroIds;
@@ -18,7 +18,13 @@ public class HeroDetailsPopup : PopupBehavior
 	{
 		this.heroId = heroId;
 		this.heroIds = heroIds;
+		for (int i = 0; i < this.GearSlots.Length; i++)
+		{
+			int slot = i;
+			EventDelegate.Set(this.GearSlots[i].onClick, () => this.OnGearSlotClick(slot));
+		}
 		this.SyncPopup();
+		ServiceLocator.UIManager.OnPopupReady(this);
 	}
 
 	public void OnNextHero()
@@ -34,9 +40,32 @@ public class HeroDetailsPopup : PopupBehavior
 		this.SyncPopup();
 	}
 
+	// Slot i takes the i-th gear item of the game's data.
+	protected static string GearForSlot(int slot)
+	{
+		List<GameObject> items = ServiceLocator.EntityTemplates.Index.GetEntitiesByTag("item");
+		return slot < items.Count ? items[slot].GetEntityTemplateId() : null;
+	}
+
+	public void OnGearSlotClick(int slot)
+	{
+		string gear = GearForSlot(slot);
+		if (gear != null)
+		{
+			GearStatsPanel panel = ServiceLocator.UIManager.OpenPopupImmediate<GearStatsPanel>("GearStatsPanel", true);
+			panel.Init(gear, this.heroId, slot, this);
+		}
+	}
+
+	public override void Refresh()
+	{
+		this.SyncPopup();
+	}
+
 	public void SyncPopup()
 	{
 		EntityPersistentData hero = GameState.Player.Heroes[this.heroId];
+		this.hero = hero;
 		this.NameLabel.text = hero.GetNameLabel();
 		this.LevelLabel.text = hero.GetLevelLabel();
 		List<string> lines = new List<string>();
@@ -49,5 +78,12 @@ public class HeroDetailsPopup : PopupBehavior
 			}
 		}
 		this.StatsLabel.text = string.Join("\n", lines.ToArray());
+		// A slot shows the gear the hero wears in it, else the gear it takes.
+		for (int i = 0; i < this.GearSlots.Length; i++)
+		{
+			string worn = i < hero.Stats.CurrentEquipment.Count ? hero.Stats.CurrentEquipment[i] : null;
+			string gear = string.IsNullOrEmpty(worn) ? GearForSlot(i) : worn;
+			this.GearSlots[i].GetComponent<UILabel>().text = gear == null ? string.Empty : JB.Loc(gear, "Items") + (string.IsNullOrEmpty(worn) ? string.Empty : " (" + JB.Loc("equipped") + ")");
+		}
 	}
 }

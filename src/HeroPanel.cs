@@ -39,6 +39,13 @@ public class HeroPanel : MonoBehaviour
 		this.LevelLabel.text = hero.GetLevelLabel();
 	}
 
+	// A tap on an owned hero's panel opens its details, paging through the heroes shown.
+	public void OnShowHeroDetails()
+	{
+		HeroDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<HeroDetailsPopup>("HeroDetailsPopup", true);
+		popup.Init(this.heroEntityId, this.parent.GetDisplayedHeroes(), false);
+	}
+
 	protected HeroChiclet MakeChiclet()
 	{
 		if (this.chiclet == null)

@@ -19,7 +19,7 @@ public class RecruitSuccessPopup : PopupBehavior
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}
 
-	public void Refresh()
+	public virtual void Refresh()
 	{
 		this.NameLabel.text = this.hero.GetNameLabel();
 		this.LevelLabel.text = this.hero.GetLevelLabel();

@@ -4,16 +4,6 @@ using Xunit;
 [Collection("Engine")]
 public class FirstPlayTests
 {
-	// A tap as the host sends it on a part of the popup, then a few frames.
-	private static void Tap(Component popup, string path)
-	{
-		popup.transform.Find(path).gameObject.SendMessage("OnClick");
-		for (int i = 0; i < 5; i++)
-		{
-			Engine.Step();
-		}
-	}
-
 	[Fact]
 	public void NewAccountPicksEachKindOfHeroAndNamesItAndTheServerKeepsIt()
 	{
@@ -28,18 +18,18 @@ public class FirstPlayTests
 			{
 				if (naming != null)
 				{
-					Tap(naming, "StartOverButton");
+					GameServerFixture.Tap(naming, "StartOverButton");
 					GameServerFixture.StepUntil(() => (picker = ServiceLocator.UIManager.GetPopup<FTUEHeroSelectPopup>()) != null);
 				}
-				Tap(picker, root);
+				GameServerFixture.Tap(picker, root);
 				GameServerFixture.StepUntil(() => (naming = ServiceLocator.UIManager.GetPopup<FTUENameHeroPopup>()) != null && naming.gameObject.activeInHierarchy);
 			}
 			Assert.Equal("Rogue", naming.ClassText.text);
 			naming.NameField.value = string.Empty;
-			Tap(naming, "ProcessButton");
+			GameServerFixture.Tap(naming, "ProcessButton");
 			Assert.False(naming.IsClosed);
 			naming.NameField.value = "Vela Thorne";
-			Tap(naming, "ProcessButton");
+			GameServerFixture.Tap(naming, "ProcessButton");
 			Assert.True(naming.IsClosed);
 			Assert.Single(GameState.Player.Heroes);
 

@@ -36,6 +36,16 @@ public sealed class GameServerFixture : IDisposable
 		Xunit.Assert.True(done(), "timed out");
 	}
 
+	/// <summary>A tap as the host sends it on a part of a popup (path under it), then a few frames.</summary>
+	public static void Tap(Component popup, string path)
+	{
+		popup.transform.Find(path).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 5; i++)
+		{
+			Engine.Step();
+		}
+	}
+
 	/// <summary>Starts the game as the seeded player with this id and token, and waits for the login.</summary>
 	public void StartAs(string userId, string token)
 	{

@@ -47,7 +47,7 @@ namespace GameServerStandIn
 
 				// Economy and town
 				["ExchangeCurrencyTransaction"] = Exchange,
-				["CraftResourceTransaction"] = (a, x) => { Grant(a, Str(x, "proposedEtID"), 1); return Ok(new JsonObject { ["Count"] = Resource(a, Str(x, "proposedEtID")) }); },
+				["CraftResourceTransaction"] = Craft,
 				["GearEquipTransaction"] = GearEquip,
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
@@ -358,6 +358,16 @@ namespace GameServerStandIn
 			JsonObject hero = new JsonObject { ["EntityId"] = Guid.NewGuid().ToString("N"), ["EntityTemplateId"] = Str(heroes[new Random().Next(2)], "EntityTemplateId"), ["Stats"] = new JsonObject { ["Level"] = 1 } };
 			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["HeroResult"] = hero };
 			return Ok(new JsonObject { ["Recruitment"] = building["Recruitment"].DeepClone() });
+		}
+
+		/// <summary>One item for the recipe's cost sent, when the player holds it.</summary>
+		private JsonObject Craft(JsonObject account, JsonObject args)
+		{
+			JsonObject cost = args["cost"] as JsonObject ?? new JsonObject();
+			if (cost.Any(price => Resource(account, price.Key) < ToNum(price.Value))) { return Error("Not enough resources"); }
+			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
+			Grant(account, Str(args, "proposedEtID"), 1);
+			return Ok(new JsonObject { ["Count"] = Resource(account, Str(args, "proposedEtID")) });
 		}
 
 		private JsonObject PickHero(JsonObject account, JsonObject args)
