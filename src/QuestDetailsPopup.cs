@@ -3,18 +3,26 @@ using UnityEngine;
 
 /// <summary>
 /// The quest screen: the sidebar of available quests and campaigns, and the details of the one
-/// selected; a complete quest can be claimed here (QuestRewardsPopup shows and grants its rewards).
+/// selected with its map node; a quest not started yet is started here with the heroes picked in
+/// its hero list, a running quest's hero offers the rush, and a complete quest can be claimed
+/// (QuestRewardsPopup shows and grants its rewards).
 /// </summary>
-public class QuestDetailsPopup : PopupBehavior
+public class QuestDetailsPopup : PopupBehavior, IHeroSelectInterface
 {
+	protected const int MAX_HEROES = 3;
+
 	public QuestSidebar Sidebar;
 	public UILabel TitleLabel;
 	public UILabel DescriptionLabel;
 	public UILabel StatusLabel;
 	public GameObject ClaimButton;
+	public GameObject StartButton;
+	public GameObject MapNodeRoot;
+	public QuestHeroSelectPopup HeroSelector;
 
 	protected string currentQuest;
 	protected string currentMission;
+	protected List<string> selectedHeroes = new List<string>();
 
 	public string CurrentQuestEntityTemplateID { get { return this.currentQuest; } }
 
@@ -25,6 +33,7 @@ public class QuestDetailsPopup : PopupBehavior
 	/// </summary>
 	public void Init(string actionKey = null)
 	{
+		this.HeroSelector.Setup(this, 0, null, true);
 		this.Sidebar.Init(this, actionKey);
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}
@@ -50,6 +59,22 @@ public class QuestDetailsPopup : PopupBehavior
 			this.StatusLabel.text = Util.FormatTime(quest.QuestDuration, true);
 		}
 		this.ClaimButton.SetActive(complete);
+		// A quest not started yet starts with the heroes picked; a running one's heroes offer the rush.
+		bool started = GameState.Player.GetQuestByEntityTemplateId(questTemplateId) != null;
+		this.selectedHeroes.Clear();
+		this.StartButton.SetActive(!started);
+		this.HeroSelector.gameObject.SetActive(!complete);
+		if (!complete)
+		{
+			this.HeroSelector.Refresh();
+		}
+		this.MapNodeRoot.DestroyAllChildrenRIGHTNOW();
+		if (quest.QuestTasks.Requirements.Length > 0)
+		{
+			GameObject node = ServiceLocator.ResourceCache.FetchPrefabFromDisk("QuestMapNode");
+			this.MapNodeRoot.AddChild(node);
+			node.GetComponent<QuestMapNode>().Init(questTemplateId, this);
+		}
 		this.Sidebar.RefreshChildren();
 	}
 
@@ -73,7 +98,64 @@ public class QuestDetailsPopup : PopupBehavior
 		this.DescriptionLabel.text = JB.Loc(missionEntityTemplateId + "_desc", "Quests");
 		this.StatusLabel.text = JB.LocWithParams("quest_progress_label", Hash.Create("first", claimed.ToString(), "second", mission.Quests.Length.ToString()));
 		this.ClaimButton.SetActive(false);
+		this.StartButton.SetActive(false);
+		this.HeroSelector.gameObject.SetActive(false);
+		this.MapNodeRoot.DestroyAllChildrenRIGHTNOW();
 		this.Sidebar.RefreshChildren();
+	}
+
+	public void OnStartClick()
+	{
+		if (this.currentQuest != null && ServiceLocator.QuestManager.StartQuest(this.currentQuest, this.selectedHeroes))
+		{
+			this.DisplayQuest(this.currentQuest);
+		}
+	}
+
+	// A picked hero joins the quest to start, or leaves it when picked again.
+	public void AssignHero(string heroId, int index, QuestHeroSelectItem item)
+	{
+		if (GameState.Player.GetQuestByEntityTemplateId(this.currentQuest) != null)
+		{
+			return;
+		}
+		if (this.selectedHeroes.Contains(heroId))
+		{
+			this.selectedHeroes.Remove(heroId);
+		}
+		else if (this.CanAssignMore())
+		{
+			this.selectedHeroes.Add(heroId);
+		}
+		item.SetSelected(this.selectedHeroes.Contains(heroId));
+	}
+
+	public bool CanAssignMore()
+	{
+		return this.selectedHeroes.Count < MAX_HEROES;
+	}
+
+	public string[] CurrentSelectedHeroes()
+	{
+		return this.selectedHeroes.ToArray();
+	}
+
+	public HeroSelectIconType GetHeroSelectIconType()
+	{
+		return HeroSelectIconType.Attributes;
+	}
+
+	public void OnHeroSelectClosed()
+	{
+	}
+
+	// A rush or a heal from the hero list changed the quest: show it anew.
+	public override void OnSync()
+	{
+		if (this.currentQuest != null)
+		{
+			this.DisplayQuest(this.currentQuest);
+		}
 	}
 
 	public void OnClaimClick()

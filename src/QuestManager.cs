@@ -238,6 +238,33 @@ public class QuestManager
 	}
 
 	/// <summary>
+	/// Starts the quest with the heroes now, here and on the server, and runs its OnStart
+	/// triggers (its narration). False when it runs already, no hero or a busy hero is sent, or
+	/// its Start requirements fail.
+	/// </summary>
+	public bool StartQuest(string questTemplateId, List<string> heroes)
+	{
+		GameObject template = ServiceLocator.EntityTemplates.getEntityTemplateByName(questTemplateId);
+		QuestComponent quest = template.GetComponent<QuestComponent>();
+		if (GameState.Player.GetQuestByEntityTemplateId(questTemplateId) != null || heroes.Count == 0 || !heroes.TrueForAll(GameState.Player.IsHeroAvailable) || !quest.Requirements.Check("Start").Success)
+		{
+			return false;
+		}
+		quest.Requirements.Process("Start");
+		EntityPersistentData data = new EntityPersistentData();
+		data.EntityId = System.Guid.NewGuid().ToString("N");
+		data.EntityTemplateId = questTemplateId;
+		data.Quest = new QuestData();
+		data.Quest.StartTime = QuestManager.Now;
+		data.Quest.Heroes = new List<string>(heroes);
+		GameState.Player.Quests[data.EntityId] = data;
+		new StartQuestTransaction(data).queue();
+		this.RecalculateNumberOfAvailableQuests();
+		ServiceLocator.TriggerManager.HandleTrigger(template, TriggerComponent.TRIGGER_ON_START);
+		return true;
+	}
+
+	/// <summary>
 	/// Finishes the player's quest (entity id): a quest still running is rushed first (see
 	/// RushQuest), then its rewards are granted. False when it could not be finished.
 	/// </summary>
@@ -316,6 +343,10 @@ public class QuestManager
 			return false;
 		}
 		quest.Quest.StartTime -= remaining;
+		if (!free)
+		{
+			new RushTransaction("quest", entityId, remaining).queue();
+		}
 		return true;
 	}
 }

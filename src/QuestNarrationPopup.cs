@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Shows a quest's narration steps one after another (hero, item, describe and game-rule boxes).
 /// Continue shows the next step; a step with decision options waits for a choice, whose triggers
-/// then run. A step with a timer moves on by itself when the timer runs out.
+/// (one button a option under DecisionGrid), whose triggers then run. A step with a timer moves on
+/// by itself when the timer runs out.
 /// </summary>
 public class QuestNarrationPopup : PopupBehavior
 {
@@ -81,6 +82,7 @@ public class QuestNarrationPopup : PopupBehavior
 	{
 		this.current = -1;
 		this.Next();
+		ServiceLocator.UIManager.OnPopupReady(this);
 	}
 
 	public void OnContinueClicked()
@@ -127,6 +129,17 @@ public class QuestNarrationPopup : PopupBehavior
 		}
 		this.ButtonText.text = JB.Loc(e.ButtonTextKey ?? "continue");
 		this.stepEndTime = e.Duration > 0 ? Time.time + (float)e.Duration : 0f;
+		// One button a decision option, Decision0, Decision1, ...
+		this.DecisionGrid.gameObject.DestroyAllChildrenRIGHTNOW();
+		for (int i = 0; e.DecisionOptions != null && i < e.DecisionOptions.Length; i++)
+		{
+			int choice = i;
+			GameObject option = NGUITools.AddChild(this.DecisionGrid.gameObject);
+			option.name = "Decision" + i;
+			option.AddComponent<UILabel>().text = JB.Loc(e.DecisionOptions[i].Text);
+			EventDelegate.Set(option.AddComponent<UIButton>().onClick, () => this.OnDecision(choice));
+		}
+		this.DecisionGrid.Reposition();
 	}
 
 	void Update()

@@ -52,7 +52,9 @@ namespace GameServerStandIn
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
 				["StartRecruitingTransaction"] = StartRecruiting,
+				["StartQuestTransaction"] = StartQuest,
 				["CompleteQuestTransaction"] = CompleteQuest,
+				["RushTransaction"] = Rush,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["StartJobTransaction"] = StartJob,
 				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
@@ -296,14 +298,54 @@ namespace GameServerStandIn
 			return Ok(new JsonObject());
 		}
 
-		/// <summary>Only a quest the player has: its rewards, the claim count and time, and it ends.</summary>
+		/// <summary>A quest of the seed's list that the player isn't running, with heroes of theirs on no other
+		/// quest: it starts now.</summary>
+		private JsonObject StartQuest(JsonObject account, JsonObject args)
+		{
+			JsonObject quests = Obj(Player(account), "Quests");
+			string etId = Str(args, "entityTemplateId") ?? string.Empty;
+			if ((seed["Quests"] as JsonObject)?[etId] == null || quests.Any(q => Str(q.Value as JsonObject, "EntityTemplateId") == etId)) { return Error("No such quest"); }
+			List<string> busy = quests.SelectMany(q => (q.Value["Quest"]?["Heroes"] as JsonArray ?? new JsonArray()).Select(h => h?.ToString())).ToList();
+			JsonArray heroes = args["heroes"] as JsonArray ?? new JsonArray();
+			if (heroes.Count == 0 || heroes.Any(h => Hero(account, h?.ToString()) == null || busy.Contains(h?.ToString()))) { return Error("No free hero"); }
+			quests[Str(args, "entityId")] = new JsonObject { ["EntityId"] = Str(args, "entityId"), ["EntityTemplateId"] = etId, ["Quest"] = new JsonObject { ["StartTime"] = Now / 1000, ["Heroes"] = heroes.DeepClone() } };
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Only a quest the player has whose time (seed "Quests" Duration, seconds) is up: the seed's
+		/// rewards for it, the claim count and time, and it ends.</summary>
 		private JsonObject CompleteQuest(JsonObject account, JsonObject args)
 		{
-			if (!Obj(Player(account), "Quests").Remove(Str(args, "entityId") ?? string.Empty)) { return Error("No such quest"); }
-			foreach (var reward in args["rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
-			string etId = Str(args, "entityTemplateId");
+			JsonObject quest = Obj(Player(account), "Quests")[Str(args, "entityId") ?? string.Empty] as JsonObject;
+			string etId = Str(quest, "EntityTemplateId") ?? string.Empty;
+			JsonObject template = (seed["Quests"] as JsonObject)?[etId] as JsonObject;
+			if (quest == null || template == null) { return Error("No such quest"); }
+			if (Num(quest["Quest"] as JsonObject ?? new JsonObject(), "StartTime") + Num(template, "Duration") > Now / 1000) { return Error("Quest not done"); }
+			Obj(Player(account), "Quests").Remove(Str(args, "entityId"));
+			foreach (var reward in template["Rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
 			Count(account, etId + "_completions", 1);
 			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>The gems sent for the seconds sent: a quest, a portal's recruit or a hospital's patient is that
+		/// much further on.</summary>
+		private JsonObject Rush(JsonObject account, JsonObject args)
+		{
+			double cost = Num(args, "cost"), seconds = Num(args, "seconds");
+			JsonObject fixture = Obj(Map(account), "Fixtures")[Str(args, "entityId") ?? string.Empty] as JsonObject;
+			JsonObject target; string field;
+			switch (Str(args, "kind"))
+			{
+				case "quest": target = Obj(Player(account), "Quests")[Str(args, "entityId") ?? string.Empty]?["Quest"] as JsonObject; field = "StartTime"; break;
+				case "recruit": target = fixture?["Recruitment"] as JsonObject; field = "RecruitmentStartTime"; break;
+				case "patient": target = fixture?["Hospital"]?["HospitalBeds"] as JsonObject; field = Str(args, "heroId") ?? string.Empty; break;
+				default: return Error("Nothing to rush");
+			}
+			if (target == null || target[field] == null) { return Error("Nothing to rush"); }
+			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough gems"); }
+			Grant(account, "e_resource_premium", -cost);
+			target[field] = Num(target, field) - seconds;
 			return Ok(new JsonObject());
 		}
 
