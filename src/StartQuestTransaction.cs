@@ -1,6 +1,6 @@
 /// <summary>
-/// Starts a quest with its heroes; the server keeps it from its own time, and the caller has added
-/// it locally.
+/// Starts a quest with its heroes at its start time (seconds); the server checks that time against
+/// its own, and the caller has added the quest locally.
 /// </summary>
 public class StartQuestTransaction : BaseTransaction
 {
@@ -9,5 +9,6 @@ public class StartQuestTransaction : BaseTransaction
 		this.Args["entityId"] = quest.EntityId;
 		this.Args["entityTemplateId"] = quest.EntityTemplateId;
 		this.Args["heroes"] = quest.Quest.Heroes.ToArray();
+		this.Args["startTime"] = quest.Quest.StartTime;
 	}
 }

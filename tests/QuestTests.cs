@@ -87,4 +87,46 @@ public class QuestTests
 			Assert.Contains("e_quest_030_patrol", ServiceLocator.QuestManager.GetAvailableQuests());
 		}
 	}
+
+	[Fact]
+	public void QuestStartedWithAPickedHeroNarratesRushesForGemsAndIsClaimed()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
+			QuestDetailsPopup quests = ServiceLocator.UIManager.GetPopup<QuestDetailsPopup>();
+			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_002_main/DefaultButton");
+			GameServerFixture.Tap(quests, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			GameServerFixture.Tap(quests, "StartButton");
+			Assert.True(GameState.Player.IsHeroQuesting("h1"));
+
+			// Its narration asks which way; the choice runs its trigger.
+			QuestNarrationPopup narration = ServiceLocator.UIManager.GetPopup<QuestNarrationPopup>();
+			Assert.Equal("Cut through the forest", narration.DecisionGrid.transform.Find("Decision1").GetComponent<UILabel>().text);
+			GameServerFixture.Tap(narration, "DecisionGrid/Decision1");
+			Assert.True(narration.IsClosed);
+			Assert.Equal(1, GameState.Player.GetCounterValue("e_quest_002_main_forest"));
+
+			// The questing hero offers the rush: 30 minutes for 30 gems.
+			GameServerFixture.Tap(quests, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			RushPopup rush = ServiceLocator.UIManager.GetPopup<RushPopup>();
+			Assert.Equal("30", rush.CostLabel.text);
+			GameServerFixture.Tap(rush, "ConfirmButton");
+			Assert.Equal(90, GameState.Player.GetResourceValue("e_resource_premium"));
+			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_002_main/DefaultButton");
+			GameServerFixture.Tap(quests, "ClaimButton");
+			QuestRewardsPopup rewards = null;
+			GameServerFixture.StepUntil(() => (rewards = ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>()) != null);
+			GameServerFixture.Tap(rewards, "DoneButton");
+
+			bool synced = false;
+			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
+			GameServerFixture.StepUntil(() => synced);
+			Assert.Equal(90, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(2100, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.True(ServiceLocator.QuestManager.IsQuestClaimed("e_quest_002_main"));
+			Assert.False(GameState.Player.IsHeroQuesting("h1"));
+		}
+	}
 }

@@ -299,7 +299,7 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>A quest of the seed's list that the player isn't running, with heroes of theirs on no other
-		/// quest: it starts now.</summary>
+		/// quest: it starts at the time sent (the device's, no later than now and at most a minute back).</summary>
 		private JsonObject StartQuest(JsonObject account, JsonObject args)
 		{
 			JsonObject quests = Obj(Player(account), "Quests");
@@ -308,7 +308,7 @@ namespace GameServerStandIn
 			List<string> busy = quests.SelectMany(q => (q.Value["Quest"]?["Heroes"] as JsonArray ?? new JsonArray()).Select(h => h?.ToString())).ToList();
 			JsonArray heroes = args["heroes"] as JsonArray ?? new JsonArray();
 			if (heroes.Count == 0 || heroes.Any(h => Hero(account, h?.ToString()) == null || busy.Contains(h?.ToString()))) { return Error("No free hero"); }
-			quests[Str(args, "entityId")] = new JsonObject { ["EntityId"] = Str(args, "entityId"), ["EntityTemplateId"] = etId, ["Quest"] = new JsonObject { ["StartTime"] = Now / 1000, ["Heroes"] = heroes.DeepClone() } };
+			quests[Str(args, "entityId")] = new JsonObject { ["EntityId"] = Str(args, "entityId"), ["EntityTemplateId"] = etId, ["Quest"] = new JsonObject { ["StartTime"] = Math.Clamp(Num(args, "startTime"), Now / 1000 - 60, Now / 1000), ["Heroes"] = heroes.DeepClone() } };
 			return Ok(new JsonObject());
 		}
 
