@@ -30,7 +30,7 @@ public class HeroManager
 	{
 		foreach (EntityPersistentData fixture in GameState.Map.Fixtures.Values)
 		{
-			if (fixture.Recruitment != null && fixture.Recruitment.HeroResult != null && fixture.Recruitment.HeroResult.EntityId == heroId)
+			if (fixture.Recruitment != null && fixture.Recruitment.Heroes.Contains(heroId))
 			{
 				return fixture;
 			}

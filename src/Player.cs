@@ -593,7 +593,7 @@ public class Player
 	/// </summary>
 	public bool IsHeroRecruiting(string heroId)
 	{
-		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Recruitment != null && fixture.Recruitment.HeroResult != null && fixture.Recruitment.HeroResult.EntityId == heroId);
+		return GameState.Map != null && new List<EntityPersistentData>(GameState.Map.Fixtures.Values).Exists(fixture => fixture.Recruitment != null && fixture.Recruitment.Heroes.Contains(heroId));
 	}
 
 	/// <summary>

@@ -23,6 +23,7 @@ public class RecruitmentManager
 		building.Recruitment = new RecruitmentData();
 		building.Recruitment.Data = building;
 		building.Recruitment.RecruitmentStartTime = (int)(ServiceLocator.time.projectedServerTimeInMilliseconds / 1000.0);
+		building.Recruitment.Heroes = new List<string>(heroes);
 		new StartRecruitingTransaction(building, heroes, cost) { SuccessCallback = t => ic.RefreshChildInteractions() }.queue();
 		if (ServiceLocator.UIManager != null && ServiceLocator.UIManager.TownHUD != null)
 		{
@@ -32,12 +33,13 @@ public class RecruitmentManager
 	}
 
 	/// <summary>
-	/// Finishes the recruitment of the hero (its entity id) now for the gems its time left costs.
+	/// Finishes the recruitment at the building (its entity id) now for the gems its time left
+	/// costs.
 	/// </summary>
 	public bool RushRecruit(string entityId)
 	{
-		EntityPersistentData building = ServiceLocator.HeroManager.GetHeroRecruitmentData(entityId);
-		if (building == null)
+		EntityPersistentData building;
+		if (!GameState.Map.Fixtures.TryGetValue(entityId, out building) || building.Recruitment == null)
 		{
 			return false;
 		}
@@ -48,6 +50,34 @@ public class RecruitmentManager
 			return false;
 		}
 		building.Recruitment.RecruitmentStartTime -= remaining;
+		new RushTransaction("recruit", entityId, remaining).queue();
+		return true;
+	}
+
+	/// <summary>
+	/// Moves the building's finished recruit into the roster, here and on the server, and shows it
+	/// (RecruitSuccessPopup, where it is named); then offers to recruit with the same two heroes
+	/// again. False while the recruit isn't done.
+	/// </summary>
+	public bool CollectRecruit(InteractionController ic)
+	{
+		EntityPersistentData building = ic.Data;
+		RecruitmentComponent component = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<RecruitmentComponent>();
+		if (building.Recruitment == null || building.Recruitment.HeroResult == null || component.GetTimeRemaining(building) > 0)
+		{
+			return false;
+		}
+		EntityPersistentData hero = building.Recruitment.HeroResult;
+		List<string> parents = building.Recruitment.Heroes;
+		GameState.Player.Heroes[hero.EntityId] = hero;
+		building.Recruitment = null;
+		new CollectRecruitTransaction(building.EntityId).queue();
+		ic.RefreshChildInteractions();
+		ServiceLocator.UIManager.OpenPopupImmediate<RecruitSuccessPopup>("RecruitSuccessPopup", true).Setup(building.EntityId, hero);
+		if (parents.Count == 2)
+		{
+			ServiceLocator.UIManager.QueuePopup<RecruitAgainPopup>("RecruitAgainPopup", true).Init(ic, parents[0], parents[1]);
+		}
 		return true;
 	}
 

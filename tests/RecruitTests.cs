@@ -5,30 +5,43 @@ using Xunit;
 public class RecruitTests
 {
 	[Fact]
-	public void RecruitAgainSpendsTheCostAndTheServerKeepsTheRecruit()
+	public void FinishedRecruitIsCollectedNamedAndRecruitedAgainAndTheServerKeepsIt()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			f.StartAs("u4", "t-dorran");
+			f.StartAs("u3", "t-corwin");
 			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
-			InteractionController portal = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureControllers.Find(ic => ic.EntityId == "f12");
-			RecruitAgainPopup again = ServiceLocator.UIManager.OpenPopupImmediate<RecruitAgainPopup>("RecruitAgainPopup", true);
-			again.Init(portal, "h9", "h10");
-			again.OnRecruitAgainClicked();
-			Assert.Equal(700, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Equal(300, GameState.Player.GetResourceValue("e_resource_food"));
-			EntityPersistentData building = portal.Data;
-			GameServerFixture.StepUntil(() => building.Recruitment.HeroResult != null);
-			string recruit = building.Recruitment.HeroResult.EntityId;
-			Assert.Contains(building.Recruitment.HeroResult.EntityTemplateId, new[] { "e_hero_bard", "e_hero_knight" });
-			Assert.InRange(ServiceLocator.EntityTemplates.getEntityTemplateByName("e_building_portal_01").GetComponent<RecruitmentComponent>().GetTimeRemaining(building), 3590, 3600);
-			Assert.False(ServiceLocator.RecruitmentManager.StartRecruiting(portal, new[] { "h9", "h10" }));
+			Transform town = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform;
+			Assert.True(GameState.Player.IsHeroRecruiting("h20"));
+			GameServerFixture.Tap(town, "f20");
+			Assert.Equal("Collect hero", town.Find("f20/Menu/Recruitment").GetComponent<UILabel>().text);
+			GameServerFixture.Tap(town, "f20/Menu/Recruitment");
+			Assert.False(GameState.Player.IsHeroRecruiting("h20"));
+
+			// The new hero is shown and named (an empty name is refused).
+			RecruitSuccessPopup success = ServiceLocator.UIManager.GetPopup<RecruitSuccessPopup>();
+			GameServerFixture.Tap(success, "NameButton");
+			NameHeroPopup naming = ServiceLocator.UIManager.GetPopup<NameHeroPopup>();
+			naming.NameField.value = string.Empty;
+			GameServerFixture.Tap(naming, "OkButton");
+			Assert.False(naming.IsClosed);
+			naming.NameField.value = "Garrick";
+			GameServerFixture.Tap(naming, "OkButton");
+			Assert.Equal("Garrick", success.NameLabel.text);
+			GameServerFixture.Tap(success, "CloseButton");
+
+			// Then the same two heroes recruit again.
+			RecruitAgainPopup again = ServiceLocator.UIManager.GetPopup<RecruitAgainPopup>();
+			GameServerFixture.Tap(again, "RecruitButton");
+			Assert.Equal(2700, GameState.Player.GetResourceValue("e_resource_coin"));
 
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
 			GameServerFixture.StepUntil(() => synced);
-			Assert.Equal(700, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.True(GameState.Player.IsHeroRecruiting(recruit));
+			Assert.Equal("Garrick", GameState.Player.Heroes["h22"].Stats.CustomName);
+			Assert.Equal(2700, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.True(GameState.Player.IsHeroRecruiting("h20"));
+			Assert.NotNull(GameState.Map.Fixtures["f20"].Recruitment.HeroResult);
 		}
 	}
 }

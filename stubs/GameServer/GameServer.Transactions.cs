@@ -52,6 +52,7 @@ namespace GameServerStandIn
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
 				["StartRecruitingTransaction"] = StartRecruiting,
+				["CollectRecruitTransaction"] = CollectRecruit,
 				["StartQuestTransaction"] = StartQuest,
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["RushTransaction"] = Rush,
@@ -398,7 +399,7 @@ namespace GameServerStandIn
 			if (cost.Any(price => Resource(account, price.Key) < ToNum(price.Value))) { return Error("Not enough resources"); }
 			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
 			JsonObject hero = new JsonObject { ["EntityId"] = Guid.NewGuid().ToString("N"), ["EntityTemplateId"] = Str(heroes[new Random().Next(2)], "EntityTemplateId"), ["Stats"] = new JsonObject { ["Level"] = 1 } };
-			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["HeroResult"] = hero };
+			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["Heroes"] = args["heroes"].DeepClone(), ["HeroResult"] = hero };
 			return Ok(new JsonObject { ["Recruitment"] = building["Recruitment"].DeepClone() });
 		}
 
@@ -410,6 +411,18 @@ namespace GameServerStandIn
 			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
 			Grant(account, Str(args, "proposedEtID"), 1);
 			return Ok(new JsonObject { ["Count"] = Resource(account, Str(args, "proposedEtID")) });
+		}
+
+		/// <summary>A portal's recruit whose time (seed "RecruitmentTime", seconds) is up joins the player's heroes.</summary>
+		private JsonObject CollectRecruit(JsonObject account, JsonObject args)
+		{
+			JsonObject recruitment = (Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject)?["Recruitment"] as JsonObject;
+			JsonObject hero = recruitment?["HeroResult"] as JsonObject;
+			if (hero == null) { return Error("No recruit"); }
+			if (Num(recruitment, "RecruitmentStartTime") + ToNum(seed["RecruitmentTime"]) > Now / 1000) { return Error("Recruit not done"); }
+			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
+			(Obj(Map(account), "Fixtures")[Str(args, "buildingId")] as JsonObject).Remove("Recruitment");
+			return Ok(new JsonObject());
 		}
 
 		private JsonObject PickHero(JsonObject account, JsonObject args)
