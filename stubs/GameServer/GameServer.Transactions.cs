@@ -58,7 +58,7 @@ namespace GameServerStandIn
 				["RushTransaction"] = Rush,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["StartJobTransaction"] = StartJob,
-				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
+				["ResetJobTriesTransaction"] = (a, x) => { if (Resource(a, "e_resource_premium") < Num(x, "cost")) { return Error("Not enough gems"); } Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
@@ -350,13 +350,15 @@ namespace GameServerStandIn
 			return Ok(new JsonObject());
 		}
 
-		/// <summary>A job rolls one of its loot (seed "Jobs") and counts a try in the player's job history.</summary>
+		/// <summary>A job rolls one of its loot (seed "Jobs"), counts a try in the player's job history and keeps the
+		/// building's fuel as sent.</summary>
 		private JsonObject StartJob(JsonObject account, JsonObject args)
 		{
 			string job = Str(args, "jobEtId") ?? string.Empty;
 			JsonArray loot = (seed["Jobs"] as JsonObject)?[job] as JsonArray;
 			if (loot == null || loot.Count == 0) { return Error("No such job " + job); }
 			string result = loot[new Random().Next(loot.Count)].GetValue<string>();
+			if (Obj(Map(account), "Fixtures")[Str(args, "eId") ?? string.Empty] is JsonObject building) { building["BuildingEnergy"] = new JsonObject { ["CompletionTime"] = Num(args, "fuelFullTime") }; }
 			Grant(account, result, 1);
 			JsonObject history = Obj(Player(account), "JobHistory");
 			history[job] = Num(history, job) + 1;
