@@ -24,6 +24,10 @@ public class HospitalManager
 		{
 			return false;
 		}
+		if (hospital != null && hospital.Hospital != null)
+		{
+			new RushTransaction("patient", hospitalId, remaining, heroId).queue();
+		}
 		hero.Stats.InjuryDuration = 0;
 		if (hospital != null && hospital.Hospital != null)
 		{

@@ -43,6 +43,7 @@ public class HospitalPopup : PopupBehavior
 	{
 		GameState.Player.Heroes[heroEntityId].Stats.InjuryDuration = 0;
 		GameState.Map.Fixtures[this.hospitalEntityId].Hospital.HospitalBeds.Remove(heroEntityId);
+		new HealHeroTransaction(this.hospitalEntityId, heroEntityId).queue();
 		this.RemoveSlot(heroEntityId);
 	}
 

@@ -53,6 +53,7 @@ namespace GameServerStandIn
 				["NameHeroTransaction"] = NameHero,
 				["StartRecruitingTransaction"] = StartRecruiting,
 				["CollectRecruitTransaction"] = CollectRecruit,
+				["HealHeroTransaction"] = HealHero,
 				["StartQuestTransaction"] = StartQuest,
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["RushTransaction"] = Rush,
@@ -347,6 +348,7 @@ namespace GameServerStandIn
 			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough gems"); }
 			Grant(account, "e_resource_premium", -cost);
 			target[field] = Num(target, field) - seconds;
+			if (Str(args, "kind") == "patient") { Discharge(fixture, field); }
 			return Ok(new JsonObject());
 		}
 
@@ -413,6 +415,25 @@ namespace GameServerStandIn
 			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
 			Grant(account, Str(args, "proposedEtID"), 1);
 			return Ok(new JsonObject { ["Count"] = Resource(account, Str(args, "proposedEtID")) });
+		}
+
+		/// <summary>A patient whose injury time (seed "InjuryTimes" by its severity, seconds) is up leaves its bed.</summary>
+		private JsonObject HealHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hospital = Obj(Map(account), "Fixtures")[Str(args, "hospitalId") ?? string.Empty] as JsonObject;
+			string hero = Str(args, "heroId") ?? string.Empty;
+			JsonObject beds = hospital?["Hospital"]?["HospitalBeds"] as JsonObject;
+			if (beds?[hero] == null) { return Error("No such patient"); }
+			string severity = hospital["Hospital"]["Severities"]?[hero]?.ToString() ?? string.Empty;
+			if (Num(beds, hero) + ToNum((seed["InjuryTimes"] as JsonObject)?[severity]) > Now / 1000) { return Error("Still healing"); }
+			Discharge(hospital, hero);
+			return Ok(new JsonObject());
+		}
+
+		private static void Discharge(JsonObject hospital, string hero)
+		{
+			(hospital["Hospital"]["HospitalBeds"] as JsonObject).Remove(hero);
+			(hospital["Hospital"]["Severities"] as JsonObject)?.Remove(hero);
 		}
 
 		/// <summary>A portal's recruit whose time (seed "RecruitmentTime", seconds) is up joins the player's heroes.</summary>
