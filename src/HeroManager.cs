@@ -131,6 +131,10 @@ public class HeroManager
 			return false;
 		}
 		GameState.Player.GrantResource(PREMIUM, -cost);
+		if (ServiceLocator.UIManager != null && ServiceLocator.UIManager.TownHUD != null)
+		{
+			ServiceLocator.UIManager.TownHUD.SyncHUD(false);
+		}
 		return true;
 	}
 }

@@ -59,10 +59,12 @@ public class QuestDetailsPopup : PopupBehavior, IHeroSelectInterface
 			this.StatusLabel.text = Util.FormatTime(quest.QuestDuration, true);
 		}
 		this.ClaimButton.SetActive(complete);
-		// A quest not started yet starts with the heroes picked; a running one's heroes offer the rush.
+		// A quest not started yet starts with the heroes picked (a quest of combats is fought
+		// instead); a running one's heroes offer the rush.
 		bool started = GameState.Player.GetQuestByEntityTemplateId(questTemplateId) != null;
+		bool combat = quest.QuestTasks.Requirements.Length > 0 && quest.QuestTasks.Requirements[0].Type == "CombatRequirement";
 		this.selectedHeroes.Clear();
-		this.StartButton.SetActive(!started);
+		this.StartButton.SetActive(!started && !combat);
 		this.HeroSelector.gameObject.SetActive(!complete);
 		if (!complete)
 		{
