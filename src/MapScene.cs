@@ -301,10 +301,14 @@ public class MapScene : BaseScene
 		this.EnableAllTouchInteractions();
 	}
 
-	// The popups the town opens by itself on arrival.
+	// The popups the town opens by itself on arrival; like the daily messages (MOTDManager), they
+	// wait until the first play is done.
 	public void ProcessAutoPopups()
 	{
-		this.MaybeDoDailyBonus();
+		if (GameState.Player.HasCompletedFTUE)
+		{
+			this.MaybeDoDailyBonus();
+		}
 	}
 
 	// Offers today's daily bonus unless it is claimed or already on screen.
@@ -362,6 +366,11 @@ public class MapScene : BaseScene
 			if (ic == null)
 			{
 				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
+				// A building of the player's own town coming into view runs its OnView triggers.
+				if (!GameState.IsViewingAnotherPlayer)
+				{
+					ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId), TriggerComponent.TRIGGER_ON_VIEW);
+				}
 			}
 			else
 			{
