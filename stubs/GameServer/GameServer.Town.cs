@@ -16,6 +16,7 @@ namespace GameServerStandIn
 			if (fixture == null) { return Error("No such building"); }
 			Grant(account, Str(args, "resource"), Num(args, "amount"));
 			Obj(fixture, "Harvest")["LastHarvestTime"] = Num(args, "lastHarvestTime");
+			if (args["eventResources"] is JsonObject events) { Player(account)["EventResources"] = events.DeepClone(); }
 			return Ok(new JsonObject());
 		}
 

@@ -43,7 +43,7 @@ namespace GameServerStandIn
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
-				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? InboxReply(a) : Error("No such message"),
+				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? Ok(new JsonObject()) : Error("No such message"),
 				["ClaimTreasureChestInboxTransaction"] = ClaimChest,
 
 				// Economy and town
@@ -59,6 +59,7 @@ namespace GameServerStandIn
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["RushTransaction"] = Rush,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
+				["UpdateAchievementTransaction"] = UpdateAchievement,
 				["HarvestTransaction"] = Harvest,
 				["StartUpgradeTransaction"] = StartUpgrade,
 				["CompleteUpgradeTransaction"] = CompleteUpgrade,
@@ -238,7 +239,17 @@ namespace GameServerStandIn
 					}
 					break;
 			}
-			return InboxReply(account);
+			// The client keeps its own list (rows hold its messages), so the claim doesn't send the inbox back.
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>An achievement counter's new value, and the achievements it completed with their grants.</summary>
+		private JsonObject UpdateAchievement(JsonObject account, JsonObject args)
+		{
+			Obj(Player(account), "History")[Str(args, "counterName")] = Num(args, "value");
+			foreach (JsonNode id in args["claimed"] as JsonArray ?? new JsonArray()) { Arr(Player(account), "AchievementsClaimed").Add(id?.ToString()); }
+			foreach (KeyValuePair<string, JsonNode> kv in args["grants"] as JsonObject ?? new JsonObject()) { Grant(account, kv.Key, ToNum(kv.Value)); }
+			return Ok(new JsonObject());
 		}
 
 		/// <summary>Opens a chest message: one of the chest's resource grants, the chest consumed.</summary>
