@@ -6,7 +6,6 @@ using UnityEngine;
 public class Gesture
 {
 	public GameObject pickObject;
-	public Vector2 position;
 }
 
 public class EasyTouch : MonoBehaviour

@@ -12,7 +12,6 @@ namespace JsonFx.Json
 
 	public interface IDataReaderProvider
 	{
-		IDataReader Find(string contentTypeHeader);
 	}
 
 	public static class DataWriterProvider

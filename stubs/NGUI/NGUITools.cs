@@ -29,11 +29,6 @@ public static class NGUITools
 		return go;
 	}
 
-	public static void SetActive(GameObject go, bool state)
-	{
-		if (go != null) go.SetActive(state);
-	}
-
 	public static Camera FindCameraForLayer(int layer)
 	{
 		int mask = 1 << layer;

@@ -7,12 +7,9 @@ public abstract class UIRect : MonoBehaviour
 	public class AnchorPoint
 	{
 		public Transform target;
-		public float relative;
 		public int absolute;
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint();
-	public AnchorPoint rightAnchor = new AnchorPoint();
 	public AnchorPoint bottomAnchor = new AnchorPoint();
 	public AnchorPoint topAnchor = new AnchorPoint();
 
@@ -32,7 +29,6 @@ public class UIWidget : UIRect
 	public enum AspectRatioSource { Free, BasedOnWidth, BasedOnHeight }
 
 	private Color mColor = Color.white;
-	private Color mShownColor = Color.white;
 	private int mWidth = 100;
 	private int mHeight = 100;
 	public AspectRatioSource keepAspectRatio;
@@ -40,9 +36,7 @@ public class UIWidget : UIRect
 	public UIDrawCall drawCall { get; set; }
 	public bool isGrayscale;
 
-	public Color color { get { return this.mColor; } set { this.mColor = value; this.mShownColor = this.isGrayscale ? Gray(value) : value; } }
-	// The colour a renderer would show (grey while Grayscale is on).
-	public Color shownColor { get { return this.mShownColor; } }
+	public Color color { get { return this.mColor; } set { this.mColor = value; } }
 	public override float alpha { get { return this.mColor.a; } set { Color c = this.mColor; c.a = value; this.color = c; } }
 	public int depth { get; set; }
 
@@ -61,16 +55,10 @@ public class UIWidget : UIRect
 	// Not stock NGUI (the project's patch): size setters and the grey/colour switch.
 	public void SetWidth(int w) { this.width = w; }
 	public void SetHeight(int h) { this.height = h; }
-	public void Grayscale() { this.isGrayscale = true; this.color = this.mColor; }
-	public void DoColor() { this.isGrayscale = false; this.color = this.mColor; }
+	public void Grayscale() { this.isGrayscale = true; }
+	public void DoColor() { this.isGrayscale = false; }
 
 	public virtual void MakePixelPerfect() { }
-
-	private static Color Gray(Color c)
-	{
-		float g = c.r * 0.299f + c.g * 0.587f + c.b * 0.114f;
-		return new Color(g, g, g, c.a);
-	}
 }
 
 public abstract class UIBasicSprite : UIWidget

@@ -6,7 +6,6 @@ namespace Spine
 	public class SlotData
 	{
 		public string Name;
-		public SlotData(string name) { this.Name = name; }
 	}
 
 	public class Slot
@@ -14,7 +13,6 @@ namespace Spine
 		public SlotData Data;
 		// Not stock Spine: the project's mark for slots whose attachment the game swaps itself.
 		public bool IsCustom;
-		public Slot(SlotData data) { this.Data = data; }
 	}
 
 	public class Skeleton

@@ -19,7 +19,6 @@ namespace UnityEngine
 		volatile bool finished;
 		byte[] data = new byte[0];
 		string errorText;
-		Dictionary<string, string> headers = new Dictionary<string, string>();
 		AssetBundle bundle;
 
 		public string url { get; }
@@ -27,7 +26,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, null, null, "GET") { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers, "POST") { }
 		public WWW(string url, byte[] postData) : this(url, postData, null, "POST") { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, "POST") { }
 
 		WWW(string url, byte[] body, Dictionary<string, string> requestHeaders, string method)
 		{
@@ -60,11 +58,6 @@ namespace UnityEngine
 				}
 				using var resp = await client.SendAsync(req, cancel.Token);
 				data = await resp.Content.ReadAsByteArrayAsync(cancel.Token);
-				// Header names upper-cased, plus the status line under "STATUS", as Unity reports them.
-				var h2 = new Dictionary<string, string>();
-				foreach (var h in resp.Headers.Concat(resp.Content.Headers)) h2[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-				h2["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-				headers = h2;
 				if (!resp.IsSuccessStatusCode) errorText = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 			}
 			catch (OperationCanceledException) when (cancel.IsCancellationRequested) { errorText = "Request aborted"; }
@@ -74,10 +67,8 @@ namespace UnityEngine
 
 		public bool isDone => finished;
 		public float progress => finished ? 1f : 0f;
-		public float uploadProgress => finished ? 1f : 0f;
 		public string error => finished ? errorText : null;
 		public byte[] bytes => finished ? data : new byte[0];
-		public int bytesDownloaded => finished ? data.Length : 0;
 		public string text
 		{
 			get
@@ -87,7 +78,6 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-		public Dictionary<string, string> responseHeaders => finished ? headers : new Dictionary<string, string>();
 		// The body read as a bundle (see AssetBundle for the format); null on error or empty body.
 		public AssetBundle assetBundle
 		{
@@ -99,7 +89,6 @@ namespace UnityEngine
 		}
 
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s ?? "");
-		public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s ?? "");
 		// No cache here: always a fresh download.
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url);
@@ -112,45 +101,12 @@ namespace UnityEngine
 
 	public class WWWForm
 	{
-		readonly List<(string name, byte[] value, string fileName, string mime)> fields = new List<(string, byte[], string, string)>();
-		readonly string boundary = "standin-" + Guid.NewGuid().ToString("N");
-		bool multipart;
+		readonly List<(string name, string value)> fields = new List<(string, string)>();
 
-		public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			multipart = true;
-			fields.Add((fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-		}
+		public void AddField(string fieldName, string value) => fields.Add((fieldName, value ?? ""));
 
-		public Dictionary<string, string> headers => new Dictionary<string, string>
-		{
-			["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded"
-		};
+		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
-		public byte[] data
-		{
-			get
-			{
-				if (!multipart)
-					return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.name) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(f.value)))));
-				var ms = new MemoryStream();
-				void W(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-				foreach (var f in fields)
-				{
-					W("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"");
-					if (f.fileName != null) W("; filename=\"" + f.fileName + "\"\r\nContent-Type: " + f.mime);
-					else W("\r\nContent-Type: text/plain; charset=\"utf-8\"");
-					W("\r\n\r\n");
-					ms.Write(f.value, 0, f.value.Length);
-					W("\r\n");
-				}
-				W("--" + boundary + "--\r\n");
-				return ms.ToArray();
-			}
-		}
+		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.name) + "=" + WWW.EscapeURL(f.value))));
 	}
 }
