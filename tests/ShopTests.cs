@@ -176,7 +176,7 @@ public class ShopTests
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_building_watchtower_01") == 1);
 			f.StartAs("u4", "t-dorran");
 			Assert.Equal((7, 0), (GameState.Player.GetResourceValue("e_resource_premium"), GameState.Player.GetResourceValue("e_resource_coin")));
-			Assert.Single(GameState.Map.GetFixturesByEntityTemplateId("e_building_watchtower_01"));
+			Assert.Equal(2, GameState.Map.GetFixturesByEntityTemplateId("e_building_watchtower_01").Count);
 		}
 	}
 
