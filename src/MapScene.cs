@@ -462,10 +462,7 @@ public class MapScene : BaseScene
 		if (data != null)
 		{
 			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, false);
-			if (ServiceLocator.UIManager.TownHUD != null)
-			{
-				ServiceLocator.UIManager.TownHUD.SyncHUD();
-			}
+			MapScene.SyncTownHUD();
 		}
 		this.CancelPlacement();
 	}
