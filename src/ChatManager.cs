@@ -17,7 +17,6 @@ public class ChatManager
 
 	public ChatConfiguration ChatConfiguration = new ChatConfiguration();
 	public Dictionary<string, List<ChatMessage>> History = new Dictionary<string, List<ChatMessage>>();
-	public bool ViewVisible = true;
 	public ChatView View;
 
 	public ChatManager()
@@ -44,7 +43,6 @@ public class ChatManager
 
 	public void ShowView()
 	{
-		this.ViewVisible = true;
 		if (this.View == null && ServiceLocator.UIManager.UIRoot != null)
 		{
 			this.View = NGUITools.AddChild(ServiceLocator.UIManager.UIRoot, ServiceLocator.ResourceCache.LoadPrefab(VIEW_PREFAB)).GetComponent<ChatView>();
@@ -58,7 +56,6 @@ public class ChatManager
 
 	public void HideView()
 	{
-		this.ViewVisible = false;
 		if (this.View != null)
 		{
 			this.View.gameObject.SetActive(false);
