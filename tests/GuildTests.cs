@@ -15,6 +15,12 @@ public class GuildTests
 		Engine.Reset();
 		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		f.StartAs(userId, token);
+		// A daily bonus that greets the player on arrival is put away first.
+		DailyBonusPopup bonus = ServiceLocator.UIManager.GetPopup<DailyBonusPopup>();
+		if (bonus != null)
+		{
+			Tap(bonus, "CloseButton");
+		}
 		Tap(ServiceLocator.UIManager.TownHUD, "Sigil");
 		return ServiceLocator.UIManager.GetPopup<GuildManagementPopup>();
 	}
