@@ -33,6 +33,7 @@ public class ViewUserMapScene : MapScene
 	public override void OnHide()
 	{
 		Destroy(this.HUD);
+		this.Rigs.Clear();
 		GameState.Map = GameState.PlayerMap;
 		GameState.IsViewingAnotherPlayer = false;
 		ServiceLocator.UIManager.TownHUD.ShowHud();
