@@ -15,11 +15,10 @@ public class GuildTests
 		Engine.Reset();
 		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		f.StartAs(userId, token);
-		// A daily bonus that greets the player on arrival is put away first.
-		DailyBonusPopup bonus = ServiceLocator.UIManager.GetPopup<DailyBonusPopup>();
-		if (bonus != null)
+		// A daily bonus due on arrival is closed first, as the player would.
+		if (ServiceLocator.UIManager.GetPopup<DailyBonusPopup>() != null)
 		{
-			Tap(bonus, "CloseButton");
+			Tap(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>(), "CloseButton");
 		}
 		Tap(ServiceLocator.UIManager.TownHUD, "Sigil");
 		return ServiceLocator.UIManager.GetPopup<GuildManagementPopup>();

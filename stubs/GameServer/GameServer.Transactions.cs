@@ -48,18 +48,22 @@ namespace GameServerStandIn
 
 				// Economy and town
 				["ExchangeCurrencyTransaction"] = Exchange,
-				["CraftResourceTransaction"] = (a, x) => { Grant(a, Str(x, "proposedEtID"), 1); return Ok(new JsonObject { ["Count"] = Resource(a, Str(x, "proposedEtID")) }); },
+				["CraftResourceTransaction"] = Craft,
 				["GearEquipTransaction"] = GearEquip,
 				["StoreHeroTransaction"] = StoreHero,
 				["NameHeroTransaction"] = NameHero,
 				["StartRecruitingTransaction"] = StartRecruiting,
+				["CollectRecruitTransaction"] = CollectRecruit,
+				["HealHeroTransaction"] = HealHero,
+				["StartQuestTransaction"] = StartQuest,
 				["CompleteQuestTransaction"] = CompleteQuest,
+				["RushTransaction"] = Rush,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
 				["HarvestTransaction"] = Harvest,
 				["StartUpgradeTransaction"] = StartUpgrade,
 				["CompleteUpgradeTransaction"] = CompleteUpgrade,
 				["StartJobTransaction"] = StartJob,
-				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
+				["ResetJobTriesTransaction"] = (a, x) => { if (Resource(a, "e_resource_premium") < Num(x, "cost")) { return Error("Not enough gems"); } Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
@@ -314,24 +318,67 @@ namespace GameServerStandIn
 			return Ok(new JsonObject());
 		}
 
-		/// <summary>Only a quest the player has: its rewards, the claim count and time, and it ends.</summary>
+		/// <summary>A quest of the seed's list that the player isn't running, with heroes of theirs on no other
+		/// quest: it starts at the time sent (the device's, no later than now and at most a minute back).</summary>
+		private JsonObject StartQuest(JsonObject account, JsonObject args)
+		{
+			JsonObject quests = Obj(Player(account), "Quests");
+			string etId = Str(args, "entityTemplateId") ?? string.Empty;
+			if ((seed["Quests"] as JsonObject)?[etId] == null || quests.Any(q => Str(q.Value as JsonObject, "EntityTemplateId") == etId)) { return Error("No such quest"); }
+			List<string> busy = quests.SelectMany(q => (q.Value["Quest"]?["Heroes"] as JsonArray ?? new JsonArray()).Select(h => h?.ToString())).ToList();
+			JsonArray heroes = args["heroes"] as JsonArray ?? new JsonArray();
+			if (heroes.Count == 0 || heroes.Any(h => Hero(account, h?.ToString()) == null || busy.Contains(h?.ToString()))) { return Error("No free hero"); }
+			quests[Str(args, "entityId")] = new JsonObject { ["EntityId"] = Str(args, "entityId"), ["EntityTemplateId"] = etId, ["Quest"] = new JsonObject { ["StartTime"] = Math.Clamp(Num(args, "startTime"), Now / 1000 - 60, Now / 1000), ["Heroes"] = heroes.DeepClone() } };
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Only a quest the player has whose time (seed "Quests" Duration, seconds) is up: the seed's
+		/// rewards for it, the claim count and time, and it ends.</summary>
 		private JsonObject CompleteQuest(JsonObject account, JsonObject args)
 		{
-			if (!Obj(Player(account), "Quests").Remove(Str(args, "entityId") ?? string.Empty)) { return Error("No such quest"); }
-			foreach (var reward in args["rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
-			string etId = Str(args, "entityTemplateId");
+			JsonObject quest = Obj(Player(account), "Quests")[Str(args, "entityId") ?? string.Empty] as JsonObject;
+			string etId = Str(quest, "EntityTemplateId") ?? string.Empty;
+			JsonObject template = (seed["Quests"] as JsonObject)?[etId] as JsonObject;
+			if (quest == null || template == null) { return Error("No such quest"); }
+			if (Num(quest["Quest"] as JsonObject ?? new JsonObject(), "StartTime") + Num(template, "Duration") > Now / 1000) { return Error("Quest not done"); }
+			Obj(Player(account), "Quests").Remove(Str(args, "entityId"));
+			foreach (var reward in template["Rewards"] as JsonObject ?? new JsonObject()) { Grant(account, reward.Key, ToNum(reward.Value)); }
 			Count(account, etId + "_completions", 1);
 			Obj(Player(account), "Counters")[etId + "_completetime"] = Now / 1000;
 			return Ok(new JsonObject());
 		}
 
-		/// <summary>A job rolls one of its loot (seed "Jobs") and counts a try in the player's job history.</summary>
+		/// <summary>The gems sent for the seconds sent: a quest, a portal's recruit or a hospital's patient is that
+		/// much further on.</summary>
+		private JsonObject Rush(JsonObject account, JsonObject args)
+		{
+			double cost = Num(args, "cost"), seconds = Num(args, "seconds");
+			JsonObject fixture = Obj(Map(account), "Fixtures")[Str(args, "entityId") ?? string.Empty] as JsonObject;
+			JsonObject target; string field;
+			switch (Str(args, "kind"))
+			{
+				case "quest": target = Obj(Player(account), "Quests")[Str(args, "entityId") ?? string.Empty]?["Quest"] as JsonObject; field = "StartTime"; break;
+				case "recruit": target = fixture?["Recruitment"] as JsonObject; field = "RecruitmentStartTime"; break;
+				case "patient": target = fixture?["Hospital"]?["HospitalBeds"] as JsonObject; field = Str(args, "heroId") ?? string.Empty; break;
+				default: return Error("Nothing to rush");
+			}
+			if (target == null || target[field] == null) { return Error("Nothing to rush"); }
+			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough gems"); }
+			Grant(account, "e_resource_premium", -cost);
+			target[field] = Num(target, field) - seconds;
+			if (Str(args, "kind") == "patient") { Discharge(fixture, field); }
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>A job rolls one of its loot (seed "Jobs"), counts a try in the player's job history and keeps the
+		/// building's fuel as sent.</summary>
 		private JsonObject StartJob(JsonObject account, JsonObject args)
 		{
 			string job = Str(args, "jobEtId") ?? string.Empty;
 			JsonArray loot = (seed["Jobs"] as JsonObject)?[job] as JsonArray;
 			if (loot == null || loot.Count == 0) { return Error("No such job " + job); }
 			string result = loot[new Random().Next(loot.Count)].GetValue<string>();
+			if (Obj(Map(account), "Fixtures")[Str(args, "eId") ?? string.Empty] is JsonObject building) { building["BuildingEnergy"] = new JsonObject { ["CompletionTime"] = Num(args, "fuelFullTime") }; }
 			Grant(account, result, 1);
 			JsonObject history = Obj(Player(account), "JobHistory");
 			history[job] = Num(history, job) + 1;
@@ -374,8 +421,49 @@ namespace GameServerStandIn
 			if (cost.Any(price => Resource(account, price.Key) < ToNum(price.Value))) { return Error("Not enough resources"); }
 			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
 			JsonObject hero = new JsonObject { ["EntityId"] = Guid.NewGuid().ToString("N"), ["EntityTemplateId"] = Str(heroes[new Random().Next(2)], "EntityTemplateId"), ["Stats"] = new JsonObject { ["Level"] = 1 } };
-			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["HeroResult"] = hero };
+			building["Recruitment"] = new JsonObject { ["RecruitmentStartTime"] = Now / 1000, ["Heroes"] = args["heroes"].DeepClone(), ["HeroResult"] = hero };
 			return Ok(new JsonObject { ["Recruitment"] = building["Recruitment"].DeepClone() });
+		}
+
+		/// <summary>One item for the recipe's cost sent, when the player holds it.</summary>
+		private JsonObject Craft(JsonObject account, JsonObject args)
+		{
+			JsonObject cost = args["cost"] as JsonObject ?? new JsonObject();
+			if (cost.Any(price => Resource(account, price.Key) < ToNum(price.Value))) { return Error("Not enough resources"); }
+			foreach (var price in cost) { Grant(account, price.Key, -ToNum(price.Value)); }
+			Grant(account, Str(args, "proposedEtID"), 1);
+			return Ok(new JsonObject { ["Count"] = Resource(account, Str(args, "proposedEtID")) });
+		}
+
+		/// <summary>A patient whose injury time (seed "InjuryTimes" by its severity, seconds) is up leaves its bed.</summary>
+		private JsonObject HealHero(JsonObject account, JsonObject args)
+		{
+			JsonObject hospital = Obj(Map(account), "Fixtures")[Str(args, "hospitalId") ?? string.Empty] as JsonObject;
+			string hero = Str(args, "heroId") ?? string.Empty;
+			JsonObject beds = hospital?["Hospital"]?["HospitalBeds"] as JsonObject;
+			if (beds?[hero] == null) { return Error("No such patient"); }
+			string severity = hospital["Hospital"]["Severities"]?[hero]?.ToString() ?? string.Empty;
+			if (Num(beds, hero) + ToNum((seed["InjuryTimes"] as JsonObject)?[severity]) > Now / 1000) { return Error("Still healing"); }
+			Discharge(hospital, hero);
+			return Ok(new JsonObject());
+		}
+
+		private static void Discharge(JsonObject hospital, string hero)
+		{
+			(hospital["Hospital"]["HospitalBeds"] as JsonObject).Remove(hero);
+			(hospital["Hospital"]["Severities"] as JsonObject)?.Remove(hero);
+		}
+
+		/// <summary>A portal's recruit whose time (seed "RecruitmentTime", seconds) is up joins the player's heroes.</summary>
+		private JsonObject CollectRecruit(JsonObject account, JsonObject args)
+		{
+			JsonObject recruitment = (Obj(Map(account), "Fixtures")[Str(args, "buildingId") ?? string.Empty] as JsonObject)?["Recruitment"] as JsonObject;
+			JsonObject hero = recruitment?["HeroResult"] as JsonObject;
+			if (hero == null) { return Error("No recruit"); }
+			if (Num(recruitment, "RecruitmentStartTime") + ToNum(seed["RecruitmentTime"]) > Now / 1000) { return Error("Recruit not done"); }
+			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
+			(Obj(Map(account), "Fixtures")[Str(args, "buildingId")] as JsonObject).Remove("Recruitment");
+			return Ok(new JsonObject());
 		}
 
 		private JsonObject PickHero(JsonObject account, JsonObject args)
@@ -384,6 +472,7 @@ namespace GameServerStandIn
 			if (hero == null || Str(hero, "EntityId") == null) { return Error("No hero"); }
 			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
 			Player(account)["InitialHero"] = Str(hero, "EntityId");
+			Count(account, Str(args, "counter") ?? "HouseOfIntellectUnlocked", 1);
 			return Ok(new JsonObject());
 		}
 
