@@ -9,7 +9,6 @@ public class ExperimentTests
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 			// Corwin's experiment prices materials at 0.05 gems a unit (0.02 otherwise): 500 units to fill.
 			f.StartAs("u3", "t-corwin");
 			Object.FindObjectOfType<TownHUD>().OnOpenShopResources();

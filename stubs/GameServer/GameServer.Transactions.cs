@@ -272,19 +272,24 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
 		}
 
-		/// <summary>Premium pays for the resource at the player's experiment rate or else the seed's (premium per unit),
-		/// rounded up; the first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one.</summary>
+		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up; the
+		/// first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one. The
+		/// player's experiment values, where it has them, take the place of either rate.</summary>
 		private JsonObject Exchange(JsonObject account, JsonObject args)
 		{
 			string resource = Str(args, "resource");
 			double amount = Num(args, "resourceAmount");
-			double rate = Num(account["Experiments"]?[resource], "premium_currency_conversion_rate");
-			rate = rate > 0 ? rate : Num(seed["ExchangeRates"], resource);
+			JsonNode experiment = account["Experiments"]?[resource];
+			double rate = Num(seed["ExchangeRates"], resource);
 			double initial = Num(seed["InitialExchangeRates"], resource);
 			if (initial > 0 && Num(Obj(Player(account), "Counters"), resource + "_purchased_discount") <= 0)
 			{
-				rate = initial;
+				rate = Num(experiment, "initial_currency_conversion_rate") > 0 ? Num(experiment, "initial_currency_conversion_rate") : initial;
 				Count(account, resource + "_purchased_discount", 1);
+			}
+			else if (Num(experiment, "premium_currency_conversion_rate") > 0)
+			{
+				rate = Num(experiment, "premium_currency_conversion_rate");
 			}
 			int cost = (int)Math.Ceiling(amount * (rate > 0 ? rate : 0.01));
 			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough premium currency"); }
