@@ -12,6 +12,8 @@ public class FirstPlayTests
 			f.StartAs("new", "none");
 			FTUEHeroSelectPopup picker = null;
 			GameServerFixture.StepUntil(() => (picker = ServiceLocator.UIManager.GetPopup<FTUEHeroSelectPopup>()) != null);
+			// The daily bonus shown on arrival lies under the picker; the naming waits for it to close.
+			GameServerFixture.Tap(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>(), "CloseButton");
 			FTUENameHeroPopup naming = null;
 			// Every kind can be picked; starting over opens the picker again.
 			foreach (string root in new[] { "FighterMaleRoot", "FighterFemaleRoot", "MagicianMaleRoot", "MagicianFemaleRoot", "RogueMaleRoot", "RogueFemaleRoot" })
