@@ -78,10 +78,15 @@ public class HeroDetailsPopup : RecruitSuccessPopup
 			}
 		}
 		this.StatsLabel.text = string.Join("\n", lines.ToArray());
-		// A slot shows the gear the hero wears in it, else the gear it takes.
+		// A slot shows the gear the hero wears in it, else the gear it takes; a hero saved without
+		// gear gets its empty slots.
 		for (int i = 0; i < this.GearSlots.Length; i++)
 		{
-			string worn = i < hero.Stats.CurrentEquipment.Count ? hero.Stats.CurrentEquipment[i] : null;
+			if (i >= hero.Stats.CurrentEquipment.Count)
+			{
+				hero.Stats.CurrentEquipment.Add(string.Empty);
+			}
+			string worn = hero.Stats.CurrentEquipment[i];
 			string gear = string.IsNullOrEmpty(worn) ? GearForSlot(i) : worn;
 			this.GearSlots[i].GetComponent<UILabel>().text = gear == null ? string.Empty : JB.Loc(gear, "Items") + (string.IsNullOrEmpty(worn) ? string.Empty : " (" + JB.Loc("equipped") + ")");
 		}
