@@ -62,6 +62,17 @@ public class HeroDetailsPopup : RecruitSuccessPopup
 		this.SyncPopup();
 	}
 
+	// The hero list behind shows the heroes as they are now.
+	public override void Cleanup()
+	{
+		YourHeroesPopup roster = ServiceLocator.UIManager.GetPopup<YourHeroesPopup>();
+		if (roster != null)
+		{
+			roster.RefreshPanels();
+		}
+		base.Cleanup();
+	}
+
 	public void SyncPopup()
 	{
 		EntityPersistentData hero = GameState.Player.Heroes[this.heroId];

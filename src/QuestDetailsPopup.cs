@@ -160,6 +160,11 @@ public class QuestDetailsPopup : PopupBehavior, IHeroSelectInterface
 		}
 	}
 
+	public override void OnAnotherPopupClosed()
+	{
+		this.OnSync();
+	}
+
 	public void OnClaimClick()
 	{
 		EntityPersistentData quest = this.currentQuest == null ? null : GameState.Player.GetQuestByEntityTemplateId(this.currentQuest);

@@ -27,12 +27,13 @@ public class RushPopup : PopupBehavior
 		ServiceLocator.UIManager.OnPopupReady(this);
 	}
 
+	// The target hears of it first, so the popups behind see what the rush did as this one closes.
 	public void OnConfirm()
 	{
-		this.Close();
 		if (this.target != null)
 		{
 			this.target.SendMessage(this.method);
 		}
+		this.Close();
 	}
 }

@@ -117,7 +117,6 @@ public class QuestTests
 			Assert.Equal("30", rush.CostLabel.text);
 			GameServerFixture.Tap(rush, "ConfirmButton");
 			Assert.Equal(90, GameState.Player.GetResourceValue("e_resource_premium"));
-			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_002_main/DefaultButton");
 			GameServerFixture.Tap(quests, "ClaimButton");
 			QuestRewardsPopup rewards = null;
 			GameServerFixture.StepUntil(() => (rewards = ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>()) != null);
