@@ -301,10 +301,14 @@ public class MapScene : BaseScene
 		this.EnableAllTouchInteractions();
 	}
 
-	// The popups the town opens by itself on arrival.
+	// The popups the town opens by itself on arrival; like the daily messages (MOTDManager), they
+	// wait until the first play is done.
 	public void ProcessAutoPopups()
 	{
-		this.MaybeDoDailyBonus();
+		if (GameState.Player.HasCompletedFTUE)
+		{
+			this.MaybeDoDailyBonus();
+		}
 	}
 
 	// Offers today's daily bonus unless it is claimed or already on screen.
