@@ -1,7 +1,20 @@
 /// <summary>
-/// The guild hall. Its screen (GuildManagementPopup) is not in the build yet, so it offers no
-/// entry of its own.
+/// The guild hall: its entry opens the guild screen, as the HUD's guild button does.
 /// </summary>
 public class GuildManagementInteraction : BaseInteraction
 {
+	public override string GetEntryText()
+	{
+		return JB.Loc("interaction_guild");
+	}
+
+	public override bool IsTappable
+	{
+		get { return true; }
+	}
+
+	public override void OnSelected()
+	{
+		ServiceLocator.UIManager.OpenPopupImmediate<GuildManagementPopup>("GuildPopup", showMask: true).Setup();
+	}
 }

@@ -123,6 +123,10 @@ public class InteractionController : MonoBehaviour
 		}
 		else
 		{
+			if (this.IsRig)
+			{
+				this.GetComponent<RigComponent>().OnRigClick();
+			}
 			scene.SelectFixture(this);
 		}
 	}

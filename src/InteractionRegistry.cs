@@ -23,6 +23,7 @@ public class InteractionRegistry
         m_Registry.Add(typeof(BuildingEnergyComponent), typeof(BuildingEnergyInteraction));
         m_Registry.Add(typeof(CauldronComponent), typeof(CauldronInteraction));
         m_Registry.Add(typeof(DefensiveComponent), typeof(DefensiveInteraction));
+        m_Registry.Add(typeof(ExcavateComponent), typeof(ExcavateInteraction));
         m_Registry.Add(typeof(ForgeComponent), typeof(ForgeInteraction));
         m_Registry.Add(typeof(HarvestComponent), typeof(HarvestInteraction));
         m_Registry.Add(typeof(HospitalComponent), typeof(HospitalInteraction));

@@ -17,6 +17,9 @@ public class MainGame : MonoBehaviour
 		DontDestroyOnLoad(this.gameObject);
 		ServiceLocator.MainGame = this;
 		ServiceLocator.CoroutineEngine = this;
+		// Uncaught exceptions go to the game's log, and with it to the log upload.
+		Application.logMessageReceived -= GameLog.HandleUnityLog;
+		Application.logMessageReceived += GameLog.HandleUnityLog;
 		// The managers made below listen for the state load; those of an earlier start must not.
 		GameState.OnStateLoaded = null;
 		ServiceLocator.time = new GameTime();

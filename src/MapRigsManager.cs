@@ -115,13 +115,11 @@ public class MapRigsManager
 			{
 				JuiceboxCharacterController jcc = JuiceboxCharacterController.LoadCharacter(assetComponent);
 				GameObject rig = jcc.gameObject;
+				MapScene.gameObject.AddChild(rig);
 				rig.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
 				ActiveRigs[key] = jcc;
 				ActiveRigs[key].Register(key, this);
 
-				InteractionController interactionController = rig.AddComponent<InteractionController>();
-				interactionController.InitRig(heroData, isReadOnly);
-				
 				RigComponent rigComponent = rig.AddComponent<RigComponent>();
 				// Path start waits until the rig has loaded; loadedRigs counts those callbacks.
 				rigComponent.Init(heroData, "TownIdle", delegate() 
@@ -129,6 +127,9 @@ public class MapRigsManager
 										AttemptNewPath(key);
 				                  		loadedRigs++;
 				                  	});
+
+				InteractionController interactionController = rig.AddComponent<InteractionController>();
+				interactionController.InitRig(heroData, isReadOnly);
 			}
 		}
 	}

@@ -17,4 +17,16 @@ public class GameLogTests
 			Assert.Equal(GameState.SessionId, batch["SessionId"]);
 		}
 	}
+
+	[Fact]
+	public void AnUncaughtExceptionIsInTheNextLogUpload()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			// What the engine does with an exception that game code leaves uncaught.
+			UnityEngine.Debug.LogException(new System.InvalidOperationException("the gate jammed"));
+			GameServerFixture.StepUntil(() => f.Server.Logs.Any(l => l["Messages"].Contains("[UNCAUGHT CLIENT EXCEPTION] InvalidOperationException: the gate jammed")));
+		}
+	}
 }

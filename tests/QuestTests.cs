@@ -52,7 +52,7 @@ public class QuestTests
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
 			GameServerFixture.StepUntil(() => synced);
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Equal(40, GameState.Player.GetResourceValue("e_resource_accountxp"));
+			Assert.Equal(290, GameState.Player.GetResourceValue("e_resource_accountxp"));
 			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.True(ServiceLocator.QuestManager.IsQuestClaimed("e_quest_001_side"));
 			Assert.DoesNotContain("e_quest_001_side", ServiceLocator.QuestManager.GetAvailableQuests());

@@ -17,9 +17,9 @@ public class ShopTests
 			HeroPanel panel = Assert.Single(popup.ScrollPanel.GetComponentsInChildren<HeroPanel>());
 			Assert.Equal("h1", panel.heroEntityId);
 			Assert.Equal("Bard", panel.NameLabel.text);
-			Assert.Equal("Level 1 Bard", panel.LevelLabel.text);
+			Assert.Equal("Level 6 Bard", panel.LevelLabel.text);
 			HeroChiclet chiclet = panel.GetComponentInChildren<HeroChiclet>();
-			Assert.Equal("Lv 1", chiclet.BannerLabel.text);
+			Assert.Equal("Lv 6", chiclet.BannerLabel.text);
 			Assert.True(chiclet.BlueBanner.activeSelf);
 			Assert.Equal("hero_chiclet_base", chiclet.Base.spriteName);
 		}

@@ -108,6 +108,35 @@ public class TownTests
 	}
 
 	[Fact]
+	public void TheGuildHallOpensTheGuildScreen()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f1"));
+			Tap(Fixture("f1"), "Menu/GuildManagement");
+			Assert.NotNull(ServiceLocator.UIManager.GetPopup<GuildManagementPopup>());
+		}
+	}
+
+	[Fact]
+	public void DebrisIsClearedForItsCostAndStaysCleared()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f2"));
+			Tap(Fixture("f2"), "Menu/Excavate");
+			Assert.Null(((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f2"));
+			LogInAgain();
+			Assert.False(GameState.Map.Fixtures.ContainsKey("f2"));
+			Assert.Equal(5100, GameState.Player.GetResourceValue("e_resource_coin"));
+		}
+	}
+
+	[Fact]
 	public void TheTownsHeroesWalkFromTileToTile()
 	{
 		using (GameServerFixture f = new GameServerFixture())
@@ -119,6 +148,8 @@ public class TownTests
 			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
 			Vector3 start = hero.transform.position;
 			GameServerFixture.StepUntil(() => hero.transform.position != start);
+			Tap(GameObject.Find("UI Root (Gameboard)/MapScene/hero_rig") ?? hero.gameObject);
+			Assert.Equal("Bard Level 6 Bard", hero.transform.Find("Menu/Rig").GetComponent<UILabel>().text);
 		}
 	}
 

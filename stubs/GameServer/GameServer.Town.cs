@@ -42,5 +42,16 @@ namespace GameServerStandIn
 			upgrade["UpgradeCompleteTime"] = 0;
 			return Ok(new JsonObject());
 		}
+
+		/// <summary>Clears debris for its cost; it can grow back (AdminRegrowTransaction).</summary>
+		private JsonObject Excavate(JsonObject account, JsonObject args)
+		{
+			JsonObject fixture = Fixture(account, args);
+			if (fixture == null) { return Error("No such debris"); }
+			foreach (var cost in args["cost"] as JsonObject ?? new JsonObject()) { Grant(account, cost.Key, -ToNum(cost.Value)); }
+			Arr(account, "ClearedDebris").Add(fixture.DeepClone());
+			Obj(Map(account), "Fixtures").Remove(Str(args, "entityId"));
+			return Ok(new JsonObject());
+		}
 	}
 }
