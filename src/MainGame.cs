@@ -17,9 +17,10 @@ public class MainGame : MonoBehaviour
 		DontDestroyOnLoad(this.gameObject);
 		ServiceLocator.MainGame = this;
 		ServiceLocator.CoroutineEngine = this;
-		// Uncaught exceptions go to the game's log, and with it to the log upload.
-		Application.logMessageReceived -= GameLog.HandleUnityLog;
-		Application.logMessageReceived += GameLog.HandleUnityLog;
+		// Uncaught exceptions go to the game's log, and with it to the log upload; the game's own
+		// lines are in its log already.
+		Application.logMessageReceived -= MainGame.OnEngineLog;
+		Application.logMessageReceived += MainGame.OnEngineLog;
 		// The managers made below listen for the state load; those of an earlier start must not.
 		GameState.OnStateLoaded = null;
 		ServiceLocator.time = new GameTime();
@@ -118,6 +119,14 @@ public class MainGame : MonoBehaviour
 		hud.ShowHud();
 		hud.Submenu.Refresh();
 		this.town.ProcessAutoPopups();
+	}
+
+	private static void OnEngineLog(string logString, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception)
+		{
+			GameLog.HandleUnityLog(logString, stackTrace, type);
+		}
 	}
 
 	private void Update()
