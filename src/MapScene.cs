@@ -304,6 +304,27 @@ public class MapScene : BaseScene
 	public void ProcessAutoPopups()
 	{
 		this.MaybeDoDailyBonus();
+		this.MaybeShowMessages();
+	}
+
+	// Each live message of the day that is due to pop up shows in the plain one-button popup.
+	public void MaybeShowMessages()
+	{
+		MOTDManager motd = new MOTDManager();
+		motd.CheckForNewMOTDs();
+		if (GameState.NumberOfOutstandingMOTDs == 0)
+		{
+			return;
+		}
+		foreach (DailyMessageComponent message in motd.GetAllDailyMessages())
+		{
+			if (message.ShouldAutoPop())
+			{
+				ServiceLocator.UIManager.QueuePopup<OneButtonPopup>("DefaultPopup", true).Setup(JB.Loc(message.Title), JB.Loc(message.BodyText), JB.Loc(message.ButtonText), null, null);
+				message.RecordImpression();
+				motd.RecordImpression(message, false);
+			}
+		}
 	}
 
 	// Offers today's daily bonus unless it is claimed or already on screen.

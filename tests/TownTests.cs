@@ -108,6 +108,21 @@ public class TownTests
 	}
 
 	[Fact]
+	public void ArrivalShowsTheMessageOfTheDayOncePerSession()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u2", "t-brenna");
+			OneButtonPopup popup = null;
+			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<OneButtonPopup>()) != null);
+			Assert.Equal("Welcome back", popup.Header.text);
+			Tap(popup.gameObject, "CloseButton");
+			((MapScene)ServiceLocator.SceneManager.GetActiveScene()).ProcessAutoPopups();
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+		}
+	}
+
+	[Fact]
 	public void TheGuildHallOpensTheGuildScreen()
 	{
 		using (GameServerFixture f = new GameServerFixture())
