@@ -10,6 +10,6 @@ public class HUDSubmenu : MonoBehaviour
 
 	public void Refresh()
 	{
-		this.Label.text = JB.Loc(ServiceLocator.SceneManager.GetActiveScene() is MapScene ? "submenu_battle_map" : "submenu_town");
+		this.Label.text = JB.Loc(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene ? "submenu_town" : "submenu_battle_map");
 	}
 }

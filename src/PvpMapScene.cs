@@ -106,7 +106,8 @@ public class PvpMapScene : MapScene {
             WorldMin.x = 200;
         }
 
-        GameState.Map = ServiceLocator.PvpManager.OpponentMap;
+        // Opened from the HUD's submenu with no battle loaded, the battle map is empty.
+        GameState.Map = ServiceLocator.PvpManager.OpponentMap ?? new Map();
         InitMap();
 
         InitCamera();
@@ -194,7 +195,7 @@ public class PvpMapScene : MapScene {
                     playerTroops.Add(data);
                 }
             }
-        } else {
+        } else if(ServiceLocator.PvpManager.OpponentPlayer != null) {
             List<EntityPersistentData> opponentHeroes = ServiceLocator.
                         PvpManager.
                         OpponentPlayer.
@@ -286,6 +287,10 @@ public class PvpMapScene : MapScene {
     }
 
     public override void OnSceneReady() {
+        // The empty battle map of the submenu has no battle to set up.
+        if(ServiceLocator.PvpManager.OpponentMap == null) {
+            return;
+        }
 
         AddPlayerArmy();
 

@@ -1284,6 +1284,7 @@ public class TownHUD : MonoBehaviour
 		} else if (scene is MapScene) {
 			ServiceLocator.SceneManager.ShowScene ("PvpMapScene", true, true, null);
 		}
+		this.Submenu.Refresh ();
 	}
 
 	public void OnAllianceClicked()

@@ -123,6 +123,24 @@ public class TownTests
 	}
 
 	[Fact]
+	public void TheSubmenuGoesToTheBattleMapAndBack()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			TownHUD hud = ServiceLocator.UIManager.TownHUD;
+			Tap(hud.gameObject, "Submenu");
+			Assert.IsType<PvpMapScene>(ServiceLocator.SceneManager.GetActiveScene());
+			Assert.Equal("Town", hud.Submenu.Label.text);
+			Tap(hud.gameObject, "Submenu");
+			Assert.IsType<MapScene>(ServiceLocator.SceneManager.GetActiveScene());
+			Assert.Equal("Battle Map", hud.Submenu.Label.text);
+			Assert.NotNull(Fixture("f3"));
+		}
+	}
+
+	[Fact]
 	public void TheGuildHallOpensTheGuildScreen()
 	{
 		using (GameServerFixture f = new GameServerFixture())
