@@ -27,9 +27,30 @@ public class UpgradeInteraction : BaseInteraction
 		get { return true; }
 	}
 
+	// While it runs, a cancellable upgrade offers to cancel it.
 	public override void OnSelected()
 	{
-		this.StartUpgrade();
+		if (!this.Controller.IsUpgrading())
+		{
+			this.StartUpgrade();
+		}
+		else if (this.Upgrade.Cancellable)
+		{
+			ServiceLocator.UIManager.OpenPopupImmediate<OneButtonPopup>("DefaultPopup", true).Setup(JB.Loc("upgrade_cancel_title"), JB.Loc("upgrade_cancel_body"), JB.Loc("upgrade_cancel_button"), this, "CancelUpgrade");
+		}
+	}
+
+	/// <summary>
+	/// Stops the upgrade; the component refunds part of its cost, here and on the server.
+	/// </summary>
+	public void CancelUpgrade()
+	{
+		double coin = GameState.Player.GetResourceValue("e_resource_coin");
+		double materials = GameState.Player.GetResourceValue("e_resource_upgradematerials");
+		this.Upgrade.CancelUpgrade(this.Data.Upgrade);
+		new CancelUpgradeTransaction(this.Data.EntityId, GameState.Player.GetResourceValue("e_resource_coin") - coin, GameState.Player.GetResourceValue("e_resource_upgradematerials") - materials).queue();
+		this.Controller.RefreshChildInteractions();
+		MapScene.SyncTownHUD();
 	}
 
 	/// <summary>

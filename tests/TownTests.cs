@@ -74,6 +74,24 @@ public class TownTests
 	}
 
 	[Fact]
+	public void ACancelledUpgradeRefundsHalfItsCostHereAndOnTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f3"));
+			Tap(Fixture("f3"), "Menu/Upgrade");
+			Tap(Fixture("f3"), "Menu/Upgrade");
+			Tap(ServiceLocator.UIManager.GetPopup<OneButtonPopup>().gameObject, "GreenButton");
+			LogInAgain();
+			Assert.False(GameState.Map.Fixtures["f3"].Upgrade.IsUpgrading());
+			Assert.Equal(5187, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(635, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+		}
+	}
+
+	[Fact]
 	public void WithNoFreeBuilderTheUpgradeRushesTheOtherForGems()
 	{
 		using (GameServerFixture f = new GameServerFixture())

@@ -43,6 +43,17 @@ namespace GameServerStandIn
 			return Ok(new JsonObject());
 		}
 
+		/// <summary>Stops an upgrade, refunding what the client's component gives back.</summary>
+		private JsonObject CancelUpgrade(JsonObject account, JsonObject args)
+		{
+			JsonObject fixture = Fixture(account, args);
+			if (fixture == null) { return Error("No such building"); }
+			Grant(account, "e_resource_coin", Num(args, "coinRefund"));
+			Grant(account, "e_resource_upgradematerials", Num(args, "upgradeMaterialsRefund"));
+			Obj(fixture, "Upgrade")["UpgradeCompleteTime"] = 0;
+			return Ok(new JsonObject());
+		}
+
 		/// <summary>Clears debris for its cost; it can grow back (AdminRegrowTransaction).</summary>
 		private JsonObject Excavate(JsonObject account, JsonObject args)
 		{

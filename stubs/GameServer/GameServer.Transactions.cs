@@ -57,6 +57,7 @@ namespace GameServerStandIn
 				["HarvestTransaction"] = Harvest,
 				["StartUpgradeTransaction"] = StartUpgrade,
 				["CompleteUpgradeTransaction"] = CompleteUpgrade,
+				["CancelUpgradeTransaction"] = CancelUpgrade,
 				["ExcavateTransaction"] = Excavate,
 				["StartJobTransaction"] = StartJob,
 				["ResetJobTriesTransaction"] = (a, x) => { Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
