@@ -456,6 +456,7 @@ public class InboxUIItem : MonoBehaviour
         // this row.
         Message.DidDirty = true;
         var tBxact = bxact as ClaimTreasureChestInboxTransaction;
+        MapScene.SyncTownHUD();
 
         var itemGO = ServiceLocator.EntityTemplates.getEntityTemplateByName(tBxact.EntityTemplateId, false);
         var results = tBxact.PurchaseResults;
