@@ -20,6 +20,7 @@ namespace GameServerStandIn
 				["AdminFindScreenNameTransaction"] = (a, x) => FindScreenName(x, false),
 				["AdminAssumeIdentityTransaction"] = (a, x) => FindScreenName(x, true),
 				["AdminSaveBlobTransaction"] = SaveBlob,
+				["AdminTestChatReceiveMessage"] = ChatTestMessage,
 				["AdminGrantResourceTransaction"] = (a, x) => { Grant(a, Str(x, "resource"), Num(x, "amount")); return Ok(new JsonObject()); },
 				["AdminZeroMeTransaction"] = (a, x) => { Obj(Player(a), "Wallet").Clear(); return Sync(a); },
 				["AdminDemiGodMe"] = (a, x) => { foreach (string r in Obj(Player(a), "Wallet").Select(kv => kv.Key).ToList()) { Grant(a, r, 999999); } return Sync(a); },
@@ -258,13 +259,14 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
 		}
 
-		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up; the
-		/// first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one.</summary>
+		/// <summary>Premium pays for the resource at the player's experiment rate or else the seed's (premium per unit),
+		/// rounded up; the first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one.</summary>
 		private JsonObject Exchange(JsonObject account, JsonObject args)
 		{
 			string resource = Str(args, "resource");
 			double amount = Num(args, "resourceAmount");
-			double rate = Num(seed["ExchangeRates"], resource);
+			double rate = Num(account["Experiments"]?[resource], "premium_currency_conversion_rate");
+			rate = rate > 0 ? rate : Num(seed["ExchangeRates"], resource);
 			double initial = Num(seed["InitialExchangeRates"], resource);
 			if (initial > 0 && Num(Obj(Player(account), "Counters"), resource + "_purchased_discount") <= 0)
 			{

@@ -113,6 +113,7 @@ namespace GameServerStandIn
 				Logs.Add(Form(raw));
 				return Ok(new JsonObject());
 			case "transaction": return Transaction(Body(raw));
+			case "chat": return Chat(Form(raw));
 			default: return Error("Unknown path " + path);
 			}
 		}
@@ -190,6 +191,7 @@ namespace GameServerStandIn
 			reply["player"] = PlayerState(account);
 			reply["map"] = MapState(account);
 			reply["inbox"] = Inbox(account).DeepClone();
+			reply["experiments"] = account["Experiments"]?.DeepClone() ?? new JsonObject();
 			return reply;
 		}
 
