@@ -188,7 +188,7 @@ public class TownTests
 	}
 
 	[Fact]
-	public void TheTownsHeroesWalkFromTileToTile()
+	public void TheTownsHeroesWalkFromTileToTileAndTapToTheirMenu()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -199,7 +199,7 @@ public class TownTests
 			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
 			Vector3 start = hero.transform.position;
 			GameServerFixture.StepUntil(() => hero.transform.position != start);
-			Tap(GameObject.Find("UI Root (Gameboard)/MapScene/hero_rig") ?? hero.gameObject);
+			Tap(hero.gameObject);
 			Assert.Equal("Bard Level 6 Bard", hero.transform.Find("Menu/Rig").GetComponent<UILabel>().text);
 		}
 	}
