@@ -308,6 +308,27 @@ public class MapScene : BaseScene
 		if (GameState.Player.HasCompletedFTUE)
 		{
 			this.MaybeDoDailyBonus();
+			this.MaybeShowMessages();
+		}
+	}
+
+	// Each live message of the day that is due to pop up shows in the plain one-button popup.
+	public void MaybeShowMessages()
+	{
+		MOTDManager motd = new MOTDManager();
+		motd.CheckForNewMOTDs();
+		if (GameState.NumberOfOutstandingMOTDs == 0)
+		{
+			return;
+		}
+		foreach (DailyMessageComponent message in motd.GetAllDailyMessages())
+		{
+			if (message.ShouldAutoPop())
+			{
+				ServiceLocator.UIManager.QueuePopup<OneButtonPopup>("DefaultPopup", true).Setup(JB.Loc(message.Title), JB.Loc(message.BodyText), JB.Loc(message.ButtonText), null, null);
+				message.RecordImpression();
+				motd.RecordImpression(message, false);
+			}
 		}
 	}
 

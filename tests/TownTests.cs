@@ -74,6 +74,24 @@ public class TownTests
 	}
 
 	[Fact]
+	public void ACancelledUpgradeRefundsHalfItsCostHereAndOnTheServer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f3"));
+			Tap(Fixture("f3"), "Menu/Upgrade");
+			Tap(Fixture("f3"), "Menu/Upgrade");
+			Tap(ServiceLocator.UIManager.GetPopup<OneButtonPopup>().gameObject, "GreenButton");
+			LogInAgain();
+			Assert.False(GameState.Map.Fixtures["f3"].Upgrade.IsUpgrading());
+			Assert.Equal(5187, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(635, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
+		}
+	}
+
+	[Fact]
 	public void WithNoFreeBuilderTheUpgradeRushesTheOtherForGems()
 	{
 		using (GameServerFixture f = new GameServerFixture())
@@ -108,7 +126,72 @@ public class TownTests
 	}
 
 	[Fact]
-	public void TheTownsHeroesWalkFromTileToTile()
+	public void ArrivalShowsTheMessageOfTheDayOncePerSession()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u2", "t-brenna");
+			// The signpost's narration comes first.
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.CurrentPopup is QuestNarrationPopup);
+			Tap(((Component)ServiceLocator.UIManager.CurrentPopup).gameObject, "ContinueButton");
+			OneButtonPopup popup = null;
+			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<OneButtonPopup>()) != null);
+			Assert.Equal("Welcome back", popup.Header.text);
+			Tap(popup.gameObject, "CloseButton");
+			((MapScene)ServiceLocator.SceneManager.GetActiveScene()).ProcessAutoPopups();
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+		}
+	}
+
+	[Fact]
+	public void TheSubmenuGoesToTheBattleMapAndBack()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			TownHUD hud = ServiceLocator.UIManager.TownHUD;
+			Tap(hud.gameObject, "Submenu");
+			Assert.IsType<PvpMapScene>(ServiceLocator.SceneManager.GetActiveScene());
+			Assert.Equal("Town", hud.Submenu.Label.text);
+			Tap(hud.gameObject, "Submenu");
+			Assert.IsType<MapScene>(ServiceLocator.SceneManager.GetActiveScene());
+			Assert.Equal("Battle Map", hud.Submenu.Label.text);
+			Assert.NotNull(Fixture("f3"));
+		}
+	}
+
+	[Fact]
+	public void TheGuildHallOpensTheGuildScreen()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f1"));
+			Tap(Fixture("f1"), "Menu/GuildManagement");
+			Assert.NotNull(ServiceLocator.UIManager.GetPopup<GuildManagementPopup>());
+		}
+	}
+
+	[Fact]
+	public void DebrisIsClearedForItsCostAndStaysCleared()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			f.StartAs("u1", "t-aldric");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
+			Tap(Fixture("f2"));
+			Tap(Fixture("f2"), "Menu/Excavate");
+			Assert.Null(((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f2"));
+			LogInAgain();
+			Assert.False(GameState.Map.Fixtures.ContainsKey("f2"));
+			Assert.Equal(5100, GameState.Player.GetResourceValue("e_resource_coin"));
+		}
+	}
+
+	[Fact]
+	public void TheTownsHeroesWalkFromTileToTileAndTapToTheirMenu()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -119,6 +202,8 @@ public class TownTests
 			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
 			Vector3 start = hero.transform.position;
 			GameServerFixture.StepUntil(() => hero.transform.position != start);
+			Tap(hero.gameObject);
+			Assert.Equal("Bard Level 6 Bard", hero.transform.Find("Menu/Rig").GetComponent<UILabel>().text);
 		}
 	}
 

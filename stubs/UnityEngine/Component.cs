@@ -23,6 +23,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
 
 		public void SendMessage(string methodName) => go.SendMessage(methodName);
+		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
 	}
 
 	public class Behaviour : Component
