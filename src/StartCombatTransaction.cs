@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Starts the PvP battle against the inspected opponent (a revenge marks the avenged battle).
+/// Starts the PvP battle against the inspected opponent (a revenge marks the avenged battle); it
+/// costs the food of the garrison's level, as the client spends it.
 /// </summary>
 public class StartCombatTransaction : BaseTransaction
 {
@@ -14,5 +15,6 @@ public class StartCombatTransaction : BaseTransaction
 		this.Args["attackUnits"] = attackUnits;
 		this.Args["isRevenge"] = isRevenge;
 		this.Args["revengeTimestamp"] = revengeTimestamp;
+		this.Args["foodCost"] = ServiceLocator.GameTuningManager.GetFindOpponentFoodCost((int)GameState.Player.GetCounterValue("GarrisonLevel"));
 	}
 }

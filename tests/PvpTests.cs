@@ -1,33 +1,81 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class PvpTests
 {
+	// A tap as the host sends it, then a few frames.
+	private static void Tap(Component parent, string path = null)
+	{
+		(path == null ? parent.transform : parent.transform.Find(path)).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 3; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	private static void Wait(int frames)
+	{
+		for (int i = 0; i < frames; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+	}
+
+	private static T Shown<T>() where T : Component
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectOfType<T>() != null);
+		return Object.FindObjectOfType<T>();
+	}
+
+	// The game as the host starts it, with the UI roots of its scene.
+	private static void StartAs(GameServerFixture f, string userId, string token)
+	{
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+		ServiceLocator.GameboardUIRoot = new GameObject("UI Root (Gameboard)");
+		f.StartAs(userId, token);
+		ServiceLocator.GameboardCamera = new GameObject("GameboardCamera").AddComponent<tk2dCamera>();
+	}
+
+	// From the town: the attack popup, the bard as leader, then the search for an opponent.
+	private static PvpViewOpponentHUD FindOpponent()
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+		Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+		AttackPopup popup = Shown<AttackPopup>();
+		Wait(60);
+		Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+		Assert.Equal(new[] { "h1" }, popup.Leaders);
+		Tap(popup, "SelectOpponentButton");
+		return Shown<PvpViewOpponentHUD>();
+	}
+
+	// The result popup once its Done button shows and the battle HUD has gone.
+	private static PvpVictoryPopup Result(string prefab)
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectsOfType<PvpVictoryPopup>().Any(p => p.name == prefab && p.DoneButton.activeInHierarchy));
+		Wait(100);
+		return Object.FindObjectsOfType<PvpVictoryPopup>().First(p => p.name == prefab);
+	}
+
 	[Fact]
-	public void PvpBattleIsFoughtAndEndsInTheDefendersBattleLogAndTheLeaderboard()
+	public void ABattleLostToBrennaCostsTrophiesAndEndsInHerBattleLogAndTheLeaderboard()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			f.StartAs("u1", "t-aldric");
-			ServiceLocator.GameboardCamera = new GameObject("GameboardCamera").AddComponent<tk2dCamera>();
+			StartAs(f, "u1", "t-aldric");
 			int coins = GameState.Player.GetResourceValue("e_resource_coin");
-			PvpManager pvp = ServiceLocator.PvpManager;
-			pvp.AttackUnits = new Dictionary<string, int>();
-			pvp.AttackUnitData = new Dictionary<string, EntityPersistentData>();
-			pvp.FindPvpOpponent(new List<string> { "h1" }, new List<string>(), true);
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null);
-			Assert.Equal("Brenna", pvp.OpponentPlayer.ScreenName);
+			PvpViewOpponentHUD view = FindOpponent();
+			Assert.Equal("Brenna", view.OpponentName.text);
 			Assert.Equal(coins - 60, GameState.Player.GetResourceValue("e_resource_coin"));
 
 			// Brenna's knight (level 8) holds her watchtower against Aldric's bard (level 6).
-			Object.FindObjectOfType<PvpViewOpponentHUD>().OnFightClick();
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpVictoryPopup>() != null);
-			Assert.False(pvp.IsVictorious);
-			Assert.Equal(0, ServiceLocator.CombatManager.CurrentRound.GetHealth("h1"));
-			// The finish was queued as the battle ended: let it reach the server before the next login.
-			for (int i = 0; i < 60; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene && !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
+			Assert.True(trophies < 410);
+			Assert.Equal(trophies.ToString("N0"), Object.FindObjectOfType<TownHUD>().PvpLeaderboardLabel.text);
+			Wait(60);
 
 			f.StartAs("u2", "t-brenna");
 			PvpBattleResult battle = Assert.Single(GameState.Player.DefenseHistory);
@@ -35,9 +83,44 @@ public class PvpTests
 			Assert.True(battle.WasDefended);
 			ServiceLocator.PvpManager.GetPvpLeaderboard();
 			GameServerFixture.StepUntil(() => ServiceLocator.PvpManager.LeaderboardTop.Count > 0);
-			PlayerSocial top = ServiceLocator.PvpManager.LeaderboardTop[0];
-			Assert.Equal("Brenna", top.ScreenName);
-			Assert.Equal(450 + battle.DefenderTrophyDelta, top.Trophies);
+			Assert.Equal("Brenna", ServiceLocator.PvpManager.LeaderboardTop[0].ScreenName);
+			Assert.Equal(450 + battle.DefenderTrophyDelta, ServiceLocator.PvpManager.LeaderboardTop[0].Trophies);
+		}
+	}
+
+	[Fact]
+	public void FindingTheNextOpponentShowsTheirTownAndATownWithoutDefendersIsWonAtOnce()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
+			PvpViewOpponentHUD view = FindOpponent();
+			PvpMapScene town = (PvpMapScene)ServiceLocator.SceneManager.GetActiveScene();
+			Assert.NotNull(town.FixtureContainer.transform.Find("f10"));
+			Tap(view, "FindNextRoot/FindNewButton");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+			view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			Assert.Equal("Corwin", view.OpponentName.text);
+			Assert.Null(town.FixtureContainer.transform.Find("f10"));
+			Assert.Equal(coins - 120, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			// Corwin has no defenders: the fight is won as it starts, with his loot.
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+			Wait(60);
+			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
+			Assert.True(trophies > 410);
+			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(trophies.ToString("N0"), Object.FindObjectOfType<TownHUD>().PvpLeaderboardLabel.text);
+			Assert.Equal((coins - 120 + 600).ToString("N0"), Object.FindObjectOfType<TownHUD>().CoinLabel.text);
+			int food = GameState.Player.GetResourceValue("e_resource_food");
+
+			StartAs(f, "u1", "t-aldric");
+			Assert.Equal(trophies, GameState.Player.GetResourceValue("e_resource_pvp_trophy"));
+			Assert.Equal(food, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
 }

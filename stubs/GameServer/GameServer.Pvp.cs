@@ -17,7 +17,7 @@ namespace GameServerStandIn
 		private bool Online(JsonObject account) { return sessions.ContainsValue(account) && Now - Num(account, "LastSeen") < ONLINE_MS; }
 
 		/// <summary>With no opponent named, the unshielded, offline player outside the attacker's guild
-		/// whose trophies are closest and who was not passed on.</summary>
+		/// whose trophies are closest and who was not passed on; one found costs the find fee sent.</summary>
 		private JsonObject Inspect(JsonObject account, JsonObject args)
 		{
 			string wanted = Str(args, "opponentId");
@@ -38,6 +38,7 @@ namespace GameServerStandIn
 			int coins = (int)(Resource(opponent, "e_resource_coin") * LOOT_SHARE);
 			int mats = (int)(Resource(opponent, "e_resource_upgradematerials") * LOOT_SHARE);
 			account["Match"] = new JsonObject { ["Opponent"] = Str(opponent, "UserId"), ["Win"] = win, ["Lose"] = lose, ["Coins"] = coins, ["Mats"] = mats };
+			Grant(account, "e_resource_coin", -Num(args, "findCost"));
 			JsonObject player = Player(opponent);
 			JsonObject result = new JsonObject
 			{
@@ -61,6 +62,7 @@ namespace GameServerStandIn
 			JsonObject match = account["Match"] as JsonObject;
 			if (match == null || Str(match, "Opponent") != Str(args, "opponentId")) { return Error("No match with " + Str(args, "opponentId")); }
 			match["Started"] = true;
+			Grant(account, "e_resource_food", -Num(args, "foodCost"));
 			if (args["isRevenge"] != null && args["isRevenge"].GetValue<bool>())
 			{
 				foreach (JsonNode entry in Arr(Player(account), "DefenseHistory"))
