@@ -160,7 +160,7 @@ public class CombatEntryComponent : BaseComponent
 		{
 			this.HoldsFormation = statistics.HoldsFormation;
 			this.CombatRow = this.IsFixture ? -1 : statistics.Row;
-			foreach (KeyValuePair<string, Dictionary<string, float>> stat in statistics.GetAllStatsForDisplay(data != null ? data.Stats : null))
+			foreach (KeyValuePair<string, Dictionary<string, float>> stat in statistics.GetAttributesForDisplay(this.baseStats.Keys.ToArray(), data != null ? data.Stats : null))
 			{
 				this.baseStats[stat.Key] = stat.Value["base"];
 			}

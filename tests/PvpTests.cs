@@ -123,4 +123,28 @@ public class PvpTests
 			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
+
+	[Fact]
+	public void TheLeadersAbilityStunsBrennasKnightThenTheBardRetreats()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			Tap(FindOpponent(), "FooterRoot/FightButton");
+
+			// The bard's first blow fills the meter of the ability its might trait gives.
+			PvpCombatHUD hud = Shown<PvpCombatHUD>();
+			GameServerFixture.StepUntil(() => hud.ActiveAbilities.ContainsKey("h1") && hud.ActiveAbilities["h1"].IsEnabled);
+			Tap(hud.ActiveAbilities["h1"]);
+			CombatEntryComponent knight = ServiceLocator.CombatManager.Defense.Entries["h7"];
+			GameServerFixture.StepUntil(() => knight.IsStunned);
+			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h7") < knight.GetStats()["MaxHitPoints"]);
+
+			Tap(hud, "EndBattleButton");
+			Tap(hud, "EndBattleConfirmButton");
+			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h1") > 0);
+			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+		}
+	}
 }
