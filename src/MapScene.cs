@@ -79,6 +79,11 @@ public class MapScene : BaseScene
 		this.OnFinishedLoading();
 	}
 
+	public override void OnSceneTransitionComplete()
+	{
+		ServiceLocator.PvpManager.ShowNewDefendResults();
+	}
+
 	public virtual void OnFinishedLoading()
 	{
 		ServiceLocator.SceneManager.OnSceneReady();

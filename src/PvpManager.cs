@@ -1090,6 +1090,19 @@ public class PvpManager {
 		popup.Setup(heroes, xpReward);
 	} // ShowDefendResults ()
 
+	/// <summary>
+	/// Shows the defense's heroes once there are battles at the player's defense that this device
+	/// has not shown yet; the popup leads on to the battle log.
+	/// </summary>
+	public void ShowNewDefendResults() {
+		double seen = Convert.ToDouble(PlayerPrefs.GetString("LastDefenseSeen", "0"));
+		double newest = GameState.Player.DefenseHistory.Select(b => b.BattleTimestamp).DefaultIfEmpty(0).Max();
+		if (newest > seen) {
+			PlayerPrefs.SetString("LastDefenseSeen", newest.ToString());
+			ShowDefendResults(GameState.Player.DefenseLeaders.Concat(GameState.Player.DefenseTroops).Where(id => GameState.Player.Heroes.ContainsKey(id)).ToList(), 0);
+		}
+	} // ShowNewDefendResults ()
+
 	public List<string> DefenseBuildingIds {
 		get {
 			List<string> builds = new List<string>();

@@ -17,7 +17,8 @@ namespace GameServerStandIn
 		private bool Online(JsonObject account) { return sessions.ContainsValue(account) && Now - Num(account, "LastSeen") < ONLINE_MS; }
 
 		/// <summary>With no opponent named, the unshielded, offline player outside the attacker's guild
-		/// whose trophies are closest and who was not passed on; one found costs the find fee sent.</summary>
+		/// whose trophies are closest and who was not passed on; one found costs the find fee sent. Their
+		/// defense's heroes come with their town.</summary>
 		private JsonObject Inspect(JsonObject account, JsonObject args)
 		{
 			string wanted = Str(args, "opponentId");
@@ -40,13 +41,17 @@ namespace GameServerStandIn
 			account["Match"] = new JsonObject { ["Opponent"] = Str(opponent, "UserId"), ["Win"] = win, ["Lose"] = lose, ["Coins"] = coins, ["Mats"] = mats };
 			Grant(account, "e_resource_coin", -Num(args, "findCost"));
 			JsonObject player = Player(opponent);
+			// The heroes the opponent set to defend are the ones the attacker meets.
+			HashSet<string> defenders = new HashSet<string>(Arr(player, "DefenseLeaders").Concat(Arr(player, "DefenseTroops")).Select(id => id.ToString()));
+			JsonObject heroes = new JsonObject();
+			foreach (var hero in Obj(player, "Heroes").Where(h => defenders.Contains(h.Key))) { heroes[hero.Key] = hero.Value.DeepClone(); }
 			JsonObject result = new JsonObject
 			{
 				["opponentId"] = Str(opponent, "UserId"),
 				["opponentScreenName"] = Str(player, "ScreenName"),
 				["opponentResources"] = new JsonObject { ["e_resource_coin"] = coins, ["e_resource_upgradematerials"] = mats },
 				["opponentFixtures"] = Obj(Map(opponent), "Fixtures").DeepClone(),
-				["opponentHeroes"] = Obj(player, "Heroes").DeepClone(),
+				["opponentHeroes"] = heroes,
 				["counters"] = Obj(player, "Counters").DeepClone(),
 				["opponentTrophyCount"] = Trophies(opponent),
 				["winTrophy"] = win,
@@ -65,13 +70,7 @@ namespace GameServerStandIn
 			Grant(account, "e_resource_food", -Num(args, "foodCost"));
 			if (args["isRevenge"] != null && args["isRevenge"].GetValue<bool>())
 			{
-				foreach (JsonNode entry in Arr(Player(account), "DefenseHistory"))
-				{
-					if (Str(entry, "AttackerId") == Str(args, "opponentId") && Num(entry, "BattleTimestamp") == Num(args, "revengeTimestamp"))
-					{
-						entry["HasBeenRevenged"] = true;
-					}
-				}
+				match["RevengeTimestamp"] = Num(args, "revengeTimestamp");
 			}
 			// An attacker's own shield drops when they attack.
 			account["ShieldUntil"] = 0;
@@ -100,6 +99,14 @@ namespace GameServerStandIn
 			Count(account, won ? "pvp_attack_wins" : "pvp_attack_losses", 1);
 			Count(defender, won ? "pvp_defense_losses" : "pvp_defense_wins", 1);
 			if (won) { defender["ShieldUntil"] = Now + SHIELD_MS; }
+			// A revenge that is won avenges the battle it answers.
+			foreach (JsonNode avenged in Arr(Player(account), "DefenseHistory"))
+			{
+				if (won && match["RevengeTimestamp"] != null && Str(avenged, "AttackerId") == Str(defender, "UserId") && Num(avenged, "BattleTimestamp") == Num(match, "RevengeTimestamp"))
+				{
+					avenged["HasBeenRevenged"] = true;
+				}
+			}
 			JsonObject entry = new JsonObject
 			{
 				["AttackerId"] = Str(account, "UserId"),
@@ -111,7 +118,7 @@ namespace GameServerStandIn
 				["AttackerTrophyDelta"] = attackerDelta,
 				["DefenderTrophyDelta"] = defenderDelta,
 				["VictoryStars"] = won ? 1 : 0,
-				["BattleTimestamp"] = Now,
+				["BattleTimestamp"] = Now / 1000,
 				["WasDefended"] = !won,
 				["HasBeenRevenged"] = false,
 				["LastPower"] = Num(Player(account), "Power"),
