@@ -98,6 +98,11 @@ public class Player
 		this.AchievementsClaimed = Player.StringsOf(playerData, "AchievementsClaimed");
 		this.DefenseLeaders = Player.StringsOf(playerData, "DefenseLeaders");
 		this.DefenseTroops = Player.StringsOf(playerData, "DefenseTroops");
+		// The player's own state carries the squad last sent into battle.
+		if (playerData.ContainsKey("PreferredLeaders"))
+		{
+			ServiceLocator.PvpManager.SetPreferredAttackConfiguration(Player.StringsOf(playerData, "PreferredLeaders"), Player.StringsOf(playerData, "PreferredTroops"), false);
+		}
 		this.Heroes = Player.EntitiesOf(playerData, "Heroes");
 		this.Quests = Player.EntitiesOf(playerData, "Quests");
 		this.DefenseHistory = new List<PvpBattleResult>();

@@ -27,9 +27,11 @@ public class PvpTests
 		return Object.FindObjectOfType<T>();
 	}
 
-	// The game as the host starts it, with the UI roots of its scene.
+	// The game as the host starts it, with the UI roots of its scene (a new login gets new ones).
 	private static void StartAs(GameServerFixture f, string userId, string token)
 	{
+		Object.DestroyImmediate(ServiceLocator.HUDUIRoot);
+		Object.DestroyImmediate(ServiceLocator.GameboardUIRoot);
 		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		ServiceLocator.GameboardUIRoot = new GameObject("UI Root (Gameboard)");
 		f.StartAs(userId, token);
@@ -120,6 +122,10 @@ public class PvpTests
 			StartAs(f, "u1", "t-aldric");
 			Assert.Equal(trophies, GameState.Player.GetResourceValue("e_resource_pvp_trophy"));
 			Assert.Equal(food, GameState.Player.GetResourceValue("e_resource_food"));
+			// The squad sent last time is offered again.
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+			Assert.Equal(new[] { "h1" }, Shown<AttackPopup>().Leaders);
 			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
@@ -145,6 +151,82 @@ public class PvpTests
 			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h1") > 0);
 			Tap(Result("PVPDefeatPopup"), "DoneButton");
 			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+		}
+	}
+
+	[Fact]
+	public void DorranReadsTheLogOfHisFallenTownAndAvengesIt()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			PvpViewOpponentHUD view = FindOpponent();
+			for (int i = 0; i < 2; i++)
+			{
+				Tap(view, "FindNextRoot/FindNewButton");
+				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			}
+			Assert.Equal("Dorran", view.OpponentName.text);
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Wait(60);
+			f.Server.ClockOffsetMs += 10 * 60 * 1000;
+
+			// Back in his town Dorran learns of the battle; the log offers revenge on Aldric.
+			StartAs(f, "u4", "t-dorran");
+			Tap(Shown<DefenseCompletePopup>(), "LogButton");
+			BattleLogEntry row = Shown<BattleLogEntry>();
+			Assert.Equal("Aldric", row.NameLabel.text);
+			Tap(row, "RevengeButton");
+			AttackPopup popup = Shown<AttackPopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "SelectOpponentButton");
+			view = Shown<PvpViewOpponentHUD>();
+			Assert.Equal("Aldric", view.OpponentName.text);
+			Assert.False(view.FindNextRoot.activeSelf);
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.True(Assert.Single(GameState.Player.DefenseHistory).HasBeenRevenged);
+		}
+	}
+
+	[Fact]
+	public void DorransWatchtowerTakesADefenseThatOutlastsALoginAndMeetsTheAttacker()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u4", "t-dorran");
+			GameObject tower = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f13").gameObject;
+			Tap(tower.transform);
+			Tap(tower.transform, "Menu/Defensive");
+			ConfigureDefensePopup popup = Shown<ConfigureDefensePopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			Tap(popup, "CloseButton");
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.Equal(new[] { "h9" }, GameState.Player.DefenseLeaders);
+			Assert.Equal(new[] { "h10" }, GameState.Player.DefenseTroops);
+			Assert.Equal(2, GameState.Map.Fixtures["f13"].Defensive.HeroIds.Count);
+			f.Server.ClockOffsetMs += 10 * 60 * 1000;
+
+			StartAs(f, "u1", "t-aldric");
+			PvpViewOpponentHUD view = FindOpponent();
+			for (int i = 0; i < 2; i++)
+			{
+				Tap(view, "FindNextRoot/FindNewButton");
+				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			}
+			Assert.Equal("Dorran", view.OpponentName.text);
+			Assert.Equal(new[] { "h10", "h9" }, ServiceLocator.CombatManager.Defense.Entries.Keys.OrderBy(k => k));
 		}
 	}
 }
