@@ -15,6 +15,8 @@ public sealed class GameServerFixture : IDisposable
 	public GameServerFixture()
 	{
 		Engine.Reset();
+		// The scene's HUD root, which the town's HUD goes under.
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		// Each test keeps its device files (the external settings mirror) to itself.
 		Engine.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -34,6 +36,16 @@ public sealed class GameServerFixture : IDisposable
 			Thread.Sleep(5);
 		}
 		Xunit.Assert.True(done(), "timed out");
+	}
+
+	/// <summary>A tap as the host sends it on a part of a popup (path under it), then a few frames.</summary>
+	public static void Tap(Component popup, string path)
+	{
+		popup.transform.Find(path).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 5; i++)
+		{
+			Engine.Step();
+		}
 	}
 
 	/// <summary>Starts the game as the seeded player with this id and token, and waits for the login.</summary>
