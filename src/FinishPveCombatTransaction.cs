@@ -1,5 +1,7 @@
+using System.Collections.Generic;
+
 /// <summary>
-/// Ends the started PvE combat.
+/// Ends the started PvE combat; a victory brings the combat's loot.
 /// </summary>
 public class FinishPveCombatTransaction : BaseTransaction
 {
@@ -7,5 +9,11 @@ public class FinishPveCombatTransaction : BaseTransaction
 	{
 		this.Args["combatEntityTemplateId"] = combatEntityTemplateId;
 		this.Args["isVictorious"] = isVictorious;
+		Dictionary<string, double> loot = new Dictionary<string, double>();
+		foreach (CombatLootElement item in ServiceLocator.EntityTemplates.getEntityTemplateByName(combatEntityTemplateId).GetComponent<CombatComponent>().Loot)
+		{
+			loot[item.Name] = isVictorious ? item.Amount : 0;
+		}
+		this.Args["loot"] = loot;
 	}
 }

@@ -684,6 +684,7 @@ public class Player
 		{
 			GameObject heroObject = ServiceLocator.EntityTemplates.createEntityByName(Util.ParseTarget(config.Name));
 			EntityPersistentData hero = heroObject.GetData();
+			hero.Initialize(heroObject);
 			hero.Stats.isTemp = true;
 			hero.Stats.heroConfig = config;
 			hero.Stats.EvolveLevel = Math.Max(1, config.Evolve);

@@ -76,8 +76,20 @@ public class QuestDetailsPopup : PopupBehavior, IHeroSelectInterface
 			GameObject node = ServiceLocator.ResourceCache.FetchPrefabFromDisk("QuestMapNode");
 			this.MapNodeRoot.AddChild(node);
 			node.GetComponent<QuestMapNode>().Init(questTemplateId, this);
+			// A quest of combats is fought from its node: a tap offers the army for its combat.
+			if (combat && !complete)
+			{
+				string combatTemplateId = quest.QuestTasks.Requirements[0].CounterName;
+				EventDelegate.Add(node.AddComponent<UIButton>().onClick, () => this.OnCombatNodeClick(combatTemplateId));
+			}
 		}
 		this.Sidebar.RefreshChildren();
+	}
+
+	public void OnCombatNodeClick(string combatTemplateId)
+	{
+		AttackPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<AttackPopup>("PVPChooseArmyPopupNew", true, true);
+		popup.Setup(null, combatTemplateId, this.currentQuest, null);
 	}
 
 	/// <summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Starts a PvE combat with the given units.
+/// Starts a PvE combat with the given units; it costs the combat's food.
 /// </summary>
 public class StartPVECombatTransaction : BaseTransaction
 {
@@ -9,5 +9,6 @@ public class StartPVECombatTransaction : BaseTransaction
 	{
 		this.Args["entityTemplateId"] = entityTemplateId;
 		this.Args["unitIds"] = unitIds;
+		this.Args["foodCost"] = ServiceLocator.EntityTemplates.getEntityTemplateByName(entityTemplateId).GetComponent<CombatComponent>().FoodRequired;
 	}
 }

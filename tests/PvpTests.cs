@@ -229,4 +229,35 @@ public class PvpTests
 			Assert.Equal(new[] { "h10", "h9" }, ServiceLocator.CombatManager.Defense.Entries.Keys.OrderBy(k => k));
 		}
 	}
+
+	[Fact]
+	public void DorranFightsTheBridgeQuestsCombatFromItsNode()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u4", "t-dorran");
+			int food = GameState.Player.GetResourceValue("e_resource_food");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
+			QuestDetailsPopup quests = Shown<QuestDetailsPopup>();
+			Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
+			Tap(quests, "MapNodeRoot/QuestMapNode");
+			AttackPopup popup = Shown<AttackPopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "SelectOpponentButton");
+
+			// The bridge's guard falls to Dorran's knight: the quest counts one of its two fights.
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Assert.Equal(1, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
+			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
+		}
+	}
 }

@@ -134,6 +134,7 @@ namespace GameServerStandIn
 			account.Remove("Pve");
 			bool won = args["isVictorious"].GetValue<bool>();
 			Count(account, combat + (won ? "_wins" : "_losses"), 1);
+			foreach (var loot in args["loot"] as JsonObject ?? new JsonObject()) { Grant(account, loot.Key, ToNum(loot.Value)); }
 			return Ok(new JsonObject { ["Wins"] = Num(Obj(Player(account), "Counters"), combat + "_wins") });
 		}
 

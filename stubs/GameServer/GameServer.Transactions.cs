@@ -79,7 +79,7 @@ namespace GameServerStandIn
 				["MatchmakingPassTransaction"] = (a, x) => { Arr(a, "Passed").Add(Str(x, "opponentId")); a.Remove("Match"); return Ok(new JsonObject()); },
 				["StartCombatTransaction"] = StartCombat,
 				["FinishCombatTransaction"] = FinishCombat,
-				["StartPVECombatTransaction"] = (a, x) => { a["Pve"] = Str(x, "entityTemplateId"); return Ok(new JsonObject()); },
+				["StartPVECombatTransaction"] = (a, x) => { a["Pve"] = Str(x, "entityTemplateId"); Grant(a, "e_resource_food", -Num(x, "foodCost")); return Ok(new JsonObject()); },
 				["FinishPveCombatTransaction"] = FinishPve,
 				["ROTryGetPvpOpponentInfoTransaction"] = TryRevenge,
 				["ROGetPvpLeaderboardTransaction"] = (a, x) => Ok(Board(accounts.Select(Social).ToList(), s => Num(s, "Trophies"), s => Str(s, "PlayerId") == Str(a, "UserId"))),
