@@ -300,6 +300,9 @@ public class PvpManager {
 				playerData["GuildMembership"] = rt.ResultsRaw.GetSubtree("GuildMembership");
 			}
 			playerData.Add("Heroes", rt.ResultsRaw.GetSubtree("opponentHeroes"));
+			// The opponent's defense: the leaders and troops its heroes stand as.
+			playerData.Add("DefenseLeaders", rt.ResultsRaw["opponentDefenseLeaders"]);
+			playerData.Add("DefenseTroops", rt.ResultsRaw["opponentDefenseTroops"]);
 			playerData.Add("ScreenName", rt.ResultsRaw["opponentScreenName"]);
 			playerData.Add("Counters", rt.ResultsRaw["counters"]);
 			playerData.Add("opponentTrophyCount", Convert.ToInt32(rt.ResultsRaw["opponentTrophyCount"]));

@@ -69,6 +69,8 @@ public class PvpTests
 			PvpViewOpponentHUD view = FindOpponent();
 			Assert.Equal("Brenna", view.OpponentName.text);
 			Assert.Equal(coins - 60, GameState.Player.GetResourceValue("e_resource_coin"));
+			// Her defense's knight gives her power.
+			Assert.NotEqual("Power 0", view.PowerLabel.text);
 
 			// Brenna's knight (level 8) holds her watchtower against Aldric's bard (level 6).
 			Tap(view, "FooterRoot/FightButton");

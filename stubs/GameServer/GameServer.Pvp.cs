@@ -52,6 +52,8 @@ namespace GameServerStandIn
 				["opponentResources"] = new JsonObject { ["e_resource_coin"] = coins, ["e_resource_upgradematerials"] = mats },
 				["opponentFixtures"] = Obj(Map(opponent), "Fixtures").DeepClone(),
 				["opponentHeroes"] = heroes,
+				["opponentDefenseLeaders"] = Arr(player, "DefenseLeaders").DeepClone(),
+				["opponentDefenseTroops"] = Arr(player, "DefenseTroops").DeepClone(),
 				["counters"] = Obj(player, "Counters").DeepClone(),
 				["opponentTrophyCount"] = Trophies(opponent),
 				["winTrophy"] = win,
