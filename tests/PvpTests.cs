@@ -1,33 +1,85 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class PvpTests
 {
+	// A tap as the host sends it, then a few frames.
+	private static void Tap(Component parent, string path = null)
+	{
+		(path == null ? parent.transform : parent.transform.Find(path)).gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 3; i++)
+		{
+			Engine.Step();
+		}
+	}
+
+	private static void Wait(int frames)
+	{
+		for (int i = 0; i < frames; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+	}
+
+	private static T Shown<T>() where T : Component
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectOfType<T>() != null);
+		return Object.FindObjectOfType<T>();
+	}
+
+	// The game as the host starts it, with the UI roots of its scene (a new login gets new ones).
+	private static void StartAs(GameServerFixture f, string userId, string token)
+	{
+		Object.DestroyImmediate(ServiceLocator.HUDUIRoot);
+		Object.DestroyImmediate(ServiceLocator.GameboardUIRoot);
+		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
+		ServiceLocator.GameboardUIRoot = new GameObject("UI Root (Gameboard)");
+		f.StartAs(userId, token);
+		ServiceLocator.GameboardCamera = new GameObject("GameboardCamera").AddComponent<tk2dCamera>();
+	}
+
+	// From the town: the attack popup, the bard as leader, then the search for an opponent.
+	private static PvpViewOpponentHUD FindOpponent()
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+		Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+		AttackPopup popup = Shown<AttackPopup>();
+		Wait(60);
+		Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+		Assert.Equal(new[] { "h1" }, popup.Leaders);
+		Tap(popup, "SelectOpponentButton");
+		return Shown<PvpViewOpponentHUD>();
+	}
+
+	// The result popup once its Done button shows and the battle HUD has gone.
+	private static PvpVictoryPopup Result(string prefab)
+	{
+		GameServerFixture.StepUntil(() => Object.FindObjectsOfType<PvpVictoryPopup>().Any(p => p.name == prefab && p.DoneButton.activeInHierarchy));
+		Wait(100);
+		return Object.FindObjectsOfType<PvpVictoryPopup>().First(p => p.name == prefab);
+	}
+
 	[Fact]
-	public void PvpBattleIsFoughtAndEndsInTheDefendersBattleLogAndTheLeaderboard()
+	public void ABattleLostToBrennaCostsTrophiesAndEndsInHerBattleLogAndTheLeaderboard()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			f.StartAs("u1", "t-aldric");
-			ServiceLocator.GameboardCamera = new GameObject("GameboardCamera").AddComponent<tk2dCamera>();
+			StartAs(f, "u1", "t-aldric");
 			int coins = GameState.Player.GetResourceValue("e_resource_coin");
-			PvpManager pvp = ServiceLocator.PvpManager;
-			pvp.AttackUnits = new Dictionary<string, int>();
-			pvp.AttackUnitData = new Dictionary<string, EntityPersistentData>();
-			pvp.FindPvpOpponent(new List<string> { "h1" }, new List<string>(), true);
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null);
-			Assert.Equal("Brenna", pvp.OpponentPlayer.ScreenName);
+			PvpViewOpponentHUD view = FindOpponent();
+			Assert.Equal("Brenna", view.OpponentName.text);
 			Assert.Equal(coins - 60, GameState.Player.GetResourceValue("e_resource_coin"));
+			// Her defense's knight gives her power.
+			Assert.NotEqual("Power 0", view.PowerLabel.text);
 
 			// Brenna's knight (level 8) holds her watchtower against Aldric's bard (level 6).
-			Object.FindObjectOfType<PvpViewOpponentHUD>().OnFightClick();
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpVictoryPopup>() != null);
-			Assert.False(pvp.IsVictorious);
-			Assert.Equal(0, ServiceLocator.CombatManager.CurrentRound.GetHealth("h1"));
-			// The finish was queued as the battle ended: let it reach the server before the next login.
-			for (int i = 0; i < 60; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene && !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
+			Assert.True(trophies < 410);
+			Assert.Equal(trophies.ToString("N0"), Object.FindObjectOfType<TownHUD>().PvpLeaderboardLabel.text);
+			Wait(60);
 
 			f.StartAs("u2", "t-brenna");
 			PvpBattleResult battle = Assert.Single(GameState.Player.DefenseHistory);
@@ -35,9 +87,179 @@ public class PvpTests
 			Assert.True(battle.WasDefended);
 			ServiceLocator.PvpManager.GetPvpLeaderboard();
 			GameServerFixture.StepUntil(() => ServiceLocator.PvpManager.LeaderboardTop.Count > 0);
-			PlayerSocial top = ServiceLocator.PvpManager.LeaderboardTop[0];
-			Assert.Equal("Brenna", top.ScreenName);
-			Assert.Equal(450 + battle.DefenderTrophyDelta, top.Trophies);
+			Assert.Equal("Brenna", ServiceLocator.PvpManager.LeaderboardTop[0].ScreenName);
+			Assert.Equal(450 + battle.DefenderTrophyDelta, ServiceLocator.PvpManager.LeaderboardTop[0].Trophies);
+		}
+	}
+
+	[Fact]
+	public void FindingTheNextOpponentShowsTheirTownAndATownWithoutDefendersIsWonAtOnce()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
+			PvpViewOpponentHUD view = FindOpponent();
+			PvpMapScene town = (PvpMapScene)ServiceLocator.SceneManager.GetActiveScene();
+			Assert.NotNull(town.FixtureContainer.transform.Find("f10"));
+			Tap(view, "FindNextRoot/FindNewButton");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+			view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			Assert.Equal("Corwin", view.OpponentName.text);
+			Assert.Null(town.FixtureContainer.transform.Find("f10"));
+			Assert.Equal(coins - 120, GameState.Player.GetResourceValue("e_resource_coin"));
+
+			// Corwin has no defenders: the fight is won as it starts, with his loot.
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+			Wait(60);
+			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
+			Assert.True(trophies > 410);
+			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(trophies.ToString("N0"), Object.FindObjectOfType<TownHUD>().PvpLeaderboardLabel.text);
+			Assert.Equal((coins - 120 + 600).ToString("N0"), Object.FindObjectOfType<TownHUD>().CoinLabel.text);
+			int food = GameState.Player.GetResourceValue("e_resource_food");
+
+			StartAs(f, "u1", "t-aldric");
+			Assert.Equal(trophies, GameState.Player.GetResourceValue("e_resource_pvp_trophy"));
+			Assert.Equal(food, GameState.Player.GetResourceValue("e_resource_food"));
+			// The squad sent last time is offered again.
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+			Assert.Equal(new[] { "h1" }, Shown<AttackPopup>().Leaders);
+			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
+		}
+	}
+
+	[Fact]
+	public void TheLeadersAbilityStunsBrennasKnightThenTheBardRetreats()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			Tap(FindOpponent(), "FooterRoot/FightButton");
+
+			// The bard's first blow fills the meter of the ability its might trait gives.
+			PvpCombatHUD hud = Shown<PvpCombatHUD>();
+			GameServerFixture.StepUntil(() => hud.ActiveAbilities.ContainsKey("h1") && hud.ActiveAbilities["h1"].IsEnabled);
+			Tap(hud.ActiveAbilities["h1"]);
+			CombatEntryComponent knight = ServiceLocator.CombatManager.Defense.Entries["h7"];
+			GameServerFixture.StepUntil(() => knight.IsStunned);
+			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h7") < knight.GetStats()["MaxHitPoints"]);
+
+			Tap(hud, "EndBattleButton");
+			Tap(hud, "EndBattleConfirmButton");
+			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h1") > 0);
+			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+		}
+	}
+
+	[Fact]
+	public void DorranReadsTheLogOfHisFallenTownAndAvengesIt()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u1", "t-aldric");
+			PvpViewOpponentHUD view = FindOpponent();
+			for (int i = 0; i < 2; i++)
+			{
+				Tap(view, "FindNextRoot/FindNewButton");
+				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			}
+			Assert.Equal("Dorran", view.OpponentName.text);
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Wait(60);
+			f.Server.ClockOffsetMs += 10 * 60 * 1000;
+
+			// Back in his town Dorran learns of the battle; the log offers revenge on Aldric.
+			StartAs(f, "u4", "t-dorran");
+			Tap(Shown<DefenseCompletePopup>(), "LogButton");
+			BattleLogEntry row = Shown<BattleLogEntry>();
+			Assert.Equal("Aldric", row.NameLabel.text);
+			Tap(row, "RevengeButton");
+			AttackPopup popup = Shown<AttackPopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "SelectOpponentButton");
+			view = Shown<PvpViewOpponentHUD>();
+			Assert.Equal("Aldric", view.OpponentName.text);
+			Assert.False(view.FindNextRoot.activeSelf);
+			Tap(view, "FooterRoot/FightButton");
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.True(Assert.Single(GameState.Player.DefenseHistory).HasBeenRevenged);
+		}
+	}
+
+	[Fact]
+	public void DorransWatchtowerTakesADefenseThatOutlastsALoginAndMeetsTheAttacker()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u4", "t-dorran");
+			GameObject tower = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f13").gameObject;
+			Tap(tower.transform);
+			Tap(tower.transform, "Menu/Defensive");
+			ConfigureDefensePopup popup = Shown<ConfigureDefensePopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			Tap(popup, "CloseButton");
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.Equal(new[] { "h9" }, GameState.Player.DefenseLeaders);
+			Assert.Equal(new[] { "h10" }, GameState.Player.DefenseTroops);
+			Assert.Equal(2, GameState.Map.Fixtures["f13"].Defensive.HeroIds.Count);
+			f.Server.ClockOffsetMs += 10 * 60 * 1000;
+
+			StartAs(f, "u1", "t-aldric");
+			PvpViewOpponentHUD view = FindOpponent();
+			for (int i = 0; i < 2; i++)
+			{
+				Tap(view, "FindNextRoot/FindNewButton");
+				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			}
+			Assert.Equal("Dorran", view.OpponentName.text);
+			Assert.Equal(new[] { "h10", "h9" }, ServiceLocator.CombatManager.Defense.Entries.Keys.OrderBy(k => k));
+		}
+	}
+
+	[Fact]
+	public void DorranFightsTheBridgeQuestsCombatFromItsNode()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			StartAs(f, "u4", "t-dorran");
+			int food = GameState.Player.GetResourceValue("e_resource_food");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
+			QuestDetailsPopup quests = Shown<QuestDetailsPopup>();
+			Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
+			Tap(quests, "MapNodeRoot/QuestMapNode");
+			AttackPopup popup = Shown<AttackPopup>();
+			Wait(60);
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "SelectOpponentButton");
+
+			// The bridge's guard falls to Dorran's knight: the quest counts one of its two fights.
+			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			Assert.Equal(1, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
+			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
+			Wait(60);
+
+			StartAs(f, "u4", "t-dorran");
+			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
 }
