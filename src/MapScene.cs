@@ -85,6 +85,11 @@ public class MapScene : BaseScene
 		this.OnFinishedLoading();
 	}
 
+	public override void OnSceneTransitionComplete()
+	{
+		ServiceLocator.PvpManager.ShowNewDefendResults();
+	}
+
 	public virtual void OnFinishedLoading()
 	{
 		ServiceLocator.SceneManager.OnSceneReady();
@@ -308,6 +313,27 @@ public class MapScene : BaseScene
 		if (GameState.Player.HasCompletedFTUE)
 		{
 			this.MaybeDoDailyBonus();
+			this.MaybeShowMessages();
+		}
+	}
+
+	// Each live message of the day that is due to pop up shows in the plain one-button popup.
+	public void MaybeShowMessages()
+	{
+		MOTDManager motd = new MOTDManager();
+		motd.CheckForNewMOTDs();
+		if (GameState.NumberOfOutstandingMOTDs == 0)
+		{
+			return;
+		}
+		foreach (DailyMessageComponent message in motd.GetAllDailyMessages())
+		{
+			if (message.ShouldAutoPop())
+			{
+				ServiceLocator.UIManager.QueuePopup<OneButtonPopup>("DefaultPopup", true).Setup(JB.Loc(message.Title), JB.Loc(message.BodyText), JB.Loc(message.ButtonText), null, null);
+				message.RecordImpression();
+				motd.RecordImpression(message, false);
+			}
 		}
 	}
 
@@ -366,11 +392,6 @@ public class MapScene : BaseScene
 			if (ic == null)
 			{
 				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
-				// A building of the player's own town coming into view runs its OnView triggers.
-				if (!GameState.IsViewingAnotherPlayer)
-				{
-					ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId), TriggerComponent.TRIGGER_ON_VIEW);
-				}
 			}
 			else
 			{
@@ -467,10 +488,7 @@ public class MapScene : BaseScene
 		if (data != null)
 		{
 			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, false);
-			if (ServiceLocator.UIManager.TownHUD != null)
-			{
-				ServiceLocator.UIManager.TownHUD.SyncHUD();
-			}
+			MapScene.SyncTownHUD();
 		}
 		this.CancelPlacement();
 	}

@@ -300,6 +300,9 @@ public class PvpManager {
 				playerData["GuildMembership"] = rt.ResultsRaw.GetSubtree("GuildMembership");
 			}
 			playerData.Add("Heroes", rt.ResultsRaw.GetSubtree("opponentHeroes"));
+			// The opponent's defense: the leaders and troops its heroes stand as.
+			playerData.Add("DefenseLeaders", rt.ResultsRaw["opponentDefenseLeaders"]);
+			playerData.Add("DefenseTroops", rt.ResultsRaw["opponentDefenseTroops"]);
 			playerData.Add("ScreenName", rt.ResultsRaw["opponentScreenName"]);
 			playerData.Add("Counters", rt.ResultsRaw["counters"]);
 			playerData.Add("opponentTrophyCount", Convert.ToInt32(rt.ResultsRaw["opponentTrophyCount"]));
@@ -1089,6 +1092,19 @@ public class PvpManager {
 		DefenseCompletePopup popup = ServiceLocator.UIManager.OpenPopupImmediate<DefenseCompletePopup>("GatehouseDefendCompletePopup", true, true);
 		popup.Setup(heroes, xpReward);
 	} // ShowDefendResults ()
+
+	/// <summary>
+	/// Shows the defense's heroes once there are battles at the player's defense that this device
+	/// has not shown yet; the popup leads on to the battle log.
+	/// </summary>
+	public void ShowNewDefendResults() {
+		double seen = Convert.ToDouble(PlayerPrefs.GetString("LastDefenseSeen", "0"));
+		double newest = GameState.Player.DefenseHistory.Select(b => b.BattleTimestamp).DefaultIfEmpty(0).Max();
+		if (newest > seen) {
+			PlayerPrefs.SetString("LastDefenseSeen", newest.ToString());
+			ShowDefendResults(GameState.Player.DefenseLeaders.Concat(GameState.Player.DefenseTroops).Where(id => GameState.Player.Heroes.ContainsKey(id)).ToList(), 0);
+		}
+	} // ShowNewDefendResults ()
 
 	public List<string> DefenseBuildingIds {
 		get {

@@ -89,7 +89,6 @@ public class LeaderboardTests
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
-			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 			f.StartAs("u1", "t-aldric");
 			ServiceLocator.UIManager.TownHUD.transform.Find("PvpLeaderboardButton").gameObject.SendMessage("OnClick");
 			PvpLeaderboardPopup popup = ServiceLocator.UIManager.GetPopup<PvpLeaderboardPopup>();
