@@ -9,7 +9,7 @@ public class UIWidgetContainer : MonoBehaviour
 
 public class UIButtonColor : UIWidgetContainer
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Disabled }
 
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
@@ -27,8 +27,6 @@ public class UIButtonColor : UIWidgetContainer
 		if (w == null) return;
 		switch (this.mState)
 		{
-			case State.Hover: w.color = this.hover; break;
-			case State.Pressed: w.color = this.pressed; break;
 			case State.Disabled: w.color = this.disabledColor; break;
 			default: w.color = this.mDefaultColor; break;
 		}
@@ -70,29 +68,15 @@ public class UIButtonScale : MonoBehaviour
 public class UIToggle : UIWidgetContainer
 {
 	public static UIToggle current;
-	private static readonly List<UIToggle> list = new List<UIToggle>();
-	public int group;
-	public bool startsActive;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	private bool mValue;
 
 	public bool value { get { return this.mValue; } set { this.Set(value, true, true); } }
 
-	void Awake() { list.Add(this); if (this.startsActive) this.Set(true, false, true); }
-	void OnDestroy() { list.Remove(this); }
-
-	// Not stock NGUI: the project's Set with a notify switch. Turning one toggle of a group on
-	// turns the others off.
+	// Not stock NGUI: the project's Set with a notify switch.
 	public void Set(bool state, bool notify, bool instant)
 	{
 		if (this.mValue == state) return;
-		if (state && this.group != 0)
-		{
-			foreach (UIToggle t in list.ToArray())
-			{
-				if (t != this && t.group == this.group && t.mValue) t.Set(false, notify, instant);
-			}
-		}
 		this.mValue = state;
 		if (!notify) return;
 		UIToggle prev = current;
@@ -103,14 +87,13 @@ public class UIToggle : UIWidgetContainer
 
 	public void OnClick()
 	{
-		if (this.enabled && (this.group == 0 || !this.mValue)) this.value = !this.mValue;
+		if (this.enabled) this.value = !this.mValue;
 	}
 }
 
 public class UIToggledObjects : MonoBehaviour
 {
 	public List<GameObject> activate = new List<GameObject>();
-	public List<GameObject> deactivate = new List<GameObject>();
 
 	void Awake()
 	{
@@ -122,7 +105,6 @@ public class UIToggledObjects : MonoBehaviour
 	{
 		bool val = UIToggle.current.value;
 		foreach (GameObject go in this.activate) if (go != null) go.SetActive(val);
-		foreach (GameObject go in this.deactivate) if (go != null) go.SetActive(!val);
 	}
 }
 
@@ -146,7 +128,7 @@ public class UIProgressBar : UIWidgetContainer
 
 public class UIInput : MonoBehaviour
 {
-	public enum Validation { None, Integer, Float, Alphanumeric, Username, Name, Filename }
+	public enum Validation { None, Name }
 
 	public static UIInput current;
 	public Validation validation;
@@ -176,9 +158,7 @@ public class UIInput : MonoBehaviour
 
 public class UIScrollView : MonoBehaviour
 {
-	public bool isDragging;
-
-	public void Press(bool pressed) { this.isDragging = pressed; }
+	public void Press(bool pressed) { }
 }
 
 public class UIDragScrollView : MonoBehaviour

@@ -9,35 +9,21 @@ namespace UnityEngine
 {
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-		Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-	}
-
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
 
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
 
 		// Engine-internal: the host builds the named scene when LoadLevel runs.
 		public static Action<string> LevelLoader;
 
 		public static bool isEditor => false;
-		public static bool isPlaying => true;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static RuntimePlatform platform => Engine.Platform;
 		public static string version => "1.0";
-		public static string unityVersion => "4.6.0";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName { get; internal set; } = "";
-		public static string dataPath => AppContext.BaseDirectory;
-		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
 		public static string persistentDataPath
 		{
@@ -47,10 +33,6 @@ namespace UnityEngine
 				Directory.CreateDirectory(p);
 				return p;
 			}
-		}
-		public static string temporaryCachePath
-		{
-			get { var p = Path.Combine(Path.GetTempPath(), "unity-standin", "cache"); Directory.CreateDirectory(p); return p; }
 		}
 
 		// Done at the end of the current frame (or of the next Step when called between frames):
@@ -74,19 +56,9 @@ namespace UnityEngine
 		[ThreadStatic] static bool inHandler;
 
 		public static void Log(object message) => Write(LogType.Log, message, null);
-		public static void Log(object message, Object context) => Write(LogType.Log, message, null);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
 		public static void LogWarning(object message) => Write(LogType.Warning, message, null);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, null);
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
 		public static void LogError(object message) => Write(LogType.Error, message, null);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message, null);
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", exception.ToString());
-		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
-		public static bool isDebugBuild => true;
 
 		static void Write(LogType type, object message, string stack, string full = null)
 		{
@@ -123,8 +95,7 @@ namespace UnityEngine
 					{
 						values = new Dictionary<string, object>();
 						foreach (var p in JObject.Parse(File.ReadAllText(FilePath)).Properties())
-							values[p.Name] = p.Value.Type == JTokenType.Integer ? (object)p.Value.Value<int>()
-								: p.Value.Type == JTokenType.Float ? p.Value.Value<float>() : (object)p.Value.ToString();
+							values[p.Name] = p.Value.Type == JTokenType.Integer ? (object)p.Value.Value<int>() : p.Value.ToString();
 					}
 				}
 				return values;
@@ -136,9 +107,6 @@ namespace UnityEngine
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public static void SetInt(string key, int value) { Data[key] = value; }
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-		public static float GetFloat(string key, float defaultValue) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-		public static void SetFloat(string key, float value) { Data[key] = value; }
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetString(string key, string value) { Data[key] = value ?? ""; }
@@ -153,7 +121,7 @@ namespace UnityEngine
 			Directory.CreateDirectory(dir);
 			var obj = new JObject();
 			foreach (var kv in d)
-				obj[kv.Key] = kv.Value is float f ? new JValue(float.IsFinite(f) ? (double)(decimal)f : f) : JToken.FromObject(kv.Value);
+				obj[kv.Key] = JToken.FromObject(kv.Value);
 			File.WriteAllText(FilePath, obj.ToString(Formatting.Indented));
 		}
 	}
@@ -162,9 +130,7 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
-		public static float dpi { get; set; } = 160f;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
 	}
 
 	public sealed class SleepTimeout
@@ -176,7 +142,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceModel => "Stand-in Device";
-		public static string deviceName => Environment.MachineName;
 		// One id a device folder (persistentDataPath), made at its first use.
 		public static string deviceUniqueIdentifier
 		{
@@ -187,9 +152,7 @@ namespace UnityEngine
 				return File.ReadAllText(file).Trim();
 			}
 		}
-		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-		public static int processorCount => Environment.ProcessorCount;
 	}
 
 	public static class Profiler
@@ -207,27 +170,9 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool GetKeyDown(KeyCode key) => false;
-		public static bool GetKey(KeyCode key) => false;
-		public static bool GetKeyUp(KeyCode key) => false;
-		public static bool GetMouseButton(int button) => false;
-		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
-		public static int touchCount => 0;
-		public static Vector3 mousePosition => Vector3.zero;
-		public static bool multiTouchEnabled { get; set; } = true;
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Quote = 39, Comma = 44, Minus = 45,
-		Period = 46, Slash = 47, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		Semicolon = 59, Equals = 61, LeftBracket = 91, Backslash = 92, RightBracket = 93, BackQuote = 96,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Menu = 319,
-		Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { BackQuote = 96 }
 
 	public static class GUI
 	{

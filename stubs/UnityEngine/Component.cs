@@ -74,8 +74,4 @@ namespace UnityEngine
 		internal bool done;
 		internal Coroutine() { }
 	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-	}
 }

@@ -11,24 +11,20 @@ namespace UnityEngine
 	public static class Time
 	{
 		// Clocks are summed in double so that long runs do not drift.
-		internal static double now, fixedNow, realtime, levelLoadTime;
-		internal static float delta, unscaledDelta;
+		internal static double now, fixedNow, realtime;
+		internal static float delta;
 		internal static int frames;
 		internal static bool inFixedStep;
 		static float scale = 1f, fixedDelta = 0.02f;
 
 		public static float time => (float)(inFixedStep ? fixedNow : now);
 		public static float deltaTime => inFixedStep ? fixedDelta : delta;
-		public static float unscaledDeltaTime => unscaledDelta;
-		public static float unscaledTime => (float)realtime;
 		public static float realtimeSinceStartup => (float)realtime;
-		public static float timeSinceLevelLoad => (float)(now - levelLoadTime);
-		public static float fixedTime => (float)fixedNow;
 		public static int frameCount => frames;
 		public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
 		public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = Math.Max(0.0001f, value); }
 
-		internal static void Reset() { now = fixedNow = realtime = levelLoadTime = 0; delta = unscaledDelta = 0f; frames = 0; inFixedStep = false; scale = 1f; fixedDelta = 0.02f; }
+		internal static void Reset() { now = fixedNow = realtime = 0; delta = 0f; frames = 0; inFixedStep = false; scale = 1f; fixedDelta = 0.02f; }
 	}
 
 	// Engine-internal: what the real engine's player loop does. One Step() runs one frame.
@@ -56,7 +52,6 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.frames++;
-			Time.unscaledDelta = FixedStep;
 			Time.delta = FixedStep * Time.timeScale;
 			Time.now += (double)FixedStep * Time.timeScale;
 			Time.realtime += (double)FixedStep;
@@ -407,7 +402,6 @@ namespace UnityEngine
 				if (!g.keepOnLoad && (g.hideFlags & HideFlags.DontSave) == 0) DestroyNow(g);
 			RunDestroys();
 			Application.loadedLevelName = level;
-			Time.levelLoadTime = Time.now;
 			Application.LevelLoader?.Invoke(level);
 		}
 

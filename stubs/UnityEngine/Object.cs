@@ -7,11 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags
-	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-	}
+	public enum HideFlags { HideInHierarchy = 1, DontSave = 52 }
 
 	public class Object
 	{
@@ -23,7 +19,6 @@ namespace UnityEngine
 
 		public virtual string name { get => objName; set => objName = value; }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => id;
 		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
 		public override int GetHashCode() => id;
@@ -46,7 +41,6 @@ namespace UnityEngine
 			Engine.pendingDestroy.Add((obj, Time.time + Math.Max(0f, t)));
 		}
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj, allowDestroyingAssets);
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -54,8 +48,7 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectsOfType(typeof(T)).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 		// Scene objects on active GameObjects only (disabled behaviours included).
 		public static Object[] FindObjectsOfType(Type type)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine API: Resources (text files, listed prefabs, art placeholders), assets, AssetBundle, Caching.
+// Stand-in for the Unity engine API: Resources (text files, listed prefabs), assets, AssetBundle, Caching.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,6 @@ namespace UnityEngine
 	//               onSubmit. "inactive" among the types saves the part switched off; a part whose
 	//               only type is "empty" leaves its parent's serialized field of that name unset.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
-	//   Texture/Texture2D/Sprite/AudioClip/Material/Shader: a blank placeholder named after the path.
 	/// <summary>
 	/// A button click wired in the editor: OnClick sends Method to the prefab's root, Up levels above.
 	/// On a toggle or an input it runs from the toggle's onChange or the input's onSubmit instead.
@@ -58,14 +57,12 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml" };
-		static readonly Type[] artTypes = { typeof(Texture), typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(Shader) };
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 		static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
 		static Dictionary<string, string[]> prefabList;
 		static string prefabListFile;
 		static DateTime prefabListStamp;
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -91,13 +88,6 @@ namespace UnityEngine
 			{
 				var file = FindFile(path);
 				if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = LastSegment(path) };
-				return null;
-			}
-			if (artTypes.Any(a => a.IsAssignableFrom(type)) && !type.IsAbstract)
-			{
-				var o = (Object)Activator.CreateInstance(type, true);
-				o.name = LastSegment(path);
-				return o;
 			}
 			return null;
 		}
@@ -277,10 +267,6 @@ namespace UnityEngine
 			all.AddRange(cache.Values.Where(o => o && !(o is GameObject) && !(o is Component)));
 			return all.Where(o => o && type.IsInstanceOfType(o)).Distinct().ToArray();
 		}
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
-
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		internal static void ClearCache() { cache.Clear(); prefabCache.Clear(); prefabList = null; }
 	}
@@ -291,7 +277,6 @@ namespace UnityEngine
 		public TextAsset() { data = new byte[0]; }
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; }
-		public byte[] bytes => data;
 		public string text
 		{
 			get
@@ -318,7 +303,6 @@ namespace UnityEngine
 			if (!File.Exists(path)) return null;
 			return FromBytes(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path));
 		}
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) => FromBytes(binary, "bundle");
 
 		internal static AssetBundle FromBytes(byte[] data, string name)
 		{
@@ -340,18 +324,13 @@ namespace UnityEngine
 			return b;
 		}
 
-		public bool Contains(string name) => entries.ContainsKey(name);
-		public string[] GetAllAssetNames() => entries.Keys.ToArray();
-		public Object LoadAsset(string name) => LoadAsset(name, typeof(TextAsset));
-		public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-		public Object LoadAsset(string name, Type type)
+		public Object LoadAsset(string name)
 		{
-			if (destroyed || name == null || !entries.TryGetValue(name, out var text) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
+			if (destroyed || name == null || !entries.TryGetValue(name, out var text)) return null;
 			var asset = new TextAsset(text) { name = name };
 			loaded.Add(asset);
 			return asset;
 		}
-		public Object Load(string name) => LoadAsset(name);
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			if (unloadAllLoadedObjects) foreach (var o in loaded) o.destroyed = true;
@@ -363,53 +342,13 @@ namespace UnityEngine
 	public static class Caching
 	{
 		public static bool ready => true;
-		public static bool enabled { get; set; } = true;
 		public static bool IsVersionCached(string url, int version) => false;
-		public static bool CleanCache() => true;
-	}
-
-	public class Texture : Object
-	{
-		public int width { get; set; }
-		public int height { get; set; }
-	}
-
-	public class Texture2D : Texture
-	{
-		internal Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
-
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; set; }
-		public Rect rect { get; set; }
-	}
-
-	public class AudioClip : Object
-	{
-		public float length { get; set; }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 
 	public class Material : Object
 	{
 		internal Material() { }
-		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-		public Material(Material source)
-		{
-			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset; renderQueue = source.renderQueue;
-		}
-		public Shader shader { get; set; }
-		public Color color { get; set; } = Color.white;
-		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public Vector2 mainTextureOffset { get; set; }
 		public int renderQueue { get; set; } = 2000;
 	}
 }
