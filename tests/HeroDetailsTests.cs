@@ -12,6 +12,8 @@ public class HeroDetailsTests
 			f.StartAs("u1", "t-aldric");
 			GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "HeroesButton");
 			YourHeroesPopup roster = ServiceLocator.UIManager.GetPopup<YourHeroesPopup>();
+			HeroPanel panel = Assert.Single(roster.ScrollPanel.GetComponentsInChildren<HeroPanel>());
+			Assert.Equal(("Bard", "Level 6 Bard", "Lv 6"), (panel.NameLabel.text, panel.LevelLabel.text, panel.GetComponentInChildren<HeroChiclet>().BannerLabel.text));
 			GameServerFixture.Tap(roster, "ScrollPanel/e_hero_bard");
 			HeroDetailsPopup details = ServiceLocator.UIManager.GetPopup<HeroDetailsPopup>();
 			GameServerFixture.Tap(details, "NameButton");

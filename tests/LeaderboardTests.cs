@@ -65,8 +65,8 @@ public class LeaderboardTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			PvpLeaderboardPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<PvpLeaderboardPopup>("PVPLeaderboardPopup", true);
-			popup.Setup();
+			ServiceLocator.UIManager.TownHUD.transform.Find("PvpLeaderboardButton").gameObject.SendMessage("OnClick");
+			PvpLeaderboardPopup popup = ServiceLocator.UIManager.GetPopup<PvpLeaderboardPopup>();
 			GameServerFixture.StepUntil(() => popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>().Length == 4);
 			PvpLeaderboardEntry[] rows = popup.ScrollPanel.GetComponentsInChildren<PvpLeaderboardEntry>();
 			Assert.Equal("Brenna", rows[0].PlayerName.text);

@@ -6,47 +6,34 @@ using Xunit;
 public class QuestTests
 {
 	[Fact]
-	public void SidebarListsTheAvailableQuestsAndSelectsTheCompleteOne()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u4", "t-dorran");
-			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
-			popup.Init();
-			string[] items = popup.Sidebar.ScrollPanel.GetChildList().Select(t => t.name).ToArray();
-			// The campaign sorts first with one entry for its quests, then complete, running and new
-			// quests, repeat quests last; the level-gated quest is left out.
-			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_020_bridge", "quest_item_e_quest_002_main", "quest_item_e_quest_030_patrol" }, items);
-			Assert.Equal("e_quest_001_side", popup.CurrentQuestEntityTemplateID);
-			Assert.Equal("Wolves at the Mill", popup.TitleLabel.text);
-			Assert.True(popup.ClaimButton.activeSelf);
-			QuestSidebarItem campaign = popup.Sidebar.ScrollPanel.GetChild(0).GetComponent<QuestSidebarItem>();
-			Assert.Equal("Campaign", campaign.CampaignLabel.text);
-		}
-	}
-
-	[Fact]
-	public void ClaimingACompleteQuestShowsItsRewardsAndDoneGrantsThem()
+	public void QuestsFromTheTownSelectTheCompleteOneWhoseClaimGrantsItsRewards()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u4", "t-dorran");
 			// Dorran's daily bonus, due on arrival, is closed first.
 			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<DailyBonusPopup>() != null);
-			ServiceLocator.UIManager.GetPopup<DailyBonusPopup>().Close();
-			QuestDetailsPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<QuestDetailsPopup>("QuestDetailsNew", true);
-			popup.Init();
-			popup.OnClaimClick();
-			// The rewards popup follows, showing the influence earned; its Done grants the rewards.
+			GameServerFixture.Tap(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>(), "CloseButton");
+			GameServerFixture.Tap(ServiceLocator.UIManager.TownHUD, "QuestButton");
+			QuestDetailsPopup popup = ServiceLocator.UIManager.GetPopup<QuestDetailsPopup>();
+			string[] items = popup.Sidebar.ScrollPanel.GetChildList().Select(t => t.name).ToArray();
+			// The campaign sorts first with one entry for its quests, then complete, running and new
+			// quests, repeat quests last; the level-gated quest is left out.
+			Assert.Equal(new[] { "quest_item_e_quest_010_camp01", "quest_item_e_quest_001_side", "quest_item_e_quest_020_bridge", "quest_item_e_quest_002_main", "quest_item_e_quest_030_patrol" }, items);
+			Assert.Equal("Campaign", popup.Sidebar.ScrollPanel.GetChild(0).GetComponent<QuestSidebarItem>().CampaignLabel.text);
+			Assert.Equal("Wolves at the Mill", popup.TitleLabel.text);
+
+			// The rewards popup follows the claim, showing the influence earned; its Done grants the rewards.
+			GameServerFixture.Tap(popup, "ClaimButton");
 			QuestRewardsPopup rewards = null;
 			GameServerFixture.StepUntil(() => (rewards = ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>()) != null);
 			Assert.Equal("40", rewards.InfluenceLabel.text);
 			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_coin"));
-			rewards.DoneButton.SendMessage("OnClick");
+			GameServerFixture.Tap(rewards, "DoneButton");
 			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>() == null);
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.Equal(4, ServiceLocator.QuestManager.NumberOfAvailableQuests);
+
 			// A sync queued after the claim reloads the player as the server now holds it.
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();

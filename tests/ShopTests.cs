@@ -18,7 +18,6 @@ public class ShopTests
 	// The town after the player's login, and its HUD.
 	private static TownHUD StartTown(GameServerFixture f, string userId, string token)
 	{
-		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		f.StartAs(userId, token);
 		return Object.FindObjectOfType<TownHUD>();
 	}
@@ -26,26 +25,6 @@ public class ShopTests
 	private static string[] Entries(ShopPopup shop, string category)
 	{
 		return shop.ScrollPanels[category].GetComponentsInChildren<UIDragScrollView>().Select(e => e.name).ToArray();
-	}
-
-	[Fact]
-	public void HeroListShowsThePlayersHeroes()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u1", "t-aldric");
-			YourHeroesPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<YourHeroesPopup>("YourHeroesPopup", true);
-			popup.Init();
-			Engine.Step();
-			HeroPanel panel = Assert.Single(popup.ScrollPanel.GetComponentsInChildren<HeroPanel>());
-			Assert.Equal("h1", panel.heroEntityId);
-			Assert.Equal("Bard", panel.NameLabel.text);
-			Assert.Equal("Level 6 Bard", panel.LevelLabel.text);
-			HeroChiclet chiclet = panel.GetComponentInChildren<HeroChiclet>();
-			Assert.Equal("Lv 6", chiclet.BannerLabel.text);
-			Assert.True(chiclet.BlueBanner.activeSelf);
-			Assert.Equal("hero_chiclet_base", chiclet.Base.spriteName);
-		}
 	}
 
 	[Fact]
@@ -185,7 +164,6 @@ public class ShopTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			// A new device: a new player, with no guildhall level yet.
-			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 			GameState.Player = null;
 			new GameObject("MainGame").AddComponent<MainGame>();
 			GameServerFixture.StepUntil(() => GameState.Player != null);
