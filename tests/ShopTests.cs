@@ -89,7 +89,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void RefillShortOfGemsOpensTheOutOfGemsPopupAndItsGemShelf()
+	public void RefillPricedByTheLoginsExperimentAndShortOfGemsOpensTheOutOfGemsPopupAndItsGemShelf()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -97,6 +97,8 @@ public class ShopTests
 			Tap(hud.gameObject, "PremiumButton");
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			Tap(shop.gameObject, "Tabs1");
+			// Corwin's experiment from the login prices materials at 0.05 gems a unit: 500 units to fill.
+			Assert.Equal("25", shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>().ItemPrice.text);
 			Tap(shop.gameObject, "ResourcesShelf/Grid/Shop_e_shop_refill_archon/BuyButton");
 			OutOfPremiumPopup outOfGems = ServiceLocator.UIManager.GetPopup<OutOfPremiumPopup>();
 			Assert.Equal("Not enough gems", outOfGems.Header.text);
@@ -232,14 +234,14 @@ public class ShopTests
 			Tap(hud.gameObject, "ShopButton");
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			ResourceRefillShopItemEntry refill = Assert.Single(shop.ScrollPanels["Resources"].GetComponentsInChildren<ResourceRefillShopItemEntry>());
-			int cost = int.Parse(refill.ItemPrice.text);
-			Assert.True(cost > 0);
+			// 400 materials short of the cap at 0.02 gems a unit.
+			Assert.Equal("8", refill.ItemPrice.text);
 			Tap(refill.gameObject, "BuyButton");
 			Tap(ServiceLocator.UIManager.GetPopup<OneButtonPopup>().gameObject, "GreenButton");
 			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_refill_archon") == 1);
 			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
-			Assert.Equal(120 - cost, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(112, GameState.Player.GetResourceValue("e_resource_premium"));
 		}
 	}
 
