@@ -35,7 +35,7 @@ public class UIButtonColor : UIWidgetContainer
 
 public class UIButton : UIButtonColor
 {
-	public static UIButton current;
+	private static UIButton current;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	private bool mEnabled = true;
 	private int mSpotlightClicks;
@@ -130,7 +130,6 @@ public class UIInput : MonoBehaviour
 {
 	public enum Validation { None, Name }
 
-	public static UIInput current;
 	public Validation validation;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	// Not stock NGUI: the project's switches for the on-screen keyboard and focus.
@@ -149,10 +148,7 @@ public class UIInput : MonoBehaviour
 	// What NGUI does when the player presses return.
 	public void Submit()
 	{
-		UIInput prev = current;
-		current = this;
-		try { EventDelegate.Execute(this.onSubmit); }
-		finally { current = prev; }
+		EventDelegate.Execute(this.onSubmit);
 	}
 }
 

@@ -21,9 +21,7 @@ namespace UnityEngine
 
 		public static bool isEditor => false;
 		public static RuntimePlatform platform => Engine.Platform;
-		public static string version => "1.0";
 		public static int targetFrameRate { get; set; } = -1;
-		public static string loadedLevelName { get; internal set; } = "";
 
 		public static string persistentDataPath
 		{
@@ -104,7 +102,6 @@ namespace UnityEngine
 
 		internal static void ResetMemory() { values.Clear(); loadedFrom = null; }
 
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public static void SetInt(string key, int value) { Data[key] = value; }
 		public static string GetString(string key) => GetString(key, "");

@@ -89,7 +89,6 @@ namespace UnityEngine
 			sceneObjects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear();
 			pendingLevel = null;
 			QuitRequested = false;
-			Application.loadedLevelName = "";
 			Time.Reset();
 			PlayerPrefs.ResetMemory();
 			Resources.ClearCache();
@@ -401,7 +400,6 @@ namespace UnityEngine
 			foreach (var g in Roots.ToArray())
 				if (!g.keepOnLoad && (g.hideFlags & HideFlags.DontSave) == 0) DestroyNow(g);
 			RunDestroys();
-			Application.loadedLevelName = level;
 			Application.LevelLoader?.Invoke(level);
 		}
 
