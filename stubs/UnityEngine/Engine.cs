@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static float time => (float)(inFixedStep ? fixedNow : now);
 		public static float deltaTime => inFixedStep ? fixedDelta : delta;
 		public static float realtimeSinceStartup => (float)realtime;
-		public static int frameCount => frames;
 		public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
 		public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = Math.Max(0.0001f, value); }
 
@@ -319,7 +318,7 @@ namespace UnityEngine
 				var y = it.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
 				co.waitFor = y;
-				co.yieldFrame = Time.frameCount;
+				co.yieldFrame = Time.frames;
 				if (y is WaitForSeconds ws) co.resumeAt = Time.time + ws.seconds;
 				return;
 			}
