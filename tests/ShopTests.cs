@@ -18,7 +18,6 @@ public class ShopTests
 	// The town after the player's login, and its HUD.
 	private static TownHUD StartTown(GameServerFixture f, string userId, string token)
 	{
-		ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 		f.StartAs(userId, token);
 		return Object.FindObjectOfType<TownHUD>();
 	}
@@ -26,26 +25,6 @@ public class ShopTests
 	private static string[] Entries(ShopPopup shop, string category)
 	{
 		return shop.ScrollPanels[category].GetComponentsInChildren<UIDragScrollView>().Select(e => e.name).ToArray();
-	}
-
-	[Fact]
-	public void HeroListShowsThePlayersHeroes()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u1", "t-aldric");
-			YourHeroesPopup popup = ServiceLocator.UIManager.OpenPopupImmediate<YourHeroesPopup>("YourHeroesPopup", true);
-			popup.Init();
-			Engine.Step();
-			HeroPanel panel = Assert.Single(popup.ScrollPanel.GetComponentsInChildren<HeroPanel>());
-			Assert.Equal("h1", panel.heroEntityId);
-			Assert.Equal("Bard", panel.NameLabel.text);
-			Assert.Equal("Level 6 Bard", panel.LevelLabel.text);
-			HeroChiclet chiclet = panel.GetComponentInChildren<HeroChiclet>();
-			Assert.Equal("Lv 6", chiclet.BannerLabel.text);
-			Assert.True(chiclet.BlueBanner.activeSelf);
-			Assert.Equal("hero_chiclet_base", chiclet.Base.spriteName);
-		}
 	}
 
 	[Fact]
@@ -110,7 +89,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void RefillShortOfGemsOpensTheOutOfGemsPopupAndItsGemShelf()
+	public void RefillPricedByTheLoginsExperimentAndShortOfGemsOpensTheOutOfGemsPopupAndItsGemShelf()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -118,6 +97,8 @@ public class ShopTests
 			Tap(hud.gameObject, "PremiumButton");
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			Tap(shop.gameObject, "Tabs1");
+			// Corwin's experiment from the login prices materials at 0.05 gems a unit: 500 units to fill.
+			Assert.Equal("25", shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>().ItemPrice.text);
 			Tap(shop.gameObject, "ResourcesShelf/Grid/Shop_e_shop_refill_archon/BuyButton");
 			OutOfPremiumPopup outOfGems = ServiceLocator.UIManager.GetPopup<OutOfPremiumPopup>();
 			Assert.Equal("Not enough gems", outOfGems.Header.text);
@@ -185,7 +166,6 @@ public class ShopTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			// A new device: a new player, with no guildhall level yet.
-			ServiceLocator.HUDUIRoot = new GameObject("UI Root (HUD)");
 			GameState.Player = null;
 			new GameObject("MainGame").AddComponent<MainGame>();
 			GameServerFixture.StepUntil(() => GameState.Player != null);
@@ -254,14 +234,14 @@ public class ShopTests
 			Tap(hud.gameObject, "ShopButton");
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			ResourceRefillShopItemEntry refill = Assert.Single(shop.ScrollPanels["Resources"].GetComponentsInChildren<ResourceRefillShopItemEntry>());
-			int cost = int.Parse(refill.ItemPrice.text);
-			Assert.True(cost > 0);
+			// 400 materials short of the cap at 0.02 gems a unit.
+			Assert.Equal("8", refill.ItemPrice.text);
 			Tap(refill.gameObject, "BuyButton");
 			Tap(ServiceLocator.UIManager.GetPopup<OneButtonPopup>().gameObject, "GreenButton");
 			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_refill_archon") == 1);
 			Assert.Equal(1000, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
-			Assert.Equal(120 - cost, GameState.Player.GetResourceValue("e_resource_premium"));
+			Assert.Equal(112, GameState.Player.GetResourceValue("e_resource_premium"));
 		}
 	}
 

@@ -11,24 +11,19 @@ namespace UnityEngine
 	public static class Time
 	{
 		// Clocks are summed in double so that long runs do not drift.
-		internal static double now, fixedNow, realtime, levelLoadTime;
-		internal static float delta, unscaledDelta;
+		internal static double now, fixedNow, realtime;
+		internal static float delta;
 		internal static int frames;
 		internal static bool inFixedStep;
 		static float scale = 1f, fixedDelta = 0.02f;
 
 		public static float time => (float)(inFixedStep ? fixedNow : now);
 		public static float deltaTime => inFixedStep ? fixedDelta : delta;
-		public static float unscaledDeltaTime => unscaledDelta;
-		public static float unscaledTime => (float)realtime;
 		public static float realtimeSinceStartup => (float)realtime;
-		public static float timeSinceLevelLoad => (float)(now - levelLoadTime);
-		public static float fixedTime => (float)fixedNow;
-		public static int frameCount => frames;
 		public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
 		public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = Math.Max(0.0001f, value); }
 
-		internal static void Reset() { now = fixedNow = realtime = levelLoadTime = 0; delta = unscaledDelta = 0f; frames = 0; inFixedStep = false; scale = 1f; fixedDelta = 0.02f; }
+		internal static void Reset() { now = fixedNow = realtime = 0; delta = 0f; frames = 0; inFixedStep = false; scale = 1f; fixedDelta = 0.02f; }
 	}
 
 	// Engine-internal: what the real engine's player loop does. One Step() runs one frame.
@@ -56,7 +51,6 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.frames++;
-			Time.unscaledDelta = FixedStep;
 			Time.delta = FixedStep * Time.timeScale;
 			Time.now += (double)FixedStep * Time.timeScale;
 			Time.realtime += (double)FixedStep;
@@ -94,7 +88,6 @@ namespace UnityEngine
 			sceneObjects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear();
 			pendingLevel = null;
 			QuitRequested = false;
-			Application.loadedLevelName = "";
 			Time.Reset();
 			PlayerPrefs.ResetMemory();
 			Resources.ClearCache();
@@ -325,7 +318,7 @@ namespace UnityEngine
 				var y = it.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
 				co.waitFor = y;
-				co.yieldFrame = Time.frameCount;
+				co.yieldFrame = Time.frames;
 				if (y is WaitForSeconds ws) co.resumeAt = Time.time + ws.seconds;
 				return;
 			}
@@ -406,8 +399,6 @@ namespace UnityEngine
 			foreach (var g in Roots.ToArray())
 				if (!g.keepOnLoad && (g.hideFlags & HideFlags.DontSave) == 0) DestroyNow(g);
 			RunDestroys();
-			Application.loadedLevelName = level;
-			Time.levelLoadTime = Time.now;
 			Application.LevelLoader?.Invoke(level);
 		}
 
