@@ -301,11 +301,15 @@ public class MapScene : BaseScene
 		this.EnableAllTouchInteractions();
 	}
 
-	// The popups the town opens by itself on arrival.
+	// The popups the town opens by itself on arrival; like the daily messages (MOTDManager), they
+	// wait until the first play is done.
 	public void ProcessAutoPopups()
 	{
-		this.MaybeDoDailyBonus();
-		this.MaybeShowMessages();
+		if (GameState.Player.HasCompletedFTUE)
+		{
+			this.MaybeDoDailyBonus();
+			this.MaybeShowMessages();
+		}
 	}
 
 	// Each live message of the day that is due to pop up shows in the plain one-button popup.
@@ -383,6 +387,11 @@ public class MapScene : BaseScene
 			if (ic == null)
 			{
 				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
+				// A building of the player's own town coming into view runs its OnView triggers.
+				if (!GameState.IsViewingAnotherPlayer)
+				{
+					ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId), TriggerComponent.TRIGGER_ON_VIEW);
+				}
 			}
 			else
 			{
