@@ -160,7 +160,7 @@ public class CombatEntryComponent : BaseComponent
 		{
 			this.HoldsFormation = statistics.HoldsFormation;
 			this.CombatRow = this.IsFixture ? -1 : statistics.Row;
-			foreach (KeyValuePair<string, Dictionary<string, float>> stat in statistics.GetAllStatsForDisplay(data != null ? data.Stats : null))
+			foreach (KeyValuePair<string, Dictionary<string, float>> stat in statistics.GetAttributesForDisplay(this.baseStats.Keys.ToArray(), data != null ? data.Stats : null))
 			{
 				this.baseStats[stat.Key] = stat.Value["base"];
 			}
@@ -811,6 +811,10 @@ public class CombatEntryComponent : BaseComponent
 			((RowFormation)this.Formation).RemoveMember(this);
 		}
 		CombatManager manager = ServiceLocator.CombatManager;
+		if (!this.Team.IsOffense && !this.IsFixture)
+		{
+			ServiceLocator.AchievementManager.UpdateAchievementProgress(AchievementManager.ENEMIES_DEFEATED, 1, 0);
+		}
 		if (!this.Team.IsOffense && this.IsHero && this.Team.ActiveHeroes.Count == 0)
 		{
 			manager.OnDefenseHeroesDestroyed();

@@ -10,5 +10,7 @@ public class HarvestTransaction : BaseTransaction
 		this.Args["resource"] = resource;
 		this.Args["amount"] = amount;
 		this.Args["lastHarvestTime"] = lastHarvestTime;
+		// What the harvest scored in the running events (EventManager.Track) goes with it.
+		this.Args["eventResources"] = GameState.Player.EventResources;
 	}
 }

@@ -85,6 +85,11 @@ public class MapScene : BaseScene
 		this.OnFinishedLoading();
 	}
 
+	public override void OnSceneTransitionComplete()
+	{
+		ServiceLocator.PvpManager.ShowNewDefendResults();
+	}
+
 	public virtual void OnFinishedLoading()
 	{
 		ServiceLocator.SceneManager.OnSceneReady();
@@ -387,11 +392,6 @@ public class MapScene : BaseScene
 			if (ic == null)
 			{
 				go.AddComponent<InteractionController>().Init(fixture, GameState.IsViewingAnotherPlayer);
-				// A building of the player's own town coming into view runs its OnView triggers.
-				if (!GameState.IsViewingAnotherPlayer)
-				{
-					ServiceLocator.TriggerManager.HandleTrigger(ServiceLocator.EntityTemplates.getEntityTemplateByName(fixture.EntityTemplateId), TriggerComponent.TRIGGER_ON_VIEW);
-				}
 			}
 			else
 			{
@@ -488,10 +488,7 @@ public class MapScene : BaseScene
 		if (data != null)
 		{
 			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, false);
-			if (ServiceLocator.UIManager.TownHUD != null)
-			{
-				ServiceLocator.UIManager.TownHUD.SyncHUD();
-			}
+			MapScene.SyncTownHUD();
 		}
 		this.CancelPlacement();
 	}

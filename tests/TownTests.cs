@@ -131,6 +131,9 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u2", "t-brenna");
+			// The signpost's narration comes first.
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.CurrentPopup is QuestNarrationPopup);
+			Tap(((Component)ServiceLocator.UIManager.CurrentPopup).gameObject, "ContinueButton");
 			OneButtonPopup popup = null;
 			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<OneButtonPopup>()) != null);
 			Assert.Equal("Welcome back", popup.Header.text);
