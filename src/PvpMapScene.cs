@@ -337,6 +337,15 @@ public class PvpMapScene : MapScene {
             Destroy(data.Value);
         }
 
+        // The defenders' name tags of a town left before the fight (back, find next) go with it.
+        if(HeroPicks != null) {
+            foreach(HeroPVPPick pick in HeroPicks) {
+                if(pick != null) {
+                    Destroy(pick.gameObject);
+                }
+            }
+        }
+
         Destroy(HUD);
         // Points the global map back at the player's own map, undoing the opponent map set in
         // OnShow.
