@@ -52,7 +52,7 @@ public class QuestTests
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
 			GameServerFixture.StepUntil(() => synced);
 			Assert.Equal(1250, GameState.Player.GetResourceValue("e_resource_coin"));
-			Assert.Equal(40, GameState.Player.GetResourceValue("e_resource_accountxp"));
+			Assert.Equal(290, GameState.Player.GetResourceValue("e_resource_accountxp"));
 			Assert.Null(GameState.Player.GetQuestByEntityTemplateId("e_quest_001_side"));
 			Assert.True(ServiceLocator.QuestManager.IsQuestClaimed("e_quest_001_side"));
 			Assert.DoesNotContain("e_quest_001_side", ServiceLocator.QuestManager.GetAvailableQuests());
@@ -117,7 +117,6 @@ public class QuestTests
 			Assert.Equal("30", rush.CostLabel.text);
 			GameServerFixture.Tap(rush, "ConfirmButton");
 			Assert.Equal(90, GameState.Player.GetResourceValue("e_resource_premium"));
-			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_002_main/DefaultButton");
 			GameServerFixture.Tap(quests, "ClaimButton");
 			QuestRewardsPopup rewards = null;
 			GameServerFixture.StepUntil(() => (rewards = ServiceLocator.UIManager.GetPopup<QuestRewardsPopup>()) != null);

@@ -16,6 +16,7 @@ namespace GameServerStandIn
 			if (fixture == null) { return Error("No such building"); }
 			Grant(account, Str(args, "resource"), Num(args, "amount"));
 			Obj(fixture, "Harvest")["LastHarvestTime"] = Num(args, "lastHarvestTime");
+			if (args["eventResources"] is JsonObject events) { Player(account)["EventResources"] = events.DeepClone(); }
 			return Ok(new JsonObject());
 		}
 
@@ -40,6 +41,28 @@ namespace GameServerStandIn
 			fixture["EntityTemplateId"] = Str(args, "upgradeEntityTemplateId");
 			upgrade["UpgradeLevel"] = System.Math.Max(1, Num(upgrade, "UpgradeLevel")) + 1;
 			upgrade["UpgradeCompleteTime"] = 0;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Stops an upgrade, refunding what the client's component gives back.</summary>
+		private JsonObject CancelUpgrade(JsonObject account, JsonObject args)
+		{
+			JsonObject fixture = Fixture(account, args);
+			if (fixture == null) { return Error("No such building"); }
+			Grant(account, "e_resource_coin", Num(args, "coinRefund"));
+			Grant(account, "e_resource_upgradematerials", Num(args, "upgradeMaterialsRefund"));
+			Obj(fixture, "Upgrade")["UpgradeCompleteTime"] = 0;
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>Clears debris for its cost; it can grow back (AdminRegrowTransaction).</summary>
+		private JsonObject Excavate(JsonObject account, JsonObject args)
+		{
+			JsonObject fixture = Fixture(account, args);
+			if (fixture == null) { return Error("No such debris"); }
+			foreach (var cost in args["cost"] as JsonObject ?? new JsonObject()) { Grant(account, cost.Key, -ToNum(cost.Value)); }
+			Arr(account, "ClearedDebris").Add(fixture.DeepClone());
+			Obj(Map(account), "Fixtures").Remove(Str(args, "entityId"));
 			return Ok(new JsonObject());
 		}
 	}

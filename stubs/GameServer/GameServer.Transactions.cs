@@ -43,7 +43,7 @@ namespace GameServerStandIn
 
 				// Inbox
 				["ClaimInboxItemTransaction"] = ClaimInbox,
-				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? InboxReply(a) : Error("No such message"),
+				["CancelInboxItemTransaction"] = (a, x) => TakeMessage(a, Str(x, "messageId")) != null ? Ok(new JsonObject()) : Error("No such message"),
 				["ClaimTreasureChestInboxTransaction"] = ClaimChest,
 
 				// Economy and town
@@ -59,9 +59,12 @@ namespace GameServerStandIn
 				["CompleteQuestTransaction"] = CompleteQuest,
 				["RushTransaction"] = Rush,
 				["ClaimDailyBonusTransaction"] = ClaimDailyBonus,
+				["UpdateAchievementTransaction"] = UpdateAchievement,
 				["HarvestTransaction"] = Harvest,
 				["StartUpgradeTransaction"] = StartUpgrade,
 				["CompleteUpgradeTransaction"] = CompleteUpgrade,
+				["CancelUpgradeTransaction"] = CancelUpgrade,
+				["ExcavateTransaction"] = Excavate,
 				["StartJobTransaction"] = StartJob,
 				["ResetJobTriesTransaction"] = (a, x) => { if (Resource(a, "e_resource_premium") < Num(x, "cost")) { return Error("Not enough gems"); } Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
@@ -238,7 +241,17 @@ namespace GameServerStandIn
 					}
 					break;
 			}
-			return InboxReply(account);
+			// The client keeps its own list (rows hold its messages), so the claim doesn't send the inbox back.
+			return Ok(new JsonObject());
+		}
+
+		/// <summary>An achievement counter's new value, and the achievements it completed with their grants.</summary>
+		private JsonObject UpdateAchievement(JsonObject account, JsonObject args)
+		{
+			Obj(Player(account), "History")[Str(args, "counterName")] = Num(args, "value");
+			foreach (JsonNode id in args["claimed"] as JsonArray ?? new JsonArray()) { Arr(Player(account), "AchievementsClaimed").Add(id?.ToString()); }
+			foreach (KeyValuePair<string, JsonNode> kv in args["grants"] as JsonObject ?? new JsonObject()) { Grant(account, kv.Key, ToNum(kv.Value)); }
+			return Ok(new JsonObject());
 		}
 
 		/// <summary>Opens a chest message: one of the chest's resource grants, the chest consumed.</summary>
@@ -261,19 +274,24 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["EntityTemplateId"] = chest, ["Items"] = items });
 		}
 
-		/// <summary>Premium pays for the resource at the player's experiment rate or else the seed's (premium per unit),
-		/// rounded up; the first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one.</summary>
+		/// <summary>Premium pays for the resource at the seed's rate (premium per unit), rounded up; the
+		/// first purchase at its first-purchase rate (seed "InitialExchangeRates"), if it has one. The
+		/// player's experiment values, where it has them, take the place of either rate.</summary>
 		private JsonObject Exchange(JsonObject account, JsonObject args)
 		{
 			string resource = Str(args, "resource");
 			double amount = Num(args, "resourceAmount");
-			double rate = Num(account["Experiments"]?[resource], "premium_currency_conversion_rate");
-			rate = rate > 0 ? rate : Num(seed["ExchangeRates"], resource);
+			JsonNode experiment = account["Experiments"]?[resource];
+			double rate = Num(seed["ExchangeRates"], resource);
 			double initial = Num(seed["InitialExchangeRates"], resource);
 			if (initial > 0 && Num(Obj(Player(account), "Counters"), resource + "_purchased_discount") <= 0)
 			{
-				rate = initial;
+				rate = Num(experiment, "initial_currency_conversion_rate") > 0 ? Num(experiment, "initial_currency_conversion_rate") : initial;
 				Count(account, resource + "_purchased_discount", 1);
+			}
+			else if (Num(experiment, "premium_currency_conversion_rate") > 0)
+			{
+				rate = Num(experiment, "premium_currency_conversion_rate");
 			}
 			int cost = (int)Math.Ceiling(amount * (rate > 0 ? rate : 0.01));
 			if (Resource(account, "e_resource_premium") < cost) { return Error("Not enough premium currency"); }
