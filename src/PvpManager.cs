@@ -903,7 +903,6 @@ public class PvpManager {
 		// elsewhere leaves the current scene alone.
 		if (changeScenes && ServiceLocator.SceneManager.ActiveScene == "PvpMapScene") {
 			ServiceLocator.SceneManager.ShowScene("MapScene");
-			ServiceLocator.UIManager.TownHUD.SyncHUD();
 		}
 	} // DoExitCombat ()
 
