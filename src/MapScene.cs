@@ -85,11 +85,6 @@ public class MapScene : BaseScene
 		this.OnFinishedLoading();
 	}
 
-	public override void OnSceneTransitionComplete()
-	{
-		ServiceLocator.PvpManager.ShowNewDefendResults();
-	}
-
 	public virtual void OnFinishedLoading()
 	{
 		ServiceLocator.SceneManager.OnSceneReady();
@@ -314,6 +309,7 @@ public class MapScene : BaseScene
 		{
 			this.MaybeDoDailyBonus();
 			this.MaybeShowMessages();
+			ServiceLocator.PvpManager.ShowNewDefendResults();
 		}
 	}
 
