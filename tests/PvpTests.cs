@@ -248,9 +248,12 @@ public class PvpTests
 			AttackPopup popup = Shown<AttackPopup>();
 			Wait(60);
 			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			Assert.Equal(new[] { "h9" }, popup.Leaders);
+			Assert.Equal(new[] { "h10" }, popup.Troops);
 			Tap(popup, "SelectOpponentButton");
 
-			// The bridge's guard falls to Dorran's knight: the quest counts one of its two fights.
+			// The bridge's guard falls to Dorran's knight and bard: the quest counts one of its two fights.
 			Tap(Result("PvpVictoryPopup"), "DoneButton");
 			Assert.Equal(1, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
 			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
