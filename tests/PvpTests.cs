@@ -6,16 +6,6 @@ using Xunit;
 [Collection("Engine")]
 public class PvpTests
 {
-	// A tap as the host sends it, then a few frames.
-	private static void Tap(Component parent, string path = null)
-	{
-		(path == null ? parent.transform : parent.transform.Find(path)).gameObject.SendMessage("OnClick");
-		for (int i = 0; i < 3; i++)
-		{
-			Engine.Step();
-		}
-	}
-
 	private static void Wait(int frames)
 	{
 		for (int i = 0; i < frames; i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
@@ -42,13 +32,21 @@ public class PvpTests
 	private static PvpViewOpponentHUD FindOpponent()
 	{
 		GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
-		Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+		GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
 		AttackPopup popup = Shown<AttackPopup>();
 		Wait(60);
-		Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+		GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
 		Assert.Equal(new[] { "h1" }, popup.Leaders);
-		Tap(popup, "SelectOpponentButton");
+		GameServerFixture.Tap(popup, "SelectOpponentButton");
 		return Shown<PvpViewOpponentHUD>();
+	}
+
+	// Passes on the opponent shown for the next one.
+	private static PvpViewOpponentHUD FindNext(PvpViewOpponentHUD view)
+	{
+		GameServerFixture.Tap(view, "FindNextRoot/FindNewButton");
+		GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
+		return Object.FindObjectOfType<PvpViewOpponentHUD>();
 	}
 
 	// The result popup once its Done button shows and the battle HUD has gone.
@@ -73,8 +71,8 @@ public class PvpTests
 			Assert.NotEqual("Power 0", view.PowerLabel.text);
 
 			// Brenna's knight (level 8) holds her watchtower against Aldric's bard (level 6).
-			Tap(view, "FooterRoot/FightButton");
-			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.Tap(view, "FooterRoot/FightButton");
+			GameServerFixture.Tap(Result("PVPDefeatPopup"), "DoneButton");
 			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene && !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
 			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
 			Assert.True(trophies < 410);
@@ -102,16 +100,14 @@ public class PvpTests
 			PvpViewOpponentHUD view = FindOpponent();
 			PvpMapScene town = (PvpMapScene)ServiceLocator.SceneManager.GetActiveScene();
 			Assert.NotNull(town.FixtureContainer.transform.Find("f10"));
-			Tap(view, "FindNextRoot/FindNewButton");
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
-			view = Object.FindObjectOfType<PvpViewOpponentHUD>();
+			view = FindNext(view);
 			Assert.Equal("Corwin", view.OpponentName.text);
 			Assert.Null(town.FixtureContainer.transform.Find("f10"));
 			Assert.Equal(coins - 120, GameState.Player.GetResourceValue("e_resource_coin"));
 
 			// Corwin has no defenders: the fight is won as it starts, with his loot.
-			Tap(view, "FooterRoot/FightButton");
-			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.Tap(view, "FooterRoot/FightButton");
+			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
 			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
 			Wait(60);
 			int trophies = GameState.Player.GetResourceValue("e_resource_pvp_trophy");
@@ -126,7 +122,7 @@ public class PvpTests
 			Assert.Equal(food, GameState.Player.GetResourceValue("e_resource_food"));
 			// The squad sent last time is offered again.
 			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
-			Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
+			GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "PvpButton");
 			Assert.Equal(new[] { "h1" }, Shown<AttackPopup>().Leaders);
 			Assert.Equal(coins - 120 + 600, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
@@ -138,20 +134,20 @@ public class PvpTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			StartAs(f, "u1", "t-aldric");
-			Tap(FindOpponent(), "FooterRoot/FightButton");
+			GameServerFixture.Tap(FindOpponent(), "FooterRoot/FightButton");
 
 			// The bard's first blow fills the meter of the ability its might trait gives.
 			PvpCombatHUD hud = Shown<PvpCombatHUD>();
 			GameServerFixture.StepUntil(() => hud.ActiveAbilities.ContainsKey("h1") && hud.ActiveAbilities["h1"].IsEnabled);
-			Tap(hud.ActiveAbilities["h1"]);
+			GameServerFixture.Tap(hud, "AbilitiesRoot/Unit1");
 			CombatEntryComponent knight = ServiceLocator.CombatManager.Defense.Entries["h7"];
 			GameServerFixture.StepUntil(() => knight.IsStunned);
 			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h7") < knight.GetStats()["MaxHitPoints"]);
 
-			Tap(hud, "EndBattleButton");
-			Tap(hud, "EndBattleConfirmButton");
+			GameServerFixture.Tap(hud, "EndBattleButton");
+			GameServerFixture.Tap(hud, "EndBattleConfirmButton");
 			Assert.True(ServiceLocator.CombatManager.CurrentRound.GetHealth("h1") > 0);
-			Tap(Result("PVPDefeatPopup"), "DoneButton");
+			GameServerFixture.Tap(Result("PVPDefeatPopup"), "DoneButton");
 			GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
 		}
 	}
@@ -163,33 +159,28 @@ public class PvpTests
 		{
 			StartAs(f, "u1", "t-aldric");
 			PvpViewOpponentHUD view = FindOpponent();
-			for (int i = 0; i < 2; i++)
-			{
-				Tap(view, "FindNextRoot/FindNewButton");
-				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
-				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
-			}
+			view = FindNext(FindNext(view));
 			Assert.Equal("Dorran", view.OpponentName.text);
-			Tap(view, "FooterRoot/FightButton");
-			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.Tap(view, "FooterRoot/FightButton");
+			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
 			Wait(60);
 			f.Server.ClockOffsetMs += 10 * 60 * 1000;
 
 			// Back in his town Dorran learns of the battle; the log offers revenge on Aldric.
 			StartAs(f, "u4", "t-dorran");
-			Tap(Shown<DefenseCompletePopup>(), "LogButton");
+			GameServerFixture.Tap(Shown<DefenseCompletePopup>(), "LogButton");
 			BattleLogEntry row = Shown<BattleLogEntry>();
 			Assert.Equal("Aldric", row.NameLabel.text);
-			Tap(row, "RevengeButton");
+			GameServerFixture.Tap(row, "RevengeButton");
 			AttackPopup popup = Shown<AttackPopup>();
 			Wait(60);
-			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
-			Tap(popup, "SelectOpponentButton");
+			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			GameServerFixture.Tap(popup, "SelectOpponentButton");
 			view = Shown<PvpViewOpponentHUD>();
 			Assert.Equal("Aldric", view.OpponentName.text);
 			Assert.False(view.FindNextRoot.activeSelf);
-			Tap(view, "FooterRoot/FightButton");
-			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.Tap(view, "FooterRoot/FightButton");
+			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
 			Wait(60);
 
 			StartAs(f, "u4", "t-dorran");
@@ -203,14 +194,14 @@ public class PvpTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			StartAs(f, "u4", "t-dorran");
-			GameObject tower = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f13").gameObject;
-			Tap(tower.transform);
-			Tap(tower.transform, "Menu/Defensive");
+			Transform town = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform;
+			GameServerFixture.Tap(town, "f13");
+			GameServerFixture.Tap(town, "f13/Menu/Defensive");
 			ConfigureDefensePopup popup = Shown<ConfigureDefensePopup>();
 			Wait(60);
-			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
-			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
-			Tap(popup, "CloseButton");
+			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			GameServerFixture.Tap(popup, "CloseButton");
 			Wait(60);
 
 			StartAs(f, "u4", "t-dorran");
@@ -221,12 +212,7 @@ public class PvpTests
 
 			StartAs(f, "u1", "t-aldric");
 			PvpViewOpponentHUD view = FindOpponent();
-			for (int i = 0; i < 2; i++)
-			{
-				Tap(view, "FindNextRoot/FindNewButton");
-				GameServerFixture.StepUntil(() => Object.FindObjectOfType<PvpViewOpponentHUD>() != null && Object.FindObjectOfType<PvpViewOpponentHUD>() != view);
-				view = Object.FindObjectOfType<PvpViewOpponentHUD>();
-			}
+			view = FindNext(FindNext(view));
 			Assert.Equal("Dorran", view.OpponentName.text);
 			Assert.Equal(new[] { "h10", "h9" }, ServiceLocator.CombatManager.Defense.Entries.Keys.OrderBy(k => k));
 		}
@@ -241,20 +227,20 @@ public class PvpTests
 			int food = GameState.Player.GetResourceValue("e_resource_food");
 			int coins = GameState.Player.GetResourceValue("e_resource_coin");
 			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
-			Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
+			GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
 			QuestDetailsPopup quests = Shown<QuestDetailsPopup>();
-			Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
-			Tap(quests, "MapNodeRoot/QuestMapNode");
+			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
+			GameServerFixture.Tap(quests, "MapNodeRoot/QuestMapNode");
 			AttackPopup popup = Shown<AttackPopup>();
 			Wait(60);
-			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
-			Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
 			Assert.Equal(new[] { "h9" }, popup.Leaders);
 			Assert.Equal(new[] { "h10" }, popup.Troops);
-			Tap(popup, "SelectOpponentButton");
+			GameServerFixture.Tap(popup, "SelectOpponentButton");
 
 			// The bridge's guard falls to Dorran's knight and bard: the quest counts one of its two fights.
-			Tap(Result("PvpVictoryPopup"), "DoneButton");
+			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
 			Assert.Equal(1, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
 			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
 			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
