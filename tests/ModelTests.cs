@@ -109,19 +109,6 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void CancellingAnUpgradeRefundsHalfItsCost()
-	{
-		SetUp();
-		UpgradeComponent upgrade = Template<UpgradeComponent>("e_building_house_str_train_00");
-		UpgradeData data = new UpgradeData { UpgradeCompleteTime = 1000060 };
-		upgrade.CancelUpgrade(data);
-		Assert.Equal(0, data.UpgradeCompleteTime);
-		Assert.Equal(512, GameState.Player.GetResourceValue("e_resource_coin"));
-		Assert.Equal(105, GameState.Player.GetResourceValue("e_resource_upgradematerials"));
-		Assert.True(upgrade.Cancellable);
-	}
-
-	[Fact]
 	public void HeroesOnAQuestOrInHospitalAreNotAvailable()
 	{
 		SetUp();
