@@ -225,7 +225,7 @@ public class LocalNotifManager
 							+ buildingData.Processing.ProcessingStartTime[0] - (ServiceLocator.time.projectedServerTimeInMilliseconds/1000d);
 					ScheduleLocalNotif((int)processWaitTime, 
 						JB.LocWithParams("pn_process_complete", 
-							Hash.Create(("hero"),(JB.Loc(buildingData.EntityTemplateId, "Classes")))),
+							Hash.Create(("hero"),(JB.Loc(heroData.EntityTemplateId, "Classes")))),
 						5, true);
 				}
 							
