@@ -23,7 +23,6 @@ public class DailyBonusTests
 
 			// Back the same day: the claim is kept and the bonus doesn't show again.
 			f.StartAs("u4", "t-dorran");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			for (int i = 0; i < 30; i++) { Engine.Step(); }
 			Assert.Null(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>());
 			Assert.Equal(1100, GameState.Player.GetResourceValue("e_resource_coin"));

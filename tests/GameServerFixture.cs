@@ -48,14 +48,14 @@ public sealed class GameServerFixture : IDisposable
 		}
 	}
 
-	/// <summary>Starts the game as the seeded player with this id and token, and waits for the login.</summary>
+	/// <summary>Starts the game as the seeded player with this id and token, and waits for the login and the town.</summary>
 	public void StartAs(string userId, string token)
 	{
 		PlayerPrefs.SetString(UserIdentificationManager.ACCOUNT_PLATFORM_USER_ID, userId);
 		PlayerPrefs.SetString(UserIdentificationManager.ACCOUNT_AUTH_TOKEN, token);
 		GameState.Player = null;
 		new GameObject("MainGame").AddComponent<MainGame>();
-		StepUntil(() => GameState.Player != null);
+		StepUntil(() => GameState.Player != null && ServiceLocator.SceneManager?.GetActiveScene() is MapScene);
 	}
 
 	public void Dispose()

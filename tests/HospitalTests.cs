@@ -12,7 +12,6 @@ public class HospitalTests
 			// Five minutes after Corwin's rogue took her bed for a minor (ten-minute) injury.
 			f.Server.ClockOffsetMs = 1300 * 1000L - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			f.StartAs("u3", "t-corwin");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Assert.True(GameState.Player.IsHeroInjured("h23"));
 			Transform town = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform;
 			GameServerFixture.Tap(town, "f21");

@@ -10,7 +10,6 @@ public class JobTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Transform town = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform;
 			GameServerFixture.Tap(town, "f7");
 			GameServerFixture.Tap(town, "f7/Menu/Forge");

@@ -10,7 +10,6 @@ public class RecruitTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u3", "t-corwin");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Transform town = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform;
 			Assert.True(GameState.Player.IsHeroRecruiting("h20"));
 			GameServerFixture.Tap(town, "f20");

@@ -54,7 +54,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			TownHUD hud = ServiceLocator.UIManager.TownHUD;
 			Tap(Fixture("f3"));
 			Tap(Fixture("f3"), "Menu/Upgrade");
@@ -79,7 +78,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Tap(Fixture("f3"));
 			Tap(Fixture("f3"), "Menu/Upgrade");
 			Tap(Fixture("f3"), "Menu/Upgrade");
@@ -97,7 +95,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u3", "t-corwin");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Tap(Fixture("f13"));
 			Tap(Fixture("f13"), "Menu/Upgrade");
 			Tap(Fixture("f14"));
@@ -149,7 +146,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			TownHUD hud = ServiceLocator.UIManager.TownHUD;
 			Tap(hud.gameObject, "Submenu");
 			Assert.IsType<PvpMapScene>(ServiceLocator.SceneManager.GetActiveScene());
@@ -167,7 +163,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Tap(Fixture("f1"));
 			Tap(Fixture("f1"), "Menu/GuildManagement");
 			Assert.NotNull(ServiceLocator.UIManager.GetPopup<GuildManagementPopup>());
@@ -180,7 +175,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Tap(Fixture("f2"));
 			Tap(Fixture("f2"), "Menu/Excavate");
 			Assert.Null(((MapScene)ServiceLocator.SceneManager.GetActiveScene()).FixtureContainer.transform.Find("f2"));
@@ -196,7 +190,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			MapRigsManager rigs = ((MapScene)ServiceLocator.SceneManager.GetActiveScene()).Rigs;
 			JuiceboxCharacterController hero = rigs.ActiveRigs["h1"];
 			GameServerFixture.StepUntil(() => rigs.RigPaths.ContainsKey("h1"));
@@ -213,7 +206,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			MapScene town = (MapScene)ServiceLocator.SceneManager.GetActiveScene();
 			Assert.True(town.gameObject.activeSelf);
 			foreach (string entityId in GameState.Map.Fixtures.Keys)
@@ -272,7 +264,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			GameObject mine = Fixture("f4");
 			int coin = GameState.Player.GetResourceValue("e_resource_coin");
 			Tap(mine);
@@ -296,7 +287,6 @@ public class TownTests
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			f.StartAs("u1", "t-aldric");
-			GameServerFixture.StepUntil(() => ServiceLocator.SceneManager.GetActiveScene() is MapScene);
 			Tap(Fixture("f5"));
 			Tap(Fixture("f5"), "Menu/Info");
 			InfoPopup barracks = ServiceLocator.UIManager.GetPopup<BarracksInfoPopup>();
