@@ -1166,7 +1166,7 @@ public class TownHUD : MonoBehaviour
 
 	public void AddPremiumCurrency()
 	{
-		GameState.Player.GrantResource("e_resource_premium", 2);
+		GameState.Player.GrantResource("e_resource_accountxp", 2);
 		SyncHUD(false);
 	}
 

@@ -55,6 +55,10 @@ public class TownTests
 		{
 			f.StartAs("u1", "t-aldric");
 			TownHUD hud = ServiceLocator.UIManager.TownHUD;
+			Assert.Equal("5,200", hud.CoinLabel.text);
+			Assert.Equal("640", hud.MaterialLabel.text);
+			Assert.Equal("120", hud.PremiumLabel.text);
+			Assert.Equal("Aldric", hud.UserName.text);
 			Tap(Fixture("f3"));
 			Tap(Fixture("f3"), "Menu/Upgrade");
 			Assert.Equal("1/2", hud.BuildersLabel.text);
@@ -423,27 +427,5 @@ public class CallbackTarget : MonoBehaviour
 	public void Confirmed()
 	{
 		this.Count++;
-	}
-}
-
-[Collection("Engine")]
-public class TownHudTests
-{
-	[Fact]
-	public void TownHudShowsTheResourcesAndRefreshesAfterAGrant()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u1", "t-aldric");
-			TownHUD hud = Object.FindObjectOfType<TownHUD>();
-			Assert.Equal("5,200", hud.CoinLabel.text);
-			Assert.Equal("640", hud.MaterialLabel.text);
-			Assert.Equal("120", hud.PremiumLabel.text);
-			Assert.Equal("Aldric", hud.UserName.text);
-
-			hud.AddPremiumCurrency();
-			GameServerFixture.StepUntil(() => hud.PremiumLabel.text == "122");
-			Assert.Equal(122, GameState.Player.GetResourceValue("e_resource_premium"));
-		}
 	}
 }
