@@ -16,6 +16,7 @@ public class DailyBonusTests
 			Assert.Equal("100 Gold", popup.TodayLabel.text);
 			popup.transform.Find("ClaimButton").gameObject.SendMessage("OnClick");
 			Assert.Equal(1100, GameState.Player.GetResourceValue("e_resource_coin"));
+			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.TownHUD.CoinLabel.text == "1,100");
 			Assert.Null(ServiceLocator.DailyBonusManager.ClaimToday());
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();

@@ -88,17 +88,6 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void HarvestAmountGrowsWithTimeUpToCapacity()
-	{
-		SetUp();
-		EntityPersistentData mine = new EntityPersistentData();
-		mine.Load(new Dictionary<string, object> { { "Harvest", new Dictionary<string, object> { { "LastHarvestTime", 1000000 - 125.0 } } } });
-		HarvestComponent harvest = Template<HarvestComponent>("e_building_coinmine_01");
-		Assert.Equal(62, harvest.GetCurrentHarvestValue(mine));
-		Assert.Equal(0.5, harvest.GetCurrentHarvestRate(mine));
-	}
-
-	[Fact]
 	public void GemConversionIsDiscountedUntilTheFirstPurchase()
 	{
 		SetUp();

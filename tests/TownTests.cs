@@ -114,19 +114,6 @@ public class TownTests
 	}
 
 	[Fact]
-	public void ArrivalShowsTheDailyBonusWhenOneIsDueAndItsClaimShowsOnTheHud()
-	{
-		using (GameServerFixture f = new GameServerFixture())
-		{
-			f.StartAs("u4", "t-dorran");
-			DailyBonusPopup popup = null;
-			GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<DailyBonusPopup>()) != null);
-			Tap(popup.gameObject, "ClaimButton");
-			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.TownHUD.CoinLabel.text == "1,100");
-		}
-	}
-
-	[Fact]
 	public void ArrivalShowsTheMessageOfTheDayOncePerSession()
 	{
 		using (GameServerFixture f = new GameServerFixture())
@@ -376,7 +363,7 @@ public class TownTests
 		Dictionary<string, object> reply = Json.Deserialize("{\"player\": {\"Wallet\": {\"e_resource_food\": 45}, \"Counters\": {\"GarrisonLevel\": 1}, \"Inventory\": [{\"InstanceId\": \"i1\", \"Name\": \"e_item_helm_01\", \"PersistentData\": {\"Resource\": {\"Quantity\": 1}}}],"
 			+ " \"Heroes\": {\"h1\": {\"EntityId\": \"h1\", \"EntityTemplateId\": \"e_player_fighter_male\", \"Stats\": {}}, \"h2\": {\"EntityId\": \"h2\", \"EntityTemplateId\": \"e_hero_rogue_female\", \"Stats\": {}}},"
 			+ " \"Quests\": {\"q1\": {\"EntityId\": \"q1\", \"EntityTemplateId\": \"e_quest\", \"Quest\": {\"Heroes\": [\"h2\"]}}}},"
-			+ " \"map\": {\"Fixtures\": {\"m1\": {\"EntityId\": \"m1\", \"EntityTemplateId\": \"e_building_coinmine_01\", \"Harvest\": {\"LastHarvestTime\": 999900}},"
+			+ " \"map\": {\"Fixtures\": {\"m1\": {\"EntityId\": \"m1\", \"EntityTemplateId\": \"e_building_coinmine_01\", \"Harvest\": {\"LastHarvestTime\": 999875}},"
 			+ " \"m2\": {\"EntityId\": \"m2\", \"EntityTemplateId\": \"e_building_coinmine_01\", \"Harvest\": {\"LastHarvestTime\": 999000}},"
 			+ " \"f1\": {\"EntityId\": \"f1\", \"EntityTemplateId\": \"e_building_farm_01\", \"Harvest\": {\"LastHarvestTime\": 999600}}, \"v1\": {\"EntityId\": \"v1\", \"EntityTemplateId\": \"e_building_coinvault_01\"}}}}") as Dictionary<string, object>;
 		GameState.Player = new Player();
@@ -384,8 +371,8 @@ public class TownTests
 		GameState.Map = new Map();
 		GameState.Map.loadFromServerData(reply.GetSubtree("map"));
 		Player player = GameState.Player;
-		// One mine holds 0.5/s * 100 s, the other is full at 100; the farm 0.25/s * 400 s.
-		Assert.Equal(150, player.GetResourceValueInProducers("e_resource_coin"));
+		// One mine holds floor(0.5/s * 125 s), the other is full at 100; the farm 0.25/s * 400 s.
+		Assert.Equal(162, player.GetResourceValueInProducers("e_resource_coin"));
 		Assert.Equal(3600, player.GetTotalResourceProductionRatePerHour("e_resource_coin"));
 		Assert.Equal(100, player.GetResourceValueInProducers("e_resource_food"));
 		Assert.Equal(900, player.GetTotalResourceProductionRatePerHour("e_resource_food"));
