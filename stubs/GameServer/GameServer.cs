@@ -30,7 +30,6 @@ namespace GameServerStandIn
 		/// <summary>Added to the real clock, so the server's time can differ from the client's.</summary>
 		public long ClockOffsetMs;
 		public string NewDevicesPlayAs;
-		public int Port { get; private set; }
 
 		public long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffsetMs; } }
 
@@ -46,7 +45,6 @@ namespace GameServerStandIn
 		public static GameServer Start(int port, string seedPath = null)
 		{
 			GameServer server = new GameServer(seedPath);
-			server.Port = port;
 			server.listener = new HttpListener();
 			server.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			server.listener.Prefixes.Add("http://localhost:" + port + "/");

@@ -30,7 +30,6 @@ namespace UnityEngine
 	public static class Engine
 	{
 		public static float FixedStep = 1f / 30f;
-		public static bool AutoFillSerializedFields = true;
 		public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string PersistentDataPath;
 		public static RuntimePlatform Platform = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer

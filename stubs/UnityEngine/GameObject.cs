@@ -55,7 +55,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(t, true);
 			c.go = this;
 			comps.Add(c);
-			if (Engine.AutoFillSerializedFields && fillDepth < 3) Engine.FillSerializedFields(c, fillDepth);
+			if (fillDepth < 3) Engine.FillSerializedFields(c, fillDepth);
 			if (c is MonoBehaviour mb && inScene && !destroyed)
 			{
 				Engine.behaviours.Add(mb);

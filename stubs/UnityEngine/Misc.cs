@@ -6,9 +6,7 @@ namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		public string currentState { get; private set; } = "";
-		public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName ?? ""; }
+		public void Play(string stateName) { }
 	}
 
 	public class Camera : Behaviour
