@@ -170,7 +170,7 @@ public class MainGame : MonoBehaviour
 	/// </summary>
 	public void Panic(string msg)
 	{
-		Debug.LogError("PANIC: " + msg);
+		GameLog.error("PANIC: " + msg);
 		this.Restart();
 	}
 

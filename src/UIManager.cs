@@ -416,7 +416,7 @@ public class UIManager : MonoBehaviour
 		GameObject go = CreateUIObject(prefabName, UIRoot);
 		if (go == null)
 		{
-			Debug.LogError("No popup prefab " + prefabName);
+			GameLog.error("No popup prefab " + prefabName);
 		}
 		return go;
 	}
