@@ -236,6 +236,10 @@ public class FTUENameHeroPopup : PopupBehavior
 
 			FTUEPickInitialHeroTransaction transaction = new FTUEPickInitialHeroTransaction(Hero);
 			transaction.queue();
+			// The first hero picked and named ends first play: the town opens up and the hero walks in it.
+			GameState.Player.HasCompletedFTUE = true;
+			mapScene.Rigs.RefreshHeroes();
+			MapScene.SyncTownHUD();
 
 			RefocusOnBuilding = false;
 			

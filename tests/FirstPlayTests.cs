@@ -32,10 +32,17 @@ public class FirstPlayTests
 			GameServerFixture.Tap(naming, "ProcessButton");
 			Assert.True(naming.IsClosed);
 			Assert.Single(GameState.Player.Heroes);
+			// First play ends with the hero: the town opens up and the hero walks in it.
+			Assert.True(ServiceLocator.UIManager.TownHUD.ShopButton.gameObject.activeSelf);
+			Assert.True(((MapScene)ServiceLocator.SceneManager.GetActiveScene()).Rigs.ActiveRigs.ContainsKey(GameState.Player.InitialHero));
 
+			// The next login keeps all of it, and its arrival brings the daily bonus.
 			bool synced = false;
 			new AdminForceSyncTransaction { SuccessCallback = t => synced = true }.queue();
 			GameServerFixture.StepUntil(() => synced);
+			f.StartAs(ServiceLocator.userIdManager.UserId, ServiceLocator.userIdManager.AuthToken);
+			Assert.True(GameState.Player.HasCompletedFTUE);
+			Assert.NotNull(ServiceLocator.UIManager.GetPopup<DailyBonusPopup>());
 			EntityPersistentData hero = GameState.Player.Heroes[GameState.Player.InitialHero];
 			Assert.Equal("e_player_rogue_female", hero.EntityTemplateId);
 			Assert.Equal("Vela Thorne", hero.Stats.CustomName);

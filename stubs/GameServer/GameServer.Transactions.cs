@@ -485,6 +485,7 @@ namespace GameServerStandIn
 			if (hero == null || Str(hero, "EntityId") == null) { return Error("No hero"); }
 			Obj(Player(account), "Heroes")[Str(hero, "EntityId")] = hero.DeepClone();
 			Player(account)["InitialHero"] = Str(hero, "EntityId");
+			Player(account)["HasCompletedFTUE"] = true;
 			Count(account, Str(args, "counter") ?? "HouseOfIntellectUnlocked", 1);
 			return Ok(new JsonObject());
 		}
