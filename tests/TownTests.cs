@@ -197,6 +197,8 @@ public class TownTests
 			GameServerFixture.StepUntil(() => hero.transform.position != start);
 			Tap(hero.gameObject);
 			Assert.Equal("Bard Level 6 Bard", hero.transform.Find("Menu/Rig").GetComponent<UILabel>().text);
+			Tap(hero.gameObject, "Menu/Rig");
+			Assert.Equal("Bard", ServiceLocator.UIManager.GetPopup<HeroDetailsPopup>().NameLabel.text);
 		}
 	}
 
