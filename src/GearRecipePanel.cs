@@ -33,5 +33,6 @@ public class GearRecipePanel : PopupBehavior
 		}
 		this.Close();
 		this.parent.UpdateStockLabeling();
+		MapScene.SyncTownHUD();
 	}
 }

@@ -30,6 +30,7 @@ public class HeroDetailsTests
 			GearRecipePanel recipe = ServiceLocator.UIManager.GetPopup<GearRecipePanel>();
 			Assert.Equal("Needs 40 Archon", recipe.RecipeLabel.text);
 			GameServerFixture.Tap(recipe, "CraftButton");
+			Assert.Equal("600", ServiceLocator.UIManager.TownHUD.MaterialLabel.text);
 			GameServerFixture.Tap(gear, "EquipButton");
 			Assert.Equal("Iron Helm (Equipped)", details.GearSlots[0].GetComponent<UILabel>().text);
 
