@@ -483,7 +483,7 @@ public class MapScene : BaseScene
 		EntityPersistentData data = ServiceLocator.ShopManager.PurchaseBuilding(this.placingTemplateId, this.placeX, this.placeY);
 		if (data != null)
 		{
-			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, false);
+			this.LoadFixture(template.GetComponent<FixtureComponent>(), template.GetComponent<AssetComponent>(), data, true, false, true);
 			MapScene.SyncTownHUD();
 		}
 		this.CancelPlacement();

@@ -151,6 +151,7 @@ public class ShopTests
 			Assert.Equal("Gold Vault (3, 4)", map.Placement.transform.Find("Tile").GetComponent<UILabel>().text);
 			Tap(map.Placement, "Confirm");
 			Assert.Equal(4700, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal("Gold Vault Level 1", map.FixtureContainer.transform.Find(GameState.Map.GetFixturesByEntityTemplateId("e_building_coinvault_01").Single(v => v.Fixture.XPos == 3).EntityId).GetComponent<UILabel>().text);
 
 			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_building_coinvault_01") == 1);
 			f.StartAs("u1", "t-aldric");
