@@ -37,7 +37,12 @@ public class ShopTests
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			Assert.False(hud.PremiumButton.isEnabled);
 			Tap(shop.gameObject, "Tabs0");
+			Tap(shop.gameObject, "Tabs0");
 			Assert.False(shop.ScrollPanels["Resources"].gameObject.activeInHierarchy);
+			// The tabs are one group: the tapped one stays on, alone, with its highlight.
+			Assert.Equal(new[] { true, false, false }, shop.Tabs.Select(t => t.value));
+			Assert.Equal(new[] { true, false, false }, shop.ActiveTabs.Select(s => s.gameObject.activeSelf));
+			Assert.Equal(new[] { "Treasure", "Resources", "Gems" }, shop.TabLabels.Select(l => l.text));
 			Assert.Equal(new[] { "ShopFront_e_lto_starter", "Shop_e_shop_builder", "Shop_e_shop_shield_1d" }, Entries(shop, "Treasure"));
 
 			Tap(shop.gameObject, "CloseButton");

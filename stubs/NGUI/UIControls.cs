@@ -68,21 +68,37 @@ public class UIButtonScale : MonoBehaviour
 public class UIToggle : UIWidgetContainer
 {
 	public static UIToggle current;
+	// Toggles of one group (not 0) are on one at a time.
+	public int group;
+	// Shown while the toggle is on.
+	public UIWidget activeSprite;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	private bool mValue;
 
-	public bool value { get { return this.mValue; } set { this.Set(value, true, true); } }
+	// A grouped toggle that is on stays on until another of its group turns on.
+	public bool value { get { return this.mValue; } set { if (value || this.group == 0) this.Set(value, true, true); } }
 
 	// Not stock NGUI: the project's Set with a notify switch.
 	public void Set(bool state, bool notify, bool instant)
 	{
 		if (this.mValue == state) return;
+		if (state && this.group != 0)
+		{
+			foreach (UIToggle other in FindObjectsOfType<UIToggle>())
+				if (other != this && other.group == this.group) other.Set(false, true, instant);
+		}
 		this.mValue = state;
+		if (this.activeSprite != null) this.activeSprite.gameObject.SetActive(state);
 		if (!notify) return;
 		UIToggle prev = current;
 		current = this;
 		try { EventDelegate.Execute(this.onChange); }
 		finally { current = prev; }
+	}
+
+	void Start()
+	{
+		if (this.activeSprite != null) this.activeSprite.gameObject.SetActive(this.mValue);
 	}
 
 	public void OnClick()

@@ -21,6 +21,9 @@ namespace UnityEngine
 	//               "-> Method" on a part with a UIToggle wires its onChange, on one with a UIInput its
 	//               onSubmit. "inactive" among the types saves the part switched off; a part whose
 	//               only type is "empty" leaves its parent's serialized field of that name unset.
+	//               "field=value" after the types gives the part's component that has that field (or
+	//               widget property) its saved value: "a|b|c" on "Field[3]" one a slot; a component
+	//               field's value is the path of the part it points to from the prefab's root.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
 	/// <summary>
 	/// A button click wired in the editor: OnClick sends Method to the prefab's root, Up levels above.
@@ -126,7 +129,7 @@ namespace UnityEngine
 			if (key == null) return null;
 			if (prefabCache.TryGetValue(key, out var cached) && cached) return cached;
 			var go = new GameObject(LastSegment(key), false);
-			AddListed(go, go, key, list[key]);
+			AddListed(go, go, key, list[key], 0);
 			foreach (var child in list.Keys.Where(k => k.StartsWith(key + " > ")))
 			{
 				// "Field[3]" as the last part stands for the slots Field0, Field1 and Field2.
@@ -153,7 +156,7 @@ namespace UnityEngine
 							Engine.UserFields(c.GetType()).FirstOrDefault(f => f.Name == t.name)?.SetValue(c, null);
 						Engine.DestroyNow(t.gameObject, true);
 					}
-					else AddListed(go, t.gameObject, child, list[child]);
+					else AddListed(go, t.gameObject, child, list[child], slot);
 				}
 			}
 			foreach (var g in Engine.Subtree(go).ToArray())
@@ -181,10 +184,31 @@ namespace UnityEngine
 			}
 		}
 
-		static void AddListed(GameObject root, GameObject go, string key, string[] typeNames)
+		static void AddListed(GameObject root, GameObject go, string key, string[] typeNames, int slot)
 		{
 			foreach (var entry in typeNames)
 			{
+				int eq = entry.IndexOf('=');
+				if (eq > 0)
+				{
+					// "field=value": the saved value of the part's field (or the stand-in widget's property of
+					// that name); slot N takes the Nth of "a|b|c"; a component's value is its path from the root.
+					string name = entry.Substring(0, eq).Trim();
+					string[] values = entry.Substring(eq + 1).Split('|');
+					string value = values[Math.Min(slot, values.Length - 1)].Trim();
+					foreach (var c in go.GetComponents<Component>())
+					{
+						var f = c.GetType().GetField(name);
+						var p = f == null ? c.GetType().GetProperty(name) : null;
+						var ft = f?.FieldType ?? p?.PropertyType;
+						if (ft == null) continue;
+						// The blank part that the field was given goes.
+						if (f?.GetValue(c) is Component made && made.transform.parent == go.transform && made.name == name) Engine.DestroyNow(made.gameObject, true);
+						var v = typeof(Component).IsAssignableFrom(ft) ? root.transform.Find(value).GetComponent(ft) : Convert.ChangeType(value, ft, System.Globalization.CultureInfo.InvariantCulture);
+						if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
+					}
+					continue;
+				}
 				string typeName = entry;
 				int arrow = entry.IndexOf("->");
 				if (arrow >= 0)
