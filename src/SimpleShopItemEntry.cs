@@ -170,6 +170,8 @@ public class SimpleShopItemEntry : MonoBehaviour, IShopItemEntry
 		if (this.shop != null)
 		{
 			this.shop.SyncResources();
+			// The shelf is built anew, so what sits beside the item (a refill) is priced from what is left.
+			this.shop.RedrawCurrentTab();
 		}
 		if (ServiceLocator.UIManager.TownHUD != null)
 		{

@@ -81,11 +81,16 @@ public class ShopTests
 		{
 			TownHUD hud = StartTown(f, "u1", "t-aldric");
 			Tap(hud.gameObject, "ShopButton");
-			Tap(ServiceLocator.UIManager.GetPopup<ShopPopup>().gameObject, "ResourcesShelf/Grid/Shop_e_shop_supply_crate/BuyButton");
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			ResourceRefillShopItemEntry refill = shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>();
+			Tap(shop.gameObject, "ResourcesShelf/Grid/Shop_e_shop_supply_crate/BuyButton");
 			ShopResultsPopup results = null;
 			GameServerFixture.StepUntil(() => (results = ServiceLocator.UIManager.GetPopup<ShopResultsPopup>()) != null);
 			string roll = results.ResultsLabel.text.Trim();
 			Assert.Contains(roll, new[] { "150 Gold", "120 Food", "60 Archon" });
+			// The shelf is built anew: the refill offers the room the roll left.
+			Assert.NotSame(refill, shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>());
+			Assert.Equal("Get " + (1000 - GameState.Player.GetResourceValue("e_resource_upgradematerials")) + " Archon", shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>().ItemDescription.text);
 
 			f.StartAs("u1", "t-aldric");
 			Player p = GameState.Player;
