@@ -37,7 +37,12 @@ public class ShopTests
 			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
 			Assert.False(hud.PremiumButton.isEnabled);
 			Tap(shop.gameObject, "Tabs0");
+			Tap(shop.gameObject, "Tabs0");
 			Assert.False(shop.ScrollPanels["Resources"].gameObject.activeInHierarchy);
+			// The tabs are one group: the tapped one stays on, alone, with its highlight.
+			Assert.Equal(new[] { true, false, false }, shop.Tabs.Select(t => t.value));
+			Assert.Equal(new[] { true, false, false }, shop.ActiveTabs.Select(s => s.gameObject.activeSelf));
+			Assert.Equal(new[] { "Treasure", "Resources", "Gems" }, shop.TabLabels.Select(l => l.text));
 			Assert.Equal(new[] { "ShopFront_e_lto_starter", "Shop_e_shop_builder", "Shop_e_shop_shield_1d" }, Entries(shop, "Treasure"));
 
 			Tap(shop.gameObject, "CloseButton");
@@ -76,11 +81,16 @@ public class ShopTests
 		{
 			TownHUD hud = StartTown(f, "u1", "t-aldric");
 			Tap(hud.gameObject, "ShopButton");
-			Tap(ServiceLocator.UIManager.GetPopup<ShopPopup>().gameObject, "ResourcesShelf/Grid/Shop_e_shop_supply_crate/BuyButton");
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			ResourceRefillShopItemEntry refill = shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>();
+			Tap(shop.gameObject, "ResourcesShelf/Grid/Shop_e_shop_supply_crate/BuyButton");
 			ShopResultsPopup results = null;
 			GameServerFixture.StepUntil(() => (results = ServiceLocator.UIManager.GetPopup<ShopResultsPopup>()) != null);
 			string roll = results.ResultsLabel.text.Trim();
 			Assert.Contains(roll, new[] { "150 Gold", "120 Food", "60 Archon" });
+			// The shelf is built anew: the refill offers the room the roll left.
+			Assert.NotSame(refill, shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>());
+			Assert.Equal("Get " + (1000 - GameState.Player.GetResourceValue("e_resource_upgradematerials")) + " Archon", shop.ScrollPanels["Resources"].GetComponentInChildren<ResourceRefillShopItemEntry>().ItemDescription.text);
 
 			f.StartAs("u1", "t-aldric");
 			Player p = GameState.Player;
