@@ -1,5 +1,6 @@
 /// <summary>
-/// Developer tool: grants a resource on the server; the caller has granted it locally.
+/// Grants a resource on the server (the developer panel's grants, a trigger's); the caller has
+/// granted it locally.
 /// </summary>
 public class AdminGrantResourceTransaction : BaseTransaction
 {

@@ -57,5 +57,6 @@ public class DailyMessageComponent : BaseComponent
         string flag = this.GetEntityTemplateId() + "_autopop";
         int currentLocalTime = (int)(ServiceLocator.time.gameTime / 1000.0);
         GameState.Player.setFlag(flag, currentLocalTime);
+        new SetPlayerValueTransaction(flag, currentLocalTime, true).queue();
     }
 }

@@ -303,6 +303,7 @@ public class TriggerManager
 				case "IncrementCounter":
 					{
 						GameState.Player.incrementCounter (trigger.ActionKey, (int)trigger.ActionQuantity);
+						new SetPlayerValueTransaction(trigger.ActionKey, GameState.Player.GetCounterValue(trigger.ActionKey), false).queue();
 					}
 					break;
 
@@ -396,6 +397,7 @@ public class TriggerManager
 						}
 						
 						ServiceLocator.Rewards.DoGrant(grant);
+						new AdminGrantResourceTransaction(grant.EntityTemplateId, (int)grant.Value).queue();
 					}
 					break;
 

@@ -123,7 +123,7 @@ public class TownTests
 	}
 
 	[Fact]
-	public void ArrivalShowsTheMessageOfTheDayOncePerSession()
+	public void ArrivalShowsTheMessageOfTheDayAndTheSignpostsGrantOnceAndASecondArrivalNeither()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -137,6 +137,17 @@ public class TownTests
 			Tap(popup.gameObject, "CloseButton");
 			((MapScene)ServiceLocator.SceneManager.GetActiveScene()).ProcessAutoPopups();
 			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+			Assert.Equal("8,050", ServiceLocator.UIManager.TownHUD.CoinLabel.text);
+
+			// On the same server within the message's 24 hours, she arrives to neither again.
+			LogInAgain();
+			f.StartAs("u2", "t-brenna");
+			for (int i = 0; i < 30; i++)
+			{
+				Engine.Step();
+			}
+			Assert.Null(ServiceLocator.UIManager.CurrentPopup);
+			Assert.Equal("8,050", ServiceLocator.UIManager.TownHUD.CoinLabel.text);
 		}
 	}
 

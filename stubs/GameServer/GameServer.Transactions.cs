@@ -67,6 +67,7 @@ namespace GameServerStandIn
 				["ExcavateTransaction"] = Excavate,
 				["StartJobTransaction"] = StartJob,
 				["ResetJobTriesTransaction"] = (a, x) => { if (Resource(a, "e_resource_premium") < Num(x, "cost")) { return Error("Not enough gems"); } Grant(a, "e_resource_premium", -Num(x, "cost")); Obj(Player(a), "JobHistory").Remove(Str(x, "jobEtId") ?? string.Empty); return Ok(new JsonObject { ["Tries"] = 0 }); },
+				["SetPlayerValueTransaction"] = (a, x) => { Obj(Player(a), x["isFlag"].GetValue<bool>() ? "Flags" : "Counters")[Str(x, "name")] = Num(x, "value"); return Ok(new JsonObject()); },
 				["RecordLTOViewTransaction"] = (a, x) => { Obj(Player(a), "LtoOfferHistory")[Str(x, "id")] = Now / 1000; Player(a)["LastLTOOffered"] = Str(x, "id"); return Ok(new JsonObject()); },
 				["PreRollDecisionPointTransaction"] = (a, x) => { int roll = new Random().Next(100); Obj(Player(a), "DecisionRolls")[Str(x, "iD")] = roll; return Ok(new JsonObject { ["Roll"] = roll }); },
 				["FTUEPickInitialHeroTransaction"] = PickHero,
