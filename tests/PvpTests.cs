@@ -119,6 +119,8 @@ public class PvpTests
 
 			StartAs(f, "u1", "t-aldric");
 			Assert.Equal(trophies, GameState.Player.GetResourceValue("e_resource_pvp_trophy"));
+			// The battle log's count of attacks won.
+			Assert.Equal(1, GameState.Player.GetAttackWins());
 			Assert.Equal(food, GameState.Player.GetResourceValue("e_resource_food"));
 			// The squad sent last time is offered again.
 			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);

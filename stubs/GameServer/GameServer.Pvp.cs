@@ -98,7 +98,7 @@ namespace GameServerStandIn
 			Grant(account, "e_resource_upgradematerials", mats);
 			Grant(defender, "e_resource_coin", -coins);
 			Grant(defender, "e_resource_upgradematerials", -mats);
-			Count(account, won ? "pvp_attack_wins" : "pvp_attack_losses", 1);
+			Count(account, won ? "PVPAttackWins" : "PVPAttackLoss", 1);
 			Count(defender, won ? "pvp_defense_losses" : "pvp_defense_wins", 1);
 			if (won) { defender["ShieldUntil"] = Now + SHIELD_MS; }
 			// A revenge that is won avenges the battle it answers.

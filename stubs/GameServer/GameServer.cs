@@ -366,7 +366,7 @@ namespace GameServerStandIn
 				["Power"] = Num(player, "Power"),
 				["Level"] = Num(player, "Level"),
 				["LastLoginDate"] = Num(player, "LastLoginDate"),
-				["PVPAttackWins"] = Num(counters, "pvp_attack_wins"),
+				["PVPAttackWins"] = Num(counters, "PVPAttackWins"),
 				["PVPDefenseWins"] = Num(counters, "pvp_defense_wins"),
 				["EventScores"] = EventScores(account),
 			};
