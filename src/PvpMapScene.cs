@@ -109,6 +109,7 @@ public class PvpMapScene : MapScene {
         // Opened from the HUD's submenu with no battle loaded, the battle map is empty.
         GameState.Map = ServiceLocator.PvpManager.OpponentMap ?? new Map();
         InitMap();
+        loadedRigs = 0;
 
         InitCamera();
         ServiceLocator.CombatManager.Init();
