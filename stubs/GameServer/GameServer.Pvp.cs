@@ -136,6 +136,18 @@ namespace GameServerStandIn
 			account.Remove("Pve");
 			bool won = args["isVictorious"].GetValue<bool>();
 			Count(account, combat + (won ? "_wins" : "_losses"), 1);
+			// A win counts towards the running quests' tasks that name the combat (seed "Quests" Tasks), as the device counts it.
+			foreach (var quest in Obj(Player(account), "Quests"))
+			{
+				JsonArray tasks = seed["Quests"]?[Str(quest.Value, "EntityTemplateId") ?? string.Empty]?["Tasks"] as JsonArray ?? new JsonArray();
+				for (int i = 0; won && i < tasks.Count; i++)
+				{
+					if (Str(tasks[i], "Type") != "CombatRequirement" || Str(tasks[i], "CounterName") != combat) { continue; }
+					JsonArray progress = Arr(Obj(quest.Value.AsObject(), "Quest"), "Progress");
+					while (progress.Count <= i) { progress.Add(0); }
+					progress[i] = ToNum(progress[i]) + 1;
+				}
+			}
 			foreach (var loot in args["loot"] as JsonObject ?? new JsonObject()) { Grant(account, loot.Key, ToNum(loot.Value)); }
 			return Ok(new JsonObject { ["Wins"] = Num(Obj(Player(account), "Counters"), combat + "_wins") });
 		}
