@@ -169,6 +169,8 @@ public class CombatTeam
     public void Clear()
     {
         GameObject.Destroy(teamWard);
+        // The bars of the heroes and units still standing go with the battle.
+        foreach (GameObject healthBar in HealthBars.Values) GameObject.Destroy(healthBar);
     }
 
 

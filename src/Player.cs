@@ -691,6 +691,7 @@ public class Player
 			hero.Stats.XP = ServiceLocator.GrowthCurveManager.GetXpRequiredForHeroLevel(config.Level);
 			hero.Stats.SyncWithCombatConfig(config, heroObject.GetComponent<StatisticsComponent>());
 			this.Heroes[heroObject.GetEntityId()] = hero;
+			UnityEngine.Object.Destroy(heroObject);
 		}
 	}
 
