@@ -695,5 +695,33 @@ public class Player
 		}
 	}
 
+	/// <summary>
+	/// An opponent's defense names only heroes it has; with none named, its heroes, strongest
+	/// first, fill the leader and defender places of the map's defense buildings.
+	/// </summary>
+	public void EnsureDefenseHeroes(Map map)
+	{
+		this.DefenseLeaders.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		this.DefenseTroops.RemoveAll(id => !this.Heroes.ContainsKey(id));
+		if (this.DefenseLeaders.Count + this.DefenseTroops.Count > 0)
+		{
+			return;
+		}
+		int leaders = 0, troops = 0;
+		foreach (EntityPersistentData building in map.DefenseBuildings)
+		{
+			DefensiveComponent defense = ServiceLocator.EntityTemplates.getEntityTemplateByName(building.EntityTemplateId).GetComponent<DefensiveComponent>();
+			leaders += defense.LeaderCount;
+			troops += defense.DefenderCount;
+		}
+		List<EntityPersistentData> heroes = new List<EntityPersistentData>(this.Heroes.Values);
+		heroes.Sort(Util.HeroSort);
+		foreach (EntityPersistentData hero in heroes)
+		{
+			if (this.DefenseLeaders.Count < leaders) this.DefenseLeaders.Add(hero.EntityId);
+			else if (this.DefenseTroops.Count < troops) this.DefenseTroops.Add(hero.EntityId);
+		}
+	}
+
 	#endregion
 }

@@ -401,6 +401,7 @@ public class PvpManager {
 		OpponentMap.loadFromServerData(mapData);
 		OpponentPlayer = new Player();
 		OpponentPlayer.loadFromServerData(playerData);
+		OpponentPlayer.EnsureDefenseHeroes(OpponentMap);
 
 		ServiceLocator.SceneManager.ShowScene("PvpMapScene");
 	} // SetupPvpScene ()
