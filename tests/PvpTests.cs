@@ -219,36 +219,47 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void DorranFightsTheBridgeQuestsCombatFromItsNode()
+	public void DorranFightsTheBridgeQuestsCombatTwiceFromItsNodeAndTheQuestIsDone()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
 			StartAs(f, "u4", "t-dorran");
 			int food = GameState.Player.GetResourceValue("e_resource_food");
 			int coins = GameState.Player.GetResourceValue("e_resource_coin");
-			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
-			GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
-			QuestDetailsPopup quests = Shown<QuestDetailsPopup>();
-			GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
-			GameServerFixture.Tap(quests, "MapNodeRoot/QuestMapNode");
-			AttackPopup popup = Shown<AttackPopup>();
-			Wait(60);
-			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
-			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
-			Assert.Equal(new[] { "h9" }, popup.Leaders);
-			Assert.Equal(new[] { "h10" }, popup.Troops);
-			GameServerFixture.Tap(popup, "SelectOpponentButton");
+			for (int fight = 1; fight <= 2; fight++)
+			{
+				GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+				GameServerFixture.Tap(Object.FindObjectOfType<TownHUD>(), "QuestButton");
+				QuestDetailsPopup quests = Shown<QuestDetailsPopup>();
+				GameServerFixture.Tap(quests, "Sidebar/ScrollPanel/quest_item_e_quest_020_bridge/DefaultButton");
+				GameServerFixture.Tap(quests, "MapNodeRoot/QuestMapNode");
+				AttackPopup popup = Shown<AttackPopup>();
+				Wait(60);
+				// The second fight offers the squad of the first.
+				if (fight == 1)
+				{
+					GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+					GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_bard");
+				}
+				Assert.Equal(new[] { "h9" }, popup.Leaders);
+				Assert.Equal(new[] { "h10" }, popup.Troops);
+				GameServerFixture.Tap(popup, "SelectOpponentButton");
 
-			// The bridge's guard falls to Dorran's knight and bard: the quest counts one of its two fights.
-			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
-			Assert.Equal(1, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
-			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
-			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
-			Wait(60);
+				// The bridge's guard falls to Dorran's knight and bard: the quest counts each of its two fights.
+				GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
+				GameServerFixture.StepUntil(() => !(ServiceLocator.SceneManager.GetActiveScene() is PvpMapScene));
+				Assert.Equal(fight, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
+				Assert.Null(GameObject.Find("UI Root (Gameboard)/HealthBar"));
+				Wait(60);
+			}
+			Assert.True(ServiceLocator.QuestManager.IsQuestComplete("e_quest_020_bridge"));
+			Assert.Equal(food - 40, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 300, GameState.Player.GetResourceValue("e_resource_coin"));
 
 			StartAs(f, "u4", "t-dorran");
-			Assert.Equal(food - 20, GameState.Player.GetResourceValue("e_resource_food"));
-			Assert.Equal(coins + 150, GameState.Player.GetResourceValue("e_resource_coin"));
+			Assert.Equal(2, GameState.Player.GetQuestByEntityTemplateId("e_quest_020_bridge").Quest.Progress[0]);
+			Assert.Equal(food - 40, GameState.Player.GetResourceValue("e_resource_food"));
+			Assert.Equal(coins + 300, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
 }
