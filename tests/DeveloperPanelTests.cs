@@ -64,4 +64,34 @@ public class DeveloperPanelTests
 			}
 		}
 	}
+
+	[Fact]
+	public void AssumeIdentityWithATypedScreenNameRestartsSignedInAsThatPlayer()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			try
+			{
+				RunOption(f, "Dev_AssumeIdentity");
+				FindOpponentPopup popup = null;
+				GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<FindOpponentPopup>()) != null);
+				// Typed as the host types: each new value runs the field's change event, return submits.
+				popup.NameField.value = "Bre";
+				Assert.False(popup.ConfirmButton.isEnabled);
+				popup.NameField.value = "Brenna";
+				popup.NameField.Submit();
+				GameServerFixture.Tap(popup, "ConfirmButton");
+				GameServerFixture.StepUntil(() => GameState.Player == null);
+
+				// The start scene brings a new start, which signs in with the credentials kept.
+				new GameObject("MainGame").AddComponent<MainGame>();
+				GameServerFixture.StepUntil(() => GameState.Player != null);
+				Assert.Equal("Brenna", GameState.Authentication.ScreenName);
+			}
+			finally
+			{
+				GameConstants.ENABLE_DEV_PANEL = false;
+			}
+		}
+	}
 }

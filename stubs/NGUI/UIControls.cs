@@ -132,12 +132,24 @@ public class UIInput : MonoBehaviour
 
 	public Validation validation;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 	// Not stock NGUI: the project's switches for the on-screen keyboard and focus.
 	public bool suppressDeselect;
 	public bool suppressKeyboard;
 	public bool suppressSelect;
+	private string mValue;
 
-	public string value { get; set; }
+	// A new value (typed, or set by the code) runs onChange.
+	public string value
+	{
+		get { return this.mValue; }
+		set
+		{
+			if (this.mValue == value) return;
+			this.mValue = value;
+			EventDelegate.Execute(this.onChange);
+		}
+	}
 	public string defaultText { get; set; }
 	public bool isSelected { get; set; }
 	public string text { get { return this.value; } set { this.value = value; } }

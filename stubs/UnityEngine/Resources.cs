@@ -19,23 +19,25 @@ namespace UnityEngine
 	//               empty serialized array or list Field, in order, as the editor's slot lists do;
 	//               "Prefab > Field[3]: Types" makes the three children Field0 to Field2.
 	//               "-> Method" on a part with a UIToggle wires its onChange, on one with a UIInput its
-	//               onSubmit. "inactive" among the types saves the part switched off; a part whose
+	//               onSubmit; "onChange -> Method" among a UIInput part's types wires its onChange.
+	//               "inactive" among the types saves the part switched off; a part whose
 	//               only type is "empty" leaves its parent's serialized field of that name unset.
 	//               The prefab is an asset outside the scene; Instantiate makes live copies of it.
 	/// <summary>
 	/// A button click wired in the editor: OnClick sends Method to the prefab's root, Up levels above.
-	/// On a toggle or an input it runs from the toggle's onChange or the input's onSubmit instead.
-	/// A disabled button or an inactive object hears no tap.
+	/// On a toggle or an input it runs from the toggle's onChange or the input's onSubmit (onChange
+	/// when Change is set) instead. A disabled button or an inactive object hears no tap.
 	/// </summary>
 	public class ClickRelay : MonoBehaviour
 	{
 		public string Method;
 		public int Up;
+		public bool Change;
 
 		void Awake()
 		{
 			if (this.GetComponent<UIToggle>() is UIToggle toggle) EventDelegate.Add(toggle.onChange, this.Send);
-			else if (this.GetComponent<UIInput>() is UIInput input) EventDelegate.Add(input.onSubmit, this.Send);
+			else if (this.GetComponent<UIInput>() is UIInput input) EventDelegate.Add(this.Change ? input.onChange : input.onSubmit, this.Send);
 		}
 
 		void OnClick()
@@ -189,11 +191,12 @@ namespace UnityEngine
 				int arrow = entry.IndexOf("->");
 				if (arrow >= 0)
 				{
-					go.Add(typeof(ClickRelay), 0);
-					go.GetComponent<ClickRelay>().Method = entry.Substring(arrow + 2).Trim();
-					for (var up = go.transform; up != root.transform; up = up.parent) go.GetComponent<ClickRelay>().Up++;
+					var relay = (ClickRelay)go.Add(typeof(ClickRelay), 0);
+					relay.Method = entry.Substring(arrow + 2).Trim();
+					for (var up = go.transform; up != root.transform; up = up.parent) relay.Up++;
 					typeName = entry.Substring(0, arrow).Trim();
-					if (typeName.Length == 0) continue;
+					relay.Change = typeName == "onChange";
+					if (typeName.Length == 0 || relay.Change) continue;
 				}
 				if (typeName == "inactive")
 				{
