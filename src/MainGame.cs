@@ -182,4 +182,14 @@ public class MainGame : MonoBehaviour
 		Destroy(this.gameObject);
 		Application.LoadLevel(START_SCENE);
 	}
+
+	/// <summary>
+	/// The developer panel's reset: this device forgets its account, and the restart's login
+	/// starts a new one in first play.
+	/// </summary>
+	public void OnResetConfirmed()
+	{
+		ServiceLocator.userIdManager.recordAccountCredentials(string.Empty, null);
+		this.Restart();
+	}
 }

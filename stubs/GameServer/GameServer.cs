@@ -24,6 +24,7 @@ namespace GameServerStandIn
 		private readonly Dictionary<string, JsonObject> sessions = new Dictionary<string, JsonObject>();
 		private readonly Dictionary<string, JsonObject> blobs = new Dictionary<string, JsonObject>();
 		private readonly HashSet<string> inventoryItems = new HashSet<string>();
+		private readonly HashSet<string> knownDevices = new HashSet<string>();
 
 		/// <summary>The log batches that clients posted to /log, one form a batch.</summary>
 		public readonly List<Dictionary<string, string>> Logs = new List<Dictionary<string, string>>();
@@ -166,11 +167,13 @@ namespace GameServerStandIn
 			{
 				return Error("Bad credentials");
 			}
-			if (account == null && !string.IsNullOrEmpty(device))
+			// A device that signed in before and sends no account has forgotten it: it gets a new one.
+			bool newDevice = !knownDevices.Contains(device ?? string.Empty);
+			if (account == null && newDevice && !string.IsNullOrEmpty(device))
 			{
 				account = accounts.FirstOrDefault(a => Str(a, "DeviceId") == device);
 			}
-			if (account == null && NewDevicesPlayAs != null)
+			if (account == null && newDevice && NewDevicesPlayAs != null)
 			{
 				account = accounts.FirstOrDefault(a => Str(a, "UserId") == NewDevicesPlayAs);
 			}
@@ -178,6 +181,7 @@ namespace GameServerStandIn
 			{
 				account = NewAccount(device);
 			}
+			knownDevices.Add(device ?? string.Empty);
 			string sessionId = Guid.NewGuid().ToString("N");
 			sessions[sessionId] = account;
 			account["LastSeen"] = Now;
