@@ -1,6 +1,10 @@
 /// <summary>
-/// Developer tool: fills every resource the player holds.
+/// Developer tool: fills every resource the player holds; the HUD shows the server's answer.
 /// </summary>
 public class AdminDemiGodMe : BaseTransaction
 {
+	protected override void OnResults()
+	{
+		MapScene.SyncTownHUD();
+	}
 }

@@ -417,6 +417,7 @@ public class DeveloperPopup : PopupBehavior
         GameState.Player.GrantResource("e_resource_coin", -1 * GameState.Player.GetResourceValue("e_resource_coin"));
         GameState.Player.GrantResource("e_resource_upgradematerials", -1 * GameState.Player.GetResourceValue("e_resource_upgradematerials"));
         GameState.Player.GrantResource("e_resource_food", -1 * GameState.Player.GetResourceValue("e_resource_food"));
+        MapScene.SyncTownHUD();
 
         AdminZeroMeTransaction tx = new AdminZeroMeTransaction();
         tx.queue();
