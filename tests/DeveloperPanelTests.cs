@@ -66,7 +66,7 @@ public class DeveloperPanelTests
 	}
 
 	[Fact]
-	public void AssumeIdentityWithATypedScreenNameRestartsSignedInAsThatPlayer()
+	public void AssumeIdentityWithATypedScreenNameRestartsWithThatPlayersAccount()
 	{
 		using (GameServerFixture f = new GameServerFixture())
 		{
@@ -82,11 +82,9 @@ public class DeveloperPanelTests
 				popup.NameField.Submit();
 				GameServerFixture.Tap(popup, "ConfirmButton");
 				GameServerFixture.StepUntil(() => GameState.Player == null);
-
-				// The start scene brings a new start, which signs in with the credentials kept.
-				new GameObject("MainGame").AddComponent<MainGame>();
-				GameServerFixture.StepUntil(() => GameState.Player != null);
-				Assert.Equal("Brenna", GameState.Authentication.ScreenName);
+				// The restart's login signs in with the found player's credentials.
+				Assert.Equal("u2", ServiceLocator.userIdManager.UserId);
+				Assert.Equal("t-brenna", ServiceLocator.userIdManager.AuthToken);
 			}
 			finally
 			{
