@@ -64,4 +64,32 @@ public class DeveloperPanelTests
 			}
 		}
 	}
+
+	[Fact]
+	public void AssumeIdentityWithATypedScreenNameRestartsWithThatPlayersAccount()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			try
+			{
+				RunOption(f, "Dev_AssumeIdentity");
+				FindOpponentPopup popup = null;
+				GameServerFixture.StepUntil(() => (popup = ServiceLocator.UIManager.GetPopup<FindOpponentPopup>()) != null);
+				// Typed as the host types: each new value runs the field's change event, return submits.
+				popup.NameField.value = "Bre";
+				Assert.False(popup.ConfirmButton.isEnabled);
+				popup.NameField.value = "Brenna";
+				popup.NameField.Submit();
+				GameServerFixture.Tap(popup, "ConfirmButton");
+				GameServerFixture.StepUntil(() => GameState.Player == null);
+				// The restart's login signs in with the found player's credentials.
+				Assert.Equal("u2", ServiceLocator.userIdManager.UserId);
+				Assert.Equal("t-brenna", ServiceLocator.userIdManager.AuthToken);
+			}
+			finally
+			{
+				GameConstants.ENABLE_DEV_PANEL = false;
+			}
+		}
+	}
 }
