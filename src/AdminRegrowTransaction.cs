@@ -1,6 +1,10 @@
 /// <summary>
-/// Developer tool: grows cleared debris back.
+/// Developer tool: grows cleared debris back; the town shows the server's answer.
 /// </summary>
 public class AdminRegrowTransaction : BaseTransaction
 {
+	protected override void OnResults()
+	{
+		GameState.UpdateInteractive(true);
+	}
 }
