@@ -55,7 +55,11 @@ namespace UnityEngine
 		{
 			Transform target = this.transform;
 			for (int i = 0; i < this.Up; i++) target = target.parent;
-			target.gameObject.SendMessage(this.Method);
+			// As the editor's wired delegate, it reaches the root's scripts even while the root is hidden.
+			bool received = false;
+			foreach (var mb in target.GetComponents<MonoBehaviour>())
+				if (!mb.destroyed && Engine.CallWithArg(mb, this.Method, null)) received = true;
+			if (!received) Debug.LogError(target.name + " has no " + this.Method + " for its wired " + this.name);
 		}
 	}
 
