@@ -18,7 +18,7 @@ public class UIGrid : UIWidgetContainer
 			Transform c = t.GetChild(i);
 			if (c.gameObject.activeSelf) list.Add(c);
 		}
-		// A grid given onCustomSort is a Custom one (the prefabs that set the flag are not here).
+		// A grid given onCustomSort sorts by it (as a Custom one does).
 		if (this.onCustomSort != null) list.Sort(this.onCustomSort);
 		return list;
 	}
