@@ -108,12 +108,17 @@ namespace UnityEngine
 		// Calls the method on every MonoBehaviour of this object (disabled ones too, as Unity does).
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			bool received = false;
-			if (activeInHierarchy)
-				foreach (var c in comps.ToArray())
-					if (c is MonoBehaviour mb && !mb.destroyed && Engine.CallWithArg(mb, methodName, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!(activeInHierarchy && Call(methodName, value)) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		// Calls the method on every MonoBehaviour of this object, active or not; true if one had it.
+		internal bool Call(string methodName, object value)
+		{
+			bool received = false;
+			foreach (var c in comps.ToArray())
+				if (c is MonoBehaviour mb && !mb.destroyed && Engine.CallWithArg(mb, methodName, value)) received = true;
+			return received;
 		}
 
 		public static GameObject Find(string name)

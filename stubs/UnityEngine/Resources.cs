@@ -56,10 +56,7 @@ namespace UnityEngine
 			Transform target = this.transform;
 			for (int i = 0; i < this.Up; i++) target = target.parent;
 			// As the editor's wired delegate, it reaches the root's scripts even while the root is hidden.
-			bool received = false;
-			foreach (var mb in target.GetComponents<MonoBehaviour>())
-				if (!mb.destroyed && Engine.CallWithArg(mb, this.Method, null)) received = true;
-			if (!received) Debug.LogError(target.name + " has no " + this.Method + " for its wired " + this.name);
+			if (!target.gameObject.Call(this.Method, null)) Debug.LogError(target.name + " has no " + this.Method + " for its wired " + this.name);
 		}
 	}
 
