@@ -214,8 +214,8 @@ public class Player
 	}
 
 	/// <summary>
-	/// Seconds until a regenerating resource gains its next unit (0 when it does not regenerate
-	/// or has no clock yet).
+	/// Milliseconds until a regenerating resource gains its next unit (0 when it does not
+	/// regenerate or has no clock yet).
 	/// </summary>
 	public int GetTimeUntilNextTick(string name)
 	{
@@ -226,7 +226,7 @@ public class Player
 			return 0;
 		}
 		double next = last + rc.RegenDurationSecondsBase * 1000.0;
-		return Math.Max(0, (int)Math.Ceiling((next - ServiceLocator.time.gameTime) / 1000.0));
+		return Math.Max(0, (int)Math.Ceiling(next - ServiceLocator.time.gameTime));
 	}
 
 	private static ResourceComponent ResourceOf(string name)

@@ -62,7 +62,7 @@ public class ModelTests
 			{ "Wallet", new Dictionary<string, object> { { "e_resource_energy", 5L } } },
 			{ "Tickers", new Dictionary<string, object> { { "e_resource_energy", (1000000 - 650) * 1000.0 } } } });
 		Assert.Equal(7, GameState.Player.GetResourceValue("e_resource_energy"));
-		Assert.Equal(250, GameState.Player.GetTimeUntilNextTick("e_resource_energy"));
+		Assert.Equal(250000, GameState.Player.GetTimeUntilNextTick("e_resource_energy"));
 	}
 
 	[Fact]

@@ -43,7 +43,7 @@ public class ShopTests
 			Assert.Equal(new[] { true, false, false }, shop.Tabs.Select(t => t.value));
 			Assert.Equal(new[] { true, false, false }, shop.ActiveTabs.Select(s => s.gameObject.activeSelf));
 			Assert.Equal(new[] { "Treasure", "Resources", "Gems" }, shop.TabLabels.Select(l => l.text));
-			Assert.Equal(new[] { "ShopFront_e_lto_starter", "Shop_e_shop_builder", "Shop_e_shop_shield_1d" }, Entries(shop, "Treasure"));
+			Assert.Equal(new[] { "ShopFront_e_lto_starter", "Shop_e_shop_builder", "Shop_e_shop_collection_01", "Shop_e_shop_collection_02", "Shop_e_shop_shield_1d" }, Entries(shop, "Treasure"));
 
 			Tap(shop.gameObject, "CloseButton");
 			GameServerFixture.StepUntil(() => ServiceLocator.UIManager.GetPopup<ShopPopup>() == null);
@@ -95,6 +95,35 @@ public class ShopTests
 			f.StartAs("u1", "t-aldric");
 			Player p = GameState.Player;
 			Assert.Equal(roll, p.GetResourceValue("e_resource_coin") == 5300 ? "150 Gold" : p.GetResourceValue("e_resource_food") == 1920 ? "120 Food" : p.GetResourceValue("e_resource_upgradematerials") == 700 ? "60 Archon" : "nothing kept");
+		}
+	}
+
+	[Fact]
+	public void TreasureChestIsTakenFreeIsNotifiedAtPauseAndComesBackAfterItsRegenTime()
+	{
+		using (GameServerFixture f = new GameServerFixture())
+		{
+			TownHUD hud = StartTown(f, "u1", "t-aldric");
+			Assert.Equal("2", hud.FreeItemsAvailableLabel.text);
+			Tap(hud.gameObject, "ShopButton");
+			ShopPopup shop = ServiceLocator.UIManager.GetPopup<ShopPopup>();
+			Tap(shop.gameObject, "Tabs0");
+			Tap(shop.gameObject, "TreasureShelf/Grid/Shop_e_shop_collection_01/BuyButton");
+			ShopResultsPopup results = null;
+			GameServerFixture.StepUntil(() => (results = ServiceLocator.UIManager.GetPopup<ShopResultsPopup>()) != null);
+			Assert.Contains(results.ResultsLabel.text.Trim(), new[] { "200 Gold", "150 Food" });
+			Assert.Equal("1", hud.FreeItemsAvailableLabel.text);
+			ServiceLocator.MainGame.gameObject.SendMessage("OnApplicationPause", true);
+			Assert.Contains(Prime31.EtceteraAndroid.Scheduled.Values, n => n.subtitle == "A treasure is ready to open" && n.secondsFromNow > 14390 && n.secondsFromNow <= 14400);
+			ServiceLocator.MainGame.gameObject.SendMessage("OnApplicationPause", false);
+
+			GameServerFixture.StepUntil(() => GameState.Player.GetCounterValue("purchased_e_shop_collection_01") == 1);
+			f.StartAs("u1", "t-aldric");
+			Assert.Equal("1", ServiceLocator.UIManager.TownHUD.FreeItemsAvailableLabel.text);
+			// Four hours later by the server's clock, the chest is back.
+			f.Server.ClockOffsetMs = 14400000;
+			f.StartAs("u1", "t-aldric");
+			Assert.Equal("2", ServiceLocator.UIManager.TownHUD.FreeItemsAvailableLabel.text);
 		}
 	}
 

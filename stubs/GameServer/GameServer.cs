@@ -317,14 +317,43 @@ namespace GameServerStandIn
 		private double Resource(JsonObject account, string name)
 		{
 			string key;
-			return Num(Stock(account, name, out key), key);
+			JsonObject stock = Stock(account, name, out key);
+			Regen(account, name, stock, key);
+			return Num(stock, key);
 		}
 
 		private void Grant(JsonObject account, string name, double amount)
 		{
 			string key;
 			JsonObject stock = Stock(account, name, out key);
+			Regen(account, name, stock, key);
 			stock[key] = Math.Max(0, Num(stock, key) + amount);
+		}
+
+		/// <summary>A resource that comes back by itself (seed "Regen": its cap, which it starts at, and
+		/// its regen seconds), by the rule of the device's Player.ApplyRegen: each whole period since its
+		/// ticker (player "Tickers") adds a unit up to the cap; the ticker restarts while it is full.</summary>
+		private void Regen(JsonObject account, string name, JsonObject stock, string key)
+		{
+			JsonNode rule = (seed["Regen"] as JsonObject)?[name];
+			if (rule == null) { return; }
+			JsonObject tickers = Obj(Player(account), "Tickers");
+			double max = Num(rule, "MaxQuantity"), period = Num(rule, "RegenDurationSecondsBase") * 1000;
+			double value = stock[key] == null ? max : Num(stock, key);
+			if (value >= max || tickers[name] == null)
+			{
+				tickers[name] = Now;
+			}
+			else
+			{
+				double last = Num(tickers, name), added = Math.Min(Math.Floor((Now - last) / period), max - value);
+				if (added > 0)
+				{
+					tickers[name] = value + added >= max ? Now : last + added * period;
+					value += added;
+				}
+			}
+			stock[key] = value;
 		}
 
 		/// <summary>Where a resource is kept: the wallet, or for an inventory item (seed "InventoryItems") its entity in the inventory.</summary>
