@@ -74,17 +74,10 @@ public abstract class BaseAIAction : MonoBehaviour {
         //Any value above 1 will make time built up faster, speeding up time as a result.
         if (ServiceLocator.CombatManager.BattleSpeed < 1)
         {
-            // At speed 0.5 the threshold is 2, so real time has to build to 2 seconds before one
-            // frame's deltaTime is added to currFrame.
-            if (framePotential >= (1 / ServiceLocator.CombatManager.BattleSpeed))
-            {
-                framePotential = 0;
-                currFrame += Time.deltaTime;
-            }
-            else
-            {
-                framePotential += Time.deltaTime;
-            }
+            // Scaled time is added every frame, so at speed 0.5 currFrame advances half as fast
+            // as real time.
+            framePotential = 0;
+            currFrame += Time.deltaTime * ServiceLocator.CombatManager.BattleSpeed;
         }
         else
         {
