@@ -356,8 +356,10 @@ public class CombatEventAction
 				}
 				break;
 			case "PlayDefaultAnimation":
-				// Unlike the other rig steps this one does not check for a missing rig.
-				rig.PlayDefaultAnimation();
+				// Like the other rig steps this one is skipped when the rig is missing.
+				if (rig != null) {
+					rig.PlayDefaultAnimation();
+				}
 				break;
 			case "StartBulletTime":
 				// Bullet time is only started or ended by the attacking team's entries.
@@ -559,7 +561,7 @@ public class CombatEventAction
 				targetEntry.Team.HealEntry(selfEntry,selfEntry,(int)(dmgToTarget*transferAmt));
 			} else {
 				// we have more health, so we're going to transfer over 'Scale%' of their life
-				targetEntry.Team.DamageEntry(targetEntry,selfEntry,selfStartHealth,false,actionComp.IsAbility);
+				targetEntry.Team.DamageEntry(targetEntry,selfEntry,(int)(targetStartHealth*transferAmt),false,actionComp.IsAbility);
 				targetEntry.Team.HealEntry(selfEntry,selfEntry,(int)(targetStartHealth*transferAmt));
 			}
 			
