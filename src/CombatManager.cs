@@ -249,7 +249,7 @@ public class CombatManager
 
 			// Unit ids from AttackUnitData are tried only after player and opponent heroes fail to
 			// match.
-			if (data == null && ServiceLocator.PvpManager.AttackUnits != null && ServiceLocator.PvpManager.AttackUnitData.ContainsKey(target)) {
+			if (data == null && ServiceLocator.PvpManager.AttackUnitData != null && ServiceLocator.PvpManager.AttackUnitData.ContainsKey(target)) {
 				data = ServiceLocator.PvpManager.AttackUnitData[target];
 			}
 
