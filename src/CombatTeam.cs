@@ -383,6 +383,7 @@ public class CombatTeam
         Heroes.Remove(entityId);
         HealthBars.Remove(entityId);
         ActiveHeroes.Remove(entityId);
+        commanderHeroes.Remove(entityId);
         Entries.Remove(entityId);
     }
 
