@@ -52,6 +52,13 @@ public class CreatureRigComponent : RigComponent
             // its own rig.
             this.IsGroup = true;
             this.numChildren = 0;
+            foreach (Transform child in base.gameObject.transform)
+            {
+                if (child.gameObject.HasComponent<JuiceboxCharacterController>())
+                {
+                    this.numChildren++;
+                }
+            }
             IEnumerator enumerator = base.gameObject.transform.GetEnumerator();
             {
                 while (enumerator.MoveNext())
@@ -59,7 +66,6 @@ public class CreatureRigComponent : RigComponent
                     Transform eachTransform = (Transform)enumerator.Current;
                     if (eachTransform.gameObject.HasComponent<JuiceboxCharacterController>())
                     {
-                        this.numChildren++;
                         // The child copies this template id before its Init runs, so it must
                         // already be set here.
                         eachTransform.gameObject.AddComponent<CreatureRigComponent>().EntityTemplateId = this.EntityTemplateId;
