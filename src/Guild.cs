@@ -453,7 +453,7 @@ public class Guild
     /// <summary>
     /// The new role is chosen from the role held before the response. MEMBER becomes OFFICER,
     /// OFFICER becomes MASTER, and anything else falls back to MEMBER. The chat message is sent
-    /// before Result is checked, so it is posted even when the server declines.
+    /// only when Result is OK or ABDICATED.
     /// </summary>
     public void HandleGuildPromoteResponse(PromoteGuildMemberTransaction transaction)
     {
@@ -465,13 +465,19 @@ public class Guild
             if (currentRole == "MEMBER")
             {
                 newRole = Guild.RANK_OFFICER;
-                this.SendSystemMessage(JB.LocWithParams("guild_member_promoted_officer", Hash.Create("screenName", transaction.Member.ScreenName)));
+                if (transaction.Result == "OK" || transaction.Result == "ABDICATED")
+                {
+                    this.SendSystemMessage(JB.LocWithParams("guild_member_promoted_officer", Hash.Create("screenName", transaction.Member.ScreenName)));
+                }
             }
 
             if (currentRole == RANK_OFFICER)
             {
                 newRole = Guild.RANK_MASTER;
-                this.SendSystemMessage(JB.LocWithParams("guild_member_promoted_leader", Hash.Create("screenName", transaction.Member.ScreenName)));
+                if (transaction.Result == "OK" || transaction.Result == "ABDICATED")
+                {
+                    this.SendSystemMessage(JB.LocWithParams("guild_member_promoted_leader", Hash.Create("screenName", transaction.Member.ScreenName)));
+                }
             }
 
             if (transaction.Result == "OK")
