@@ -38,14 +38,14 @@ public class GuildLevelCurveManager
 	}
 
 	/// <summary>
-	/// Scans levels from the given one onward, treating Count as the top level, so keys must run
-	/// without gaps from 0 or lower; -1 when none unlocks relic capacity.
+	/// Scans levels from the given one onward up to Count, skipping levels with no entry;
+	/// -1 when none unlocks relic capacity.
 	/// </summary>
 	public int GetNextRelicUnlock(int level)
 	{
-		for (int i = level; i < LevelRewards.Count; ++ i)
+		for (int i = level; i <= LevelRewards.Count; ++ i)
 		{
-			if (LevelRewards[ i ] != null)
+			if (LevelRewards.ContainsKey(i) && LevelRewards[ i ] != null)
 			{
 				List<Grant> rewards = LevelRewards[i];
 
