@@ -153,9 +153,15 @@ public class GuildMemberDetails : PopupBehavior
         
         if (IsMyGuild)
         {
-            // Role and last-seen come from the local roster; if the sender is not in it, Member
-            // may be null here.
+            // Role and last-seen come from the local roster; if the sender is not in it, both
+            // are hidden.
             Member = GameState.Player.Guild.GetGuildMember(ChatItem.SenderUserId);
+            if (Member == null)
+            {
+                LastSeenGO.SetActive(false);
+                RoleGO.SetActive(false);
+                return;
+            }
             LastSeenGO.SetActive(true);
             RoleGO.SetActive(true);
             LastSeenLabel.text = JB.LocWithParams("last_seen_label",
