@@ -38,6 +38,7 @@ public class GuildViewInterior : MonoBehaviour {
         JoinCallback = OnJoinCallback;
 		ViewCallback = OnViewPlayerClicked;
 		Digest = digest;
+		GuildLoaded = null;
 
 		GuildLabel.text = digest.GuildName;
 		DescriptionLabel.text = digest.Description;
