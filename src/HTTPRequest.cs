@@ -226,9 +226,9 @@ public class HTTPRequest
             }
         }
 
-        // A prefetch only needs the bundle in Unity's cache, so the bundle is unloaded right away,
-        // along with any objects loaded from it.
-        if(IsPrefetch && (m_WWW.assetBundle != null)) {
+        // A prefetch only needs the bundle in Unity's cache, so when every waiter is a prefetch the
+        // bundle is unloaded right away, along with any objects loaded from it.
+        if(IsPrefetch && (m_WWW.assetBundle != null) && WaitQueue[URL].TrueForAll(w => w.IsPrefetch)) {
             m_WWW.assetBundle.Unload(true);
         }
         try {
@@ -310,9 +310,9 @@ public class HTTPRequest
                 }
             }
 
-            // A prefetch stops once the file is on disk and never opens it, leaving assetBundle
-            // null.
-            if(!IsPrefetch) {
+            // A prefetch with only prefetch waiters stops once the file is on disk and never opens
+            // it, leaving assetBundle null.
+            if(!IsPrefetch || !WaitQueue[URL].TrueForAll(w => w.IsPrefetch)) {
                 try {
                     assetBundle = AssetBundle.CreateFromFile(localPath);
                     if(assetBundle == null) {
