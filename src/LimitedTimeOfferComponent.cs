@@ -36,6 +36,7 @@ public class LimitedTimeOfferComponent : BaseComponent
             {
                 m_surfacingSpriteNames = new Dictionary<string, string>() ;
 
+                if (SurfacingLocations != null)
                 foreach(SurfacingLocationData data in SurfacingLocations)
                 {
                     m_surfacingSpriteNames[data.Location] = data.SpriteName;
