@@ -494,6 +494,7 @@ public class LocalNotifManager
 		// Runtime state is cleared even when no stored ids existed.
 		notificationIds = new List<int>();
 		notifCount = 0;
+		floorCount = 0;
 	}
 
 	public void CancelLocalNotif(int id)
