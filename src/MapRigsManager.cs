@@ -170,7 +170,12 @@ public class MapRigsManager
 		}
 
 		//check if the next steps is valid
-		List<Vector2> travelPath = RigPaths[entityId];
+		List<Vector2> travelPath;
+		if(!RigPaths.TryGetValue(entityId, out travelPath) || travelPath == null)
+		{
+			// The rig is still loading; its load callback starts the path.
+			return true;
+		}
 		foreach(Vector2 v in travelPath)
 		{
 			if(Map.IsTileOccupied((int)v.x, (int)v.y))
