@@ -54,10 +54,10 @@ public class Projectile : MonoBehaviour
 
 		if (Trail == null) {
 			Trail = Core.GetComponent<TrailRenderer>();
-			if (Trail != null) {
-				Trail.autodestruct = false;
-				trailFadeTime = Trail.time;
-			}
+		}
+		if (Trail != null && trailFadeTime <= 0) {
+			Trail.autodestruct = false;
+			trailFadeTime = Trail.time;
 		}
 
 		containerTransform = Container.transform;
