@@ -23,6 +23,7 @@ public class PumpQueue
 
 	protected List<Hashtable> queue;
 	protected bool stopFlag;
+	private bool waitingTimeout;
 
 	public PumpQueue()
 	{
@@ -56,7 +57,8 @@ public class PumpQueue
 		if (Delay > 0)
 		{
 			// A positive Delay defers the first action; otherwise the queue runs at once.
-			ServiceLocator.CoroutineEngine.SetTimeout(Delay, PumpNext);
+			waitingTimeout = true;
+			ServiceLocator.CoroutineEngine.SetTimeout(Delay, PumpAfterTimeout);
 		}
 		else
 		{
@@ -75,8 +77,17 @@ public class PumpQueue
 		if (stopFlag)
 		{
 			stopFlag = false;
-			PumpNext();
+			if (!waitingTimeout)
+			{
+				PumpNext();
+			}
 		}
+	}
+
+	private void PumpAfterTimeout()
+	{
+		waitingTimeout = false;
+		PumpNext();
 	}
 
 	public void Destroy()
@@ -258,7 +269,8 @@ public class PumpQueue
 
 			if (delay > 0)
 			{
-				ServiceLocator.CoroutineEngine.SetTimeout(delay, PumpNext);
+				waitingTimeout = true;
+				ServiceLocator.CoroutineEngine.SetTimeout(delay, PumpAfterTimeout);
 			}
 			else
 			{
