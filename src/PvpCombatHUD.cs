@@ -205,7 +205,7 @@ public class PvpCombatHUD : MonoBehaviour
 
     public void Update()
     {
-        if (Input.GetKeyDown(KeyCode.BackQuote))
+        if ((GameConstants.isEditor || GameEnvironment.ENVIRONMENT == "dev") && Input.GetKeyDown(KeyCode.BackQuote))
         {
             if (DeveloperPopup.Instance == null)
             {
