@@ -67,6 +67,7 @@ public class PvpManager {
 	public int FindAttempts;
 	protected int CurrentPlayerPower;
 	protected int NumFailAttempts;
+	protected bool chargeOnInspect;
 
 	/* Can no longer use Auth Manager in Identified since this happens before auth is established */
 	public void Init() {
@@ -260,6 +261,7 @@ public class PvpManager {
         this.AreUnitsFullyStaffed = AreUnitsFullyStaffed;
 		TroopIds = heroIds;
 		LeaderIds = leaderIds;
+		chargeOnInspect = true;
 
         {
             MatchmakingInspectTransaction mit = new MatchmakingInspectTransaction(null, isFirst);
@@ -286,10 +288,11 @@ public class PvpManager {
 				return;
 			}
 
-			// Each successful inspect is charged here, including revenge lookups and the first
-			// find after ChargePlayerForInitialFind, so the find fee is paid once per opponent the
-			// server returns.
-			ServiceLocator.PvpManager.ChargePlayerForFindNext();
+			// Each successful inspect but a revenge lookup is charged here, so the find fee is paid
+			// once per opponent the server returns; a revenge costs food alone.
+			if (chargeOnInspect) {
+				ServiceLocator.PvpManager.ChargePlayerForFindNext();
+			}
 			OpponentId = rt.ResultsRaw["opponentId"].ToString();
 			Dictionary<string, object> playerResources = rt.ResultsRaw.GetSubtree("opponentResources");
 			Dictionary<string, object> mapData = new Dictionary<string, object>();
@@ -360,6 +363,7 @@ public class PvpManager {
 		RevengeTarget = revengeTarget;
 		IsVictorious = false;
 		IsRevenge = true;
+		chargeOnInspect = false;
 
 		ServiceLocator.Stats.Count("pvp", "attack_start", AttackerPower.ToString(), DefenderPower.ToString(), FindAttempts.ToString(), AreHeroesFullyStaffed.ToString(), this.AreUnitsFullyStaffed.ToString());
 
@@ -1013,7 +1017,7 @@ public class PvpManager {
 				break;
 			}
 			string newHero = heroesKeys[i];
-			if (!currDefenseLeaders.Contains(newHero) && GameState.Player.IsHeroAvailable(newHero)) {
+			if (!currDefenseLeaders.Contains(newHero) && !currDefenseTroops.Contains(newHero) && GameState.Player.IsHeroAvailable(newHero)) {
 				currDefenseLeaders.Add(newHero);
 				hasChanged = true;
 			}

@@ -177,16 +177,21 @@ public class PvpTests
 			AttackPopup popup = Shown<AttackPopup>();
 			Wait(60);
 			GameServerFixture.Tap(popup, "HeroSelector/ScrollPanel/QuestHero_e_hero_knight");
+			int coins = GameState.Player.GetResourceValue("e_resource_coin");
 			GameServerFixture.Tap(popup, "SelectOpponentButton");
 			view = Shown<PvpViewOpponentHUD>();
 			Assert.Equal("Aldric", view.OpponentName.text);
 			Assert.False(view.FindNextRoot.activeSelf);
+			// A revenge costs no find fee.
+			Assert.Equal(coins, GameState.Player.GetResourceValue("e_resource_coin"));
 			GameServerFixture.Tap(view, "FooterRoot/FightButton");
 			GameServerFixture.Tap(Result("PvpVictoryPopup"), "DoneButton");
 			Wait(60);
+			coins = GameState.Player.GetResourceValue("e_resource_coin");
 
 			StartAs(f, "u4", "t-dorran");
 			Assert.True(Assert.Single(GameState.Player.DefenseHistory).HasBeenRevenged);
+			Assert.Equal(coins, GameState.Player.GetResourceValue("e_resource_coin"));
 		}
 	}
 
