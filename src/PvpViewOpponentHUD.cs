@@ -272,6 +272,7 @@ public class PvpViewOpponentHUD : MonoBehaviour {
 	/// </summary>
 	public void StartFight ()
 	{
+		isTransitioning = true;
 		ServiceLocator.SoundManager.PlayClip("GM_press_start_combat_button_01");
 
 		TimerLabel.GetComponent<TimerDisplay>().StopTimer();
