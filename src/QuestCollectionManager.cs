@@ -27,13 +27,13 @@ public class QuestCollectionManager
             }
             else
             {
-                _lastPlayerLevel = level;
                 // What is the max num concurrent repeat quests for this level?
                 int numConcurrentRepeatableQuests = 0;
                 var maxRepeatQuestsPerLevel = MasterTuningComponent.Instance.MaxRepeatQuestsPerLevel;
 
                 if(maxRepeatQuestsPerLevel != null)
                 {
+                    _lastPlayerLevel = level;
                     foreach(MaxRepeatQuestsPerLevelElement element in maxRepeatQuestsPerLevel)
                     {
                         // Check for equality or less than because some levels may specify the max yet not have elements in them(yet as
@@ -136,13 +136,16 @@ public class QuestCollectionManager
     }
 
     /// <summary>
-    /// When no collection is available, the ETID is null and is passed on to the template lookup as
-    /// is.
+    /// When no collection is available, the ETID is null and no quest is returned.
     /// </summary>
     public QuestComponent RandomQuest()
     {
         string questEtID = RandomQuestEtID();
         GameObject questTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(questEtID,false);
+        if(questTemplate == null)
+        {
+            return null;
+        }
         return questTemplate.GetComponent<QuestComponent>();
     }
 
