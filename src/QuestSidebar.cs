@@ -18,6 +18,7 @@ public class QuestSidebar : MonoBehaviour {
 	public void Init(QuestDetailsPopup parent, string entityTemplateId = null) {
 		List<string> etIds = ServiceLocator.QuestManager.GetAvailableQuests();
 		QuestSidebarItem visibleQuest = null;
+		bool requestedFound = false;
 		foreach(string etId in etIds) {
 			GameObject entityTemplate = ServiceLocator.EntityTemplates.getEntityTemplateByName(etId);
 			QuestComponent quest = entityTemplate.GetComponent<QuestComponent>();
@@ -61,11 +62,12 @@ public class QuestSidebar : MonoBehaviour {
 			items.Add(item);
 			ScrollPanel.gameObject.AddChild(go);
 			go.transform.localScale = Vector3.one;
-			// A later complete quest does not replace an explicitly requested one only if the
-			// requested one comes later; the last match in list order wins.
+			// A later complete quest never replaces an explicitly requested one; otherwise the
+			// last complete quest in list order wins.
 			if(etId == entityTemplateId) {
 				visibleQuest = item;
-			} else if(ServiceLocator.QuestManager.IsQuestComplete(etId)) {
+				requestedFound = true;
+			} else if(!requestedFound && ServiceLocator.QuestManager.IsQuestComplete(etId)) {
 				visibleQuest = item;
 			}
 		}
