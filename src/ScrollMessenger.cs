@@ -13,6 +13,7 @@ public class ScrollMessenger : MonoBehaviour
 	private const string OnDoubleTap = "OnScrollDoubleClicked";
 
 	public GameObject MessageTarget;
+	private bool started;
 	/// <summary>
 	/// Subscribes to static EasyTouch events, so every enabled instance receives every gesture and
 	/// must filter by pickObject itself.
@@ -23,10 +24,16 @@ public class ScrollMessenger : MonoBehaviour
 		EasyTouch.On_DragEnd += EasyTouch_On_DragEnd;
 		EasyTouch.On_SimpleTap += EasyTouch_On_SimpleTap;
 		EasyTouch.On_DoubleTap += EasyTouch_On_DoubleTap;
+		started = true;
+	}
+
+	void OnEnable() {
+		if (started) {
+			Start();
+		}
 	}
     /// <summary>
-    /// Unsubscribes on disable. A later enable does not call Start again, so a re-enabled object
-    /// stays unsubscribed.
+    /// Unsubscribes on disable. A later enable subscribes again through OnEnable.
     /// </summary>
     void OnDisable() {
 		EasyTouch.On_Drag -= EasyTouch_On_Drag;
