@@ -223,9 +223,9 @@ public class StatisticsData : BaseComponentPersistentData {
 
     public void ResetEquipment()
     {
-        // Expects at least six slots. Entries are blanked rather than removed so slot positions
+        // Blanks up to the first six slots. Entries are blanked rather than removed so slot positions
         // stay fixed.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Math.Min(6, CurrentEquipment.Count); i++)
         {
             CurrentEquipment[i] = string.Empty;
         }
