@@ -251,7 +251,8 @@ public static class StringExtensions2
                     }
                 }
 
-                retVal = retVal.Replace("{SecondaryClass}", JB.Loc(hero2EP.EntityTemplateId,"Classes"));
+                if (hero2EP != null)
+                    retVal = retVal.Replace("{SecondaryClass}", JB.Loc(hero2EP.EntityTemplateId,"Classes"));
             }
             if (retVal.Contains("{TertiaryClass}"))
             {
@@ -282,32 +283,35 @@ public static class StringExtensions2
                     }
                 }
                 
-                GameObject entityTemplateHero2 = ServiceLocator.EntityTemplates.getEntityTemplateByName( hero2EP.EntityTemplateId, false );  
-                StatisticsComponent hero2SC = entityTemplateHero2.GetComponent<StatisticsComponent>();
-                List<string> labels = new List<string>();
-                labels.AddRange( heroSC.Labels );
-                labels.AddRange( hero2SC.Labels );
+                if( hero2EP != null )
+                {
+                    GameObject entityTemplateHero2 = ServiceLocator.EntityTemplates.getEntityTemplateByName( hero2EP.EntityTemplateId, false );  
+                    StatisticsComponent hero2SC = entityTemplateHero2.GetComponent<StatisticsComponent>();
+                    List<string> labels = new List<string>();
+                    labels.AddRange( heroSC.Labels );
+                    labels.AddRange( hero2SC.Labels );
                 
-                // Each absent class replaces the placeholder; after the first replacement the
-                // later ones find nothing, so the order fighter, rogue, magician decides when
-                // several are absent.
-                if( !labels.Contains("fighter")) 
-                {
-                    retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_fighter_male","Classes") );
-                }
-                if( !labels.Contains("rogue") ) 
-                {
-                    retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_rogue_male","Classes") );
-                }
-                if( !labels.Contains("magician") ) 
-                {
-                    retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_magician_male","Classes") );
+                    // Each absent class replaces the placeholder; after the first replacement the
+                    // later ones find nothing, so the order fighter, rogue, magician decides when
+                    // several are absent.
+                    if( !labels.Contains("fighter")) 
+                    {
+                        retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_fighter_male","Classes") );
+                    }
+                    if( !labels.Contains("rogue") ) 
+                    {
+                        retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_rogue_male","Classes") );
+                    }
+                    if( !labels.Contains("magician") ) 
+                    {
+                        retVal = retVal.Replace( "{TertiaryClass}", JB.Loc("e_hero_magician_male","Classes") );
+                    }
                 }
             }
 
             // Reached only if the earlier SecondaryClass replacement left the token, which happens
-            // when the localised class text itself contains it.
-            if (retVal.Contains("{SecondaryClass}"))
+            // when the localised class text itself contains it or the second hero was not found.
+            if (retVal.Contains("{SecondaryClass}") && GameState.Player.Heroes.ContainsKey(GameState.Player.SecondHero))
             {
                 EntityPersistentData heroEP = GameState.Player.Heroes[GameState.Player.SecondHero];
                 retVal = retVal.Replace("{SecondaryClass}", heroEP.Stats.CustomName);
