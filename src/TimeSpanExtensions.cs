@@ -27,8 +27,8 @@ public static class TimeSpanExtensions
 		else if( useMilliseconds)
 		{
 			// Three-digit milliseconds lose the last digit, e.g. 2.345 s gives "2.34s"; values
-			// below 100 keep two digits, so 7 ms gives "2.07s".
-			string milisecondsString = go.Milliseconds.ToString("00");
+			// below 100 are zero-padded to three digits first, so 2.007 s gives "2.00s".
+			string milisecondsString = go.Milliseconds.ToString("000");
 			if( milisecondsString.Length > 2 )
 				milisecondsString = milisecondsString.Remove( milisecondsString.Length - 1 );
 			time = go.Seconds + "." + milisecondsString + "s";
