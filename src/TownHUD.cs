@@ -385,6 +385,7 @@ public class TownHUD : MonoBehaviour
 					ServiceLocator.LtoManager.RecordLTOOffered(ServiceLocator.LtoManager.CurrentOffer);
 					LastRenderedLTO = ServiceLocator.LtoManager.CurrentOffer;
 					AssetComponent asset = LastRenderedLTO.GetComponent<AssetComponent>();
+					LTOIconRootGO.DestroyAllChildren();
 					// The icon loads asynchronously and may arrive null, in which case nothing is
 					// added.
 					ServiceLocator.ResourceCache.Create(asset.Icon, this.LTOIconRootGO, icon => 
