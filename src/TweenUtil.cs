@@ -69,8 +69,8 @@ public class TweenUtil {
 
     // SCALE ANIMATION
     public static void Scale(GameObject go, float scale, float speed = 0.15f, float delay = 0f, GameObject onCompleteTarget = null, string onCompleteMessage = null) {
-        // Passes a float where other helpers pass a Vector3.
-        Hashtable scaleHash = iTween.Hash("delay", delay, "time", speed, "scale", scale);
+        // Passes a uniform Vector3, as other helpers do.
+        Hashtable scaleHash = iTween.Hash("delay", delay, "time", speed, "scale", new Vector3(scale, scale, scale));
         if (onCompleteTarget != null) {
             scaleHash.Add("oncompletetarget", onCompleteTarget);
             scaleHash.Add("oncomplete", onCompleteMessage);
