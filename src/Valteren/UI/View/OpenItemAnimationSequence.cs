@@ -121,6 +121,7 @@ namespace Valteren.UI.View
 				{
 					this.openAnimations.Clear();
 				}
+				this.openAnimations = null;
 			}
 			// Destroys every child, including the loaded particle prefabs.
 			foreach (Transform item in base.transform)
@@ -187,6 +188,7 @@ namespace Valteren.UI.View
 			this.PlayAnim(this.AnimationPrefabNames[1]);
 			if (this.currentAnimationPlaying != null)
 			{
+				this.timeToStep = 0;
 				ParticleSystem component = this.currentAnimationPlaying.GetComponent<ParticleSystem>();
 				if (component != null)
 				{
