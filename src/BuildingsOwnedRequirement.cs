@@ -198,17 +198,6 @@ public class BuildingsOwnedRequirement : Requirement
 						// unlocked two upgrades ahead, the result is current level plus 2.
 						pendingUpgrades++;
 						
-						// The chain ends on an empty upgrade id before that template's triggers
-						// are read. If none matches, "level" is never set.
-						if (iteratingTemplate.HasComponent<UpgradeComponent>() && iteratingTemplate.GetComponent<UpgradeComponent>().UpgradeEntityTemplateId != string.Empty)
-						{
-							iteratingUpgradeEntityTemplateId = iteratingTemplate.GetComponent<UpgradeComponent>().UpgradeEntityTemplateId;
-						}
-						else
-						{
-							break;
-						}
-						
 						// Hack to get around GH inheritance
 						if (iteratingTemplate.HasComponent<TriggerComponent>())
 						{
@@ -226,6 +215,17 @@ public class BuildingsOwnedRequirement : Requirement
 					                }
 					            }
 					        }
+						}
+
+						// The chain ends on an empty upgrade id, once that template's triggers
+						// have been read. If none matches, "level" is never set.
+						if (iteratingTemplate.HasComponent<UpgradeComponent>() && iteratingTemplate.GetComponent<UpgradeComponent>().UpgradeEntityTemplateId != string.Empty)
+						{
+							iteratingUpgradeEntityTemplateId = iteratingTemplate.GetComponent<UpgradeComponent>().UpgradeEntityTemplateId;
+						}
+						else
+						{
+							break;
 						}
 					}
 					while (iteratingTemplate.HasComponent<UpgradeComponent>());

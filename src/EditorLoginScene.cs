@@ -33,6 +33,7 @@ public class EditorLoginScene : BaseScene
 		user.LastName = editorLoginScreenButton.LastName;
 		user.PlatformUserID = editorLoginScreenButton.FbUserId;
 		user.FullName = user.FirstName + " " + user.LastName;
+		GameState.UserProfile = user;
 
 		ServiceLocator.currentScreen.ChangeScreens("TitleScreen");
 	}

@@ -170,8 +170,8 @@ public class EventLeaderboardPopup : PopupBehavior
 
         this.PrizeHeader.text = string.Empty;
 
-        // Event rank is one-based, so one is taken off for the position shown.
-        var pos = ServiceLocator.EventManager.GetPlayerRankInEvent(eventEntityTemplateId) - 1;
+        // Event rank is one-based, as is the position shown.
+        var pos = ServiceLocator.EventManager.GetPlayerRankInEvent(eventEntityTemplateId);
         
         // While the event is not yet paying out, the "paying" texts are shown; once payout is true
         // the final position is shown.
@@ -273,7 +273,7 @@ public class EventLeaderboardPopup : PopupBehavior
 			
 			// Rows with no positive score are skipped, except the viewer's own, and i counts only
 			// the rows kept so shown ranks stay consecutive.
-			if (topCache[j].EventScores.ContainsKey(eventKey) && topCache[j].EventScores[eventKey] > 0 ||
+			if (topCache[j].EventScores != null && topCache[j].EventScores.ContainsKey(eventKey) && topCache[j].EventScores[eventKey] > 0 ||
 			    topCache[j].PlayerId == GameState.Authentication.PlatformUserId) {
 				GameObject entry = ServiceLocator.ResourceCache.FetchPrefabFromDisk("EventLeaderboardItem");
 				entry.GetComponent<EventLeaderboardEntry>().Setup(i, eventEntityTemplateId, topCache[j]);
@@ -307,11 +307,12 @@ public class EventLeaderboardPopup : PopupBehavior
 					if (l + neighborRank > topCache.Count) {
 
 
-						if ( neighborCache[l].EventScores.ContainsKey(eventKey) && neighborCache[l].EventScores[eventKey] > 0 ||
+						if ( neighborCache[l].EventScores != null && neighborCache[l].EventScores.ContainsKey(eventKey) && neighborCache[l].EventScores[eventKey] > 0 ||
 						    neighborCache[l].PlayerId == GameState.Authentication.PlatformUserId) {
 							entry = ServiceLocator.ResourceCache.FetchPrefabFromDisk("EventLeaderboardItem");
-							entry.GetComponent<EventLeaderboardEntry>().Setup(j +
-								neighborRank,
+							// Row l's rank is l + neighborRank, one-based; Setup takes it zero-based.
+							entry.GetComponent<EventLeaderboardEntry>().Setup(l +
+								neighborRank - 1,
 								eventEntityTemplateId,
 								neighborCache[l]);
 							ScrollPanel.AddChild(entry.transform);

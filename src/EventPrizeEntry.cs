@@ -23,9 +23,8 @@ public class EventPrizeEntry : MonoBehaviour
 	
 	public void Setup(string eventEtId, string lootTableEtID, int startIndex, int endIndex)
 	{
-		// The service rank is shifted down by one before it is compared with startIndex and
-		// endIndex.
-		int playerRank = ServiceLocator.EventManager.GetPlayerRankInEvent(eventEtId) - 1;
+		// The service rank is one-based, as are startIndex and endIndex.
+		int playerRank = ServiceLocator.EventManager.GetPlayerRankInEvent(eventEtId);
 		
 		if(startIndex == endIndex)
 		{

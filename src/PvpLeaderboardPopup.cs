@@ -155,7 +155,7 @@ public class PvpLeaderboardPopup : PopupBehavior
                 if (i + ServiceLocator.PvpManager.TopNeighborRank > ServiceLocator.PvpManager.LeaderboardTop.Count)
                 {
                     GameObject go = ServiceLocator.ResourceCache.FetchPrefabFromDisk("LeaderboardItem");
-                    go.GetComponent<PvpLeaderboardEntry>().Setup(i + ServiceLocator.PvpManager.TopNeighborRank, ServiceLocator.PvpManager.LeaderboardNeighbors[i]);
+                    go.GetComponent<PvpLeaderboardEntry>().Setup(i + ServiceLocator.PvpManager.TopNeighborRank - 1, ServiceLocator.PvpManager.LeaderboardNeighbors[i]);
                     ScrollPanel.AddChild(go.transform);
                     go.transform.localScale = Vector3.one;
                     go.transform.localPosition = Vector3.zero;
@@ -214,7 +214,7 @@ public class PvpLeaderboardPopup : PopupBehavior
                 GuildDigest digest = ServiceLocator.Guilds.LeaderboardNeighbors[i];
 
                 GameObject go = ServiceLocator.ResourceCache.FetchPrefabFromDisk("GuildLeaderboardItem");
-                go.GetComponent<GuildLeaderboardItem>().Setup(digest, i + ServiceLocator.Guilds.TopNeighborRank);
+                go.GetComponent<GuildLeaderboardItem>().Setup(digest, i + ServiceLocator.Guilds.TopNeighborRank - 1);
                 ScrollPanel.AddChild(go.transform);
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;

@@ -39,7 +39,7 @@ public class RigComponent : MonoBehaviour
     protected string baseName;
 
     protected int hairType;
-    protected Color hairColor;
+    protected Color hairColor = Color.white;
     protected Color skinTone;
 
     protected bool loop = true;
@@ -177,9 +177,9 @@ public class RigComponent : MonoBehaviour
                 }
             }
 
-            // The hair is first applied in white. setAnimation later reapplies it with the stored
-            // hairColor.
-            SetHair(hairType, Color.white);
+            // The hair is first applied in the stored hairColor, white unless set before the
+            // skeleton loaded. setAnimation later reapplies it.
+            SetHair(hairType, hairColor);
         }
     }
     
@@ -485,8 +485,11 @@ public class RigComponent : MonoBehaviour
 
     public virtual void BulletTime(float amount=0, float time=0.1f)
     {
-		// store the current animation speed
-		animationSpeed = SkeletonController.AnimationSpeed;
+		// store the current animation speed, unless a sequence already holds the speed to return to
+		if (animationAction == null)
+		{
+			animationSpeed = SkeletonController.AnimationSpeed;
+		}
 		
         // iTween calls SetAnimationSpeed by name each frame. The tween name lets ResumeAnimation
         // stop it.
@@ -791,7 +794,7 @@ public class RigComponent : MonoBehaviour
                 DefaultAnimation = TOWN_IDLE;
                 PlayAnimation(DefaultAnimation, true);
             }
-            else if (SkeletonController.currentAnimation == DefaultAnimation)
+            else if (SkeletonController.currentAnimation == AnimationMap.GetAnimation(DefaultAnimation))
             {
                 PlayRandomIdleAnimation();
             }

@@ -40,7 +40,7 @@ public class RollComponent : BaseComponent
                         Dictionary<string, object> roll = rolltables[i] as Dictionary<string, object>;
 
 
-                        List<object > content =roll["Contents"] as List<object>;
+                        List<object > content = roll.ContainsKey("Contents") ? roll["Contents"] as List<object> : null;
                         if (content != null)
                         {
                             for (int j = 0; j < content.Count; j++)

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Main shop popup: builds tabbed shelves of entries and refreshes the currency totals and storage
 /// bars.
 /// </summary>
-public class ShopPopup : BaseShopPopup
+public class ShopPopup : BaseShopPopup, IShopPopup
 {
     /// <summary>
     /// Interval in seconds between refreshes of the displayed resource totals.
@@ -33,6 +33,9 @@ public class ShopPopup : BaseShopPopup
     public string source = null;
 
     public string sourceId = null;
+
+    string IShopPopup.source { get { return source; } }
+    string IShopPopup.sourceId { get { return sourceId; } }
 
     protected List<InAppPurchaseComponent> iaps;
 

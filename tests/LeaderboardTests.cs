@@ -56,6 +56,16 @@ public class LeaderboardTests
 			Assert.Equal("Gold <500", band.ItemLabels[0].text);
 			Assert.Equal("Festival Chest <1", band.ItemLabels[1].text);
 			Assert.Equal("gear_icon", band.IconContainers[1].transform.GetChild(0).name);
+
+			// Brenna, first on the board, is in the 1 - 10 band too.
+			GameServerFixture.Tap(Object.FindObjectOfType<EventPrizePopup>(), "CloseButton");
+			GameServerFixture.Tap(Object.FindObjectOfType<EventLeaderboardPopup>(), "CloseButton");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<EventLeaderboardPopup>() == null && Object.FindObjectOfType<EventPrizePopup>() == null);
+			f.StartAs("u2", "t-brenna");
+			GameServerFixture.StepUntil(() => Object.FindObjectOfType<TownHUD>() != null);
+			OpenEventBoard(Object.FindObjectOfType<TownHUD>().gameObject);
+			Object.FindObjectOfType<EventLeaderboardPopup>().PrizeContainer.SendMessage("OnClick");
+			Assert.True(Object.FindObjectOfType<EventPrizePopup>().PrizeGrid.GetComponentInChildren<EventPrizeEntry>().YouBanner.activeSelf);
 		}
 	}
 

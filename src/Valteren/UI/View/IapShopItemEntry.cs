@@ -13,7 +13,7 @@ namespace Valteren.UI.View
 		public GameObject LineItem2IconContainer;
 		public UILabel LineItem2Text;
 		protected string entityTemplateId;
-		protected ShopPopup shop;
+		protected IShopPopup shop;
 		protected bool isLocked;
 		public GameObject BannerGO;
 		public UILabel BannerLabel;
@@ -21,7 +21,7 @@ namespace Valteren.UI.View
 		public void Init(string entityId, IShopPopup caller)
 		{
 			this.entityTemplateId = entityId;
-			this.shop = (ShopPopup)caller;
+			this.shop = caller;
 			this.ItemName.text = JB.Loc(this.entityTemplateId + "_title");
 			this.ItemDescription.text = JB.Loc(this.entityTemplateId + "_desc");
 

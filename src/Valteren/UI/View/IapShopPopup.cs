@@ -14,6 +14,8 @@ namespace Valteren.UI.View
 		[NonSerialized]
 		public string source;
 		public string sourceId;
+		string IShopPopup.source { get { return source; } }
+		string IShopPopup.sourceId { get { return sourceId; } }
 
 		public void Setup(TownHUD HUD, string spotlightId = "", string defaultShopCategoryId = "", object[] shopParams = null)
 		{
