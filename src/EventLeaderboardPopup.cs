@@ -300,7 +300,6 @@ public class EventLeaderboardPopup : PopupBehavior
 
 				int neighborRank = ServiceLocator.EventManager.GetEventNeighborRank(eventEntityTemplateId);
 
-				int j = 0;
 				for (int l = 0; l < neighborCache.Count; l++) {
 					// Neighbours whose rank already falls inside the top list are skipped to avoid
 					// showing them twice.
@@ -318,7 +317,6 @@ public class EventLeaderboardPopup : PopupBehavior
 							ScrollPanel.AddChild(entry.transform);
 							entry.transform.localScale = Vector3.one;
 							entry.transform.localPosition = Vector3.zero;
-							j++;
 						}
 					}
 				}
